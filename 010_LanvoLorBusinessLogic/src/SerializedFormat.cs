@@ -1,0 +1,11 @@
+namespace LanvoLor.BusinessLogic
+{
+    /// <summary>
+    /// Possible Serialized Format
+    /// </summary>
+    public enum SerializedFormat
+    {
+        Binary,
+        Document
+    }
+}

@@ -1,0 +1,8 @@
+namespace LanvoLor.Reports.LineDataSetTableAdapters {
+    
+    public class LineDataSet {
+        
+        public LineDataSet() {
+        }
+    }
+}

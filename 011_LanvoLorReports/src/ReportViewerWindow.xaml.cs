@@ -1,0 +1,71 @@
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace LanvoLor.Reports
+{
+    /// <summary>
+    /// Description for ReportViewerWindow.
+    /// </summary>
+    public partial class ReportViewerWindow : Window
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ReportViewerWindow"/> class.
+        /// </summary>
+        public ReportViewerWindow()
+        {
+            // Loads the viewer from XAML, which also connects the Loaded and ContentRendered
+            // handlers.
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Gets the CrystalReportViewer.
+        /// </summary>
+        /// <value>The CrystalReportViewer.</value>
+        public CrystalDecisions.Windows.Forms.CrystalReportViewer CrystalReportViewer
+        {
+            get
+            {
+                return this.crystalReportViewer;
+            }
+        }
+
+        /// <summary>
+        /// Occurs when Window is loaded.
+        /// </summary>
+        /// <param name="sender">The object sending the call.</param>
+        /// <param name="e">The Routed event args.</param>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Sets a fixed background colour, given as RGB 236, 233, 216, once the window has
+            // loaded.
+            System.Windows.Media.Color color = System.Windows.Media.Color.FromRgb(236, 233, 216);
+            this.Background = new SolidColorBrush(color);
+        }
+
+        /// <summary>
+        /// On ButtonClose Click -> Closes the window.
+        /// </summary>
+        /// <param name="sender">The object sending the call.</param>
+        /// <param name="e">The Routed event args.</param>
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        /// <summary>
+        /// Called when [content rendered].
+        /// </summary>
+        /// <param name="sender">The object sending the call.</param>
+        /// <param name="e">The Routed event args.</param>
+        private void Window_ContentRendered(object sender, System.EventArgs e)
+        {
+            // Resets the cursor on both this window and its owner once the content is drawn. Owner
+            // must be set before showing, or this line throws.
+            this.Cursor = null;
+            Owner.Cursor = null;
+        }
+
+    }
+}

@@ -1,0 +1,65 @@
+using System.Collections;
+using System.Windows;
+using System.Windows.Media;
+using LanvoLor.Domain;
+using LanvoLor.Domain.Schedule;
+using Dradetro.Reports.Base;
+
+namespace LanvoLor.ReportSelector
+{
+    /// <summary>
+    /// Selector for properties by driver duty; the page break check box stays visible.
+    /// </summary>
+    public class PropertiesByDriverDutySelector : Dradetro.Reports.Base.ReportSelector
+    {
+        public PropertiesByDriverDutySelector()
+            : base("PropertiesByDriverDutySelector", "PropertiesByDriverDutySelector", "LanvoLor.ReportSelector")
+        {
+        }
+
+        #region ReportSelector override methods
+        /// <summary>
+        /// Shows the selection window and returns the chosen elements (Sobrecarrega do Método da Classe Base)
+        /// </summary>
+        /// <param name="input">The input.</param>
+        /// <param name="title">The title.</param>
+        /// <param name="owner">The owner.</param>
+        /// <param name="style">The style.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public override IList Select(object input, string title, Window owner, Style style, ImageSource icon)
+        {
+            // No BreakPageLabel is set, so the visible check box shows no text from this selector.
+            var wdwSelect = new SelectByEntityTypeWindow
+            {
+                Elements = GetElements((GlWorld)input),
+                ElementTypeName = Utils.GetElementTypeResource("elementType_driverDuties"),
+                EntityType = VehicleDuty.EntityType,
+                Owner = owner,
+                ShowLabelForBreak = Visibility.Visible,
+                Icon = icon,                
+                Title = title,
+                Style = style
+            };
+            // Blocks until the window closes.
+            wdwSelect.ShowDialog();
+            Config = wdwSelect.Config;
+            return wdwSelect.SelectedElements;
+        }
+        #endregion
+
+        #region Get methods
+        /// <summary>
+        /// Gets the elements.
+        /// </summary>
+        /// <param name="glWorld">The gl world.</param>
+        /// <returns></returns>
+        private IEnumerable GetElements(GlWorld glWorld)
+        {
+            return glWorld.GlDocument.Schedule.DriverDuties;
+        }
+        #endregion
+
+
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Threading;
+using System.Windows.Data;
+
+namespace Dradetro.WPF.UI.Converters
+{
+    /// <summary>
+    /// Formats a DateTime for display; the converter parameter, when given, must be a
+    /// DateTimeTypeConverter value.
+    /// </summary>
+    [ValueConversion(typeof(DateTime), typeof(string))]
+    public class DateTimeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // A null value throws here before the type check, since GetType is called on it.
+            if (value.GetType() != typeof(DateTime))
+                throw new Exception("Type is not valid.");
+            DateTime dt = (DateTime)value;
+
+            // With no parameter the UI thread's culture is used explicitly; the switch cases use
+            // the current thread culture instead.
+            if (parameter == null)
+                return dt.ToString(Thread.CurrentThread.CurrentUICulture);
+            switch ((DateTimeTypeConverter)parameter)
+            {
+                case DateTimeTypeConverter.LongDate: return dt.ToLongDateString();
+                case DateTimeTypeConverter.LongTime: return dt.ToLongTimeString();
+                case DateTimeTypeConverter.ShortDate: return dt.ToShortDateString();
+                case DateTimeTypeConverter.ShortTime: return dt.ToShortTimeString();
+                default: return dt.ToString();
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value == null)
+                return null;
+
+            if (value.GetType() != typeof(string))
+                throw new Exception("Type is not valid.");
+
+            DateTime dt;
+            // The parse result is ignored, so unparsable text yields DateTime.MinValue rather than
+            // an error.
+            DateTime.TryParse(((string)value), out dt);
+            return dt;
+        }
+    }
+}
