@@ -99,6 +99,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
         /// </summary>
         private int _maxDepotStop;
         private int _maxStop;
+        private int _lineChangePenalty;
         private int _dutyCost;
         private int _allowEmptyTripsBetweenTerminus;
         private bool _allowDutyCompletion;
@@ -216,6 +217,16 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
                 OnPropertyChanged("MaxStop");
             }
         }
+        [DataMember]
+        public int LineChangePenalty
+        {
+            get { return _lineChangePenalty; }
+            set
+            {
+                _lineChangePenalty = value;
+                OnPropertyChanged("LineChangePenalty");
+            }
+        }
         #endregion public properties
 
         /* INotifyPropertyChanged Members */
@@ -274,7 +285,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             if (element == null)
                 return default(T);
             else
-                return element.Get<T>(element.GetEntityType().GetIndex(fieldName));
+                return element.Get<T>(((ACSAlgorithmParameter)element).GetEntityType().GetIndex(fieldName));
         }
 
         public virtual void Set<T>(string fieldPath, T value)
@@ -283,7 +294,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
 
             // Throws if the path resolves to a null element.
-            element.Set<T>(element.GetEntityType().GetIndex(fieldName), value);
+            element.Set<T>(((ACSAlgorithmParameter)element).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion

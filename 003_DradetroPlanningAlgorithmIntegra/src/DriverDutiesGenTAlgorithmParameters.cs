@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using Dradetro.FieldValues;
-using Dradetro.AddinFramework.ValidationProperties;
-using Dradetro.AddinFramework.ValidationPropertyRanges;
 using Dradetro.FieldValues.Base;
 
 namespace Dradetro.PlanningAlgorithmIntegration.Base

@@ -84,7 +84,24 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             _progress = progress;
         }
 
+        /// <summary>
+        /// The progress step to add; null when the receiver should use its own step.
+        /// </summary>
+        public ProgressChangedEventArgs(string progress, int value)
+            : this(progress)
+        {
+            _value = value;
+        }
+
         private string _progress;
+
+        private int? _value;
+
+        public int? Value
+        {
+            get { return _value; }
+            set { _value = value; }
+        }
 
         public string Progress
         {

@@ -361,7 +361,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             if (element == null)
                 return default(T);
             else
-                return element.Get<T>(element.GetEntityType().GetIndex(fieldName));
+                return element.Get<T>(((VehicleDutiesBasicAlgorithmParameters)element).GetEntityType().GetIndex(fieldName));
         }
 
         public virtual void Set<T>(string fieldPath, T value)
@@ -370,7 +370,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
 
             // Unlike Get, there is no null check here, so a path ending in a null element throws.
-            element.Set<T>(element.GetEntityType().GetIndex(fieldName), value);
+            element.Set<T>(((VehicleDutiesBasicAlgorithmParameters)element).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion

@@ -58,10 +58,10 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
         static VehicleDutiesMultiAlgorithmParameters()
         {
             EntityType = new EntityType();
-            EntityType.AddField(new Field("WaitingTimePenalty", "WaitingTimePenalty", FT.Int(), defaultFormat: "s-", defaultHeader: "WaitingTimePenalty*", defaultDescriptor: "Parameters_WaitingTimePenalty"));
-            EntityType.AddField(new Field("EmptyTravelPenalty", "EmptyTravelPenalty", FT.Int(), defaultFormat: "s-", defaultHeader: "EmptyTravelPenalty*", defaultDescriptor: "Parameters_EmptyTravelPenalty"));
-            EntityType.AddField(new Field("DutyCost", "DutyCost", FT.Int(), defaultFormat: "s-", defaultHeader: "DutyCost*", defaultDescriptor: "Parameters_DutyCost"));
-            EntityType.AddField(new Field("AllowEmptyTripsBetweenTerminus", "AllowEmptyTripsBetweenTerminus", FT.Bool(), defaultFormat: "s-", defaultHeader: "AllowEmptyTripsBetweenTerminus*", defaultDescriptor: "Parameters_AllowEmptyTripsBetweenTerminus"));
+            EntityType.AddField(new Field("WaitingTimePenalty", "WaitingTimePenalty", FT.Int(), "s-", "WaitingTimePenalty*", "Parameters_WaitingTimePenalty"));
+            EntityType.AddField(new Field("EmptyTravelPenalty", "EmptyTravelPenalty", FT.Int(), "s-", "EmptyTravelPenalty*", "Parameters_EmptyTravelPenalty"));
+            EntityType.AddField(new Field("DutyCost", "DutyCost", FT.Int(), "s-", "DutyCost*", "Parameters_DutyCost"));
+            EntityType.AddField(new Field("AllowEmptyTripsBetweenTerminus", "AllowEmptyTripsBetweenTerminus", FT.Bool(), "s-", "AllowEmptyTripsBetweenTerminus*", "Parameters_AllowEmptyTripsBetweenTerminus"));
 
             List<string> viewfields = new List<string>();
             viewfields.Add("WaitingTimePenalty");

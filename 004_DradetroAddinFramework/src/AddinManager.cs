@@ -132,7 +132,7 @@ namespace Dradetro.AddinFramework
             {
                 foreach (DirectoryInfo _info in _updateFolder.GetDirectories())
                 {
-                    string _name = _info.FullName.Replace("\\"+AddinConfig.GetInstance().UpdateFolderTag, "");
+                    string _name = _info.FullName.Replace(Path.DirectorySeparatorChar+AddinConfig.GetInstance().UpdateFolderTag, "");
 
                     Directory.Delete(_name, true);                   
 
@@ -188,7 +188,7 @@ namespace Dradetro.AddinFramework
         {
             IList<System.Type> _dummyAddins = new List<System.Type>();
            
-            StreamReader _reader = new StreamReader(addinLocation+"\\"+AddinConfig.GetInstance().ConfigFileName);
+            StreamReader _reader = new StreamReader(Path.Combine(addinLocation, AddinConfig.GetInstance().ConfigFileName));
 
             while (!_reader.EndOfStream)
             {
@@ -196,7 +196,7 @@ namespace Dradetro.AddinFramework
 
                 if (_namespace.Contains( AddinConfig.GetInstance().AddinTag))
                 {
-                    string _assemblyPath = addinLocation + "\\" + _namespace.Replace(AddinConfig.GetInstance().AddinTag, "");
+                    string _assemblyPath = Path.Combine(addinLocation, _namespace.Replace(AddinConfig.GetInstance().AddinTag, ""));
 
                     if (!AddinManager.IsInsideFolder(addinLocation, _assemblyPath))
                     {
@@ -282,7 +282,7 @@ namespace Dradetro.AddinFramework
         {
             bool _exist = false;
 
-            StreamReader _reader = new StreamReader(tempFolder + "\\" + AddinConfig.GetInstance().ConfigFileName);
+            StreamReader _reader = new StreamReader(Path.Combine(tempFolder, AddinConfig.GetInstance().ConfigFileName));
 
             while (!_reader.EndOfStream)
             {
@@ -311,9 +311,9 @@ namespace Dradetro.AddinFramework
         {
             FileInfo _file = new FileInfo(addinLocation);
 
-            string _unzipLocation = locationToUnzip + "\\" + Path.GetFileNameWithoutExtension(_file.FullName);
+            string _unzipLocation = Path.Combine(locationToUnzip, Path.GetFileNameWithoutExtension(_file.FullName));
 
-            string _zipAddin = _unzipLocation + "\\" + Path.GetFileNameWithoutExtension(_file.FullName) + ZIP_EXTENSION;
+            string _zipAddin = Path.Combine(_unzipLocation, Path.GetFileNameWithoutExtension(_file.FullName) + ZIP_EXTENSION);
 
             // Create the addin folder += addin name.
             Directory.CreateDirectory(_unzipLocation);

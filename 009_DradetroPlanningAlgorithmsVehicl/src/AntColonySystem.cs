@@ -403,6 +403,16 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return _graph.Data;
         }
 
+        public override void Break(object input)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void Clean(object input)
+        {
+            throw new NotImplementedException();
+        }
+
         public override event ProgressChangedEventHandler ProgressChanged;
 
         public void OnProgressChanged(string progress)

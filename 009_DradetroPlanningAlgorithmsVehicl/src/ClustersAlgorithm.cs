@@ -180,7 +180,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// Assignment indices are 1-based, hence the "- 1". The rounds continue only while at least
         /// one assigned pair has a finite cost.
         /// </summary>
-        private bool IsPossibleToCluster(Matrix cost, VectorInt assignedRow, VectorInt assignedColumn)
+        private bool IsPossibleToCluster(Matrix<double> cost, int[] assignedRow, int[] assignedColumn)
         {
             bool possibleToCluster = false;
 
@@ -472,7 +472,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// k selects the merge mode: 1 merges single trips, any higher value merges clusters. Pairs
         /// priced at Double.MaxValue are skipped.
         /// </summary>
-        private void Cluster(Matrix cost, List<VDATrip> clusterList, VectorInt assignedRow, VectorInt assignedColumn, out List<VDATrip> newClusterList, int k)
+        private void Cluster(Matrix<double> cost, List<VDATrip> clusterList, int[] assignedRow, int[] assignedColumn, out List<VDATrip> newClusterList, int k)
         {
             
             newClusterList = new List<VDATrip>();
@@ -721,11 +721,11 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// matches the order in which Cluster passes them to ClusterTrips and ClusterClusters.
         /// Unset entries stay at the zero filled in by CreateMatrixData.
         /// </summary>
-        private Matrix DefineClustersCostMatrix(List<VDATrip> tripList, int k)
+        private Matrix<double> DefineClustersCostMatrix(List<VDATrip> tripList, int k)
         {
 
             int n = tripList.Count;
-            double[][] cost = Matrix.CreateMatrixData(n, n);
+            double[][] cost = Matrix<double>.Build.Dense(n, n).ToRowArrays();
 
             if (k == 1)
             {
@@ -1017,7 +1017,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix newCost = new Matrix(cost);
+            Matrix<double> newCost = Matrix<double>.Build.DenseOfRowArrays(cost);
 
             return newCost;
         }
@@ -1278,10 +1278,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 // the round before.
                 int k = 1;
 
-                Matrix cost = this.DefineClustersCostMatrix(clusterList, k);
+                Matrix<double> cost = this.DefineClustersCostMatrix(clusterList, k);
 
-                VectorInt assignedRow = new VectorInt(cost.RowCount);
-                VectorInt assignedColumn = new VectorInt(cost.RowCount);
+                int[] assignedRow = new int[cost.RowCount];
+                int[] assignedColumn = new int[cost.RowCount];
 
                 _vehiclesDutiesConstructor.HungarianAlgorithm(cost, out assignedRow, out assignedColumn);
 

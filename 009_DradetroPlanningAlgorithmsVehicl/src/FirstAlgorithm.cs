@@ -104,11 +104,11 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// alone. Later rounds use CalculateCostAfterTheFirstAssignment, which also checks every
         /// trip already in the duty and may change duty state.
         /// </summary>
-        private Matrix DefineFirstsTripsCostMatrix(List<VDATrip> T1, List<VDATrip> T2, int k)
+        private Matrix<double> DefineFirstsTripsCostMatrix(List<VDATrip> T1, List<VDATrip> T2, int k)
         {
             int n1 = T1.Count;
             int n2 = T2.Count;
-            double[][] data = Matrix.CreateMatrixData(n1, n2);
+            double[][] data = Matrix<double>.Build.Dense(n1, n2).ToRowArrays();
 
             if (k == 1)
             {
@@ -163,7 +163,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix Cost = new Matrix(data);
+            Matrix<double> Cost = Matrix<double>.Build.DenseOfRowArrays(data);
 
             return Cost;
         }
@@ -366,7 +366,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// <summary>
         /// The assignment vectors are 1-based, hence the "- 1". For example, row 3 means T1[2].
         /// </summary>
-        private void AssignTrips(Matrix cost, List<VDATrip> T, List<VDATrip> T1, List<VDATrip> T2, VectorInt assignedRow, VectorInt assignedColumn)
+        private void AssignTrips(Matrix<double> cost, List<VDATrip> T, List<VDATrip> T1, List<VDATrip> T2, int[] assignedRow, int[] assignedColumn)
         {
             for (int i = 0; i < assignedRow.Length; i++)
             {
@@ -433,10 +433,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// compacted to the matched pairs only, and every T2 trip still without a duty starts a new
         /// one and becomes a chain end in T1.
         /// </summary>
-        private void AssignT1ToT2(List<VDATrip> T, List<VDATrip> T1, List<VDATrip> T2, Matrix costs)
+        private void AssignT1ToT2(List<VDATrip> T, List<VDATrip> T1, List<VDATrip> T2, Matrix<double> costs)
         {
-            VectorInt assignedRow = new VectorInt(costs.RowCount);
-            VectorInt assignedColumn = new VectorInt(costs.RowCount);
+            int[] assignedRow = new int[costs.RowCount];
+            int[] assignedColumn = new int[costs.RowCount];
 
             _vehiclesDutiesConstructor.HungarianAlgorithm(costs, out assignedRow, out assignedColumn);
 
@@ -445,8 +445,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 if (costs.RowCount != costs.ColumnCount)
                 {
                     int arraySize = _vehiclesDutiesConstructor.CountNonNullAssignments(assignedRow, assignedColumn);
-                    VectorInt assignedRowConv = new VectorInt(arraySize);
-                    VectorInt assignedColumnConv = new VectorInt(arraySize);
+                    int[] assignedRowConv = new int[arraySize];
+                    int[] assignedColumnConv = new int[arraySize];
                     _vehiclesDutiesConstructor.RedimensionAssignmentVectors(assignedRow, assignedColumn, arraySize, out assignedRowConv, out assignedColumnConv);
 
                     AssignTrips(costs, T, T1, T2, assignedRowConv, assignedColumnConv);
@@ -645,7 +645,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             List<VDATrip> T2;
             List<VDATrip> TMinusT1MinusT2;
 
-            Matrix cost;
+            Matrix<double> cost;
 
             int j;
 

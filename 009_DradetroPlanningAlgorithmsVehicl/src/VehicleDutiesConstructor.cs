@@ -1426,7 +1426,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             }
         }
 
-        internal void AssignTripToDepot(List<VDATrip> firstTrips, List<VDANode> depotList, VectorInt assignedRow, VectorInt assignedColumn, bool fromDepot)
+        internal void AssignTripToDepot(List<VDATrip> firstTrips, List<VDANode> depotList, int[] assignedRow, int[] assignedColumn, bool fromDepot)
         {
             for (int i = 0; i < assignedRow.Length; i++)
             {
@@ -1463,10 +1463,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             {
                 // Rows are the last trips and columns are the depots. The returned indexes are
                 // 1-based, as Assign produces them.
-                Matrix costInBase100 = DefineTripToDepotCostMatrix(lastTrips, depotsIn, false);
+                Matrix<double> costInBase100 = DefineTripToDepotCostMatrix(lastTrips, depotsIn, false);
 
-                VectorInt assignment_row = new VectorInt(costInBase100.RowCount);
-                VectorInt assignment_column = new VectorInt(costInBase100.RowCount);
+                int[] assignment_row = new int[costInBase100.RowCount];
+                int[] assignment_column = new int[costInBase100.RowCount];
 
                 HungarianAlgorithm(costInBase100, out assignment_row, out assignment_column);
 
@@ -1477,8 +1477,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                     // Counts the rows that received an assignment, not the empty ones.
                     int nullAssignments = CountNonNullAssignments(assignment_row, assignment_column);
 
-                    VectorInt oA_row = new VectorInt(nullAssignments);
-                    VectorInt oA_column = new VectorInt(nullAssignments);
+                    int[] oA_row = new int[nullAssignments];
+                    int[] oA_column = new int[nullAssignments];
                     RedimensionAssignmentVectors(assignment_row, assignment_column, nullAssignments, out oA_row, out oA_column);
                     AssignTripToDepot(lastTrips, depotsIn, oA_row, oA_column, false);
                 }
@@ -1491,10 +1491,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             if (firstTrips.Count > 0 && depotsOut.Count > 0)
             {
 
-                Matrix costOutBase100 = DefineTripToDepotCostMatrix(firstTrips, depotsOut, true);
+                Matrix<double> costOutBase100 = DefineTripToDepotCostMatrix(firstTrips, depotsOut, true);
 
-                VectorInt assignment_row = new VectorInt(costOutBase100.RowCount);
-                VectorInt assignment_column = new VectorInt(costOutBase100.RowCount);
+                int[] assignment_row = new int[costOutBase100.RowCount];
+                int[] assignment_column = new int[costOutBase100.RowCount];
 
                 HungarianAlgorithm(costOutBase100, out assignment_row, out assignment_column);
 
@@ -1502,8 +1502,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 {
                     int nullAssignments = CountNonNullAssignments(assignment_row, assignment_column);
 
-                    VectorInt oA_row = new VectorInt(nullAssignments);
-                    VectorInt oA_column = new VectorInt(nullAssignments);
+                    int[] oA_row = new int[nullAssignments];
+                    int[] oA_column = new int[nullAssignments];
                     RedimensionAssignmentVectors(assignment_row, assignment_column, nullAssignments, out oA_row, out oA_column);
                     AssignTripToDepot(firstTrips, depotsOut, oA_row, oA_column, true);
                 }
@@ -1732,12 +1732,12 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// <summary>
         ///     Defines the trip to depot cost matrix.
         /// </summary>
-        internal Matrix DefineTripToDepotCostMatrix(List<VDATrip> lastTrips, List<VDANode> depotList, bool fromDepot)
+        internal Matrix<double> DefineTripToDepotCostMatrix(List<VDATrip> lastTrips, List<VDANode> depotList, bool fromDepot)
         {
             int rows = lastTrips.Count;
             int cols = depotList.Count;
 
-            double[][] costM = Matrix.CreateMatrixData(rows, cols);
+            double[][] costM = Matrix<double>.Build.Dense(rows, cols).ToRowArrays();
 
             for (int i = 0; i < rows; i++)
             {
@@ -1794,7 +1794,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix cost = new Matrix(costM);
+            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(costM);
 
             return cost;
         }
@@ -1817,7 +1817,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             }
         }
 
-        internal int FindMaxMatrixDim(Matrix m)
+        internal int FindMaxMatrixDim(Matrix<double> m)
         {
             int dim = m.RowCount;
 
@@ -1833,7 +1833,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// Subtracts each row's minimum so that every row holds at least one zero. The incoming
         /// step value is ignored and the next step number is returned.
         /// </summary>
-        internal int DoStep1(Matrix cost, int step)
+        internal int DoStep1(Matrix<double> cost, int step)
         {
             for (int i = 0; i < cost.RowCount; i++)
             {
@@ -1860,7 +1860,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// <summary>
         /// Same idea as step 1, but by column, so every column also holds a zero.
         /// </summary>
-        internal int DoStep2(Matrix cost, int step)
+        internal int DoStep2(Matrix<double> cost, int step)
         {
             for (int j = 0; j < cost.ColumnCount; j++)
             {
@@ -1884,20 +1884,20 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return step;
         }
 
-        internal void ClearCovers(MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover)
+        internal void ClearCovers(Vector<double> rowCover, Vector<double> columnCover)
         {
-            for (int i = 0; i < rowCover.Length; i++)
+            for (int i = 0; i < rowCover.Count; i++)
             {
                 rowCover[i] = 0;
             }
 
-            for (int i = 0; i < columnCover.Length; i++)
+            for (int i = 0; i < columnCover.Count; i++)
             {
                 columnCover[i] = 0;
             }
         }
 
-        internal int DoStep3(Matrix cost, MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover, Matrix markedZeros, int step)
+        internal int DoStep3(Matrix<double> cost, Vector<double> rowCover, Vector<double> columnCover, Matrix<double> markedZeros, int step)
         {
             for (int i = 0; i < cost.RowCount; i++)
             {
@@ -1921,7 +1921,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return step;
         }
 
-        internal int DoStep4(Matrix markedZeros, MathNet.Numerics.LinearAlgebra.Vector columnCover, int step)
+        internal int DoStep4(Matrix<double> markedZeros, Vector<double> columnCover, int step)
         {
             double countColumnCover = 0;
 
@@ -1936,7 +1936,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            for (int j = 0; j < columnCover.Length; j++)
+            for (int j = 0; j < columnCover.Count; j++)
             {
                 countColumnCover += columnCover[j];
             }
@@ -1955,9 +1955,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return step;
         }
 
-        internal VectorInt FindUncoveredZero(Matrix cost, MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover)
+        internal int[] FindUncoveredZero(Matrix<double> cost, Vector<double> rowCover, Vector<double> columnCover)
         {
-            VectorInt position = new VectorInt(2);
+            int[] position = new int[2];
 
             position[0] = -1;
             position[1] = 0;
@@ -1988,9 +1988,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return position;
         }
 
-        internal int DoStep5(Matrix cost, MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover, Matrix markedZeros, VectorInt starredZeroPosition, int step)
+        internal int DoStep5(Matrix<double> cost, Vector<double> rowCover, Vector<double> columnCover, Matrix<double> markedZeros, int[] starredZeroPosition, int step)
         {
-            VectorInt position = new VectorInt(2);
+            int[] position = new int[2];
 
             bool done = false;
             while (!done)
@@ -2036,7 +2036,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return step;
         }
 
-        internal int FindMarkedZeroInColumn(Matrix markedZeros, int col)
+        internal int FindMarkedZeroInColumn(Matrix<double> markedZeros, int col)
         {
             int row = -1;
 
@@ -2051,7 +2051,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return row;
         }
 
-        internal int FindStarredZeroInRow(Matrix markedZeros, int row)
+        internal int FindStarredZeroInRow(Matrix<double> markedZeros, int row)
         {
             int col = -1;
 
@@ -2066,7 +2066,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return col;
         }
 
-        internal void ConvertPath(Matrix markedZeros, VectorInt pathRow, VectorInt pathColumn, int count)
+        internal void ConvertPath(Matrix<double> markedZeros, int[] pathRow, int[] pathColumn, int count)
         {
             for (int i = 0; i <= count; i++)
             {
@@ -2081,7 +2081,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             }
         }
 
-        internal void EraseStars(Matrix markedZeros)
+        internal void EraseStars(Matrix<double> markedZeros)
         {
             for (int i = 0; i < markedZeros.RowCount; i++)
             {
@@ -2095,11 +2095,11 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             }
         }
 
-        internal int DoStep6(MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover, Matrix markedZeros, VectorInt starredZeroPosition, int step)
+        internal int DoStep6(Vector<double> rowCover, Vector<double> columnCover, Matrix<double> markedZeros, int[] starredZeroPosition, int step)
         {
             int count = 0;
-            VectorInt pathRow = new VectorInt(markedZeros.ColumnCount * markedZeros.RowCount);
-            VectorInt pathColumn = new VectorInt(markedZeros.ColumnCount * markedZeros.RowCount);
+            int[] pathRow = new int[markedZeros.ColumnCount * markedZeros.RowCount];
+            int[] pathColumn = new int[markedZeros.ColumnCount * markedZeros.RowCount];
 
             // The path alternates between a star in the current column and a prime in that star's
             // row, until a column holds no star. Its length is bounded by rows times columns,
@@ -2139,7 +2139,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return step;
         }
 
-        internal double FindSmallest(Matrix cost, MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover, double maxCost)
+        internal double FindSmallest(Matrix<double> cost, Vector<double> rowCover, Vector<double> columnCover, double maxCost)
         {
             double minValue = maxCost;
 
@@ -2157,7 +2157,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return minValue;
         }
 
-        internal double FindLargest(Matrix m)
+        internal double FindLargest(Matrix<double> m)
         {
             double max = 0;
             for (int i = 0; i < m.RowCount; i++)
@@ -2173,7 +2173,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return max;
         }
 
-        internal int DoStep7(Matrix cost, MathNet.Numerics.LinearAlgebra.Vector rowCover, MathNet.Numerics.LinearAlgebra.Vector columnCover, int step)
+        internal int DoStep7(Matrix<double> cost, Vector<double> rowCover, Vector<double> columnCover, int step)
         {
 
             // The largest entry serves as the starting minimum, so an all-covered matrix leaves
@@ -2186,9 +2186,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             // Adds minVal to covered rows and subtracts it from uncovered columns. Uncovered cells
             // drop, doubly covered cells rise, and cells covered once stay the same. At least one
             // new uncovered zero appears.
-            for (int i = 0; i < rowCover.Length; i++)
+            for (int i = 0; i < rowCover.Count; i++)
             {
-                for (int j = 0; j < columnCover.Length; j++)
+                for (int j = 0; j < columnCover.Count; j++)
                 {
                     if (rowCover[i] == 1)
                     {
@@ -2211,10 +2211,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// Both vectors are 1-based, so 0 means unassigned. For example, a star at (0,2) gives
         /// assignedRow[0]=1 and assignedColumn[0]=3.
         /// </summary>
-        internal void Assign(Matrix cost, Matrix markedZeros, out VectorInt assignedRow, out VectorInt assignedColumn)
+        internal void Assign(Matrix<double> cost, Matrix<double> markedZeros, out int[] assignedRow, out int[] assignedColumn)
         {
-            assignedRow = new VectorInt(cost.RowCount);
-            assignedColumn = new VectorInt(cost.RowCount);
+            assignedRow = new int[cost.RowCount];
+            assignedColumn = new int[cost.RowCount];
 
             for (int i = 0; i < cost.RowCount; i++)
             {
@@ -2229,7 +2229,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             }
         }
 
-        internal int CountNonNullAssignments(VectorInt assignedRow, VectorInt assignedColumn)
+        internal int CountNonNullAssignments(int[] assignedRow, int[] assignedColumn)
         {
             int count = 0;
 
@@ -2244,7 +2244,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return count;
         }
 
-        internal bool AreThereFeasibleAssignments(VectorInt assignedRow, VectorInt assignedColumn, Matrix cost)
+        internal bool AreThereFeasibleAssignments(int[] assignedRow, int[] assignedColumn, Matrix<double> cost)
         {
             int count = 0;
 
@@ -2268,11 +2268,11 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             return false;
         }
 
-        internal void RedimensionAssignmentVectors(VectorInt assignedRow, VectorInt assignedColumn, int k, out VectorInt aRow, out VectorInt aCol)
+        internal void RedimensionAssignmentVectors(int[] assignedRow, int[] assignedColumn, int k, out int[] aRow, out int[] aCol)
         {
 
-            aRow = new VectorInt(k);
-            aCol = new VectorInt(k);
+            aRow = new int[k];
+            aCol = new int[k];
             // A full assignment is copied as is. Otherwise the zero pairs are squeezed out while
             // order is kept, and k must match the number of non-zero pairs.
             if (k == assignedRow.Length)
@@ -2299,13 +2299,13 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
 
         }
 
-        internal Matrix Copy(Matrix costMatrix)
+        internal Matrix<double> Copy(Matrix<double> costMatrix)
         {
             // The size is the larger dimension. For example, a 3x5 matrix becomes 5x5 with rows 3
             // and 4 set to zero.
             int N = FindMaxMatrixDim(costMatrix);
 
-            double[][] matrix = Matrix.CreateMatrixData(N, N);
+            double[][] matrix = Matrix<double>.Build.Dense(N, N).ToRowArrays();
 
             if (costMatrix.ColumnCount == costMatrix.RowCount)
             {
@@ -2348,7 +2348,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix cost = new Matrix(matrix);
+            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(matrix);
             return cost;
 
         }
@@ -2357,22 +2357,22 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         ///     This function performs the Hungarian Algorithm.
         ///     Exposed to csharp inheritance client.
         /// </summary>
-        public void HungarianAlgorithm(Matrix costMatrix, out VectorInt assignmentRow, out VectorInt assignmentColumn)
+        public void HungarianAlgorithm(Matrix<double> costMatrix, out int[] assignmentRow, out int[] assignmentColumn)
         {
 
 
             // Works on a square, zero-padded copy so the caller's matrix stays intact. Extra rows
             // or columns cost zero, so they absorb the surplus trips or depots without changing
             // which real pairs are cheapest.
-            Matrix cost = Copy(costMatrix);
+            Matrix<double> cost = Copy(costMatrix);
 
-            MathNet.Numerics.LinearAlgebra.Vector rowCover = new MathNet.Numerics.LinearAlgebra.Vector(cost.RowCount);
-            MathNet.Numerics.LinearAlgebra.Vector columnCover = new MathNet.Numerics.LinearAlgebra.Vector(cost.ColumnCount);
-            Matrix markedZeros = new Matrix(cost.RowCount, cost.ColumnCount);
-            VectorInt starredZeroPosition = new VectorInt(2);
+            Vector<double> rowCover = Vector<double>.Build.Dense(cost.RowCount);
+            Vector<double> columnCover = Vector<double>.Build.Dense(cost.ColumnCount);
+            Matrix<double> markedZeros = Matrix<double>.Build.Dense(cost.RowCount, cost.ColumnCount);
+            int[] starredZeroPosition = new int[2];
 
-            assignmentRow = new VectorInt(cost.RowCount);
-            assignmentColumn = new VectorInt(cost.RowCount);
+            assignmentRow = new int[cost.RowCount];
+            assignmentColumn = new int[cost.RowCount];
 
             int step = 1;
 
@@ -2764,7 +2764,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// <summary>
         ///     Writes the assignment matrix.
         /// </summary>
-        internal void WriteMatrix(Matrix cost, int step)
+        internal void WriteMatrix(Matrix<double> cost, int step)
         {
             for (int i = 0; i < cost.RowCount; i++)
             {
@@ -2787,7 +2787,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
         /// <summary>
         ///     Writes the assignment vectors.
         /// </summary>
-        internal void WriteAssignment(VectorInt vRow, VectorInt vCol)
+        internal void WriteAssignment(int[] vRow, int[] vCol)
         {
             Console.WriteLine();
             for (int i = 0; i < vRow.Length; i++)

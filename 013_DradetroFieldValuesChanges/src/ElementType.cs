@@ -89,8 +89,8 @@ namespace Dradetro.FieldValues.Changes
 		public int StateFieldCount {
 			get {
 				int count = 0;
-				foreach(IField field in Fields)
-					if(field.IsStatefull) {
+				foreach(IField @field in Fields)
+					if(@field.IsStatefull) {
 						count++;
 					}
 				return count;

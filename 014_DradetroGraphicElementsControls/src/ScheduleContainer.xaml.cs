@@ -15,7 +15,6 @@ using Dradetro.GraphicElements.Controls.Duties.Levels;
 using Dradetro.GraphicElements.Controls.Duties.Model;
 using Dradetro.GraphicElements.Controls.Duties.WorkBlocks;
 using Dradetro.GraphicElements.Controls.Trips;
-using Dradetro.GraphicElements.Controls.Trips.PassingTimes;
 using Dradetro.WPF.UI.Controls;
 using WorkBlock = Dradetro.GraphicElements.Controls.Duties.Model.WorkBlock;
 
@@ -2587,10 +2586,10 @@ namespace Dradetro.GraphicElements.Controls
             tripsScheduleControl.UpdateElementsSelectionVisuals();
            
             vehicleDutyScheduleControl.dutyControl.scheduleControl.DeselectAllInCanvas();
-            vehicleDutyScheduleControl.dutyControl.UpdateElementsSelectionVisuals();
+            vehicleDutyScheduleControl.dutyControl.UpdateElementsSelectionVisuals(new List<DesignerElementVisualLayer>());
             
             driverDutyScheduleControl.dutyControl.scheduleControl.DeselectAllInCanvas();
-            driverDutyScheduleControl.dutyControl.UpdateElementsSelectionVisuals();
+            driverDutyScheduleControl.dutyControl.UpdateElementsSelectionVisuals(new List<DesignerElementVisualLayer>());
 
             ClearDutiesSelection();
         }

@@ -2633,6 +2633,14 @@ namespace Dradetro.GraphicElements.Controls
         }
 
         /// <summary>
+        /// Gets a menu item that only holds sub items (no command).
+        /// </summary>
+        internal MenuItem GetMenuItem(string header, string icon)
+        {
+            return this.GetMenuItem(header, icon, null, null, null, null);
+        }
+
+        /// <summary>
         /// Gets the menu item.
         /// </summary>
         /// <param name="header">The header.</param>

@@ -8,7 +8,7 @@ using System.Windows.Input;
 
 namespace Dradetro.WPF.UI.Controls
 {
-    public class TimeTextBox : TextBox
+    public partial class TimeTextBox : TextBox
     {
         public TimeTextBox()
         {

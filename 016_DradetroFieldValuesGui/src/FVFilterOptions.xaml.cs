@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Dradetro.FieldValues.Base;
 using Dradetro.WPF.UI.Converters;
-using Dradetro.WPF.UI.Utils;
 using System;
 using System.Windows;
 using Dradetro.WPF.UI.Controls;

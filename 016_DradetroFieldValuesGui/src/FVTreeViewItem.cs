@@ -2,6 +2,7 @@ using Dradetro.FieldValues.Base;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
+using Condition = Dradetro.FieldValues.Base.Condition;
 
 
 namespace Dradetro.FieldValues.Gui

@@ -9,7 +9,7 @@ namespace Dradetro.FieldValues.Gui
         /// Prefers the localized text under LabelKey and falls back to field.Label when it is
         /// missing or the lookup throws.
         /// </summary>
-        public static string GetLabel(ResourceDictionary resourceDictionary, IField field)
+        public static string GetLabel(this ResourceDictionary resourceDictionary, IField field)
         {
             try
             {
@@ -25,7 +25,7 @@ namespace Dradetro.FieldValues.Gui
         /// Keys by display label; a missing resource or a duplicate label falls back to LabelKey,
         /// and a repeated LabelKey then throws.
         /// </summary>
-        internal static Dictionary<string, Field> GetLabels(ResourceDictionary resourceDictionary, Dictionary<string, IField>.ValueCollection valueCollection)
+        internal static Dictionary<string, Field> GetLabels(this ResourceDictionary resourceDictionary, Dictionary<string, IField>.ValueCollection valueCollection)
         {
             Dictionary<string, Field> resultDic = new Dictionary<string, Field>();
             foreach (Field f in valueCollection)

@@ -19,7 +19,57 @@ namespace LanvoLor.Domain
         FullyVehicleDutyCoveredMultiWorkBlocks,
         CopyFromVehicleDuty,
         CoverRemainingIfNecessary,
-        CopyFromDriverDutyAndCoverRemaining
+        CopyFromDriverDutyAndCoverRemaining,
+        // Outcomes of the duty rules engines and the duty actions (LanvoLor.BusinessLogic).
+        AddDeconnect,
+        AddDeconnectToPrevious,
+        AddExchangeRe,
+        AddExchangeRePrevNext,
+        AddExchangeReToNext,
+        AddExchangeReToPrevious,
+        AddReconnect,
+        AddReconnectToNext,
+        AddToDutyWithSplitBeginningAndCreateCoverLastWorkblock,
+        AddToDutyWithSplitBeginningAndCreateCoverLastWorkblockAndVehicleDutyWorkblocksInsideTrip,
+        AddToDutyWithSplitBeginningAndCreateCoverVehicleDutyWorkblock,
+        AddToDutyWithSplitBeginningAndEndAndVehicleDutyWorkblocksInsideTrip,
+        AddToDutyWithSplitBeginningOnVehicleDutyWorkblocksInsideTrip,
+        AddToDutyWithSplitEndAndCreateCoverVehicleDutyWorkblock,
+        AddToDutyWithSplitInTheBeginningAfterLastWorkblock,
+        AddToDutyWithSplitInTheBeginningAndEnd,
+        AddToDutyWithSplitInTheEndBeforeFirstWorkblock,
+        AddToDutyWithoutSplit,
+        AddTripToDriverDuty,
+        AddVehicleDutyWithSplitBeginningAndEndCreateCoverWorkblock,
+        AddVehicleDutyWithSplitBeginningAndEndCreateCoverWorkblockAndOnVehicleDutyWorkblocksInsideTrip,
+        BreakInBetweenAndParts,
+        BreakInBetweenAndPartsToNext,
+        CantAdd,
+        DeadheadPulltime,
+        Deadheadtime,
+        DoNothing,
+        DriverCoveredBreak,
+        DriverCoveredParts,
+        DriverCoveredRightBreak,
+        DriverDutiesBreak,
+        DriverDutyBreak,
+        DriverOvertime,
+        DriverPulltime,
+        Error,
+        ImpossibleAdd,
+        InBreakToNext,
+        MoveToDuty,
+        Normal,
+        Nothing,
+        NothingToAdd,
+        Overtime,
+        RemoveTripAddExchangeRe,
+        RightBreakToNext,
+        RightBreakToPrevious,
+        SameDriverCoveredAsPrevious,
+        Unknown,
+        VehicleOvertime,
+        VehiclePulltime
     }
 
     public enum AddedNodes
@@ -50,7 +100,25 @@ namespace LanvoLor.Domain
         NotCovered,
         TripEndsInside,
         TripStartsInside,
-        WorkBlockFullyCovered
+        WorkBlockFullyCovered,
+        // Relations the rules engines and duty actions test, then "not covered" and the full
+        // cover under the names they use.
+        Contained_Inside_End,
+        Contained_Inside_Start,
+        Contains,
+        Equals,
+        Intersects,
+        IsArrivalCover,
+        IsDepartureCover,
+        Perfectly,
+        Pull,
+        Start,
+        StartEnd,
+        Wraps,
+        None = NotCovered,
+        No = NotCovered,
+        Nothing = NotCovered,
+        IsTotalCover = TripFullyCovered
     }
 
     public enum DeleteWorkBlock
@@ -124,7 +192,9 @@ namespace LanvoLor.Domain
         DutyType = 2,
         Global = 3,
         VehicleDuty = 4,
-        VehicleType = 5
+        VehicleType = 5,
+        // The driver duty scope ("Duty") under the name the callers use.
+        DriverDuty = Duty
     }
 
     /// <summary>
@@ -174,7 +244,12 @@ namespace LanvoLor.Domain
     {
         Green,
         Yellow,
-        Red
+        Red,
+        // The same traffic light under the names the visual validation uses (Validation_Green,
+        // Validation_Yellow, Validation_Red).
+        Correct = Green,
+        Note = Yellow,
+        Invalid = Red
     }
 
     public enum TripsColors
@@ -192,7 +267,12 @@ namespace LanvoLor.Domain
         EditTripPassingTimes = 2,
         MergeTrips = 3,
         AddWorkBlock = 4,
-        EditWorkBlock = 5
+        EditWorkBlock = 5,
+        // Names the duties validation uses: adding trips to a work block is validated as AddTrip.
+        Add = AddTrip,
+        DeleteTrip = RemoveTrip,
+        EditPassingTime = EditTripPassingTimes,
+        Splitting = 6
     }
 
     public enum UpdateInterface

@@ -1,5 +1,4 @@
 using System.Windows;
-using Dradetro.FieldValues.Changes.CRUD.Reference;
 
 
 namespace LanvoLor.Domain

@@ -7,9 +7,6 @@ using LanvoLor.Domain.Config;
 using LanvoLor.Domain.Graphic;
 using LanvoLor.Domain.Network;
 using LanvoLor.Domain.Schedule;
-using LanvoLor.Domain.Util;
-using LanvoLor.Model;
-using Dradetro.Integration;
 
 namespace LanvoLor.Domain
 {

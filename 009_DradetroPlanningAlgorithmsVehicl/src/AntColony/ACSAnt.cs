@@ -386,18 +386,18 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
 
             List<CBNLink> links1 = GetAllowedLinks();
 
-            CBNLink link = _selector(links1);
+            CBNLink selectedLink = _selector(links1);
 
             // Leaving a start depot is where the depot of the duty gets chosen.
             if (_actualNode.IsDepot && _actualNode.IsStart)
             {
-                _depot = link.Depot;
+                _depot = selectedLink.Depot;
             }
-            _actualNode = link.Direction;
+            _actualNode = selectedLink.Direction;
             // Recording the depot marks the node as assigned, which stops the pruning code from
             // removing its links.
-            _inSolution[_actualNode] = link.Depot;
-            _solution.Add(link);
+            _inSolution[_actualNode] = selectedLink.Depot;
+            _solution.Add(selectedLink);
 
             _assigningTime += x.Elapsed;
             x.Stop();

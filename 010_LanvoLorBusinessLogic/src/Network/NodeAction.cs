@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
+using Dradetro.FieldValues.Changes;
 
 namespace LanvoLor.BusinessLogic.Network
 {
@@ -82,7 +83,7 @@ namespace LanvoLor.BusinessLogic.Network
                 IEnumerable<PassingTime> passingTimes;
                 // Each trip's passing times at this stop are gathered through a deferred query and
                 // removed one by one, so the result stays false if any single removal fails.
-                foreach (Schedule.Trip trip in _glDocument.Schedule.Trips)
+                foreach (Domain.Schedule.Trip trip in _glDocument.Schedule.Trips)
                 {
                     IList<PassingTime> passingTimes2 = trip.PassingTimes;
                     passingTimes = from passingTime in passingTimes2
@@ -108,7 +109,7 @@ namespace LanvoLor.BusinessLogic.Network
                 }
 
                 // remove from Work blocks
-                foreach (Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
+                foreach (Domain.Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
                 {
                     // Work blocks keep their place; only a start or end at the deleted stop is
                     // cleared to null, so the block is left open on that side.
@@ -232,7 +233,7 @@ namespace LanvoLor.BusinessLogic.Network
                 }
             }
 
-            foreach (Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
+            foreach (Domain.Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
             {
                 if ((block.StartNode != null && block.StartNode.Id == nodeId) ||
                    (block.EndNode != null && block.EndNode.Id == nodeId))
@@ -252,7 +253,7 @@ namespace LanvoLor.BusinessLogic.Network
             IList usedBy = new ArrayList();
 
             // check used by GNetTrip
-            foreach (Schedule.Trip gnetTrip in _glDocument.Schedule.Trips)
+            foreach (Domain.Schedule.Trip gnetTrip in _glDocument.Schedule.Trips)
                 foreach (PassingTime gnetPassingTime in gnetTrip.PassingTimes)
                     if (gnetPassingTime.Node.Id == node.Id)
                     {
@@ -295,7 +296,7 @@ namespace LanvoLor.BusinessLogic.Network
             IList usedBy = new ArrayList();
 
             // check used by Work blocks
-            foreach (Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
+            foreach (Domain.Schedule.WorkBlock block in _glDocument.Schedule.WorkBlocks)
             {
                 if (block.StartNode != null && block.StartNode.Id == node.Id)
                     usedBy.Add(block);
@@ -323,7 +324,7 @@ namespace LanvoLor.BusinessLogic.Network
             int nodeId = node.Id;
             // Only the first and last stop of a trip make it a terminus; stops in between do not
             // count.
-            foreach (Schedule.Trip gnetTrip in _glDocument.Schedule.Trips)
+            foreach (Domain.Schedule.Trip gnetTrip in _glDocument.Schedule.Trips)
                 if (gnetTrip.StartNode.Id == nodeId || gnetTrip.EndNode.Id == nodeId)
                     return true;
             return false;
@@ -337,7 +338,7 @@ namespace LanvoLor.BusinessLogic.Network
             // as relief points.
             bool isReliefPoint = node.IsReliefPoint || node.IsDepot;
             ICollection<LanvoLor.Domain.Schedule.Trip> trips = _glDocument.Schedule.Trips;
-            foreach (Schedule.Trip trip in trips)
+            foreach (Domain.Schedule.Trip trip in trips)
                 foreach (PassingTime passingTime in trip.PassingTimes)
                     if (passingTime.Node.Id == nodeId)
                         passingTime.IsReliefPoint = isReliefPoint;

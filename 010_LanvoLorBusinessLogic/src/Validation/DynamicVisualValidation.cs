@@ -1488,7 +1488,7 @@ namespace LanvoLor.BusinessLogic.Validation
         /// <returns>
         ///     The ParameterValue.
         /// </returns>
-        private ParameterValue GetGlobalParameter(Schedule schedule, string parameterName, int? index)
+        private ParameterValue GetGlobalParameter(Domain.Schedule.Schedule schedule, string parameterName, int? index)
         {
             // As for the duty type, an unindexed schedule entry matches any index.
             foreach (var parVal in schedule.ParametersValues)

@@ -15,7 +15,6 @@ using Dradetro.GraphicElements.Controls.Duties.WorkBlocks;
 using DataObject = System.Windows.DataObject;
 using Grid = System.Windows.Controls.Grid;
 using MenuItem = System.Windows.Controls.MenuItem;
-using MessageBox = Dradetro.WPF.UI.Controls.MessageBox;
 using Point = System.Windows.Point;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -26,6 +25,19 @@ namespace Dradetro.GraphicElements.Controls.Duties
 	/// </summary>
 	public partial class DutyControlVisualLayer : UserControl
 	{
+		// Backing delegates of the level and colour events below.
+		private LevelControlGenerateNewColorDelegate cr;
+		private LevelControlBreakDutyWorkblocksDelegate cs;
+		private LevelControlJoinDutyWorkblocksDelegate ct;
+		private LevelControlGenerateCrewTravelTimesDelegate cu;
+		private LevelEditDelegate cv;
+		private LevelDeleteDelegate cw;
+		private LevelActivateDutyWorkBlocksDelegate cx;
+		private LevelDeactivateDutyWorkBlocksDelegate cy;
+		private LevelJoinWorkBlocksDelegate cz;
+		private OnDeselectAllWorkBlocksDelegate da;
+		private FillColorChangedDelegate db;
+
 		// OnLevelControlGenerateNewColor
 		public event LevelControlGenerateNewColorDelegate OnLevelControlGenerateNewColor
 		{
@@ -133,12 +145,12 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void InsertNewDutyCommandExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
-			cj?.Invoke();
+			OnWorkBlockInsertNewDutyDelegate?.Invoke();
 		}
 
 		private void DeleteDutyCommandExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
-			if (ck != null)
+			if (OnWorkBlockDeleteDutyDelegate != null)
 			{
 				var workBlockIds = new List<int>();
 				foreach (DesignerElementVisualLayer designerElementControl in SelectedItems)
@@ -149,7 +161,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 					if (workBlock.Duties.Count == 0) continue;
 					workBlockIds.Add(workBlock.Id);
 				}
-				ck(workBlockIds);
+				OnWorkBlockDeleteDutyDelegate(workBlockIds);
 			}
 		}
 
@@ -164,7 +176,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void InsertCurrentDutyCommandExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
-			if (cl != null)
+			if (OnWorkBlockInsertCurrentDutyDelegate != null)
 			{
 				var workBlockIds = new List<int>();
 				foreach (DesignerElementVisualLayer designerElementControl in scheduleControl.SelectedItems)
@@ -173,7 +185,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 					// scheduleControl, not from this control.
 					if (designerElementControl.DesignerElementType == DesignerElementType.WorkBlock) workBlockIds.Add(((WorkBlock)designerElementControl.DomainData).Id);
 				}
-				cl(workBlockIds);
+				OnWorkBlockInsertCurrentDutyDelegate(workBlockIds);
 			}
 		}
 
@@ -246,9 +258,9 @@ namespace Dradetro.GraphicElements.Controls.Duties
 			if (sender is DutyLevelControl levelControl)
 			{
 				object dutyId = levelControl.Tag;
-				if (cq != null && dutyId is int)
+				if (OnLevelControlMouseDoubleClick != null && dutyId is int)
 				{
-					cq((int)dutyId);
+					OnLevelControlMouseDoubleClick((int)dutyId);
 				}
 
 				levelControl.RectangleStyle = (Style)Resources["LevelsNormalStyle"];
@@ -331,7 +343,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void LevelMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			cp?.Invoke(sender);
+			OnLevelMouseLeftButtonDownDelegate?.Invoke(sender);
 		}
 
 		private void LevelPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -343,10 +355,10 @@ namespace Dradetro.GraphicElements.Controls.Duties
 				WasPopupOpened = false;
 			}
 			scheduleControl.LevelMouseLeftButtonDown(ref _firstLevelGridSplitter, ref _levelsGridSplitters);
-			if (cn != null && sender is DutyLevelControl)
+			if (OnLevelClickDelegate != null && sender is DutyLevelControl)
 			{
 				var levelControlEntry = (DutyLevelControl)sender;
-				cn(levelControlEntry.DutyId);
+				OnLevelClickDelegate(levelControlEntry.DutyId);
 			}
 		}
 
@@ -469,7 +481,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 							// The rows are rebuilt from the reordered list before the host is
 							// told. The host receives the original remove and insert indices.
 							UpdateLevels(true);
-							co?.Invoke(remove, insert, draggedItem.Id);
+							OnLevelMovedDelegate?.Invoke(remove, insert, draggedItem.Id);
 						}
 					}
 				}
@@ -491,25 +503,25 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void WorkBlockControlMouseEnter(object sender, MouseEventArgs e)
 		{
-			if (cg != null)
+			if (OnWorkBlockMouseEnter != null)
 			{
 				WorkBlock workBlock = ((WorkBlockControlVisualLayer)sender).WorkBlock;
-				cg(workBlock.GraphicParentDutyId, workBlock.Id, ScheduleControlType, e.LeftButton == MouseButtonState.Pressed);
+				OnWorkBlockMouseEnter(workBlock.GraphicParentDutyId, workBlock.Id, ScheduleControlType, e.LeftButton == MouseButtonState.Pressed);
 			}
 		}
 
 		private void WorkBlockControlMouseLeave(object sender, MouseEventArgs e)
 		{
-			if (ch != null)
+			if (OnWorkBlockMouseLeave != null)
 			{
 				WorkBlock workBlock = ((WorkBlockControlVisualLayer)sender).WorkBlock;
-				ch(workBlock.GraphicParentDutyId, workBlock.Id, ScheduleControlType);
+				OnWorkBlockMouseLeave(workBlock.GraphicParentDutyId, workBlock.Id, ScheduleControlType);
 			}
 		}
 
 		private void WorkBlockControlMouseDoubleClick(int dutyId, int workBlockId, int? otherDutyId)
 		{
-			bt?.Invoke(dutyId, workBlockId, otherDutyId);
+			OnWorkBlockDoubleClickDelegate?.Invoke(dutyId, workBlockId, otherDutyId);
 		}
 
 		private void WorkBlockControlMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

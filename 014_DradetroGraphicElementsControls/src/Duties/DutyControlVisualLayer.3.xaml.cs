@@ -12,13 +12,9 @@ using Dradetro.WPF.UI.Controls;
 using System.Linq;
 using Dradetro.GraphicElements.Controls.Duties.Levels;
 using Dradetro.GraphicElements.Controls.Duties.Model;
-using Dradetro.GraphicElements.Controls.Duties.Modify;
 using Dradetro.GraphicElements.Controls.Duties.WorkBlocks;
-using Dradetro.GraphicElements.Controls.Helpers;
-using Dradetro.GraphicElements.Controls.Helpers.Validation;
 using Dradetro.GraphicElements.Controls.Properties;
 using Dradetro.GraphicElements.Controls.Trips.Model;
-using Dradetro.GraphicElements.Controls.Trips.WorkBlocks.Model;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 
@@ -55,34 +51,34 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         private void DeactivateWorkBlockCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeactivateWorkBlock != null && sender is MenuItem)
+            if (OnWorkBlockDeactivateDelegate != null && sender is MenuItem)
             {
                 if (e.Parameter is DutyWorkBlockTrip)
                 {
                     DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
                     // A single trip is wrapped as a one-item list so that both kinds of parameter
                     // reach the same handler.
-                    DeactivateWorkBlock(new List<int> { trip.WorkBlockId });
+                    OnWorkBlockDeactivateDelegate(new List<int> { trip.WorkBlockId });
                 }
                 else if (e.Parameter is IEnumerable<int>)
                 {
-                    DeactivateWorkBlock((IEnumerable<int>)e.Parameter);
+                    OnWorkBlockDeactivateDelegate((IEnumerable<int>)e.Parameter);
                 }
             }
         }
 
         private void ActivateWorkBlockCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ActivateWorkBlock != null && sender is MenuItem)
+            if (OnWorkBlockActivateDelegate != null && sender is MenuItem)
             {
                 if (e.Parameter is DutyWorkBlockTrip)
                 {
                     DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
-                    ActivateWorkBlock(new List<int> { trip.WorkBlockId });
+                    OnWorkBlockActivateDelegate(new List<int> { trip.WorkBlockId });
                 }
                 else if (e.Parameter is IEnumerable<int>)
                 {
-                    ActivateWorkBlock((IEnumerable<int>)e.Parameter);
+                    OnWorkBlockActivateDelegate((IEnumerable<int>)e.Parameter);
                 }
             }
         }
@@ -91,27 +87,27 @@ namespace Dradetro.GraphicElements.Controls.Duties
         {
             // Editing acts only on the first work block taken from the context menu, even when
             // several were collected.
-            if (EditWorkBlock != null && sender is MenuItem && _contextMenuElements.WorkBlocks.Count > 0)
+            if (OnWorkBlockEditDelegate != null && sender is MenuItem && _contextMenuElements.WorkBlocks.Count > 0)
             {
                 WorkBlock workBlock = _contextMenuElements.WorkBlocks[0];
-                EditWorkBlock(workBlock.GraphicParentDutyId, workBlock.Id);
+                OnWorkBlockEditDelegate(workBlock.GraphicParentDutyId, workBlock.Id);
             }
         }
 
         private void DeleteWorkBlockCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteWorkBlock != null)
+            if (OnWorkBlockDeleteDelegate != null)
             {
-                DeleteWorkBlock();
+                OnWorkBlockDeleteDelegate();
             }
         }
 
         private void JoinWorkBlockCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (JoinWorkBlock != null)
+            if (OnWorkBlocksJoinDelegate != null)
             {
                 // The command parameter must be a bool? or null, or the cast throws.
-                JoinWorkBlock((bool?)e.Parameter);
+                OnWorkBlocksJoinDelegate((bool?)e.Parameter);
             }
         }
 
@@ -122,7 +118,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         public void BreakWorkBlock()
         {
-            if (BreakWorkBlockEvent != null)
+            if (OnWorkBlockBreakDelegate != null)
             {
                 // A duty id of -1 means no relief point is under the control, so nothing is
                 // broken.
@@ -158,52 +154,52 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
                     // Breaks at the time held by the relief point control, whether or not a stored
                     // relief point existed.
-                    BreakWorkBlockEvent(dutyId, _reliefPointVisual.Time);
+                    OnWorkBlockBreakDelegate(dutyId, _reliefPointVisual.Time);
                 }
             }
         }
 
         private void DeleteTripFromDutyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteTripFromWorkBlock != null && e.Parameter is DutyWorkBlockTrip)
+            if (OnWorkBlockDeleteTripDelegate != null && e.Parameter is DutyWorkBlockTrip)
             {
                 DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
                 // A null work block id marks removal of the trip from the whole duty, as opposed
                 // to the handler below, which passes the trip's own work block.
-                DeleteTripFromWorkBlock(trip.DutyId, null, trip.TripId.Value);
+                OnWorkBlockDeleteTripDelegate(trip.DutyId, null, trip.TripId.Value);
             }
         }
 
         private void DeleteTripFromWorkBlockCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteTripFromWorkBlock != null && e.Parameter is DutyWorkBlockTrip)
+            if (OnWorkBlockDeleteTripDelegate != null && e.Parameter is DutyWorkBlockTrip)
             {
                 DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
-                DeleteTripFromWorkBlock(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
+                OnWorkBlockDeleteTripDelegate(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
             }
         }
 
         private void ViewTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ViewTrip != null && e.Parameter is DutyWorkBlockTrip)
+            if (OnWorkBlockViewTripDelegate != null && e.Parameter is DutyWorkBlockTrip)
             {
                 DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
-                ViewTrip(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
+                OnWorkBlockViewTripDelegate(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
             }
         }
 
         private void EditTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (EditTrip != null && e.Parameter is DutyWorkBlockTrip)
+            if (OnWorkBlockEditTripDelegate != null && e.Parameter is DutyWorkBlockTrip)
             {
                 DutyWorkBlockTrip trip = (DutyWorkBlockTrip)e.Parameter;
-                EditTrip(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
+                OnWorkBlockEditTripDelegate(trip.DutyId, trip.WorkBlockId, trip.TripId.Value);
             }
         }
 
         private void DiassociateCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (Diassociate != null)
+            if (OnWorkBlockDisassociateDutyDelegate != null)
             {
                 List<int> workBlockIds = new List<int>();
                 // Every selected item is cast to WorkBlock, so the selection must hold only work
@@ -213,26 +209,26 @@ namespace Dradetro.GraphicElements.Controls.Duties
                     workBlockIds.Add(((WorkBlock)uiElement.DomainData).Id);
                 }
 
-                Diassociate(workBlockIds);
+                OnWorkBlockDisassociateDutyDelegate(workBlockIds);
             }
         }
 
         private void DutiesListCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DutiesList != null)
+            if (OnDutiesListDelegate != null)
             {
-                DutiesList();
+                OnDutiesListDelegate();
             }
         }
 
         private void SnapToTripStart(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SnapToTripStartEvent != null)
+            if (OnWorkBlockSnapToTripStart != null)
             {
                 if (e.Parameter is DutyWorkBlockTrip)
                 {
                     DutyWorkBlockTrip workBlockTrip = (DutyWorkBlockTrip)e.Parameter;
-                    SnapToTripStartEvent(workBlockTrip.DutyId, workBlockTrip.WorkBlockId);
+                    OnWorkBlockSnapToTripStart(workBlockTrip.DutyId, workBlockTrip.WorkBlockId);
                     // The relief point control is cleared after a snap from a single trip only,
                     // not after a multi-selection snap.
                     ClearReliefPointControl();
@@ -250,7 +246,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                         if (selectedItem.DesignerElementType == DesignerElementType.WorkBlock)
                         {
                             WorkBlock wb = (WorkBlock)selectedItem.DomainData;
-                            SnapToTripStartEvent(wb.GraphicParentDutyId, wb.Id);
+                            OnWorkBlockSnapToTripStart(wb.GraphicParentDutyId, wb.Id);
                         }
                     }
                     Cursor = null;
@@ -261,12 +257,12 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         private void SnapToTripEnd(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SnapToTripEndEvent != null)
+            if (OnWorkBlockSnapToTripEnd != null)
             {
                 if (e.Parameter is DutyWorkBlockTrip)
                 {
                     DutyWorkBlockTrip workBlockTrip = (DutyWorkBlockTrip)e.Parameter;
-                    SnapToTripEndEvent(workBlockTrip.DutyId, workBlockTrip.WorkBlockId);
+                    OnWorkBlockSnapToTripEnd(workBlockTrip.DutyId, workBlockTrip.WorkBlockId);
                     ClearReliefPointControl();
                 }
                 else
@@ -279,7 +275,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                         if (selectedItem.DesignerElementType == DesignerElementType.WorkBlock)
                         {
                             WorkBlock wb = (WorkBlock)selectedItem.DomainData;
-                            SnapToTripEndEvent(wb.GraphicParentDutyId, wb.Id);
+                            OnWorkBlockSnapToTripEnd(wb.GraphicParentDutyId, wb.Id);
                         }
                     }
                     Cursor = null;
@@ -308,10 +304,10 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         private void DeleteWorkBlockTripsCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteWorkBlockTrips != null && sender is MenuItem && _contextMenuElements.WorkBlocks.Count > 0)
+            if (OnWorkBlockDeleteTripsDelegate != null && sender is MenuItem && _contextMenuElements.WorkBlocks.Count > 0)
             {
                 WorkBlock workBlock = _contextMenuElements.WorkBlocks[0];
-                DeleteWorkBlockTrips(workBlock.Id);
+                OnWorkBlockDeleteTripsDelegate(workBlock.Id);
             }
         }
 
@@ -334,12 +330,12 @@ namespace Dradetro.GraphicElements.Controls.Duties
             // Shift-selected blocks from other duties are passed on before the click is evaluated.
             if (shiftWorkBlocks != null && shiftWorkBlocks.Count > 0)
             {
-                SelectOtherDutyWorkblocks(shiftWorkBlocks);
+                OnWorkBlockSelectedDelegate(shiftWorkBlocks);
             }
 
-            if (CheckWorkBlocksCtrlPressed != null)
+            if (OnWorkBlockSelectedDelegate != null)
             {
-                if (ClickingOnOtherDuty != null)
+                if (OnWorkBlockDutySelectedDelegate != null)
                 {
                     // A plain click on a work block reports which duty was hit. Clicks on empty
                     // space, or multi-selection clicks, are handled in the branch below.
@@ -363,11 +359,11 @@ namespace Dradetro.GraphicElements.Controls.Duties
                                 // several.
                                 if (workBlock.Duties.Count == 0)
                                 {
-                                    ClickingOnOtherDuty(-1);
+                                    OnWorkBlockDutySelectedDelegate(-1);
                                 }
                                 else if (workBlock.Duties.Count == 1)
                                 {
-                                    ClickingOnOtherDuty(workBlock.Duties[0].Id);
+                                    OnWorkBlockDutySelectedDelegate(workBlock.Duties[0].Id);
                                 }
                                 else
                                 {
@@ -401,7 +397,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                                     }
 
                                     int dutyId = workBlock.Duties[i].Id;
-                                    ClickingOnOtherDuty(dutyId);
+                                    OnWorkBlockDutySelectedDelegate(dutyId);
                                 }
                             }
                         }
@@ -432,15 +428,15 @@ namespace Dradetro.GraphicElements.Controls.Duties
                                     ((WorkBlock)designerElement.DomainData).Id);
                             }
 
-                            ClickingOnOtherDuty(null);
+                            OnWorkBlockDutySelectedDelegate(null);
                         }
                         else
                         {
-                            ClickingOnOtherDuty(-1);
+                            OnWorkBlockDutySelectedDelegate(-1);
                         }
                     }
                 }
-                CheckWorkBlocksCtrlPressed(workBlocksIds);
+                OnWorkBlockSelectedDelegate(workBlocksIds);
             }
         }
 
@@ -516,7 +512,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
             bool isOnlyOther)
         {
             List<int> workBlocksList = new List<int>();
-            if (SelectOtherDutyWorkblocks != null && selectedElements.Count > 0)
+            if (OnWorkBlockSelectedDelegate != null && selectedElements.Count > 0)
             {
                 WorkBlock wb = (WorkBlock)selectedElements[0].DomainData;
                 if (!isOnlyOther)
@@ -639,9 +635,9 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
             _selectionVisuals.Clear();
 
-            if (ClearRectangleControlEvent != null)
+            if (da != null)
             {
-                ClearRectangleControlEvent();
+                da();
             }
 
             Cursor = Cursors.Arrow;

@@ -1,9 +1,5 @@
-using Dradetro.GraphicElements.Controls.Duties.Controls;
 using Dradetro.GraphicElements.Controls.Duties.Model;
 using Dradetro.GraphicElements.Controls.Duties.Levels;
-using Dradetro.GraphicElements.Controls.Duties.Settings;
-using Dradetro.GraphicElements.Controls.Interfaces;
-using Dradetro.GraphicElements.Controls.Schedules.Settings;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using System;
 using System.Collections.Generic;
@@ -13,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Dradetro.WPF.UI.Converters;
-using Dradetro.WPF.UI.Misc;
 using Color = System.Windows.Media.Color;
 
 namespace Dradetro.GraphicElements.Controls.Duties

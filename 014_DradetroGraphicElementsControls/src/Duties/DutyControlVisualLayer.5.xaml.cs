@@ -9,7 +9,6 @@ namespace Dradetro.GraphicElements.Controls.Duties
     using System.Windows.Media;
     using System.Windows.Threading;
     using Model;
-    using Dradetro.WPF.UI.Controls.Components;
     using Trips.Model;
     using WorkBlocks;
 

@@ -11,10 +11,7 @@ using Dradetro.WPF.UI.Controls;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using Dradetro.GraphicElements.Controls.Duties.Levels;
 using Dradetro.GraphicElements.Controls.Duties.Model;
-using Dradetro.GraphicElements.Controls.Duties.SelectionRectangle;
 using Dradetro.GraphicElements.Controls.Duties.WorkBlocks;
-using Dradetro.GraphicElements.Controls.Duties.Model.ReliefPoints;
-using Dradetro.GraphicElements.Controls.Trips.WorkBlocks;
 
 namespace Dradetro.GraphicElements.Controls.Duties
 {
@@ -607,7 +604,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 {
                     this.scheduleControl.CanvasArea.RemoveVisual(element.UiElement);
                     this.scheduleControl.DesignerElements.Remove(element);
-                    if (element.DesignerElementType == DesignerElementTypes.Trips)
+                    if (element.DesignerElementType == DesignerElementType.Trip)
                     {
                         this.scheduleControl.TripsDesignerElements.Remove(element);
                     }
@@ -700,6 +697,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
     public enum ScheduleControlTypes
     {
         VehicleDuties,
-        DriverDuties
+        DriverDuties,
+        Trips
     }
 }

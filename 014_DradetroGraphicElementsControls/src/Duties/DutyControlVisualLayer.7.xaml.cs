@@ -1,9 +1,6 @@
 using Dradetro.GraphicElements.Controls.Duties.Levels;
 using Dradetro.GraphicElements.Controls.Duties.Model;
-using Dradetro.GraphicElements.Controls.Duties.ReliefPoints.Model;
 using Dradetro.GraphicElements.Controls.Trips.Model;
-using Dradetro.GraphicElements.Controls.Trips.ReliefPoints;
-using Dradetro.GraphicElements.Controls.Trips.Visual;
 using Dradetro.WPF.UI.Converters;
 using Dradetro.WPF.UI.Controls;
 using System;
@@ -461,8 +458,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
             }
 
             // The event fires at most once per call, however many work blocks were selected.
-            if (hasWorkBlockSelection && WorkBlockHasSelection != null)
-                WorkBlockHasSelection();
+            if (hasWorkBlockSelection && OnElementSelected != null)
+                OnElementSelected();
         }
 
         private Border GetBorderResizer(double x, double y, DesignerElementVisualLayer element, HorizontalAlignment horizontalAlignment)

@@ -41,8 +41,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 }
             }
 
-            if (workBlockFound && this.bo != null)
-                this.bo(new List<int> { workBlockId });
+            if (workBlockFound && this.OnWorkBlockSelectedDelegate != null)
+                this.OnWorkBlockSelectedDelegate(new List<int> { workBlockId });
         }
 
         /// <summary>
@@ -79,10 +79,10 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
             // Visuals and the callback are both skipped when bo is null, even if matches were
             // found.
-            if (workBlocksElements.Count > 0 && this.bo != null)
+            if (workBlocksElements.Count > 0 && this.OnWorkBlockSelectedDelegate != null)
             {
                 this.UpdateElementsSelectionVisuals(workBlocksElements);
-                this.bo(workBlockIds);
+                this.OnWorkBlockSelectedDelegate(workBlockIds);
             }
         }
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Dradetro.GraphicElements.Controls.Duties.Model;
-using Dradetro.WPF.UI.Controls.Resources;
-using Dradetro.WPF.UI.Controls.Validation;
 
 namespace Dradetro.GraphicElements.Controls.Duties
 {

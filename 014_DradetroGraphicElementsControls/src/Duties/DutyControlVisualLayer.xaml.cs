@@ -2,12 +2,6 @@ namespace Dradetro.GraphicElements.Controls.Duties
 {
     public partial class DutyControlVisualLayer : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
     {
-        /// <summary>
-        /// Internal so that the XAML connector and other types in the assembly can reach the
-        /// schedule layer. ScheduleControl exposes it read-only to outside callers.
-        /// </summary>
-        internal ScheduleControlVisualLayer scheduleControl;
-
         public static int WorkBlockControlMinSize
         {
             get
@@ -335,141 +329,65 @@ namespace Dradetro.GraphicElements.Controls.Duties
             this.CommandBindings.Add(snapToTripEndCommandBinding);
         }
 
-
         public event WorkBlockResizeCompletedEventDelegate OnResizeWorkBlockCompletedEventDelegate;
-        public delegate void WorkBlockResizeCompletedEventDelegate(double width, int dutyWorkBlockId);
 
         public event WorkBlockDutySelectedDelegate OnWorkBlockDutySelectedDelegate;
-        public delegate void WorkBlockDutySelectedDelegate(int id);
 
         public event WorkBlockSelectedDelegate OnWorkBlockSelectedDelegate;
-        /// <summary>
-        /// The return type is bool?. With several handlers attached, the raiser sees only the last
-        /// handler's return value.
-        /// </summary>
-        public delegate bool? WorkBlockSelectedDelegate(int id, bool clearAll);
 
         public event WorkBlockCreateDelegate OnWorkBlockCreateDelegate;
-        public delegate void WorkBlockCreateDelegate(double startTimePoint, int dutyId);
 
         public event WorkBlockActivateDelegate OnWorkBlockActivateDelegate;
-        /// <summary>
-        /// The optional null default on the delegate lets the event be raised without a duty id.
-        /// Handlers then receive null, meaning no particular duty was given.
-        /// </summary>
-        public delegate void WorkBlockActivateDelegate(int? dutyId = null);
 
         public event WorkBlockDeactivateDelegate OnWorkBlockDeactivateDelegate;
-        public delegate void WorkBlockDeactivateDelegate(int? dutyId = null);
 
         public event WorkBlockEditDelegate OnWorkBlockEditDelegate;
-        public delegate void WorkBlockEditDelegate(int id);
 
         public event WorkBlockDoubleClickDelegate OnWorkBlockDoubleClickDelegate;
-        public delegate void WorkBlockDoubleClickDelegate(int id);
 
         public event WorkBlockDeleteDelegate OnWorkBlockDeleteDelegate;
-        public delegate void WorkBlockDeleteDelegate();
 
         public event WorkBlocksJoinDelegate OnWorkBlocksJoinDelegate;
-        public delegate void WorkBlocksJoinDelegate();
 
         public event WorkBlockBreakDelegate OnWorkBlockBreakDelegate;
-        public delegate void WorkBlockBreakDelegate();
 
         public event WorkBlockDeleteTripDelegate OnWorkBlockDeleteTripDelegate;
-        public delegate void WorkBlockDeleteTripDelegate(int tripElementId);
 
         public event WorkBlockViewTripDelegate OnWorkBlockViewTripDelegate;
-        public delegate void WorkBlockViewTripDelegate(int tripElementId);
 
         public event WorkBlockEditTripDelegate OnWorkBlockEditTripDelegate;
-        public delegate void WorkBlockEditTripDelegate(int tripElementId);
 
         public event WorkBlockDisassociateDutyDelegate OnWorkBlockDisassociateDutyDelegate;
-        public delegate void WorkBlockDisassociateDutyDelegate(int associatedDutyId);
 
         public event WorkBlockDeleteTripsDelegate OnWorkBlockDeleteTripsDelegate;
-        public delegate void WorkBlockDeleteTripsDelegate();
 
         public event DutiesListDelegate OnDutiesListDelegate;
-        public delegate void DutiesListDelegate(System.Collections.Generic.List<Dradetro.GraphicElements.Controls.Duties.Model.Duty> duties);
 
         public event WorkBlockSnapToTripStartDelegate OnWorkBlockSnapToTripStart;
-        /// <summary>
-        /// With a multicast event, only the last subscriber's bool result reaches the caller, so a
-        /// single host handler is the dependable setup for these results.
-        /// </summary>
-        public delegate bool WorkBlockSnapToTripStartDelegate(Dradetro.GraphicElements.Controls.Duties.WorkBlocks.WorkBlockControlVisualLayer wb);
 
         public event WorkBlockSnapToTripEndDelegate OnWorkBlockSnapToTripEnd;
-        public delegate bool WorkBlockSnapToTripEndDelegate(Dradetro.GraphicElements.Controls.Duties.WorkBlocks.WorkBlockControlVisualLayer wb);
 
         public event WorkBlockMouseEnter OnWorkBlockMouseEnter;
-        public delegate bool WorkBlockMouseEnter(Dradetro.GraphicElements.Controls.Duties.WorkBlocks.WorkBlockControlVisualLayer wb);
 
         public event WorkBlockMouseLeave OnWorkBlockMouseLeave;
-        public delegate bool WorkBlockMouseLeave(Dradetro.GraphicElements.Controls.Duties.WorkBlocks.WorkBlockControlVisualLayer wb);
 
         public event WorkBlockMouseRightButtonClick OnWorkBlockMouseRightButtonClick;
-        public delegate void WorkBlockMouseRightButtonClick(System.Collections.Generic.List<Dradetro.GraphicElements.Controls.Trips.Model.Trip> trips,
-            System.Collections.Generic.List<Dradetro.GraphicElements.Controls.Duties.Model.ReliefPoint> reliefPoints);
 
         public event WorkBlockInsertNewDutyDelegate OnWorkBlockInsertNewDutyDelegate;
-        public delegate bool WorkBlockInsertNewDutyDelegate();
 
         public event WorkBlockDeleteDutyDelegate OnWorkBlockDeleteDutyDelegate;
-        public delegate void WorkBlockDeleteDutyDelegate();
 
         public event WorkBlockInsertCurrentDutyDelegate OnWorkBlockInsertCurrentDutyDelegate;
-        public delegate void WorkBlockInsertCurrentDutyDelegate();
 
         public event ElementSelectedDelegate OnElementSelected;
-        public delegate void ElementSelectedDelegate(object element);
 
         public event LevelClickDelegate OnLevelClickDelegate;
-        public delegate bool LevelClickDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
 
         public event LevelMovedDelegate OnLevelMovedDelegate;
-        public delegate void LevelMovedDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
 
         public event LevelMouseLeftButtonDownDelegate OnLevelMouseLeftButtonDownDelegate;
-        public delegate void LevelMouseLeftButtonDownDelegate(System.Windows.Controls.Button level);
 
         public event LevelControlMouseDoubleClickDelegate OnLevelControlMouseDoubleClick;
-        public delegate void LevelControlMouseDoubleClickDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
 
-        public event LevelControlGenerateNewColorDelegate OnLevelControlGenerateNewColor;
-        public delegate void LevelControlGenerateNewColorDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelControlBreakDutyWorkblocksDelegate OnLevelControlBreakDutyWorkblocksDelegate;
-        public delegate void LevelControlBreakDutyWorkblocksDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelControlJoinDutyWorkblocksDelegate OnLevelControlJoinDutyWorkblocksDelegate;
-        public delegate void LevelControlJoinDutyWorkblocksDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelControlGenerateCrewTravelTimesDelegate OnLevelControlGenerateCrewTravelTimesDelegate;
-        public delegate void LevelControlGenerateCrewTravelTimesDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelEditDelegate OnLevelEditDelegate;
-        public delegate void LevelEditDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelDeleteDelegate OnLevelDeleteDelegate;
-        public delegate void LevelDeleteDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelActivateDutyWorkBlocksDelegate OnLevelActivateDutyWorkBlocksDelegate;
-        public delegate void LevelActivateDutyWorkBlocksDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelDeactivateDutyWorkBlocksDelegate OnLevelDeactivateDutyWorkBlocksDelegate;
-        public delegate void LevelDeactivateDutyWorkBlocksDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event LevelJoinWorkBlocksDelegate OnLevelJoinWorkBlocksDelegate;
-        public delegate void LevelJoinWorkBlocksDelegate(Dradetro.GraphicElements.Controls.Duties.Levels.DutyLevelControl level);
-
-        public event DeselectAllWorkBlocksDelegate OnDeselectAllWorkBlocksDelegate;
-        public delegate void DeselectAllWorkBlocksDelegate();
-
-        public event FillColorChangedDelegate OnFillColorChangedDelegate;
-        public delegate void FillColorChangedDelegate(Dradetro.GraphicElements.Controls.Duties.WorkBlocks.WorkBlockControlVisualLayer wbc);
     }
 }

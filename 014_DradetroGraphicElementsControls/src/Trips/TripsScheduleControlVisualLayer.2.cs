@@ -8,13 +8,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Dradetro.WPF.UI.Input;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using System.Windows.Data;
 using Dradetro.GraphicElements.Controls.Converters;
-using Dradetro.GraphicElements.Controls.Trips.Commands;
-using Dradetro.GraphicElements.Controls.Common;
-using Dradetro.GraphicElements.Controls.Trips.Control;
 
 namespace Dradetro.GraphicElements.Controls.Trips
 {

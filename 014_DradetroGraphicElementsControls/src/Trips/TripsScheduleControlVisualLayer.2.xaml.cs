@@ -15,7 +15,6 @@ namespace Dradetro.GraphicElements.Controls.Trips
     using System.Windows.Media.Effects;
     using System.Windows.Shapes;
     using Dradetro.WPF.UI.Converters;
-    using UI.Shapes;
     using Model;
 
     /// <summary>
@@ -326,8 +325,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                         // are left out.
                         if (Int32.TryParse(_dashTrips[0].GetValue(TagProperty).ToString(), out id))
                         {
-                            if (MoveTrip != null)
-                                MoveTrip(intDislocation, id);
+                            if (OnTripDragCompletedDelegate != null)
+                                OnTripDragCompletedDelegate(intDislocation, id);
                         }
                     }
                         // Mais do que um elemento arrastado.
@@ -345,8 +344,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                             }
                         }
 
-                        if (MoveMultipleTrips != null)
-                            MoveMultipleTrips(intDislocation, tripsIds);
+                        if (OnTripsDragCompletedDelegate != null)
+                            OnTripsDragCompletedDelegate(intDislocation, tripsIds);
                     }
                 }
                 _dragging = false;
@@ -380,7 +379,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void DeleteTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteTrip != null)
+            if (OnTripDeleteDelegate != null)
             {
                 var trips = new List<int>();
 
@@ -392,13 +391,13 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
                     trips.Add(((Trip)designerElement.DomainData).Id);
                 }
-                DeleteTrip(trips);
+                OnTripDeleteDelegate(trips);
             }
         }
 
         private void SelectTripsCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (SelectableLine != null)
+            if (OnSelectTripsDelegate != null)
             {
                 var trips = new List<int>();
 
@@ -409,20 +408,20 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     trips.Add(((Trip)designerElement.DomainData).Id);
                 }
                 // The command parameter must be an int, or the cast throws.
-                SelectableLine(trips, (int)e.Parameter);
+                OnSelectTripsDelegate(trips, (int)e.Parameter);
             }
         }
 
         private void EditTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (OpenEditForm != null)
+            if (OnTripEditDelegate != null)
             {
                 // Only the first selected trip is opened for editing.
                 foreach (var designerElement in scheduleControl.SelectedItems)
                 {
                     if (designerElement.DomainData is Trip)
                     {
-                        OpenEditForm(((Trip)designerElement.DomainData).Id, false);
+                        OnTripEditDelegate(((Trip)designerElement.DomainData).Id, false);
                         break;
                     }
                 }
@@ -431,7 +430,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void CutTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (CutTrip != null)
+            if (OnTripCutDelegate != null)
             {
                 var trips = new List<int>();
 
@@ -443,7 +442,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     }
                 }
 
-                CutTrip(trips);
+                OnTripCutDelegate(trips);
 
                 // Cut and copy exclude each other. Either one turns on the paste hover in
                 // CanvasAreaOnMouseMove.
@@ -454,7 +453,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void CopyTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (CopyTrip != null)
+            if (OnTripCopyDelegate != null)
             {
                 var trips = new List<int>();
 
@@ -466,7 +465,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     }
                 }
 
-                CopyTrip(trips);
+                OnTripCopyDelegate(trips);
 
                 IsTripCopy = true;
                 IsTripCut = false;
@@ -475,13 +474,13 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void PasteTripCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (PasteTrip != null)
+            if (OnTripPasteDelegate != null)
             {
                 // Pasting uses the time at the last stored paste position, not the current mouse
                 // position.
                 var time = scheduleControl.GetIntTime(_pastePositon);
                 
-                PasteTrip(time);
+                OnTripPasteDelegate(time);
 
                 // Only the cut flag is cleared, so copied trips can be pasted again.
                 IsTripCut = false;
@@ -490,15 +489,15 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void TripsListCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ShowTripList != null)
+            if (OnTripsListDelegate != null)
             {
-                ShowTripList();
+                OnTripsListDelegate();
             }
         }
 
         private void CretatePeriodicTripsCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (CreatePeriodicTrips != null)
+            if (OnCreatePeriodicTripsDelegate != null)
             {
                 var trips = new List<int>();
 
@@ -510,7 +509,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     }
                 }
 
-                CreatePeriodicTrips(trips);
+                OnCreatePeriodicTripsDelegate(trips);
             }
         }
 
@@ -659,9 +658,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
             }
 
             // The host gets the signed shift on every delta, not only when the drag finishes.
-            if (ShiftTime != null)
+            if (OnPassingTimeDragDelta != null)
             {
-                ShiftTime(direction + dislocationTime);
+                OnPassingTimeDragDelta(direction + dislocationTime);
             }
 
             if (passAfter != null)
@@ -760,9 +759,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
             {
                 Int32.TryParse(time, out t);
             }
-            if (NodeWasChanged != null)
+            if (OnPassingTimeDragCompleted != null)
             {
-                NodeWasChanged(t, id, tripId);
+                OnPassingTimeDragCompleted(t, id, tripId);
             }
 
             // Both previews and their Tags are reset so the next drag starts empty. The path gets
@@ -808,7 +807,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
                 LblCurrentPositionInfo.Content = string.Empty;
 
-                if (ChangedNodeDomainTime != null && sender is Thumb && _markCurrentPoint.HasValue)
+                if (OnInformationPointDragCompletedDelegate != null && sender is Thumb && _markCurrentPoint.HasValue)
                 {
                     var thumb = (Thumb)sender;
 
@@ -820,7 +819,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                         // thumb is.
                         var intTime = scheduleControl.GetIntTime(_markCurrentPoint.Value.X);
 
-                        ChangedNodeDomainTime(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId, intTime);
+                        OnInformationPointDragCompletedDelegate(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId, intTime);
                     }
                 }
             }
@@ -828,7 +827,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void InformationPointDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (EditInformationPointDomainTime != null && sender is Thumb)
+            if (OnInformationPointDoubleClickDelegate != null && sender is Thumb)
             {
                 var thumb = (Thumb)sender;
 
@@ -837,7 +836,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 {
                     var nodeTimeInfo = (NodeTimeInfo)designerElement.DomainData;
 
-                    EditInformationPointDomainTime(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
+                    OnInformationPointDoubleClickDelegate(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
                 }
             }
         }
@@ -873,7 +872,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void InformationPointDeleteClick(object sender, ExecutedRoutedEventArgs e)
         {
-            if (DeleteInformationPoint != null && e.Parameter is Thumb)
+            if (OnInformationPointDeleteDelegate != null && e.Parameter is Thumb)
             {
                 var thumb = (Thumb)e.Parameter;
 
@@ -882,14 +881,14 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 {
                     var nodeTimeInfo = (NodeTimeInfo)designerElement.DomainData;
 
-                    DeleteInformationPoint(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
+                    OnInformationPointDeleteDelegate(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
                 }
             }
         }
 
         private void InformationPointEditClick(object sender, ExecutedRoutedEventArgs e)
         {
-            if (EditInformationPointDomainTime != null && e.Parameter is Thumb)
+            if (OnInformationPointDoubleClickDelegate != null && e.Parameter is Thumb)
             {
                 var thumb = (Thumb) e.Parameter;
 
@@ -898,7 +897,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 {
                     var nodeTimeInfo = (NodeTimeInfo) designerElement.DomainData;
 
-                    EditInformationPointDomainTime(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
+                    OnInformationPointDoubleClickDelegate(nodeTimeInfo.NodeId, (int)nodeTimeInfo.DomainId);
                 }
             }
         }
@@ -939,7 +938,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void NodeNameEditCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (EditNodeName != null)
+            if (OnNodeNameEditDelegate != null)
             {
                 // The label is found by going from the menu item to its ContextMenu, then its
                 // Popup, then the popup's PlacementTarget. This only works while the menu is open
@@ -951,7 +950,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 label.Foreground = (SolidColorBrush) Resources["TripsLabelForegroundBrushSelected"];
 
                 IsEditingNodeName = true;
-                EditNodeName((int) e.Parameter);
+                OnNodeNameEditDelegate((int) e.Parameter);
 
                 // The normal colour is set back once EditNodeName returns.
                 label.Foreground = (SolidColorBrush) Resources["TripsLabelForegroundBrush"];
@@ -960,9 +959,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void NodeNameHideCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (HideNodeName != null)
+            if (OnNodeNameHideDelegate != null)
             {
-                HideNodeName((int) e.Parameter);
+                OnNodeNameHideDelegate((int) e.Parameter);
             }
         }
     }

@@ -17,34 +17,6 @@ namespace Dradetro.GraphicElements.Controls.Trips
     /// </summary>
     public partial class TripsScheduleControlVisualLayer : UserControl
     {
-        #region CONSTANTS
-
-        private const int MarkZindex = 200;
-
-        private const double ImgMarkSmallHeight = 16;
-        private const string ForceHidden = "ForceHidden";
-        private const string ForceVisibility = "ForceVisibility";
-
-        #endregion
-
-        #region ATTRIBUTES
-
-        private int _elementsCounter;
-
-        internal ScheduleControlVisualLayer scheduleControl;
-
-        private ArrayList _backupElementsKeys;
-
-        private Dictionary<int, Double> Levels;
-
-        #endregion
-
-        public SolidColorBrush LineColor { get; set; }
-
-        public TripsColors TripsLineColors { get; set; }
-
-        public IEnumerable<DesignerElementVisualLayer> SelectedItems { get { return scheduleControl.DesignerElements.Where(o => (o.IsSelected)); } }
-
         #region COMPOSE ELEMENTS
 
         private Thumb GetMark(double x, double y, string markToolTip, int nodeCounter, int nodeTimeInfoCounter)
@@ -70,7 +42,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private Visual GetPath(double x1, double x2, double y1, double rowHeight, Brush lineColor)
         {
-            System.Windows.Media.PathGeometry line = Shapes.GetPathGeometry(x1, x2, y1, y1, rowHeight, ref lineColor, false);
+            System.Windows.Media.PathGeometry line = Shapes.GetPathGeometry(x1, x2, y1, y1, rowHeight, ref lineColor, false, null, -1);
             DrawingVisual rv = new DrawingVisual();
             using (DrawingContext dc = rv.RenderOpen())
             {
@@ -396,7 +368,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
             return uiElement.Uid;
         }
 
-        private string AddElement(System.Windows.Media.Visual visual, object domainData, string groupName, TripsScheduleControlVisualLayer.DesignerElementType designerElementType)
+        private string AddElement(System.Windows.Media.Visual visual, object domainData, string groupName, DesignerElementType designerElementType)
         {
             return AddElement(visual, domainData, groupName, string.Empty, designerElementType);
         }
@@ -405,7 +377,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
         /// Registers an already drawn visual: its name is stored in NameProperty and used as the
         /// key, and only trip kinds join TripsDesignerElements.
         /// </summary>
-        private string AddElement(System.Windows.Media.Visual visual, object domainData, string groupName, string index, TripsScheduleControlVisualLayer.DesignerElementType designerElementType)
+        private string AddElement(System.Windows.Media.Visual visual, object domainData, string groupName, string index, DesignerElementType designerElementType)
         {
             var previousTag = string.Format("{0}:{1}", visual.GetValue(TagProperty), index);
             visual.SetValue(TagProperty, previousTag);
@@ -430,9 +402,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
             switch (designerElementType)
             {
-                case TripsScheduleControlVisualLayer.DesignerElementType.Trip:
-                case TripsScheduleControlVisualLayer.DesignerElementType.RoundTrip:
-                case TripsScheduleControlVisualLayer.DesignerElementType.TripConnector:
+                case DesignerElementType.Trip:
+                case DesignerElementType.RoundTrip:
+                case DesignerElementType.TripConnector:
                     scheduleControl.TripsDesignerElements.Add(designerElement);
                     break;
             }
@@ -625,7 +597,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                         if (xPos >= 0 && yPos >= 0)
                             AddLastPointToTrip(trip, xPos, yPos, line, found);
 
-                        SolidColorBrush resultColor = SetTripColor(trip);
+                        Brush resultColor = SetTripColor(trip);
                         Brush lineColor = LineColor;
                         switch (TripsLineColors)
                         {

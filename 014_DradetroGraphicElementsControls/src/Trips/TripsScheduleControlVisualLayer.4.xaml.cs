@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Dradetro.GraphicElements.Controls.Adorners;
 using Dradetro.GraphicElements.Controls.Trips.Model;
-using Dradetro.GraphicElements.Controls.Virtualization;
 
 namespace Dradetro.GraphicElements.Controls.Trips
 {
@@ -529,9 +528,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
             IsDrawingTrip = false;
             if (isCallback)
             {
-                if (kl != null)
+                if (OnNormalTripCreated != null)
                 {
-                    kl(GetNewTripPassingTimeList(_polylineTempNewNormalLine));
+                    OnNormalTripCreated(GetNewTripPassingTimeList(_polylineTempNewNormalLine));
                 }
             }
 
@@ -542,16 +541,16 @@ namespace Dradetro.GraphicElements.Controls.Trips
         }
 
         /// <summary>
-        /// Same as EndDrawingNormalTrip, but for empty trips, using km and the empty-trip line.
+        /// Same as EndDrawingNormalTrip, but for empty trips, raising OnEmptyTripCreated with the empty-trip line.
         /// </summary>
         public void EndDrawingEmptyTrip(bool isCallback = true)
         {
             IsDrawingEmptyTrip = false;
             if (isCallback)
             {
-                if (km != null)
+                if (OnEmptyTripCreated != null)
                 {
-                    km(GetNewTripPassingTimeList(_polylineTempNewEmptyLine));
+                    OnEmptyTripCreated(GetNewTripPassingTimeList(_polylineTempNewEmptyLine));
                 }
             }
 

@@ -16,17 +16,11 @@ namespace Dradetro.GraphicElements.Controls.Trips
     {
         #region Fields
 
-        public delegate void NodeNameShowHiddenDelegate(int nodeId);
-
-        public delegate void NodeNameDeleteDelegate(int nodeId);
-
         #endregion Fields
 
         #region Event Handlers
 
         #region Node Names
-
-        public delegate void NodeNameMovedDelegate(int oldIndex, int newIndex, int nodeDomainId);
 
         #endregion Node Names
 
@@ -34,7 +28,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void NodeNameShowHiddenCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ld != null)
+            if (OnNodeNameShowHiddenDelegate != null)
             {
                 var parent = ((sender as MenuItem).Parent as ContextMenu).Parent as Popup;
                 var item1 = parent.PlacementTarget;
@@ -51,7 +45,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
                 // The menu item was built with -1 as its parameter, so the callback receives -1
                 // when it is invoked from the lower-left panel menu.
-                ld((int)e.Parameter);
+                OnNodeNameShowHiddenDelegate((int)e.Parameter);
 
                 // The highlighted label colour is restored after the callback returns, so the
                 // highlight only lasts while it runs.
@@ -64,9 +58,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
         private void NodeNameDeleteCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            if (le != null)
+            if (OnNodeNameDeleteDelegate != null)
             {
-                le((int)e.Parameter);
+                OnNodeNameDeleteDelegate((int)e.Parameter);
             }
         }
 
@@ -194,9 +188,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
                             TripsList.Nodes.Insert(newIndex, dragNode);
 
                             // Listeners get the indices from before the move plus the node id.
-                            if (lg != null)
+                            if (OnNodeNameMovedDelegate != null)
                             {
-                                lg(oldIndex, newIndex, dragNode.Id);
+                                OnNodeNameMovedDelegate(oldIndex, newIndex, dragNode.Id);
                             }
 
                             // All node labels are torn down and rebuilt so their grid rows match
@@ -437,7 +431,6 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
             return dictionary;
         }
-
 
         public void SetLevelsVisuals(OrderedDictionary dictionary)
         {

@@ -22,60 +22,6 @@ namespace Dradetro.GraphicElements.Controls.Trips
   {
     #region delegates and events
 
-    public delegate void TripDoubleClickDelegate(int tripId);
-
-    public delegate bool PassingTimeDragCompletedDelegate(List<int> tripsIds, int realDeltaTime);
-
-    public delegate void PassingTimeDragDeltaDelegate(List<int> tripsIds, int realDeltaTime);
-
-    public delegate void NormalTripCreatedDelegate(List<PassingTime> tripBuild, string tripNumber);
-    
-    public delegate void EmptyTripCreatedDelegate(List<PassingTime> tripBuild, string tripNumber);
-
-    public delegate void TripDragCompletedDelegate(int tripId, List<int> erroNodesGroupsIds);
-
-    public delegate void TripsDragCompletedDelegate(Dictionary<int, List<int>> tripsErrorNodesGroupsIds);
-
-    public delegate void TripEditDelegate(int tripId, TripResult tripResult);
-
-    public delegate void TripCutDelegate(List<int> tripsIds);
-
-    public delegate void TripCopyDelegate(List<int> tripsIds);
-
-    public delegate void TripPasteDelegate(Dictionary<int, List<int>> tripsErrorNodesGroupsIds);
-
-    public delegate void TripsListDelegate(TripsList tripsList);
-
-    public delegate void TripDeleteDelegate(int tripId);
-
-    public delegate void CreatePeriodicTripsDelegate(IEnumerable<DesignerElementVisualLayer> selectedItems, Point? lastClickPosition);
-    
-    public delegate void SelectTripsDelegate();
-
-    public delegate void InformationPointCreateDelegate(int nodeId, int pointTime);
-
-    public delegate void InformationPointDoubleClickDelegate(int informationPointId);
-
-    public delegate bool InformationPointDragCompletedDelegate(int informationPointId, string pointIp, int realDeltaTime);
-
-    public delegate void InformationPointDeleteDelegate(int informationPointId);
-
-    public delegate void NodeNameDoubleClickDelegate(int nodeId);
-
-    public delegate void NodeNameHideDelegate(int nodeId);
-
-    public delegate void NodeNameShowHiddenDelegate(int nodeId);
-
-    public delegate void NodeNameDeleteDelegate(int nodeId);
-
-    public delegate void NodeNameEditDelegate(int nodeId, String newNodeName, string txtColor, string bckgColor, string txtFontSize, string txtBold, string txtItalic);
-
-    public delegate void NodeNameMovedDelegate(int nodeId, int layerID, double nodeHeight);
-    
-    public delegate void ElementSelectedDelegate();
-    
-    public delegate void ElementDeselectAllDelegate();
-
     public event TripDoubleClickDelegate OnTripDoubleClick;
 
     public event PassingTimeDragCompletedDelegate OnPassingTimeDragCompleted;
@@ -256,6 +202,13 @@ namespace Dradetro.GraphicElements.Controls.Trips
     private bool _tripsLineStyleNormal;
     private OrderedDictionary _tripsNodesHeights;
 
+    /// <summary>
+    /// Label following the mouse with the node and time under it, and the label in the hours
+    /// header; both are made when the elements are inserted.
+    /// </summary>
+    private Label LblCurrentPositionInfo;
+    private Label LblUpperRight;
+
     #endregion
 
     #region public members
@@ -429,7 +382,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
       scheduleControl.ImgAddLevelResourceName = "ImgSrcAddNode";
       scheduleControl.LabelAddLevelResourceName = "AddNode";
       scheduleControl.LabelControlType = "TripsExpanderHeader";
-			ScheduleControl.ScheduleControlType = ScheduleControlTypes.Trips;
+			ScheduleControl.ScheduleControlType = Duties.ScheduleControlTypes.Trips;
     }
 
     #endregion

@@ -117,7 +117,7 @@ namespace LicensingFramework.Registration.Steps
                 serialNumberStr = response.Response;
                 return;
             }
-            if (response.ResponseType == ResponseCode.RetrievedTrial)
+            if (response.ResponseType == ResponseCode.Valid)
             {
                 currentState = State.Success;
                 serialNumberStr = response.Response;

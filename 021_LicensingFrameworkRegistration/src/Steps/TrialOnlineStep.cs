@@ -122,7 +122,7 @@ namespace LicensingFramework.Registration.Steps
 				currentState = State.Success;
 				serialNumberStr = response.Response;
 				return;
-			} else if (response.ResponseType == LicensingFramework.ValnoRel.ResponseCode.Ok) {
+			} else if (response.ResponseType == LicensingFramework.ValnoRel.ResponseCode.Valid) {
 				currentState = State.Success;
 				serialNumberStr = response.Response;
 				// Any other response code returns without changing currentState or

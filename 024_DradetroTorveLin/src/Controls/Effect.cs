@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Dradetro.TorveLin.Design;
 using Dradetro.TorveLin.Drawing;
 
 namespace Dradetro.TorveLin.Controls

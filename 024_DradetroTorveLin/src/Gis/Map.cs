@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using Dradetro.TorveLin;
 using Dradetro.TorveLin.Drawing;
-using Dradetro.TorveLin.Gis.ComponentModel;
 using Dradetro.TorveLin.Projections;
 using System.Drawing.Printing;
 using Dradetro.TorveLin.Properties;

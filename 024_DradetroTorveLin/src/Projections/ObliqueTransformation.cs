@@ -1,8 +1,6 @@
 using System;
-using DradetroInvalidOperationException = Dradetro.TorveLin.Utility.InvalidOperationException;
 
 using System.Xml;
-using Dradetro.TorveLin.Utility;
 
 namespace Dradetro.TorveLin.Projections
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Drawing2D;
 using Dradetro.TorveLin;
-using Dradetro.TorveLin.Drawing.Markers;
 using Dradetro.TorveLin.Drawing.Styles;
 
 namespace Dradetro.TorveLin.Shapes

@@ -8,7 +8,6 @@ namespace Dradetro.TorveLin.Shapes
 	using System.Globalization;
 	using Dradetro.TorveLin.Drawing;
 	using Dradetro.TorveLin.Drawing.Styles;
-	using Dradetro.TorveLin.Drawing.Glyphs;
 	using Dradetro.TorveLin.Shapes.IO;
 	using Dradetro.TorveLin.Projections;
 	using Dradetro.TorveLin.Geodesy;

@@ -7,7 +7,6 @@ namespace Dradetro.TorveLin.Shapes
 	using System.Drawing.Drawing2D;
 	using System.Xml;
 	using Dradetro.TorveLin.Drawing;
-	using Dradetro.TorveLin.Drawing.Glyphs;
 	using Dradetro.TorveLin.Drawing.Styles;
 	using Dradetro.TorveLin.Projections;
 

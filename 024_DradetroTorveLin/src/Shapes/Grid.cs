@@ -7,7 +7,6 @@ using System.Xml;
 using Dradetro.TorveLin.Drawing;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Projections;
-using Dradetro.TorveLin.Xml;
 
 #endregion
 

@@ -8,11 +8,8 @@ using System.IO;
 using System.Net;
 using System.Windows.Forms;
 using Dradetro.TorveLin.Drawing;
-using Dradetro.TorveLin.Drawing.Badges;
-using Dradetro.TorveLin.Drawing.Filters;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Projections;
-using Dradetro.TorveLin.SpatialReference;
 
 namespace Dradetro.TorveLin.Shapes
 {

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Changes;
-using LanvoLor.Domain.Timexp;
-using LanvoLor.Domain.Miexp;
-using LanvoLor.Domain.Config.Language;
 using LanvoLor.Domain.Config;
-using LanvoLor.Domain.Config.Display;
 
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
@@ -380,6 +376,14 @@ namespace LanvoLor.Domain.Config
         public bool IsCopy { get; set; }
         
         #endregion
+
+        /// <summary>
+        /// A parameter outside any document (the system parameter lists of DutyParameters).
+        /// </summary>
+        public Parameter()
+            : base(GL.Model.ParameterType, 0)
+        {
+        }
 
         public Parameter(int id)
             : base(GL.Model.ParameterType, id)

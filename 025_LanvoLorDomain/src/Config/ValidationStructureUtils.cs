@@ -48,7 +48,7 @@ namespace LanvoLor.Domain.Config
                 if (commercialDistance != null || emptyDistance != null)
                 {
                     int passingTimeIndex = 0;
-                    foreach (var passingTime in trip.Path.PathNodes)
+                    foreach (PathNode passingTime in trip.Path.PathNodes)
                     {
                         //"откидываем" первое время, так как его не имеем права добавлять (Nodes.Count = PassingTimes.Count -1)
                         if (passingTimeIndex++ == 0) continue;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Xml.Serialization;
-using LanvoLor.Domain.Util;
 
 
 namespace LanvoLor.Domain.Config

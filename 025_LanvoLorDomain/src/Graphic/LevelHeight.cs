@@ -4,8 +4,6 @@ using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using Dradetro.FieldValues;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Changes;
-using LanvoLor.Model;
-using Dradetro.Integration;
 
 namespace LanvoLor.Domain.Graphic
 {

@@ -5,7 +5,6 @@ using Dradetro.FieldValues;
 using Dradetro.FieldValues.Gui.Converters;
 using System.Xml.Serialization;
 using Dradetro.FieldValues.Changes;
-using Dradetro.FieldValues.Schemas;
 using Dradetro.FieldValues.Base;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 

@@ -6,7 +6,6 @@ using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using Dradetro.FieldValues;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Changes;
-using Dradetro.FieldValues.Changes.CRUD.Reference;
 using LanvoLor.Domain.Schedule;
 
 namespace LanvoLor.Domain.Network

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanvoLor.Domain.Configuration;
 using LanvoLor.Domain.Schedule;
 using Dradetro.FieldValues.Base;
 

@@ -8,7 +8,6 @@ using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using Dradetro.FieldValues;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Changes;
-using Dradetro.FieldValues.Changes.CRUD.Reference;
 
 namespace LanvoLor.Domain.Schedule
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Changes;
 using LanvoLor.Domain.Config;
-using LanvoLor.Domain.Config.Display;
 
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;

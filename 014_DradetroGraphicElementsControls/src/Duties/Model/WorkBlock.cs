@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dradetro.GraphicElements.Controls.Trips.Components.UserControls;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 
 namespace Dradetro.GraphicElements.Controls.Duties.Model

@@ -12,7 +12,6 @@ using System.Windows.Media;
 using Dradetro.GraphicElements.Controls.Duties.Model;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using Dradetro.WPF.UI.Converters;
-using Shapes = Dradetro.GraphicElements.Controls.Trips.Shapes;
 
 #endregion
 
@@ -348,8 +347,8 @@ namespace Dradetro.GraphicElements.Controls.Duties.WorkBlocks
         public void Start()
         {
             var converter = new IntTimeConverter();
-            lblStartTime.Text = converter.ConvertIntToTime(WorkBlock.StartTime);
-            lblEndTime.Text = converter.ConvertIntToTime(WorkBlock.EndTime);
+            lblStartTime.Text = converter.ConvertIntToTime(WorkBlock.StartTime, "hh:mm");
+            lblEndTime.Text = converter.ConvertIntToTime(WorkBlock.EndTime, "hh:mm");
             lblEndTime.TextAlignment = TextAlignment.Right;
             InsertWorkBlockContent();
             lblStartNode.Text = WorkBlock.StartNode;
@@ -889,7 +888,7 @@ namespace Dradetro.GraphicElements.Controls.Duties.WorkBlocks
                 }
 
                 var converter = new IntTimeConverter();
-                string stringTime = converter.ConvertIntToTime(time);
+                string stringTime = converter.ConvertIntToTime(time, "hh:mm");
 
                 foreach (Trip trip in WorkBlock.Trips)
                 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
-using System.Windows.Interop;
 using System.Web;
 using System.Net;
 

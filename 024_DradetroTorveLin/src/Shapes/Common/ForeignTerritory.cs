@@ -5,11 +5,8 @@ using System.Xml;
 using Dradetro.TorveLin.Drawing;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Projections;
-using Dradetro.GeoMLSchema;
 using System.Xml.Serialization;
 using Dradetro.TorveLin.Shapes;
-using Dradetro.TorveLin.Geometry;
-using Dradetro.TorveLin.Drawing.Filters;
 
 namespace Dradetro.TorveLin.Shapes.Common
 {

@@ -7,9 +7,7 @@ using Dradetro.TorveLin.Shapes;
 
 using StyleStd = Dradetro.TorveLin.Drawing.Styles.Styles;
 using Dradetro.TorveLin.Drawing.Styles;
-using Dradetro.TorveLin.Utility;
 using Dradetro.TorveLin.Drawing;
-using DradetroInvalidOperationException = Dradetro.TorveLin.Utility.InvalidOperationException;
 
 namespace Dradetro.TorveLin.Shapes.Common
 {

@@ -4,7 +4,6 @@ using System.Xml;
 using Dradetro.TorveLin.Drawing;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Projections;
-using Dradetro.GeoMLSchema;
 using Point = System.Drawing.Point;
 using Stream = System.IO.Stream;
 using Dradetro.TorveLin.Shapes;

@@ -11,7 +11,6 @@ namespace Dradetro.TorveLin.Shapes.Decorations
     using Dradetro.TorveLin.Drawing.Styles;
     using Dradetro.TorveLin.Projections;
     using Dradetro.TorveLin.Shapes;
-    using Dradetro.NetPolyMath;
     using Math = System.Math;
 
     /// <summary>

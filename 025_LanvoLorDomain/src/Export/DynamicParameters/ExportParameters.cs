@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows;
-using Dradetro.FieldValues.Changes.CRUD;
-using Dradetro.FieldValues.Changes.CRUD.Reference;
 using LanvoLor.Domain.Network;
-using LanvoLor.Domain.Udtc;
 
 namespace LanvoLor.Domain.Export.DynamicParameters
 {
