@@ -391,7 +391,7 @@ namespace LanvoLor.Import
 
                         // Create the path in the line
                         if (!isEmpty)
-                            line.CreateLinePath(path, (Int32)Orientation.Going);
+                            line.CreateLinePath(path, (Int32)PathOrientation.Go);
 
                         for (int j = 1; j < numberOfColumns; j++)
                         {
@@ -572,9 +572,9 @@ namespace LanvoLor.Import
                         // with no data rows shifts every later lookup.
                         Boolean isEmpty = emptyPathLines.Contains(i);
                         Int32 orientation = 0;
-                        if (goingPathLines.Contains(i))              { orientation = (Int32)Orientation.Going; }
-                        else if (returnPathLines.Contains(i))        { orientation = (Int32)Orientation.Return; }
-                        else if (circularPathLines.Contains(i))      { orientation = (Int32)Orientation.Circular; }
+                        if (goingPathLines.Contains(i))              { orientation = (Int32)PathOrientation.Go; }
+                        else if (returnPathLines.Contains(i))        { orientation = (Int32)PathOrientation.Return; }
+                        else if (circularPathLines.Contains(i))      { orientation = (Int32)PathOrientation.Round; }
                         
                         // We determine how many columns represents a trip and how many trips we have
                         // In some cases we might have a trip for  in one column while the trips in others columns are down, so we need to check the whole data for the possibility of two or more trips

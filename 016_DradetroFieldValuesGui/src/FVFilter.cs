@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Dradetro.FieldValues.Base;
 using Microsoft.Win32;
 using Dradetro.WPF.UI.Controls;
+using Condition = Dradetro.FieldValues.Base.Condition;
 
 namespace Dradetro.FieldValues.Gui
 {

@@ -380,6 +380,22 @@ namespace Dradetro.FieldValues.Gui
                 fieldEditor.SetChildFocused();
             }
         }
+        /// <summary>
+        /// Answers a FieldEditorItem: the names of the referenced type's default view, shown for a
+        /// reference field.
+        /// </summary>
+        public IEnumerable<string> GetReferenceFieldNames(string fieldName)
+        {
+            return ((IReference)_entityType.GetField(fieldName).FieldType).RefType.GetView();
+        }
+        /// <summary>
+        /// Answers a FieldEditorItem: the elements the reference field's picker offers for the
+        /// edited element.
+        /// </summary>
+        public System.Collections.IEnumerable GetReferenceSelection(string fieldName)
+        {
+            return ((IReference)_entityType.GetField(fieldName).FieldType).Picker.GetElements(_element, fieldName);
+        }
         #endregion
         #region Event Handlers
         void FieldsEditor_Loaded(object sender, RoutedEventArgs e)

@@ -10,6 +10,7 @@ using Bennedik.Validation.Integration.WPFa;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Dradetro.PlanningAlgorithmIntegration.Base;
 using Dradetro.FieldValues;
+using LanvoLor.BusinessLogic.Validation;
 
 
 namespace Dradetro.PlanningAlgorithmAdapter.GL

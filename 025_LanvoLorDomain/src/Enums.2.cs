@@ -159,6 +159,16 @@ namespace LanvoLor.Domain
         Dinner
     }
 
+    /// <summary>
+    /// The meals choices (T_MealsToValidate) under the names the dynamic validation uses.
+    /// </summary>
+    public enum MealsValidation
+    {
+        ValidateBothLunch = MealsToValidate.LunchAndDinner,
+        OnlyValidateLunch = MealsToValidate.Lunch,
+        OnlyValidateDinner = MealsToValidate.Dinner
+    }
+
     public enum OperationScope
     {
         All,
@@ -207,6 +217,19 @@ namespace LanvoLor.Domain
         Validation = 3,
         VectorSize = 4,
         Enumerator = 5
+    }
+
+    /// <summary>
+    /// The parameter use types under the names the dynamic validation uses: a static parameter
+    /// holds values, a dynamic one is a calculation; compared as int against Parameter.UseType.
+    /// Input has no counterpart among the use types, so it matches none.
+    /// </summary>
+    public enum ParameterType
+    {
+        Static = ParameterUseType.Value,
+        Dynamic = ParameterUseType.Calculation,
+        Validation = ParameterUseType.Validation,
+        Input = 0
     }
 
     public enum PassingTimesPropagate

@@ -2,9 +2,10 @@
 // available). It exports the entry points that HtxSchedule (part 006) and CSBridgeIN (part 023)
 // import. It keeps the schedule it is given (lines, nodes, travel times, vehicle duties with their
 // relief points and work blocks, driver duty types and parameters, fixed driver duties) and, on
-// generation, makes one driver duty for each work block not yet held by a fixed driver duty, typed
+// generation, makes one driver duty for each work block it was given, typed
 // with the first active duty type. It reports progress, runs, problem and solution figures through
 // the four callbacks, and serves the result through the duty / piece walk the C# side uses.
+// (The program only sends work blocks no driver duty holds yet.)
 // No optimisation is done.
 //
 // The C# side imports the member functions under their decorated C++ names; ELF symbols cannot
@@ -137,16 +138,6 @@ void freeAll(HtxSchedule* s)
     s->fixedPieces.clear();
 }
 
-// A work block is held by a fixed driver duty when a piece names its vehicle duty and its start
-// (the work block id the program sends is the block's position, counted from 1, in its duty).
-bool isFixed(HtxSchedule* s, int vehicleDutyId, int blockIndex)
-{
-    for (size_t i = 0; i + 2 < s->fixedPieces.size(); i += 3)
-        if (s->fixedPieces[i + 1] == vehicleDutyId && s->fixedPieces[i + 2] == blockIndex + 1)
-            return true;
-    return false;
-}
-
 void generate(HtxSchedule* s, ProgressTextUpdate progress, CurrentRunUpdate run,
               SolutionDataUpdate solutionData, ProblemDataUpdate problemData)
 {
@@ -169,27 +160,23 @@ void generate(HtxSchedule* s, ProgressTextUpdate progress, CurrentRunUpdate run,
                 break;
             }
 
-    int totalBlocks = 0, openBlocks = 0, totalDuration = 0, openDuration = 0;
+    int totalBlocks = 0, totalDuration = 0;
     for (htxTurno* v : s->vehicleDuties)
         for (size_t i = 0; i < v->workBlocks.size(); i++)
         {
             int duration = v->workBlocks[i]->end - v->workBlocks[i]->start;
             totalBlocks++;
             totalDuration += duration;
-            if (!isFixed(s, v->id, (int)i))
-            {
-                openBlocks++;
-                openDuration += duration;
-            }
         }
 
+    // New driver duties are numbered after the fixed ones the program already has.
     int nextId = 1;
     for (const auto& fixed : s->fixedDuties)
         if (fixed.first >= nextId)
             nextId = fixed.first + 1;
 
     if (problemData)
-        problemData(openBlocks, totalBlocks, openBlocks, totalDuration * 60, openDuration * 60, 0);
+        problemData(totalBlocks, totalBlocks, totalBlocks, totalDuration * 60, totalDuration * 60, 0);
 
     Solution sol;
     htxServico* previous = nullptr;
@@ -198,8 +185,6 @@ void generate(HtxSchedule* s, ProgressTextUpdate progress, CurrentRunUpdate run,
     {
         for (size_t i = 0; i < v->workBlocks.size() && !s->stop; i++)
         {
-            if (isFixed(s, v->id, (int)i))
-                continue;
             htxSrvTramo* piece = new htxSrvTramo{v, v->workBlocks[i], nullptr};
             htxServico* duty = new htxServico{nextId++, type, piece, nullptr};
             if (previous)
@@ -210,18 +195,18 @@ void generate(HtxSchedule* s, ProgressTextUpdate progress, CurrentRunUpdate run,
             covered++;
             coveredDuration += v->workBlocks[i]->end - v->workBlocks[i]->start;
             done++;
-            if (progress && openBlocks > 0)
-                progress(0, done * 100 / openBlocks);
+            if (progress && totalBlocks > 0)
+                progress(0, done * 100 / totalBlocks);
         }
     }
 
     if (run)
         run(1, 0, 0);
-    int uncovered = openBlocks - covered;
+    int uncovered = totalBlocks - covered;
     int avgDuration = covered > 0 ? coveredDuration * 60 / covered : 0;
-    int coverRate = openDuration > 0 ? coveredDuration * 100 / openDuration : 100;
+    int coverRate = totalDuration > 0 ? coveredDuration * 100 / totalDuration : 100;
     if (solutionData)
-        solutionData(uncovered, covered, (openDuration - coveredDuration) * 60, covered, 0,
+        solutionData(uncovered, covered, (totalDuration - coveredDuration) * 60, covered, 0,
                      coverRate, avgDuration, 0, 1);
 
     s->solutions.push_back(sol);

@@ -81,7 +81,7 @@ namespace LanvoLor.BusinessLogic.Network
 			{
 				foreach (Domain.Network.Node node in _glDocument.Network.Nodes)
 				{
-					if (node.Id == crewTravelTime.Parent.Id)
+					if (node.Id == ((Domain.Network.Node)crewTravelTime.Parent).Id)
 					{
 						if (!node.RemoveCrewTravelTime(crewTravelTime))
 						{

@@ -1023,7 +1023,7 @@ namespace LanvoLor.BusinessLogic.Schedule
 
             foreach (WorkBlock workBlock in vehicleDuty.WorkBlocks)
             {
-                overlap = workBlock.GetTimeIntersected(tripToAdd, ref result);
+                overlap = workBlock.GetTimeIntersected(tripToAdd, out result);
                 // Only blocks without driver duties are trimmed or deleted.
                 if (overlap > 0 && workBlock.DriverDuties.Count == 0)
                 {

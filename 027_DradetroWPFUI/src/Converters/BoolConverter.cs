@@ -127,6 +127,16 @@ namespace Dradetro.WPF.UI.Converters
         /// <summary>
         /// Short time (1:11 PM)
         /// </summary>
-        ShortTime = 3
+        ShortTime = 3,
+
+        /// <summary>
+        /// The date alone, without the time (18-12-2011)
+        /// </summary>
+        Date = 4,
+
+        /// <summary>
+        /// The date as a date picker shows it in its short format (18-12-2011)
+        /// </summary>
+        ofDatePickerString = 5
     }
 }

@@ -28,6 +28,8 @@ namespace Dradetro.WPF.UI.Converters
                 case DateTimeTypeConverter.LongTime: return dt.ToLongTimeString();
                 case DateTimeTypeConverter.ShortDate: return dt.ToShortDateString();
                 case DateTimeTypeConverter.ShortTime: return dt.ToShortTimeString();
+                case DateTimeTypeConverter.Date: return dt.ToShortDateString();
+                case DateTimeTypeConverter.ofDatePickerString: return dt.ToShortDateString();
                 default: return dt.ToString();
             }
         }
