@@ -222,14 +222,15 @@ namespace Program.Tests
                         Step step = CurrentStep(form);
                         Assert.IsType<TrialOnlineStep>(step);
 
-                        Control errorPanel = Find(step, "_errorPanel");
+                        // The step shows one page in _mainContent: waiting, error or success.
+                        Control mainContent = Find(step, "_mainContent");
                         DateTime until = DateTime.Now.AddSeconds(30);
-                        while (errorPanel.Parent == null && DateTime.Now < until)
+                        while (mainContent.Controls[0].Name == "_gettingKeyPanel" && DateTime.Now < until)
                         {
                             Application.DoEvents();
                             Thread.Sleep(50);
                         }
-                        Assert.Same(Find(step, "_mainContent"), errorPanel.Parent);
+                        Assert.Equal("_errorPanel", mainContent.Controls[0].Name);
 
                         // No serial number came, so Register keeps the wizard on this step.
                         Click(form, "UI_CUSTOM_Register");

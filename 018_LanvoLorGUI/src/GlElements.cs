@@ -14,7 +14,6 @@ using Dradetro.GraphicElements.Controls.Duties.Model;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using NodeDomain = LanvoLor.Domain.Network.Node;
 using NodeGraphic = Dradetro.GraphicElements.Controls.Trips.Model.Node;
-using PassingTimeDomain = LanvoLor.Domain.Trip.PassingTime;
 using PassingTimeGraphic = Dradetro.GraphicElements.Controls.Trips.Model.PassingTime;
 using TripDomain = LanvoLor.Domain.Schedule.Trip;
 using TripGraphic = Dradetro.GraphicElements.Controls.Trips.Model.Trip;
@@ -22,13 +21,10 @@ using System.Windows;
 using Dradetro.FieldValues.Changes;
 using LanvoLor.GUI.Properties;
 using Dradetro.WPF.UI.Controls;
-using LanvoLor.GraphicElementsDomainConverters.Extensions;
 using LanvoLor.GUI.GuiEvents;
 using LanvoLor.GUI.Forms.WorkBlocks;
 using WorkBlockDomain = LanvoLor.Domain.Schedule.WorkBlock;
 using WorkBlockGraphic = Dradetro.GraphicElements.Controls.Duties.Model.WorkBlock;
-using LanvoLor.Domain.PluginOutputData;
-using LanvoLor.Domain.Plugins;
 
 namespace LanvoLor.GUI
 {

@@ -15,37 +15,20 @@ using Dradetro.AddinFramework;
 using Dradetro.FieldValues;
 using Dradetro.FieldValues.Base;
 using LanvoLor.BusinessLogic;
-using LanvoLor.BusinessLogic.ImportExport;
 using LanvoLor.BusinessLogic.IO;
-using LanvoLor.BusinessLogic.Tools;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Graphic;
 using LanvoLor.Domain.Network;
 using LanvoLor.Domain.Schedule;
-using LanvoLor.GUI.Commands;
-using LanvoLor.GUI.Diagram;
 using LanvoLor.GUI.GuiEvents;
 using LanvoLor.GUI.IO;
 using LanvoLor.GUI.Properties;
-using LanvoLor.GUI.UIPersistence;
 using LanvoLor.GraphicElementsDomainConverters;
-using LanvoLor.ImportExport;
-using LanvoLor.ImportExport.Interfaces.DataSent;
-using LanvoLor.ImportExport.Interfaces.ResultSent;
-using LanvoLor.ImportExport.PlanningAlgorithmIntegration;
-using Dradetro.GraphicElements.ControlArguments;
 using Dradetro.GraphicElements.Controls;
-using Dradetro.GraphicElements.Controls.Diagram;
 using Dradetro.GraphicElements.Controls.Duties;
-using Dradetro.GraphicElements.Controls.Duties.WorkBlock;
-using Dradetro.GraphicElements.Controls.Tabs;
 using Dradetro.PlanningAlgorithmIntegration.Interfaces;
-using Dradetro.PlanningAlgorithmIntegration.Messages;
 using Dradetro.Reports.Base;
-using Dradetro.WPF.UI.Add_ins;
 using Dradetro.WPF.UI.Controls;
-using Dradetro.WPF.UI.Dispatching;
-using Dradetro.WPF.UI.Dragging;
 
 #endregion
 

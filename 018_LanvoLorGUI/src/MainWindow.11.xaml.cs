@@ -8,28 +8,15 @@ namespace LanvoLor.GUI {
     using System.Windows.Media;
     using System.Windows;
     using System.Collections.Specialized;
-    using Dradetro.Interfaces;
     using System.Collections;
-    using LanvoLor.BusinessLogic.Printing;
     using LanvoLor.BusinessLogic.Validation;
-    using LanvoLor.Domain.PrintingParameters;
     using LanvoLor.Domain.Schedule;
     using LanvoLor.GUI.Forms;
-    using LanvoLor.GUI.Forms.NLines;
-    using LanvoLor.GUI.Resources;
-    using LanvoLor.ImportExport.Interfaces;
     using LanvoLor.Domain;
     using LanvoLor.BusinessLogic.Generic;
-    using Dradetro.Language;
-    using Dradetro.CustomInterfaces;
-    using LanvoLor.Domain.Schedule.EventArguments;
-    using LanvoLor.Domain.GraphElements;
-    using LanvoLor.Domain.GraphElements.Renderer;
     using Dradetro.FieldValues.Changes;
-    using LanvoLor.Domain.Schedule.WorkBlocks.Events;
     using Dradetro.GraphicElements.Controls;
     using Dradetro.GraphicElements.Controls.Duties;
-    using LanvoLor.Domain.Parameters;
     using Dradetro.WPF.UI.Converters;
 
     /// <summary>

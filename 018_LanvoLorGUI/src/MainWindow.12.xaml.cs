@@ -6,30 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Microsoft.Windows.Controls.Ribbon;
-using Dradetro.Common.GDI;
-using Dradetro.Common.Localization;
-using LanvoLor.BL;
 using LanvoLor.Domain;
-using LanvoLor.Domain.Events;
-using LanvoLor.GUI.Licensing;
 using LanvoLor.GUI.Managers;
 using Microsoft.Win32;
-using LanvoLor.GUI.Options;
-using LanvoLor.GUI.Parameters;
-using LanvoLor.GUI.Parameters.RadioOptions;
 using LanvoLor.GUI.RecentFiles;
 using LanvoLor.GUI.Reports;
-using LanvoLor.GUI.ToolBox;
-using LanvoLor.GUI.Translations;
 using LanvoLor.GraphicElementsDomainConverters;
-using LanvoLor.GraphicElementsDomainConverters.ConverterDependecies;
-using LanvoLor.GraphicElementsDomainConverters.ConverterDependencies;
-using LanvoLor.Import.Import;
-using LanvoLor.ImportExport.Exceptions;
-using LanvoLor.ImportExport.Interfaces;
-using Dradetro.Language;
 using Dradetro.PlanningAlgorithmIntegration.Interfaces;
-using Dradetro.WPF.UI.Controls.KeyboardHooking;
 
 #endregion
 namespace LanvoLor.GUI {

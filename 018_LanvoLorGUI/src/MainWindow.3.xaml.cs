@@ -14,7 +14,6 @@ using Dradetro.FieldValues.Changes;
 using LanvoLor.BusinessLogic.IO;
 using LanvoLor.GUI.Managers;
 
-using LanvoLor.GUI.Forms.Duties;
 using LanvoLor.GUI.Forms;
 
 namespace LanvoLor.GUI

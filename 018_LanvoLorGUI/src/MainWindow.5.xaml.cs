@@ -16,14 +16,11 @@ namespace LanvoLor.GUI
     using LanvoLor.GUI.Forms;
     using LanvoLor.GUI.Forms.DynamicParameters;
     using LanvoLor.GUI.Forms.GlobalParameters;
-    using Dradetro.WPF.UI.Controls.FieldValuesForm;
     using Forms = System.Windows.Forms;
 
     using LanvoLor.BusinessLogic.Validation;
     using LanvoLor.Domain.Network;
     using LanvoLor.Domain.Schedule;
-    using LanvoLor.GUI.Forms.LegendColors;
-    using LanvoLor.Import.Controls.GISTLX.Migration.Marlin;
     using Dradetro.GraphicElements.Controls;
     using Dradetro.GraphicElements.Controls.Duties;
     using Dradetro.GraphicElements.Controls.Trips;

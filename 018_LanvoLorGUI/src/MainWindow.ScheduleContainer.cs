@@ -6,7 +6,6 @@ using System.Windows.Input;
 using LanvoLor.BusinessLogic.Network;
 using LanvoLor.BusinessLogic.Schedule;
 using LanvoLor.BusinessLogic.Validation;
-using LanvoLor.GUI.DirectoryManager;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
 using LanvoLor.Domain.Schedule;
@@ -22,7 +21,6 @@ using System.Collections.Specialized;
 using Dradetro.GraphicElements.Controls;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
-using LanvoLor.GUI.Utils;
 
 namespace LanvoLor.GUI
 {

@@ -25,31 +25,18 @@ using Dradetro.WPF.UI.Controls;
 using LanvoLor.GUI.Forms;
 using Microsoft.Windows.Controls.Ribbon;
 using System.ComponentModel;
-using LanvoLor.BusinessLogic.Security;
 using ProjectResources = LanvoLor.GUI.Resources;
 using Path = LanvoLor.Domain.Network.Path;
 using Dradetro.FieldValues.Changes;
 using Dradetro.FieldValues;
 using LanvoLor.GraphicElementsDomainConverters;
-using LanvoLor.GUI.Forms.Works;
 using WpfWindow = System.Windows.Window;
 using WinForms = System.Windows.Forms;
-using LanvoLor.GUI.Forms.Works.Work;
-using LanvoLor.GUI.Misc;
-using LanvoLor.GUI.Misc.ConnectionsFinder;
-using Dradetro.AddinFramework.Controllers;
-using LanvoLor.GUI.Forms.Works.WorkBlock;
-using LanvoLor.GUI.Forms.Works.Breaks;
 using System.Windows.Input;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using LanvoLor.Domain.Graphic;
 using System.IO.Compression;
 using System.Xml.Serialization;
-using Dradetro.GraphicElements.Controls.Trips.Utils;
-using LanvoLor.Domain.Schedule.TripActivity;
-using Dradetro.GraphicElements.WindowMessenger;
-using Dradetro.GraphicElements.Windows;
-using Dradetro.GraphicElements.DotPattern.Pointers;
 
 namespace LanvoLor.GUI
 {

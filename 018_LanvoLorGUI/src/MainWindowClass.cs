@@ -23,8 +23,6 @@ namespace LanvoLor.GUI
     using LanvoLor.BusinessLogic.Generic;
     using LanvoLor.Domain.Schedule;
     using Dradetro.GraphicElements.Controls.Duties.Levels;
-    using Dradetro.GraphicElements.Controls.Duties.Trips;
-    using LanvoLor.BusinessLogic.Configurations;
 
     public class MainWindowClass
     {

@@ -74,17 +74,17 @@ namespace LanvoLor.GraphicElementsDomainConverters
     /// <returns></returns>
     public static TrafficLight.States ConvertDutyState(Domain.States dutyState)
     {
-      // Every state other than Error and Warning shows as normal.
+      // Every state other than Red and Yellow shows as green.
       switch (dutyState)
       {
-        case Domain.States.Error:
-          return TrafficLight.States.Error;
+        case Domain.States.Red:
+          return TrafficLight.States.Red;
 
-        case Domain.States.Warning:
-          return TrafficLight.States.Warning;
+        case Domain.States.Yellow:
+          return TrafficLight.States.Yellow;
 
         default:
-          return TrafficLight.States.Normal;
+          return TrafficLight.States.Green;
       }
     }
 

@@ -217,17 +217,17 @@ namespace LanvoLor.GraphicElementsDomainConverters
     {
       switch (tripsColors)
       {
-        case LanvoLor.Domain.TripsColors.ByLines:
-          return TripsColors.ByLines;
+        case LanvoLor.Domain.TripsColors.Lines:
+          return TripsColors.Lines;
 
-        case LanvoLor.Domain.TripsColors.ByVehicleDuties:
-          return TripsColors.ByVehicleDuties;
+        case LanvoLor.Domain.TripsColors.VehicleDuty:
+          return TripsColors.VehicleDuty;
 
-        case LanvoLor.Domain.TripsColors.ByVehicleDutyDrivingRiders:
-          return TripsColors.ByVehicleDutyDrivingRiders;
+        case LanvoLor.Domain.TripsColors.None:
+          return TripsColors.None;
 
-        case LanvoLor.Domain.TripsColors.ByDriverDuties:
-          return TripsColors.ByDriverDuties;
+        case LanvoLor.Domain.TripsColors.DriverDuty:
+          return TripsColors.DriverDuty;
 
         default:
           // Any value outside the four known modes throws, so adding a mode requires updating both
@@ -245,17 +245,17 @@ namespace LanvoLor.GraphicElementsDomainConverters
     {
       switch (tripsColors)
       {
-        case TripsColors.ByLines:
-          return LanvoLor.Domain.TripsColors.ByLines;
+        case TripsColors.Lines:
+          return LanvoLor.Domain.TripsColors.Lines;
 
-        case TripsColors.ByVehicleDuties:
-          return LanvoLor.Domain.TripsColors.ByVehicleDuties;
+        case TripsColors.VehicleDuty:
+          return LanvoLor.Domain.TripsColors.VehicleDuty;
 
-        case TripsColors.ByVehicleDutyDrivingRiders:
-          return LanvoLor.Domain.TripsColors.ByVehicleDutyDrivingRiders;
+        case TripsColors.None:
+          return LanvoLor.Domain.TripsColors.None;
 
-        case TripsColors.ByDriverDuties:
-          return LanvoLor.Domain.TripsColors.ByDriverDuties;
+        case TripsColors.DriverDuty:
+          return LanvoLor.Domain.TripsColors.DriverDuty;
 
         default:
           throw new ArgumentOutOfRangeException("tripsColors");

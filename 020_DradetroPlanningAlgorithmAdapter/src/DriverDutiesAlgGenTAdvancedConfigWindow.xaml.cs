@@ -1122,7 +1122,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 {
                     cell.Focus();
                 }
-                DataGrid dataGrid = Utils.FindVisualParent<DataGrid>(cell);
+                DataGrid dataGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(cell);
                 if (dataGrid != null)
                 {
                     // The click selects the cell or its whole row, depending on the grid's
@@ -1134,7 +1134,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     }
                     else
                     {
-                        DataGridRow row = Utils.FindVisualParent<DataGridRow>(cell);
+                        DataGridRow row = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(cell);
                         if (row != null && !row.IsSelected)
                         {
                             row.IsSelected = true;
@@ -1176,15 +1176,15 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 //
                 // Finds the datagrid where the cell selected is located
                 //
-                DataGrid dataGrid = Utils.FindVisualParent<DataGrid>(cell);
+                DataGrid dataGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(cell);
                 //
                 // Finds the row where the cell is located (may be null if the row is selected)
                 //
-                DataGridRow row = Utils.FindVisualParent<DataGridRow>(cell);
+                DataGridRow row = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(cell);
                 //
                 // Gets all driverDutyRows for the datagrid
                 //
-                List<DataGridRow> driverDutyRows = Utils.FindAllChild<DataGridRow>(dataGrid);
+                List<DataGridRow> driverDutyRows = Dradetro.WPF.UI.Utils.FindAllChild<DataGridRow>(dataGrid);
                 if (row != null)
                 {
                     #region Set value Up/Down
@@ -1206,7 +1206,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                             //
                             // Gets the cells for the next driverDutyRow
                             //
-                            List<DataGridCell> nextDriverRows = Utils.FindAllChild<DataGridCell>(nextDriverDutyRow);
+                            List<DataGridCell> nextDriverRows = Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(nextDriverDutyRow);
                             // A row is expected to have exactly two cells: the read-only name and
                             // the penalty combo box. Any other count, such as the empty
                             // placeholder row, stops the move.

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using Dradetro.PlanningAlgorithmIntegration.Base;
 using Dradetro.WPF.UI.Controls;
 using Dradetro.FieldValues.Gui;
+using Dradetro.FieldValues;
 using LanvoLor.Domain;
 using LanvoLor.BusinessLogic.Schedule;
 using Dradetro.FieldValues.Changes;

@@ -715,16 +715,13 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     string crewTravelTimesAssValue;
                     switch (crewTravelTimesAss)
                     {
-                        case AssignmentOfCrewTravelTimes.ToFirstRun:
-                            crewTravelTimesAssValue = "I";
-                            break;
-                        case AssignmentOfCrewTravelTimes.ToFollowingRun:
+                        case AssignmentOfCrewTravelTimes.InTheBeginning:
                             crewTravelTimesAssValue = "N";
                             break;
-                        case AssignmentOfCrewTravelTimes.ToNearestRun:
+                        case AssignmentOfCrewTravelTimes.StartEndValid:
                             crewTravelTimesAssValue = "P";
                             break;
-                        case AssignmentOfCrewTravelTimes.ToPreviousRun:
+                        case AssignmentOfCrewTravelTimes.InTheEnd:
                             crewTravelTimesAssValue = "O";
                             break;
                         default:
@@ -795,13 +792,13 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     // Unknown meal settings are sent as "N", the same as None.
                     switch (valRefeicoes)
                     {
-                        case MealsToValidate.First:
+                        case MealsToValidate.Dinner:
                             valoresRefeicoes = "D";
                             break;
-                        case MealsToValidate.Last:
+                        case MealsToValidate.Lunch:
                             valoresRefeicoes = "L";
                             break;
-                        case MealsToValidate.Both:
+                        case MealsToValidate.LunchAndDinner:
                             valoresRefeicoes = "LD";
                             break;
                         case MealsToValidate.None:

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using MathNet.Numerics.LinearAlgebra;
 using Dradetro.FieldValues.Changes;
-using Dradetro.FieldValues.Domain.TimeDiagram;
 using LanvoLor.BusinessLogic.Schedule;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
@@ -233,9 +232,9 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public static void OrderTrips(List<VDATrip> tripList)
         {
-            // VectorInt is used here as the range stack, sized to the trip count.
-            VectorInt IndexLength = new VectorInt(tripList.Count);
-            VectorInt m_ValidUntil = new VectorInt(tripList.Count);
+            // An int array is used here as the range stack, sized to the trip count.
+            int[] IndexLength = new int[tripList.Count];
+            int[] m_ValidUntil = new int[tripList.Count];
 
             int iSortStackN = 1;
             IndexLength[iSortStackN] = 0;
@@ -709,15 +708,15 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     // its default.
                     if (vdaTrip.StartNode == vdaTrip.EndNode)
                     {
-                        trip.Orientation = Orientation.Bidirectional;
+                        trip.Orientation = 3; // "Round" in the Orientation enum of the model
                     }
                     else if (vdaTrip.StartNode.IsDepot)
                     {
-                        trip.Orientation = Orientation.LeftToRight;
+                        trip.Orientation = 1; // "Go"
                     }
                     else if (vdaTrip.EndNode.IsDepot)
                     {
-                        trip.Orientation = Orientation.RightToLeft;
+                        trip.Orientation = 2; // "Return"
                     }
                 }
             }

@@ -15,7 +15,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
     /// Plugs the basic vehicle duties algorithm into the planning framework, delegating file
     /// conversion to one shared converter and forwarding its progress messages.
     /// </summary>
-    public class PlanningAlgorithmAdapterForBasicVehiclesAlgorithm : PlanningAlgorithmAdapter
+    public class PlanningAlgorithmAdapterForBasicVehiclesAlgorithm : Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter
     {
         private BasicVehicleDutiesAlgorithmConvertForGL _converter;
 

@@ -17,7 +17,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
     /// references valid.
     /// </summary>
     [DataContract(Name = "PlanningAlgorithmAdapterForClusters", Namespace = "Dradetro.PlanningAlgorithmAdapter.GL")]
-    public class PlanningAlgorithmAdapterForClusters : PlanningAlgorithmAdapter
+    public class PlanningAlgorithmAdapterForClusters : Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter
     {
         /// <summary>
         /// Plugs the clustering vehicle duties algorithm into the planning framework; the adapter

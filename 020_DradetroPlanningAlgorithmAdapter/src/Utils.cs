@@ -187,8 +187,8 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             int i, j, k;
             // The recursion of a quicksort is replaced by explicit stacks of left and right
             // bounds; slot 0 is never pushed to, and a pointer of 0 means no ranges remain.
-            var stack_left = new VectorInt(tripList.Count);
-            var stack_right = new VectorInt(tripList.Count);
+            var stack_left = new int[tripList.Count];
+            var stack_right = new int[tripList.Count];
             double pivot;
             int stack_pointer = 1;
             int left = 0;

@@ -157,7 +157,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
             // These are hard casts to the concrete base classes. An interface implementation that
             // does not derive from them throws here.
             PlanningAlgorithm planningAlgorithm = (PlanningAlgorithm)parameters[0];
-            PlanningAlgorithmAdapter planningAlgorithmAdapter = (PlanningAlgorithmAdapter)parameters[1];
+            Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter planningAlgorithmAdapter = (Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter)parameters[1];
             
             //Copy created from window to isolate the original from being changed
             GlWorld glWorld = new GlWorld(false);
@@ -305,7 +305,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
                 {
                     // The hard cast assumes the injected adapter derives from
                     // PlanningAlgorithmAdapter.
-                    PlanningAlgorithmAdapter planningAlgorithmAdapter = (PlanningAlgorithmAdapter)this._planningAlgorithmAdapter;
+                    Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter planningAlgorithmAdapter = (Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter)this._planningAlgorithmAdapter;
                     deserializedResult = planningAlgorithmAdapter.DeserializeFromString(e.Result.ToString());
                 }
                 else
@@ -313,7 +313,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
                     deserializedResult = _world;
                 }
                 
-                ((PlanningAlgorithmAdapter)_planningAlgorithmAdapter).ProgressChanged += new ProgressChangedEventHandler(VehiclesAlgorithmsWindow_ProgressChanged);
+                ((Dradetro.PlanningAlgorithmIntegration.Base.PlanningAlgorithmAdapter)_planningAlgorithmAdapter).ProgressChanged += new ProgressChangedEventHandler(VehiclesAlgorithmsWindow_ProgressChanged);
                 // The adapter's progress is now routed straight to the UI, because this handler
                 // already runs on the UI thread.
                 _world = (GlWorld)_planningAlgorithmAdapter.AlgorithmToOutput(deserializedResult, _world);

@@ -313,6 +313,16 @@ namespace Dradetro.TorveLin
             return new Latitude(_decimalDegrees * value);
         }
 
+        public Latitude Round(int decimals)
+        {
+            return new Latitude(Math.Round(_decimalDegrees, decimals));
+        }
+
+        public static implicit operator Latitude(double decimalDegrees)
+        {
+            return new Latitude(decimalDegrees);
+        }
+
         public bool IsGreaterThan(Latitude value)
         {
             return _decimalDegrees > value._decimalDegrees;
@@ -468,6 +478,16 @@ namespace Dradetro.TorveLin
         public Longitude Multiply(double value)
         {
             return new Longitude(_decimalDegrees * value);
+        }
+
+        public Longitude Round(int decimals)
+        {
+            return new Longitude(Math.Round(_decimalDegrees, decimals));
+        }
+
+        public static implicit operator Longitude(double decimalDegrees)
+        {
+            return new Longitude(decimalDegrees);
         }
 
         public bool IsGreaterThan(Longitude value)

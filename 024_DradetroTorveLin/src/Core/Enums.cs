@@ -205,6 +205,39 @@ namespace Dradetro.TorveLin.Drawing
             _pixelOffsetMode = pixelOffsetMode;
         }
 
+        public SmoothingMode SmoothingMode
+        {
+            get { return _smoothingMode; }
+        }
+
+        public TextRenderingHint TextRenderingHint
+        {
+            get { return _textRenderingHint; }
+        }
+
+        public InterpolationMode InterpolationMode
+        {
+            get { return _interpolationMode; }
+        }
+
+        public CompositingQuality CompositingQuality
+        {
+            get { return _compositingQuality; }
+        }
+
+        public PixelOffsetMode PixelOffsetMode
+        {
+            get { return _pixelOffsetMode; }
+        }
+
+        /// <summary>
+        /// The gamma used to draw antialiased text (GDI+'s default).
+        /// </summary>
+        public int TextContrast
+        {
+            get { return 4; }
+        }
+
         public void Apply(Graphics graphics)
         {
             graphics.SmoothingMode = _smoothingMode;

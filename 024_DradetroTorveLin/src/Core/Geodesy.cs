@@ -404,6 +404,16 @@ namespace Dradetro.TorveLin.Geodesy
             return target.FromWGS84(source.ToWGS84(positions));
         }
 
+        public Position ToWGS84(Position position)
+        {
+            return ToWGS84(new[] { position })[0];
+        }
+
+        public Position FromWGS84(Position position)
+        {
+            return FromWGS84(new[] { position })[0];
+        }
+
         public Position[] ToWGS84(Position[] positions)
         {
             var result = new Position[positions.Length];

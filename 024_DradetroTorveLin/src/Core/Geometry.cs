@@ -41,6 +41,31 @@ namespace Dradetro.TorveLin
             _longitude = new Longitude(longitude);
         }
 
+        /// <summary>
+        /// Builds a position from latitude and longitude text in the given culture.
+        /// </summary>
+        public Position(string latitude, string longitude, IFormatProvider culture)
+        {
+            _latitude = new Latitude(double.Parse(latitude, NumberStyles.Float, culture));
+            _longitude = new Longitude(double.Parse(longitude, NumberStyles.Float, culture));
+        }
+
+        /// <summary>
+        /// Reads the coordinates of a GML point: a pos ("longitude latitude") or coordinates
+        /// ("longitude,latitude") element.
+        /// </summary>
+        public Position(XmlReader reader)
+        {
+            while (!reader.EOF && reader.NodeType != XmlNodeType.Element)
+            {
+                reader.Read();
+            }
+            string text = reader.ReadElementContentAsString();
+            string[] parts = text.Split(new[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            _longitude = new Longitude(double.Parse(parts[0], CultureInfo.InvariantCulture));
+            _latitude = new Latitude(double.Parse(parts[1], CultureInfo.InvariantCulture));
+        }
+
         public Latitude Latitude
         {
             get { return _latitude; }
@@ -121,6 +146,73 @@ namespace Dradetro.TorveLin
             double y = Math.Sin(deltaLambda) * Math.Cos(phi2);
             double x = Math.Cos(phi1) * Math.Sin(phi2) - Math.Sin(phi1) * Math.Cos(phi2) * Math.Cos(deltaLambda);
             return Azimuth.FromRadians(Math.Atan2(y, x)).Normalize();
+        }
+
+        /// <summary>
+        /// Adds the latitude and longitude of the other position, degree for degree.
+        /// </summary>
+        public Position Add(Position other)
+        {
+            return new Position(new Latitude(_latitude.DecimalDegrees + other._latitude.DecimalDegrees),
+                                new Longitude(_longitude.DecimalDegrees + other._longitude.DecimalDegrees));
+        }
+
+        /// <summary>
+        /// Subtracts the latitude and longitude of the other position, degree for degree.
+        /// </summary>
+        public Position Subtract(Position other)
+        {
+            return new Position(new Latitude(_latitude.DecimalDegrees - other._latitude.DecimalDegrees),
+                                new Longitude(_longitude.DecimalDegrees - other._longitude.DecimalDegrees));
+        }
+
+        public Position TranslateTo(Azimuth bearing, Distance distance)
+        {
+            return TranslateTo(bearing.DecimalDegrees, distance);
+        }
+
+        public Position TranslateTo(Angle bearing, Distance distance)
+        {
+            return TranslateTo(bearing.DecimalDegrees, distance);
+        }
+
+        /// <summary>
+        /// The position reached by going the distance along the great circle that leaves this
+        /// position on the given bearing (degrees clockwise from north), on a sphere of the
+        /// default ellipsoid's mean radius.
+        /// </summary>
+        public Position TranslateTo(double bearing, Distance distance)
+        {
+            Ellipsoid ellipsoid = Ellipsoid.Default;
+            double radius = (2 * ellipsoid.SemiMajorAxis.Value + ellipsoid.SemiMinorAxis.Value) / 3.0;
+            double delta = distance.ToMeters().Value / radius;
+            double theta = bearing * Math.PI / 180.0;
+            double phi1 = _latitude.ToRadians().Value;
+            double lambda1 = _longitude.ToRadians().Value;
+            double phi2 = Math.Asin(Math.Sin(phi1) * Math.Cos(delta) + Math.Cos(phi1) * Math.Sin(delta) * Math.Cos(theta));
+            double lambda2 = lambda1 + Math.Atan2(Math.Sin(theta) * Math.Sin(delta) * Math.Cos(phi1),
+                                                  Math.Cos(delta) - Math.Sin(phi1) * Math.Sin(phi2));
+            double longitude = lambda2 * 180.0 / Math.PI;
+            longitude = (longitude + 540.0) % 360.0 - 180.0;
+            return new Position(Latitude.FromRadians(phi2), new Longitude(longitude));
+        }
+
+        /// <summary>
+        /// The time it takes to reach the destination at the given speed.
+        /// </summary>
+        public TimeSpan TimeTo(Position destination, Speed speed)
+        {
+            double metersPerSecond = speed.ToMetersPerSecond().Value;
+            return TimeSpan.FromSeconds(DistanceTo(destination).ToMeters().Value / metersPerSecond);
+        }
+
+        /// <summary>
+        /// Writes the position as a GML pos element, longitude first.
+        /// </summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteElementString("gml", "pos", "http://www.opengis.net/gml",
+                _longitude.DecimalDegrees.ToString("G17", CultureInfo.InvariantCulture) + " " + _latitude.DecimalDegrees.ToString("G17", CultureInfo.InvariantCulture));
         }
 
         public bool Equals(Position other)
@@ -281,6 +373,39 @@ namespace Dradetro.TorveLin
         public PointD Subtract(PointD offset)
         {
             return new PointD(X - offset.X, Y - offset.Y);
+        }
+
+        public PointD Add(double offsetX, double offsetY)
+        {
+            return new PointD(X + offsetX, Y + offsetY);
+        }
+
+        public PointD Subtract(double offsetX, double offsetY)
+        {
+            return new PointD(X - offsetX, Y - offsetY);
+        }
+
+        public PointD Multiply(double factorX, double factorY)
+        {
+            return new PointD(X * factorX, Y * factorY);
+        }
+
+        /// <summary>
+        /// Reads X and Y from the attributes of the current element.
+        /// </summary>
+        public void ReadXml(XmlReader reader)
+        {
+            X = double.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture);
+            Y = double.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Writes X and Y as attributes of the current element.
+        /// </summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteAttributeString("X", X.ToString("G17", CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("Y", Y.ToString("G17", CultureInfo.InvariantCulture));
         }
 
         public PointF ToPointF()
@@ -512,6 +637,11 @@ namespace Dradetro.TorveLin
         public bool IsEmpty
         {
             get { return _top == _bottom || _left == _right; }
+        }
+
+        public RectangleF ToProjectedRectangle(Dradetro.TorveLin.Projections.Projection projection)
+        {
+            return projection.ToRectangleF(this);
         }
 
         /// <summary>

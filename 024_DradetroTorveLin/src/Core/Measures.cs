@@ -216,6 +216,36 @@ namespace Dradetro.TorveLin
             return new Distance(_value / value, _units);
         }
 
+        public bool IsLessThanOrEqualTo(Distance value)
+        {
+            return CompareTo(value) <= 0;
+        }
+
+        /// <summary>
+        /// Formats with "v" standing for the value (as many "v" after a point as decimals) and
+        /// "u" for the unit symbol, e.g. "v.v uuu" gives "12.5 km".
+        /// </summary>
+        public string ToString(string format)
+        {
+            if (format == null || format.IndexOf('v') < 0)
+            {
+                return ToString(format ?? "G", CultureInfo.CurrentCulture);
+            }
+            int first = format.IndexOf('v');
+            int last = format.LastIndexOf('v');
+            string valuePart = format.Substring(first, last - first + 1);
+            int point = valuePart.IndexOf('.');
+            int decimals = point < 0 ? 0 : valuePart.Length - point - 1;
+            string result = format.Substring(0, first) + _value.ToString("N" + decimals, CultureInfo.CurrentCulture) + format.Substring(last + 1);
+            int unitStart = result.IndexOf('u');
+            if (unitStart >= 0)
+            {
+                int unitEnd = result.LastIndexOf('u');
+                result = result.Substring(0, unitStart) + UnitSymbol(_units) + result.Substring(unitEnd + 1);
+            }
+            return result;
+        }
+
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteElementString("value", _value.ToString("G17", CultureInfo.InvariantCulture));
@@ -445,6 +475,11 @@ namespace Dradetro.TorveLin
             }
         }
 
+        public Area Subtract(Area value)
+        {
+            return new Area(_value - value.ToUnitType(_units).Value, _units);
+        }
+
         public Area ToUnitType(AreaUnit unit)
         {
             return new Area(_value * SquareMetersPer(_units) / SquareMetersPer(unit), unit);
@@ -508,6 +543,16 @@ namespace Dradetro.TorveLin
         public Percent(float value)
         {
             _value = value;
+        }
+
+        public Percent(double value)
+        {
+            _value = (float)value;
+        }
+
+        public bool IsEmpty
+        {
+            get { return _value == 0f; }
         }
 
         public float Value

@@ -21,7 +21,7 @@ namespace Dradetro.TorveLin
     /// </summary>
     public static class RectangleFHelper
     {
-        public static PointF Center(RectangleF rectangle)
+        public static PointF Center(this RectangleF rectangle)
         {
             return new PointF(rectangle.X + rectangle.Width * 0.5f, rectangle.Y + rectangle.Height * 0.5f);
         }
@@ -42,7 +42,7 @@ namespace Dradetro.TorveLin
         /// <summary>
         /// The four corners, clockwise from the top left.
         /// </summary>
-        public static PointF[] Corners(RectangleF rectangle)
+        public static PointF[] Corners(this RectangleF rectangle)
         {
             return new[]
                        {
@@ -64,7 +64,7 @@ namespace Dradetro.TorveLin
         /// <summary>
         /// The smallest upright rectangle holding all the points.
         /// </summary>
-        public static RectangleF ComputeBoundingBox(PointF[] points)
+        public static RectangleF ComputeBoundingBox(this PointF[] points)
         {
             if (points == null || points.Length == 0)
             {
@@ -303,6 +303,37 @@ namespace Dradetro.TorveLin.Drawing
         public GeographicRectangle GeographicRectangle
         {
             get { return _projection.ToGeographicRectangle(RectangleFHelper.ComputeBoundingBox(_corners)); }
+        }
+
+        public RectangleF ProjectedRectangle
+        {
+            get { return RectangleFHelper.ComputeBoundingBox(_corners); }
+        }
+
+        /// <summary>
+        /// The corner positions, in the order of the projected corners.
+        /// </summary>
+        public Position[] ToArray()
+        {
+            return Corners;
+        }
+
+        public Position UpperRight
+        {
+            get
+            {
+                RectangleF box = ProjectedRectangle;
+                return _projection.ToPosition(new PointF(box.Right, box.Top));
+            }
+        }
+
+        public Position LowerRight
+        {
+            get
+            {
+                RectangleF box = ProjectedRectangle;
+                return _projection.ToPosition(new PointF(box.Right, box.Bottom));
+            }
         }
 
         public Position Center

@@ -56,6 +56,11 @@ namespace Dradetro.TorveLin.Drawing
 			get { return _error; }
 			set { _error = value; }
 		}
+		internal GraphicsContext(Projection projection, GraphicsSettings settings, RectangleF projectedExtent, Rectangle pixelExtent, Color backColor)
+			: this(projection, settings, projectedExtent, pixelExtent, backColor, Angle.Empty, PaintReason.None, false)
+		{
+		}
+
 		internal GraphicsContext(Projection projection, GraphicsSettings settings, RectangleF projectedExtent, Rectangle pixelExtent, Color backColor, Angle rotation, PaintReason paintReason, bool canCancel)
 		{
 			if (settings == null)

@@ -237,9 +237,11 @@ namespace Dradetro.TorveLin.Gis
             _PrintDocument = new PrintDocument();
             _PrintDocument.PrintPage += new PrintPageEventHandler(PrintDocument_PrintPage);
 
-            // Chooses the first high-resolution printer mode, if the printer reports one, as the
-            // default for printing.
-            PrinterSettings.PrinterResolutionCollection resolutions = _PrintDocument.PrinterSettings.PrinterResolutions;
+            // Chooses the first high-resolution printer mode, if a printer is installed and reports
+            // one, as the default for printing.
+            PrinterSettings.PrinterResolutionCollection resolutions = _PrintDocument.PrinterSettings.IsValid
+                ? _PrintDocument.PrinterSettings.PrinterResolutions
+                : new PrinterSettings.PrinterResolutionCollection(new PrinterResolution[0]);
             for (int index = 0; index < resolutions.Count; index++)
             {
                 PrinterResolution resolution = resolutions[index];

@@ -400,8 +400,8 @@ namespace Dradetro.TorveLin.Shapes
 
 		protected override void OnReadXml(XmlReader reader)
 		{
-			if (reader.LocalName.Equals(GmlFileConstants.ElementPosList, StringComparison.Ordinal) ||
-				reader.LocalName.Equals(GmlFileConstants.ElementCoordinates, StringComparison.Ordinal))
+			if (reader.LocalName.Equals(GmlFile.ElementPosList, StringComparison.Ordinal) ||
+				reader.LocalName.Equals(GmlFile.ElementCoordinates, StringComparison.Ordinal))
 			{
 				// Replaces the whole list with the parsed positions.
 				this._Items = this.ReadXmlPositionList(reader);
@@ -487,9 +487,9 @@ namespace Dradetro.TorveLin.Shapes
 
 		protected List<Position> ReadXmlPositionList(XmlReader reader)
 		{
-			if (!reader.LocalName.Equals(GmlFileConstants.ElementPosList, StringComparison.Ordinal))
+			if (!reader.LocalName.Equals(GmlFile.ElementPosList, StringComparison.Ordinal))
 			{
-				if (!reader.LocalName.Equals(GmlFileConstants.ElementCoordinates, StringComparison.Ordinal))
+				if (!reader.LocalName.Equals(GmlFile.ElementCoordinates, StringComparison.Ordinal))
 				{
 					throw new NotSupportedException("The element '" + reader.LocalName + "' could not be recognized as a valid GML coordinate list. Supported types are GML:POSLIST, and GML:COORDINATES.");
 				}

@@ -727,7 +727,7 @@ namespace Dradetro.TorveLin.Shapes
         {
             // The GML name element supplies the label text. Every other element is left to the
             // base line reader.
-            if (reader.LocalName.Equals(GmlFileConstants.ElementName, StringComparison.Ordinal))
+            if (reader.LocalName.Equals(GmlFile.ElementName, StringComparison.Ordinal))
                 _Text = reader.ReadElementContentAsString();
             else
                 base.OnReadXml(reader);

@@ -236,9 +236,9 @@ namespace Dradetro.TorveLin.Shapes
 
 		protected override void OnReadXml(XmlReader reader)
 		{
-			// Only the element named by GmlFileConstants.ElementName supplies the text; all other
+			// Only the element named by GmlFile.ElementName supplies the text; all other
 			// elements are read by the base class.
-			if (reader.LocalName.Equals(GmlFileConstants.ElementName, StringComparison.Ordinal)) _Text = reader.ReadElementContentAsString();
+			if (reader.LocalName.Equals(GmlFile.ElementName, StringComparison.Ordinal)) _Text = reader.ReadElementContentAsString();
 			else base.OnReadXml(reader);
 		}
 

@@ -794,7 +794,7 @@ namespace Dradetro.TorveLin.Shapes
         {
             // A GML name element fills the label text. Every other element is handled by the base
             // polygon reader.
-            if (reader.LocalName.Equals(GmlFileConstants.ElementName, StringComparison.Ordinal))
+            if (reader.LocalName.Equals(GmlFile.ElementName, StringComparison.Ordinal))
             {
                 _Text = reader.ReadElementContentAsString();
                 return;

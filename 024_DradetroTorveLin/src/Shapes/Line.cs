@@ -471,14 +471,14 @@ namespace Dradetro.TorveLin.Shapes
         {
             // The wrapper is entered only when the reader is on it, so both wrapped and bare
             // coordinate lists can be read.
-            if (reader.LocalName.Equals(GmlFileConstants.ElementLineString, StringComparison.Ordinal))
+            if (reader.LocalName.Equals(GmlFile.ElementLineString, StringComparison.Ordinal))
                 reader.ReadStartElement();
 
             base.OnReadXml(reader);
 
             // Checked again after the base read because the reader has moved. The end tag is
             // consumed only if the reader now sits on a LineString element.
-            if (reader.LocalName.Equals(GmlFileConstants.ElementLineString, StringComparison.Ordinal))
+            if (reader.LocalName.Equals(GmlFile.ElementLineString, StringComparison.Ordinal))
                 reader.ReadEndElement();
         }
 
@@ -728,8 +728,8 @@ namespace Dradetro.TorveLin.Shapes
         {
             // Always reports 50, whatever was assigned.
             get { return 50; }
-            // The value is stored in the base but never returned by this getter.
-            set { base.ZOrder = value; }
+            // The value is not kept.
+            set { }
         }
         #endregion Static members
     }

@@ -238,7 +238,7 @@ namespace Dradetro.TorveLin.Shapes
 		/// <param name="reader">The reader.</param>
 		protected override void OnReadXml(XmlReader reader)
 		{
-			if (reader.LocalName.Equals(GmlFileConstants.ElementPoint, StringComparison.Ordinal))
+			if (reader.LocalName.Equals(GmlFile.ElementPoint, StringComparison.Ordinal))
 			{
 				reader.ReadStartElement();
 				// The position is read from inside the Point element; the following Read moves

@@ -558,21 +558,21 @@ namespace Dradetro.TorveLin.Shapes
 			// Handles the GML exterior/interior form and the outerBoundaryIs/innerBoundaryIs form.
 			// Each call consumes one boundary element, and the closing Polygon tag is consumed
 			// when it follows.
-			if (reader.LocalName.Equals(GmlFileConstants.ElementPolygon, StringComparison.Ordinal))
+			if (reader.LocalName.Equals(GmlFile.ElementPolygon, StringComparison.Ordinal))
 				reader.ReadStartElement();
 
 
 
-			if (reader.LocalName.Equals(GmlFileConstants.ElementExterior, StringComparison.Ordinal))
+			if (reader.LocalName.Equals(GmlFile.ElementExterior, StringComparison.Ordinal))
 			{
 				reader.ReadStartElement();
 				base.OnReadXml(reader);
 				reader.ReadEndElement();
 
-				if (reader.LocalName.Equals(GmlFileConstants.ElementPolygon, StringComparison.Ordinal))
+				if (reader.LocalName.Equals(GmlFile.ElementPolygon, StringComparison.Ordinal))
 					reader.ReadEndElement();
 			}
-			else if (reader.LocalName.Equals(GmlFileConstants.ElementInterior, StringComparison.Ordinal))
+			else if (reader.LocalName.Equals(GmlFile.ElementInterior, StringComparison.Ordinal))
 			{
 				reader.ReadStartElement();
 				// Holes read from XML are built with the default projection and style; AddHole
@@ -580,10 +580,10 @@ namespace Dradetro.TorveLin.Shapes
 				AddHole(new Polygon(ReadXmlPositionList(reader)));
 				reader.ReadEndElement();
 
-				if (reader.LocalName.Equals(GmlFileConstants.ElementPolygon, StringComparison.Ordinal))
+				if (reader.LocalName.Equals(GmlFile.ElementPolygon, StringComparison.Ordinal))
 					reader.ReadEndElement();
 			}
-			else if (reader.LocalName.Equals(GmlFileConstants.ElementOuterBoundaryIs, StringComparison.Ordinal))
+			else if (reader.LocalName.Equals(GmlFile.ElementOuterBoundaryIs, StringComparison.Ordinal))
 			{
 				reader.ReadStartElement();
 				// The older form wraps the ring in one more element, hence the paired extra start
@@ -593,10 +593,10 @@ namespace Dradetro.TorveLin.Shapes
 				reader.ReadEndElement();
 				reader.ReadEndElement();
 
-				if (reader.LocalName.Equals(GmlFileConstants.ElementPolygon, StringComparison.Ordinal))
+				if (reader.LocalName.Equals(GmlFile.ElementPolygon, StringComparison.Ordinal))
 					reader.ReadEndElement();
 			}
-			else if (reader.LocalName.Equals(GmlFileConstants.ElementInnerBoundaryIs, StringComparison.Ordinal))
+			else if (reader.LocalName.Equals(GmlFile.ElementInnerBoundaryIs, StringComparison.Ordinal))
 			{
 				reader.ReadStartElement();
 				reader.ReadStartElement();
@@ -604,7 +604,7 @@ namespace Dradetro.TorveLin.Shapes
 				reader.ReadEndElement();
 				reader.ReadEndElement();
 
-				if (reader.LocalName.Equals(GmlFileConstants.ElementPolygon, StringComparison.Ordinal))
+				if (reader.LocalName.Equals(GmlFile.ElementPolygon, StringComparison.Ordinal))
 					reader.ReadEndElement();
 			}
 			else

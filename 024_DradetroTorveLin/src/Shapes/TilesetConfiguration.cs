@@ -326,7 +326,7 @@ namespace Dradetro.TorveLin.Shapes {
                         config.Description = reader.ReadElementContentAsString();
                         break;
                     case TilesetConfiguration.Xml.ProjectionElement:
-                        config.Projection = Common.Deserialize(reader);
+                        config.Projection = Projections.Common.Deserialize(reader);
                         break;
                     default:
                         reader.Skip();

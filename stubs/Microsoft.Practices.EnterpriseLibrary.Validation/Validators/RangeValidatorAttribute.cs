@@ -6,7 +6,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation.Validators
 
     /// <summary>
     /// The value must lie between the bounds (each inclusive, exclusive or ignored); negated: outside
-    /// them. A null value always fails.
+    /// them. A null value always fails; text is compared as the number it holds.
     /// </summary>
     public sealed class RangeValidatorAttribute : ValueValidatorAttribute
     {
@@ -42,6 +42,22 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation.Validators
             if (value == null)
             {
                 return false;
+            }
+            if (value is string)
+            {
+                // Text is read as a number of the bounds' type; text that is no such number is out of range.
+                try
+                {
+                    value = Convert.ChangeType(value, _lowerBound.GetType(), CultureInfo.InvariantCulture);
+                }
+                catch (FormatException)
+                {
+                    return Negated;
+                }
+                catch (OverflowException)
+                {
+                    return Negated;
+                }
             }
             bool inRange = IsWithin(_lowerBound, _lowerBoundType, value, 1) && IsWithin(_upperBound, _upperBoundType, value, -1);
             return inRange != Negated;

@@ -277,15 +277,17 @@ namespace Dradetro.TorveLin.Shapes.IO
                 return RectangleFHelper.FromRasterRectangle(item.Projection, item.ProjectedExtent);
             }
 
-            // Unprojected bounds are in decimal degrees, ordered left, top, right, bottom.
+            // Unprojected bounds are in decimal degrees, ordered X min, Y min, X max, Y max as the
+            // header and shape records write them.
             GeographicRectangle rectangle = item.Extent.GeographicRectangle;
 
-            return new RectangleD(rectangle.Left.DecimalDegrees, item.Extent.GeographicRectangle.Top.DecimalDegrees,
-                item.Extent.GeographicRectangle.Right.DecimalDegrees, item.Extent.GeographicRectangle.Bottom.DecimalDegrees);
+            return new RectangleD(rectangle.Left.DecimalDegrees, item.Extent.GeographicRectangle.Bottom.DecimalDegrees,
+                item.Extent.GeographicRectangle.Right.DecimalDegrees, item.Extent.GeographicRectangle.Top.DecimalDegrees);
         }
 
         /// <summary>
-        /// Z and M arrive boxed. Both non-null gives a Z point; only M gives an M point.
+        /// Z and M arrive boxed. The file's record type decides which are written: a PointZ file
+        /// gets both, a PointM file only M, any other a plain point.
         /// </summary>
         private EsriPoint GetPoint(Position pos, object z, object m)
         {
@@ -293,12 +295,12 @@ namespace Dradetro.TorveLin.Shapes.IO
             double y;
             GetXY(pos, out x, out y);
 
-            if ((z != null) && (m != null))
+            if (_recordType == ShapefileRecordType.PointZ)
             {
                 return new EsriPoint(_shapeRecords.Count + 1, x, y, (double)z, (double)m);
             }
 
-            if (m != null)
+            if (_recordType == ShapefileRecordType.PointM)
             {
                 return new EsriPoint(_shapeRecords.Count + 1, x, y, (double)m);
             }

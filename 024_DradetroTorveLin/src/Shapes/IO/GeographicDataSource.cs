@@ -296,9 +296,6 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				case ".sbx":
 				case ".sbn":
 					return new EsriShapefile(filePath, pointType, lineType, polygonType);
-				case ".mif":
-				case ".mid":
-					return new MapInfoFile(filePath, pointType, lineType, polygonType);
 				case ".gml":
 				case ".xml":
 				case ".kml":
@@ -328,9 +325,6 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				case ".sbx":
 				case ".sbn":
 					return new EsriShapefile(WebRequest.Create(url).GetResponse().GetResponseStream(), pointType, lineType, polygonType);
-				case ".mif":
-				case ".mid":
-					return new MapInfoFile(WebRequest.Create(url).GetResponse().GetResponseStream(), pointType, lineType, polygonType);
 				case ".gml":
 				case ".xml":
 				case ".kml":

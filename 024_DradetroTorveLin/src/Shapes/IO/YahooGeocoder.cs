@@ -143,6 +143,14 @@ namespace Dradetro.TorveLin.Shapes.IO
         }
 
         /// <summary>
+        /// Reverse geocoding is not supported by this provider.
+        /// </summary>
+        public override StreetAddress ReverseGeocode(Position location)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         /// Gets or sets the Yahoo! Map's Web API Application Key.
         /// </summary>
         /// <remarks>

@@ -29,7 +29,11 @@ namespace Dradetro.GraphicElements.Controls.Duties.Levels.TrafficLight
             /// <summary>
             /// State is Red
             /// </summary>
-            Red
+            Red,
+            /// <summary>
+            /// No state: the lamp is unlit (the converter shows it light gray)
+            /// </summary>
+            Disable
         };
 
         /// <summary>

@@ -1,0 +1,187 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Dradetro.TorveLin;
+using Dradetro.TorveLin.Drawing.Styles;
+using Dradetro.TorveLin.Gis;
+using Dradetro.TorveLin.Projections;
+using Dradetro.TorveLin.Shapes;
+using Dradetro.TorveLin.Shapes.IO;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The map library (Dradetro.TorveLin): projections, geodesy, shapefiles and the map control.
+    /// </summary>
+    public class TorveLinTests
+    {
+        private static Position At(double latitude, double longitude)
+        {
+            return new Position(new Latitude(latitude), new Longitude(longitude));
+        }
+
+        public static TheoryData<string> MapProjections()
+        {
+            return new TheoryData<string> { "MercatorGeneric", "UTM31", "Mollweide" };
+        }
+
+        private static Projection Create(string name)
+        {
+            switch (name)
+            {
+                case "MercatorGeneric":
+                    return MercatorGeneric.Default;
+                case "UTM31":
+                    return Common.UTM(false, 31, Ellipsoid.Wgs1984);
+                default:
+                    return new Mollweide();
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(MapProjections))]
+        public void ProjectionRoundTripReturnsThePosition(string projectionName)
+        {
+            Projection projection = Create(projectionName);
+            Position paris = At(48.8566, 2.3522);
+
+            ProjectedCoordinate projected = projection.ToProjectedCoordinate(paris);
+            Position back = projection.ToPosition(projected.EastingValue, projected.NorthingValue);
+
+            Assert.Equal(48.8566, back.Latitude.DecimalDegrees, 6);
+            Assert.Equal(2.3522, back.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void UtmZoneCentralMeridianLiesOnTheFalseEasting()
+        {
+            // UTM zone 31 is centred on 3°E with a false easting of 500 km and a scale of 0.9996.
+            TransverseMercator utm = Common.UTM(false, 31, Ellipsoid.Wgs1984);
+
+            ProjectedCoordinate onMeridian = utm.ToProjectedCoordinate(At(0, 3));
+            ProjectedCoordinate oneDegreeNorth = utm.ToProjectedCoordinate(At(1, 3));
+
+            Assert.Equal(500000.0, onMeridian.EastingValue, 3);
+            Assert.Equal(0.0, onMeridian.NorthingValue, 3);
+            // One degree of meridian arc at the equator is 110574.4 m on WGS 84, times 0.9996.
+            Assert.Equal(110574.4 * 0.9996, oneDegreeNorth.NorthingValue, 0);
+        }
+
+        [Fact]
+        public void DistanceBetweenTwoPositionsFollowsTheEllipsoid()
+        {
+            // Vincenty's published example: Flinders Peak to Buninyong, 54972.271 m on GRS 80/WGS 84.
+            Position flindersPeak = At(-(37 + 57 / 60.0 + 3.72030 / 3600.0), 144 + 25 / 60.0 + 29.52440 / 3600.0);
+            Position buninyong = At(-(37 + 39 / 60.0 + 10.15610 / 3600.0), 143 + 55 / 60.0 + 35.38390 / 3600.0);
+
+            Distance distance = flindersPeak.DistanceTo(buninyong);
+
+            Assert.Equal(54972.271, distance.ToMeters().Value, 2);
+        }
+
+        [Fact]
+        public void ApproximatedDistanceAndBearingFollowTheGreatCircle()
+        {
+            Position landsEnd = At(50.0664, -5.7147);
+            Position johnOGroats = At(58.6439, -3.0700);
+
+            Distance distance = landsEnd.DistanceTo(johnOGroats, Ellipsoid.Wgs1984, true);
+            Azimuth bearing = landsEnd.BearingTo(johnOGroats);
+
+            Assert.InRange(distance.ToKilometers().Value, 968.4, 969.4);
+            Assert.Equal(9.1198, bearing.DecimalDegrees, 3);
+            Assert.Equal(90.0, At(0, 0).BearingTo(At(0, 10)).DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void ShapefileWrittenAndReadBackKeepsItsPoints()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
+            try
+            {
+                Layer layer = new Layer();
+                layer.Add(new Marker(At(-23.5505, -46.6333)));
+                layer.Add(new Marker(At(-22.9068, -43.1729)));
+                layer.Add(new Marker(At(-15.7939, -47.8828)));
+
+                EsriShapefile.Save(layer, fileName);
+
+                EsriShapefile file = new EsriShapefile(fileName);
+                file.Wait();
+
+                Assert.Equal(ShapefileRecordType.Point, file.SummaryData.RecordType);
+                Assert.Equal(3, file.Count);
+                Position second = ((Marker)file[1]).Location;
+                Assert.Equal(-22.9068, second.Latitude.DecimalDegrees, 9);
+                Assert.Equal(-43.1729, second.Longitude.DecimalDegrees, 9);
+                file.Close();
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void MapDrawsALayerOfMarkersAndLinesToABitmap()
+        {
+            Bitmap bitmap = null;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (Form form = new Form { Width = 640, Height = 640 })
+                    {
+                        Map map = new Map { Dock = DockStyle.Fill };
+                        form.Controls.Add(map);
+                        form.Show();
+                        Application.DoEvents();
+
+                        // As the GeoMap window does: nodes are markers, segments are lines, each on
+                        // its own layer.
+                        Layer segments = new Layer();
+                        segments.Add(new Line(new OutlinedStyle(Color.Blue, Distance.FromKilometers(3)),
+                            At(-23.5505, -46.6333), At(-22.9068, -43.1729)));
+                        Layer nodes = new Layer();
+                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromKilometers(1), Color.Red),
+                            At(-23.5505, -46.6333), Distance.FromKilometers(15)));
+                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromKilometers(1), Color.Red),
+                            At(-22.9068, -43.1729), Distance.FromKilometers(15)));
+                        map.Add(segments);
+                        map.Add(nodes);
+                        map.ZoomToRectangle(new GeographicRectangle(new Latitude(-21.5), new Longitude(-48), new Latitude(-25), new Longitude(-42)));
+
+                        bitmap = map.ToBitmap();
+                        form.Close();
+                    }
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+
+            Assert.Null(failure);
+            Assert.NotNull(bitmap);
+            int red = 0, blue = 0;
+            for (int x = 0; x < bitmap.Width; x += 2)
+            {
+                for (int y = 0; y < bitmap.Height; y += 2)
+                {
+                    Color pixel = bitmap.GetPixel(x, y);
+                    if (pixel.R > 200 && pixel.G < 60 && pixel.B < 60) red++;
+                    if (pixel.B > 200 && pixel.R < 60 && pixel.G < 60) blue++;
+                }
+            }
+            Assert.True(red > 0, "no marker was drawn");
+            Assert.True(blue > 0, "no line was drawn");
+        }
+    }
+}
