@@ -12,7 +12,7 @@ if [ -d "$OUT/native" ]; then cp "$OUT"/native/* "$TESTDIR"/; fi
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
 export MONO_IOMAP=all
 set +e
-xvfb-run -a mono "$RUNNER" "$TESTDIR/Program.Tests.dll" -xml "$OUT/results.xml" -noshadow
+xvfb-run -a mono "$RUNNER" "$TESTDIR/Program.Tests.dll" -xml "$OUT/results.xml" -noshadow -parallel none
 rc=$?
 set -e
 python3 - "$OUT/results.xml" <<'PY'

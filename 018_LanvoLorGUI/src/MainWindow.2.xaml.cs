@@ -38,13 +38,6 @@ namespace LanvoLor.GUI
     /// </summary>
     public partial class MainWindow : RibbonWindow
     {
-        internal GlElements _glElements;
-        private GLAdinManager _glAddinManager;
-        private bool _fileOpen;
-        private bool _isChanged;
-        private bool _isNewDoc;
-        private bool _isStartNull;
-        private bool _isNewLicense;
         internal readonly ResourceDictionary MyResources = Application.Current.Resources;
         /// <summary>
         /// A value of -1 means no scroll position was loaded from a file.
@@ -63,15 +56,10 @@ namespace LanvoLor.GUI
         internal List<Trip> _tripsCopied = new List<Trip>();
         internal List<Trip> _tripsCut = new List<Trip>();
 
-        public string SelectedFilePath { get; set; }
-        public string CurrentFilePath { get; set; }
-
-        public FileStream CurrentFileStream { get; set; }
-
-        private DateTime LastAutoRecoverTime { get; set; }
+        // The document state (_glElements, _fileOpen, _isChanged, file paths, TripsNodesHeights,
+        // IsUndoRedoEnabled ...) is declared with the rest of the window's fields in MainWindow.xaml.cs.
         private bool _isDynamicParametersAvailable = true;
 
-        protected internal System.Collections.Specialized.OrderedDictionary TripsNodesHeights { get; set; }
         /// <summary>
         /// Undo and redo entries are serialized snapshots of the whole world, not individual
         /// changes.
@@ -80,8 +68,6 @@ namespace LanvoLor.GUI
         private List<byte[]> _redos = new List<byte[]>();
         private bool _isUndoRedoEnabled = true;
         private bool _isFirstDrag = true;
-
-        public bool IsUndoRedoEnabled { get; set; }
 
         #region Constructor
 
