@@ -24,6 +24,7 @@ using System.Dynamic;
 using System.Threading;
 using System.Windows.Data;
 using LanvoLor.GUI.Addins;
+using ReportManagerPlugin = LanvoLor.GUI.Addins.ReportManagerPlugin;
 using Dradetro.FieldValues.Changes;
 using Dradetro.GraphicElements.Controls;
 

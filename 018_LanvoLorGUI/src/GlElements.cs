@@ -290,7 +290,7 @@ namespace LanvoLor.GUI
         }
         public void RefreshTrips(List<TripDomain> trips, Operations operation, DynamicVisualValidation dynamicVisualValidation)
         {
-            RefreshTrips(trips, operation, OperationScope.None, dynamicVisualValidation);
+            RefreshTrips(trips, operation, OperationScope.All, dynamicVisualValidation);
         }
         public void RefreshTrips(List<TripDomain> trips, Operations operation, OperationScope operationScope, DynamicVisualValidation dynamicVisualValidation)
         {
@@ -306,10 +306,10 @@ namespace LanvoLor.GUI
         }
         public AddedNodes RefreshTrip(TripDomain newTrip, Operations operation, DynamicVisualValidation dynamicVisualValidation)
         {
-            return RefreshTrip(newTrip, operation, OperationScope.None, dynamicVisualValidation);
+            return RefreshTrip(newTrip, operation, OperationScope.All, dynamicVisualValidation);
         }
         /// <summary>
-        /// Scope None updates both the trip chart and the duty charts. Trip or Duty limits the
+        /// Scope All updates both the trip chart and the duty charts. Trips or Duties limits the
         /// update to one of them.
         /// </summary>
         public AddedNodes RefreshTrip(TripDomain newTrip, Operations operation, OperationScope operationScope, DynamicVisualValidation dynamicVisualValidation)
@@ -318,7 +318,7 @@ namespace LanvoLor.GUI
         }
         /// <summary>
         /// Applies one trip change to the controls. It returns which end nodes had to be added to
-        /// the chart, and only Insert can add any.
+        /// the chart, and only Create can add any.
         /// </summary>
         public AddedNodes RefreshTrip(TripDomain newTrip, Operations operation, OperationScope operationScope, int? workBlockId, DynamicVisualValidation dynamicVisualValidation)
         {
@@ -336,7 +336,7 @@ namespace LanvoLor.GUI
             NodeGraphic lastNode;
             switch (operation)
             {
-                case Operations.Insert:
+                case Operations.Create:
                     firstActivePassingTime = newGraphicTrip.GetFirstActivePassingTime();
                     // A trip with no active passing time at either end is not inserted at all, and
                     // the result stays None.
@@ -360,7 +360,7 @@ namespace LanvoLor.GUI
                                 {
                                     if (domainNode.Id == firstActiveNodeId)
                                     {
-                                        addedNodes = AddedNodes.BeginNode;
+                                        addedNodes = AddedNodes.Start;
                                         tripsList.Nodes.Add(tripsConverter.ConvertNode(domainNode));
                                         ScheduleContainer.AddNodeHeight(domainNode.Id);
                                         hasAddTanks = true;
@@ -378,7 +378,7 @@ namespace LanvoLor.GUI
                                         // When both ends are added, the result is BeginAndEndNode.
                                         // Example: begin added, then end added gives
                                         // BeginAndEndNode, while only the end gives EndNode.
-                                        addedNodes = addedNodes == AddedNodes.BeginNode ? AddedNodes.BeginAndEndNode : AddedNodes.EndNode;
+                                        addedNodes = addedNodes == AddedNodes.Start ? AddedNodes.Both : AddedNodes.End;
                                         tripsList.Nodes.Add(tripsConverter.ConvertNode(domainNode));
                                         ScheduleContainer.AddNodeHeight(domainNode.Id);
                                         hasAddTanks = true;
@@ -406,11 +406,11 @@ namespace LanvoLor.GUI
                                     // The straight-line display flag lives only on the drawn trip.
                                     // It is copied so the update keeps how the user set it.
                                     newGraphicTrip.IsStraightLine = graphicTrip.IsStraightLine;
-                                    if (operationScope == OperationScope.None || operationScope == OperationScope.Trip)
+                                    if (operationScope == OperationScope.All || operationScope == OperationScope.Trips)
                                     {
                                         ScheduleContainer.TripsScheduleControl.UpdateTrip(newGraphicTrip, true, null, true);
                                     }
-                                    if (operationScope == OperationScope.None || operationScope == OperationScope.Duty)
+                                    if (operationScope == OperationScope.All || operationScope == OperationScope.Duties)
                                     {
                                         ScheduleContainer.VehicleDutyScheduleControl.UpdateTrip(newGraphicTrip);
                                         ScheduleContainer.DriverDutyScheduleControl.UpdateTrip(newGraphicTrip);
@@ -422,11 +422,11 @@ namespace LanvoLor.GUI
                                     break;
                                 case Operations.Delete:
                                     newGraphicTrip.IsStraightLine = graphicTrip.IsStraightLine;
-                                    if (operationScope == OperationScope.None || operationScope == OperationScope.Trip)
+                                    if (operationScope == OperationScope.All || operationScope == OperationScope.Trips)
                                     {
                                         ScheduleContainer.TripsScheduleControl.DeleteTrip(newGraphicTrip);
                                     }
-                                    if (operationScope == OperationScope.None || operationScope == OperationScope.Duty)
+                                    if (operationScope == OperationScope.All || operationScope == OperationScope.Duties)
                                     {
                                         // workBlockId is passed through unchanged; with null, no
                                         // work block id is passed to the duty controls.
@@ -1346,7 +1346,7 @@ namespace LanvoLor.GUI
                                 }
                             }
 
-                            if (deleteWorkBlock == DeleteWorkBlock.Ask)
+                            if (deleteWorkBlock == DeleteWorkBlock.None)
                             {
                                 if (deleteCrewConnection)
                                 {
@@ -1363,9 +1363,9 @@ namespace LanvoLor.GUI
                                 }
                             }
 
-                            // All: the block's trips are stripped from every related block, and
+                            // RemoveTrips: the block's trips are stripped from every related block, and
                             // each changed block is listed once for update.
-                            if (deleteWorkBlock == DeleteWorkBlock.All)
+                            if (deleteWorkBlock == DeleteWorkBlock.RemoveTrips)
                             {
                                 foreach (var workBlockToDelete in workBlocksToDelete)
                                 {
@@ -1407,7 +1407,7 @@ namespace LanvoLor.GUI
                                     }
                                 }
                             }
-                            else if (deleteWorkBlock == DeleteWorkBlock.Current)
+                            else if (deleteWorkBlock == DeleteWorkBlock.RemoveRelatedWorkBlocks)
                             {
                                 foreach (var workBlockToDelete in workBlocksToDelete)
                                 {

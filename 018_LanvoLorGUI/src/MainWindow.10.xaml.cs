@@ -107,10 +107,10 @@ namespace LanvoLor.GUI {
                 case ScheduleControlTypes.Trips:
                     ViewTripsLevelsZoomIn_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.VehicleDuty:
+                case ScheduleControlTypes.VehicleDuties:
                     ViewVehicleDutiesLevelsZoomIn_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.DriverDuty:
+                case ScheduleControlTypes.DriverDuties:
                     ViewDriverDutiesLevelsZoomIn_Executed(sender, e);
                     break;
             }
@@ -122,10 +122,10 @@ namespace LanvoLor.GUI {
                 case ScheduleControlTypes.Trips:
                     ViewTripsLevelsZoomOut_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.VehicleDuty:
+                case ScheduleControlTypes.VehicleDuties:
                     ViewVehicleDutiesLevelsZoomOut_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.DriverDuty:
+                case ScheduleControlTypes.DriverDuties:
                     ViewDriverDutiesLevelsZoomOut_Executed(sender, e);
                     break;
             }
@@ -137,10 +137,10 @@ namespace LanvoLor.GUI {
                 case ScheduleControlTypes.Trips:
                     ViewTripsZoomIn_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.VehicleDuty:
+                case ScheduleControlTypes.VehicleDuties:
                     ViewVehicleDutiesZoomIn_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.DriverDuty:
+                case ScheduleControlTypes.DriverDuties:
                     ViewDriverDutiesZoomIn_Executed(sender, e);
                     break;
             }
@@ -152,10 +152,10 @@ namespace LanvoLor.GUI {
                 case ScheduleControlTypes.Trips:
                     ViewTripsZoomOut_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.VehicleDuty:
+                case ScheduleControlTypes.VehicleDuties:
                     ViewVehicleDutiesZoomOut_Executed(sender, e);
                     break;
-                case ScheduleControlTypes.DriverDuty:
+                case ScheduleControlTypes.DriverDuties:
                     ViewDriverDutiesZoomOut_Executed(sender, e);
                     break;
             }

@@ -353,9 +353,9 @@ namespace LanvoLor.GUI {
         /// type leaves it unchanged.
         /// </summary>
         private void WorkBlockSelected() {
-            if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.DriverDuty)
+            if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.DriverDuties)
                 DriverDutiesSelected();
-            else if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.VehicleDuty)
+            else if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.VehicleDuties)
                 VehicleDutiesSelected();
         }
 
@@ -661,7 +661,7 @@ namespace LanvoLor.GUI {
             if (scheduleControlType == ScheduleControlTypes.Trips) {
                 MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.Trips);
             } else {
-                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuty);
+                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
             }
         }
 
@@ -671,35 +671,35 @@ namespace LanvoLor.GUI {
             // not be empty when this runs.
             UndoRedoHistory undoRedo = isUndo ? _glElements.GlWorld.RedoHistory[_glElements.GlWorld.RedoHistory.Count - 1] : _glElements.GlWorld.UndoHistory[_glElements.GlWorld.UndoHistory.Count - 1];
             List<ChangeElement> changedElements = undoRedo.ChangedElements;
-            // The list starts with null_update, which the switch below treats as a full refresh.
+            // The list starts with All, which the switch below treats as a full refresh.
             // Every undo or redo therefore repaints everything, and the narrower refreshes added
             // later run on top of it.
-            List<UpdateInterface> toRefresh = new List<UpdateInterface> { UpdateInterface.null_update };
+            List<UpdateInterface> toRefresh = new List<UpdateInterface> { UpdateInterface.All };
 
             foreach (ChangeElement changedElement in changedElements) {
                 // A change whose key contains "Node" replaces the whole list with a single full
                 // refresh and stops scanning. Any earlier narrower entries are dropped because the
                 // full refresh covers them.
-                if (changedElement.Key.Contains("Node")) { toRefresh = new List<UpdateInterface> { UpdateInterface.all_except_nodes }; break; }
+                if (changedElement.Key.Contains("Node")) { toRefresh = new List<UpdateInterface> { UpdateInterface.Nodes }; break; }
                 // Keys are matched by substring and checked in order, so each change adds at most
                 // one kind of refresh. The Contains checks keep each kind in the list only once,
                 // however many elements of that kind changed.
                 if (changedElement.Key.Contains("Trip") || changedElement.Key.Contains("PassingTime")) {
-                    if (!toRefresh.Contains(UpdateInterface.refresh_trips)) toRefresh.Add(UpdateInterface.refresh_trips);
+                    if (!toRefresh.Contains(UpdateInterface.Trips)) toRefresh.Add(UpdateInterface.Trips);
                     continue;
                 }
                 // The "WorkBlock" check comes before the duty checks, so a key containing both
                 // words only triggers the work-block refresh of both duty views.
                 if (changedElement.Key.Contains("WorkBlock")) {
-                    if (!toRefresh.Contains(UpdateInterface.refresh_duties_workBlocks)) toRefresh.Add(UpdateInterface.refresh_duties_workBlocks);
+                    if (!toRefresh.Contains(UpdateInterface.WorkBlocks)) toRefresh.Add(UpdateInterface.WorkBlocks);
                     continue;
                 }
                 if (changedElement.Key.Contains("DriverDuty")) {
-                    if (!toRefresh.Contains(UpdateInterface.refresh_driver_duties)) toRefresh.Add(UpdateInterface.refresh_driver_duties);
+                    if (!toRefresh.Contains(UpdateInterface.DriverDuties)) toRefresh.Add(UpdateInterface.DriverDuties);
                     continue;
                 }
                 if (changedElement.Key.Contains("VehicleDuty")) {
-                    if (!toRefresh.Contains(UpdateInterface.refresh_vehicle_duties)) toRefresh.Add(UpdateInterface.refresh_vehicle_duties);
+                    if (!toRefresh.Contains(UpdateInterface.VehicleDuties)) toRefresh.Add(UpdateInterface.VehicleDuties);
                     continue;
                 }
             }
@@ -709,25 +709,25 @@ namespace LanvoLor.GUI {
             Mouse.OverrideCursor = Cursor = Cursors.Wait;
             foreach (var update in toRefresh) {
                 switch (update) {
-                    case UpdateInterface.null_update:
-                    case UpdateInterface.all_except_nodes:
+                    case UpdateInterface.All:
+                    case UpdateInterface.Nodes:
                         _glElements.RefreshAll(true, gridDetailsStatusBar);
                         break;
-                    // refresh_nodes is never added by the scan above, so this branch only runs if
+                    // TripsControl is never added by the scan above, so this branch only runs if
                     // another value reaches the list.
-                    case UpdateInterface.refresh_nodes:
+                    case UpdateInterface.TripsControl:
                         _glElements.RefreshTripsControl(true);
                         break;
-                    case UpdateInterface.refresh_trips:
+                    case UpdateInterface.Trips:
                         _glElements.RefreshTrips(true);
                         break;
-                    case UpdateInterface.refresh_driver_duties:
+                    case UpdateInterface.DriverDuties:
                         _glElements.RefreshDriverDuties(true);
                         break;
-                    case UpdateInterface.refresh_vehicle_duties:
+                    case UpdateInterface.VehicleDuties:
                         _glElements.RefreshVehicleDuties(true);
                         break;
-                    case UpdateInterface.refresh_duties_workBlocks:
+                    case UpdateInterface.WorkBlocks:
                         _glElements.RefreshDriverDutiesWorkBlocks(true);
                         _glElements.RefreshVehicleDutiesWorkBlocks(true);
                         break;

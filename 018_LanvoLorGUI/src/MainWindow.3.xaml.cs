@@ -39,7 +39,7 @@ namespace LanvoLor.GUI
                     // length, and Substring throws.
                     documentTitle = CurrentFilePath.Substring(firstChar + 1, lastChar - firstChar);
                 }
-                var result = Messages.ShowWindow(MessageType.Exclamation, this,
+                var result = Messages.ShowWindow(MessageType.YesNoCancelWarning, this,
                                                  MyResources["MainWindow_ConfirmClose_WindowTitle"].ToString(),
                                                  string.Format(MyResources["MainWindow_ConfirmClose_WindowMessage"].ToString(), documentTitle));
 
@@ -396,7 +396,7 @@ namespace LanvoLor.GUI
                         lastChar = CurrentFilePath.LastIndexOf(".") - 1;
                     documentTitle = CurrentFilePath.Substring(firstChar + 1, lastChar - firstChar);
                 }
-                var result = Messages.ShowWindow(MessageType.Exclamation, this,
+                var result = Messages.ShowWindow(MessageType.YesNoCancelWarning, this,
                                                  MyResources["MainWindow_ConfirmClose_WindowTitle"].ToString(),
                                                  string.Format(MyResources["MainWindow_ConfirmClose_WindowMessage"].ToString(), documentTitle));
 

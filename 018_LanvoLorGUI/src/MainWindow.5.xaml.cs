@@ -46,14 +46,14 @@ namespace LanvoLor.GUI
         {
             scheduleContainer.TripsScheduleControl.IncreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.Trips);
         }
 
         private void ViewTripsLevelsZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             scheduleContainer.TripsScheduleControl.DecreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.Trips);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace LanvoLor.GUI
             scheduleContainer.VehicleDutyScheduleControl.IncreaseZoom();
             scheduleContainer.DriverDutyScheduleControl.IncreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.Trips);
         }
 
         private void ViewTripsZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -75,7 +75,7 @@ namespace LanvoLor.GUI
             scheduleContainer.VehicleDutyScheduleControl.DecreaseZoom();
             scheduleContainer.DriverDutyScheduleControl.DecreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.Trips);
         }
 
         private void ViewTripsLevelsAutoSort_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -385,14 +385,14 @@ namespace LanvoLor.GUI
         {
             scheduleContainer.VehicleDutyScheduleControl.IncreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
         }
 
         private void ViewVehicleDutiesLevelsZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             scheduleContainer.VehicleDutyScheduleControl.DecreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
         }
 
         private void ViewVehicleDutiesZoomIn_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -401,7 +401,7 @@ namespace LanvoLor.GUI
             scheduleContainer.DriverDutyScheduleControl.IncreaseZoom();
             scheduleContainer.TripsScheduleControl.IncreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
         }
 
         private void ViewVehicleDutiesZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -410,7 +410,7 @@ namespace LanvoLor.GUI
             scheduleContainer.DriverDutyScheduleControl.DecreaseZoom();
             scheduleContainer.TripsScheduleControl.DecreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
         }
 
         private void ViewTab_VehicleDuties_CbxShowHideHoursLinesCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -521,7 +521,7 @@ namespace LanvoLor.GUI
             scheduleContainer.DriverDutyScheduleControl.IncreaseZoom();
             scheduleContainer.TripsScheduleControl.IncreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
         }
 
         private void ViewDriverDutiesZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -530,21 +530,21 @@ namespace LanvoLor.GUI
             scheduleContainer.VehicleDutyScheduleControl.DecreaseZoom();
             scheduleContainer.TripsScheduleControl.DecreaseZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
         }
 
         private void ViewDriverDutiesLevelsZoomIn_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             scheduleContainer.DriverDutyScheduleControl.IncreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
         }
 
         private void ViewDriverDutiesLevelsZoomOut_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             scheduleContainer.DriverDutyScheduleControl.DecreaseLevelsZoom();
 
-            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduleControl);
+            MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
         }
 
         private void ViewTab_DriverDuties_CbxShowHideHoursLinesCommand_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -313,14 +313,14 @@ namespace LanvoLor.GUI
                 // re-enables zoom if inserts a work block and the undoes the work block insertion without inserting
                 // any work block
                 ZoomDisabled = false;
-                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduler);
-                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduler);
+                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
+                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
             }
             else // disable zoom if inserting a work block
             {
                 ZoomDisabled = true;
-                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, ScheduleControlTypes.VehicleDutyScheduler);
-                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, ScheduleControlTypes.DriverDutyScheduler);
+                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, ScheduleControlTypes.VehicleDuties);
+                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, ScheduleControlTypes.DriverDuties);
             }
 
             // Existing work blocks are locked while inserting and unlocked when insertion ends.

@@ -44,21 +44,18 @@ namespace LanvoLor.GUI
 
         /// <summary>
         /// Sends the trips to the vehicle-duty or driver-duty handler, depending on the control.
-        /// None does nothing, and any other value throws.
+        /// Any other value throws.
         /// </summary>
         private void DutyAdTripDelegate(int dutyid, List<int> tripsIds, ScheduleControlTypes schedulecontroltypes)
         {
             switch (schedulecontroltypes)
             {
-                case ScheduleControlTypes.VehicleDuty:
+                case ScheduleControlTypes.VehicleDuties:
                     VehicleDutyAddTripDelegate(dutyid, tripsIds);
                     break;
 
-                case ScheduleControlTypes.DriverDuty:
+                case ScheduleControlTypes.DriverDuties:
                     DriverDutyAddTrip(dutyid, tripsIds);
-                    break;
-
-                case ScheduleControlTypes.None:
                     break;
 
                 default:
@@ -72,11 +69,11 @@ namespace LanvoLor.GUI
         /// </summary>
         private void WorkBlockDutySelected(int? dutyId)
         {
-            if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.DriverDuty)
+            if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.DriverDuties)
             {
                 DriverDutiesDutySelected(dutyId);
             }
-            else if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.VehicleDuty)
+            else if (scheduleContainer.LastSelectedScheduleControl == ScheduleControlTypes.VehicleDuties)
             {
                 VehicleDutiesDutySelected(dutyId);
             }

@@ -24,7 +24,6 @@ using Dradetro.GraphicElements.Controls.Duties;
 using Dradetro.PlanningAlgorithmIntegration.Interfaces;
 using Dradetro.WPF.UI.Controls;
 using DriverDutyDomain = LanvoLor.Domain.Schedule.DriverDuty;
-using SridValue = LanvoLor.Domain.Geo.SridValue;
 
 namespace LanvoLor.GUI
 {
@@ -73,8 +72,8 @@ namespace LanvoLor.GUI
                         // The trip is refreshed first as a duty-level update, so the duty drawings
                         // drop it, and then deleted at trip level. Both calls share one validation
                         // instance.
-                        _glElements.RefreshTrip(trip, Domain.Operations.Update, OperationScope.Duty, validation);
-                        _glElements.RefreshTrip(trip, Domain.Operations.Delete, OperationScope.Trip, validation);
+                        _glElements.RefreshTrip(trip, Domain.Operations.Update, OperationScope.Duties, validation);
+                        _glElements.RefreshTrip(trip, Domain.Operations.Delete, OperationScope.Trips, validation);
 
                         Cursor = Mouse.OverrideCursor = null;
                         break;
@@ -221,7 +220,7 @@ namespace LanvoLor.GUI
                             {
                                 if (validation == null)
                                     validation = new DynamicVisualValidation(Application.Current.Resources, this._glElements.GlWorld.GlDocument);
-                                this._glElements.RefreshTrip(trip, Domain.Operations.Update, OperationScope.Duty, validation);
+                                this._glElements.RefreshTrip(trip, Domain.Operations.Update, OperationScope.Duties, validation);
                             }
                         }
                     }

@@ -52,12 +52,10 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 using Size = System.Windows.Size;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
-using DomainWorld = LanvoLor.Domain.DomainGlWorld;
 using LanvoLor.BusinessLogic;
 using Dradetro.WPF.UI.Controls;
 using LanvoLor.BusinessLogic.Validation;
 using Dradetro.FieldValues.Gui;
-using OperationsImportExport = LanvoLor.Domain.OperationsImportExport;
 using LanvoLor.Domain.Schedule;
 using Dradetro.WPF.UI;
 using System.Net.Mail;
@@ -415,7 +413,7 @@ namespace LanvoLor.GUI
                     if (removed)
                     {
 
-                        _glElements.RefreshTrip(trip, OperationType.Deleted);
+                        _glElements.RefreshTrip(trip, OperationType.Delete);
                         // Blocks that were deleted by the removal are not refreshed here; they are
                         // removed from the view in the next loop instead.
                         foreach (Domain.Schedule.WorkBlock ww in workBlocks)
@@ -673,12 +671,12 @@ namespace LanvoLor.GUI
         /// </summary>
         internal void DutiesBreakWorkBlock(object sender, ExecutedRoutedEventArgs e)
         {
-            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.ScheduleControlTypes.TripTable)
+            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips)
             {
                 scheduleContainer.VehicleDutyScheduleControl.DutyControl.BreakWorkBlock();
                 return;
             }
-            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.ScheduleControlTypes.DriverSchedule)
+            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.DriverDuties)
             {
                 scheduleContainer.DriverDutyScheduleControl.DutyControl.BreakWorkBlock();
             }
@@ -704,21 +702,21 @@ namespace LanvoLor.GUI
 
             switch (scheduleContainer.LastSelectedScheduleControl)
             {
-                case Dradetro.GraphicElements.Controls.ScheduleControlTypes.DriverSchedule:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.DriverDuties:
                     if (countDriverDutiesSelectedWorkBlocks > 0)
                     {
                         bool areManyWorkBlocks = driverDutiesSelectedWorkBlocks.Count > 1;
                         ShowConfirmDeleteWorkBlockWindow(areManyWorkBlocks, null, driverDutiesSelectedWorkBlocks);
                     }
                     break;
-                case Dradetro.GraphicElements.Controls.ScheduleControlTypes.TripTable:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips:
                     if (countVehicleDutiesSelectedWorkBlocks > 0)
                     {
                         bool areManyWorkBlocks = vehicleDutiesSelectedWorkBlocks.Count > 1;
                         ShowConfirmDeleteWorkBlockWindow(areManyWorkBlocks, vehicleDutiesSelectedWorkBlocks, null);
                     }
                     break;
-                case Dradetro.GraphicElements.Controls.ScheduleControlTypes.Trip:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips:
                     if (countSelectedTrips > 0)
                     {
                         TripsDeleteClick(selectedTrips);
@@ -739,7 +737,7 @@ namespace LanvoLor.GUI
 
             switch (scheduleContainer.LastSelectedScheduleControl)
             {
-                case Dradetro.GraphicElements.Controls.ScheduleControlTypes.Trip:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips:
                     var selectedTrips = scheduleContainer.GetSelectedTrips();
                     scheduleContainer.TripsScheduleControl.IsTripCopy = false;
                     scheduleContainer.TripsScheduleControl.IsTripCut = true;
@@ -775,7 +773,7 @@ namespace LanvoLor.GUI
 
             switch (scheduleContainer.LastSelectedScheduleControl)
             {
-                case Dradetro.GraphicElements.Controls.ScheduleControlTypes.Trip:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips:
                     var selectedTrips = scheduleContainer.GetSelectedTrips();
                     scheduleContainer.TripsScheduleControl.IsTripCopy = true;
                     scheduleContainer.TripsScheduleControl.IsTripCut = false;

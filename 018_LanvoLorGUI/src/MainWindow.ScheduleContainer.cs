@@ -19,6 +19,7 @@ using Dradetro.WPF.UI.Controls;
 using LanvoLor.GUI.Properties;
 using System.Collections.Specialized;
 using Dradetro.GraphicElements.Controls;
+using Dradetro.GraphicElements.Controls.Duties;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
@@ -147,14 +148,14 @@ namespace LanvoLor.GUI
          DynamicVisualValidation dynamicVisualValidationTrip = null;
          switch ( propagate )
          {
-            case PassingTimesPropagate.None:
+            case PassingTimesPropagate.DoNotPropagate:
                break;
-            case PassingTimesPropagate.Normal:
-               // Normal mode lets DragTrip carry out the propagation for the chosen orientation.
+            case PassingTimesPropagate.AllShiftMaintainProportion:
+               // This mode lets DragTrip carry out the propagation for the chosen orientation.
                // Nothing is collected here.
                TripsGuiEvents.DragTrip( this , _glElements , trip , dislocation , false , true , propagationOrientation );
                break;
-            case PassingTimesPropagate.Blocks:
+            case PassingTimesPropagate.AllShiftAndPathMaintainPropotion:
                List<Trip> tripsInDutiesAndPath = GetTripsInShiftAndPath( trip , propagationOrientation );
                foreach ( Trip tripInDutiesAndPath in tripsInDutiesAndPath )
                {
@@ -218,7 +219,7 @@ namespace LanvoLor.GUI
                   _glElements.RefreshTrip( tripToAdjust , Operations.Update );
                }
                break;
-            case PassingTimesPropagate.Duties:
+            case PassingTimesPropagate.AllShiftAndPathIgnorePropotion:
                List<Trip> tripsBlock = GetTripsInShiftAndPath( trip , propagationOrientation );
                foreach ( Trip tripInBlock in tripsBlock )
                {
@@ -301,21 +302,21 @@ namespace LanvoLor.GUI
                {
                   switch ( propagationOrientation )
                   {
-                     // Both adds no trip here. Forward adds every matching trip. Backward keeps
-                     // only trips that start before this one. BackwardAndForward keeps only trips
-                     // that start after it.
-                     case PropagationOrientation.Both:
+                     // DoNotPropagate adds no trip here. AllTrips adds every matching trip.
+                     // PreviousTrips keeps only trips that start before this one. LaterTrips keeps
+                     // only trips that start after it.
+                     case PropagationOrientation.DoNotPropagate:
                         break;
-                     case PropagationOrientation.Forward:
+                     case PropagationOrientation.AllTrips:
                         tripInWorkBlockList.Add( tripInWorkBlock );
                         break;
-                     case PropagationOrientation.Backward:
+                     case PropagationOrientation.PreviousTrips:
                         if ( tripInWorkBlock.StartTimeInt < trip.StartTimeInt )
                         {
                            tripInWorkBlockList.Add( tripInWorkBlock );
                         }
                         break;
-                     case PropagationOrientation.BackwardAndForward:
+                     case PropagationOrientation.LaterTrips:
                         if ( tripInWorkBlock.StartTimeInt > trip.StartTimeInt )
                         {
                            tripInWorkBlockList.Add( tripInWorkBlock );
@@ -565,13 +566,13 @@ namespace LanvoLor.GUI
          // control is ignored.
          switch ( schedulecontroltypes )
          {
-            case ScheduleControlTypes.Vehicle:
+            case ScheduleControlTypes.VehicleDuties:
                VehicleDutyAddWorkBlockDelegate( dutyid , workBlocksIds );
                break;
-            case ScheduleControlTypes.Driver:
+            case ScheduleControlTypes.DriverDuties:
                DriverDutyAddWorkBlockDelegate( dutyid , workBlocksIds );
                break;
-            case ScheduleControlTypes.Trip:
+            case ScheduleControlTypes.Trips:
                break;
             default:
                throw new ArgumentOutOfRangeException( "schedulecontroltypes" );
@@ -582,13 +583,13 @@ namespace LanvoLor.GUI
       {
          switch ( schedulecontroltypes )
          {
-            case ScheduleControlTypes.Vehicle:
+            case ScheduleControlTypes.VehicleDuties:
                VehicleDutyMoveWorkBlockDelegate( dropDutyid , workBlocksIds );
                break;
-            case ScheduleControlTypes.Driver:
+            case ScheduleControlTypes.DriverDuties:
                DriverDutyMoveWorkBlockDelegate( dropDutyid , workBlocksIds );
                break;
-            case ScheduleControlTypes.Trip:
+            case ScheduleControlTypes.Trips:
                break;
             default:
                throw new ArgumentOutOfRangeException( "schedulecontroltypes" );
@@ -635,14 +636,14 @@ namespace LanvoLor.GUI
                // does nothing.
                switch ( _glElements.ScheduleContainer.LastSelectedScheduleControl )
                {
-                  case ScheduleControlTypes.Driver:
+                  case ScheduleControlTypes.DriverDuties:
                      if ( MainWindowClass.DutiesJoinWorkBlocks( this , scheduleContainer , MyResources , _glElements , dutyId , true ) )
                      {
                         ShowSuccessJoinWorkBlocks();
                      }
                      break;
 
-                  case ScheduleControlTypes.Vehicle:
+                  case ScheduleControlTypes.VehicleDuties:
                      if ( MainWindowClass.DutiesJoinWorkBlocks( this , scheduleContainer , MyResources , _glElements , dutyId , true ) )
                      {
                         ShowSuccessJoinWorkBlocks();

@@ -25,7 +25,6 @@ using Dradetro.WPF.UI.Controls;
 using LanvoLor.GUI.Forms;
 using Microsoft.Windows.Controls.Ribbon;
 using System.ComponentModel;
-using ProjectResources = LanvoLor.GUI.Resources;
 using Path = LanvoLor.Domain.Network.Path;
 using Dradetro.FieldValues.Changes;
 using Dradetro.FieldValues;
@@ -34,6 +33,7 @@ using WpfWindow = System.Windows.Window;
 using WinForms = System.Windows.Forms;
 using System.Windows.Input;
 using Dradetro.GraphicElements.Controls.Trips.Model;
+using Trip = LanvoLor.Domain.Schedule.Trip;
 using LanvoLor.Domain.Graphic;
 using System.IO.Compression;
 using System.Xml.Serialization;
@@ -687,15 +687,15 @@ namespace LanvoLor.GUI
                     // not shown under a wait cursor.
                     switch (added)
                     {
-                        case AddedNodes.StartNode:
+                        case AddedNodes.Start:
                             Mouse.OverrideCursor = Cursor = null;
                             Messages.ShowOnlyMessage(this, MyResources["trips_createTripAdNodeWindowTitle"].ToString(), MyResources["trips_createTripAdNodeWindowMessageStartNode"].ToString());
                             break;
-                        case AddedNodes.EndNode:
+                        case AddedNodes.End:
                             Mouse.OverrideCursor = Cursor = null;
                             Messages.ShowOnlyMessage(this, MyResources["trips_createTripAdNodeWindowTitle"].ToString(), MyResources["trips_createTripAdNodeWindowMessageEndNode"].ToString());
                             break;
-                        case AddedNodes.StartNodeAndEndNode:
+                        case AddedNodes.Both:
                             Mouse.OverrideCursor = Cursor = null;
                             Messages.ShowOnlyMessage(this, MyResources["trips_createTripAdNodesWindowTitle"].ToString(), MyResources["trips_createTripAdNodeWindowMessageStartEndNode"].ToString());
                             break;
@@ -806,12 +806,12 @@ namespace LanvoLor.GUI
                 // Zoom is turned off for the trips control while inserting. When inserting stops,
                 // the buttons are restored to match the current zoom state.
                 ZoomDisabled = true;
-                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, Dradetro.GraphicElements.Controls.ScheduleControlTypes.Trips);
+                MainWindowClass.disableZoomButtonsStatus(this, scheduleContainer, Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips);
             }
             else
             {
                 ZoomDisabled = false;
-                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, Dradetro.GraphicElements.Controls.ScheduleControlTypes.Trips);
+                MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer, Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips);
             }
         }
         

@@ -31,9 +31,6 @@ namespace LanvoLor.GUI {
 	using LanvoLor.GUI.SplashScreen;
 	using LanvoLor.Import;
 	using Dradetro.GraphicElements.Controls;
-	using ExceptionLogger = Dradetro.Common.ExceptionLogging.ExceptionLogger;
-	using Tools = Dradetro.Common.GuiElements.Tools.Tools;
-	using WindowTools = Dradetro.Framework.WindowTools;
 
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml

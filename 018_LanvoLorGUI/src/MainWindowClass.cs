@@ -47,8 +47,8 @@ namespace LanvoLor.GUI
             g_FirstMealStartTime.Name = "G_FirstMealStartTime";
             g_FirstMealStartTime.Title = Application.Current.Resources["G_FirstMealStartTime"].ToString();
             g_FirstMealStartTime.Description = "G_FirstMealStartTime";
-            g_FirstMealStartTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_FirstMealStartTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_FirstMealStartTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_FirstMealStartTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_FirstMealStartTime.IsTime = true;
             g_FirstMealStartTime.IsBaseParameter = true;
             g_FirstMealStartTime.Dimension = 1;
@@ -60,8 +60,8 @@ namespace LanvoLor.GUI
             g_FirstMealEndTime.Name = "G_FirstMealEndTime";
             g_FirstMealEndTime.Title = Application.Current.Resources["G_FirstMealEndTime"].ToString();
             g_FirstMealEndTime.Description = "G_FirstMealEndTime";
-            g_FirstMealEndTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_FirstMealEndTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_FirstMealEndTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_FirstMealEndTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_FirstMealEndTime.IsTime = true;
             g_FirstMealEndTime.IsBaseParameter = true;
             g_FirstMealEndTime.Dimension = 1;
@@ -73,8 +73,8 @@ namespace LanvoLor.GUI
             g_SecondMealStartTime.Name = "G_SecondMealStartTime";
             g_SecondMealStartTime.Title = Application.Current.Resources["G_SecondMealStartTime"].ToString();
             g_SecondMealStartTime.Description = "G_SecondMealStartTime";
-            g_SecondMealStartTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_SecondMealStartTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_SecondMealStartTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_SecondMealStartTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_SecondMealStartTime.IsTime = true;
             g_SecondMealStartTime.IsBaseParameter = true;
             g_SecondMealStartTime.Dimension = 1;
@@ -86,8 +86,8 @@ namespace LanvoLor.GUI
             g_SecondMealEndTime.Name = "G_SecondMealEndTime";
             g_SecondMealEndTime.Title = Application.Current.Resources["G_SecondMealEndTime"].ToString();
             g_SecondMealEndTime.Description = "G_SecondMealEndTime";
-            g_SecondMealEndTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_SecondMealEndTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_SecondMealEndTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_SecondMealEndTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_SecondMealEndTime.IsTime = true;
             g_SecondMealEndTime.IsBaseParameter = true;
             g_SecondMealEndTime.Dimension = 1;
@@ -99,8 +99,8 @@ namespace LanvoLor.GUI
             s_NightShiftStartTime.Name = "S_NightShiftStartTime";
             s_NightShiftStartTime.Title = Application.Current.Resources["S_NightShiftStartTime"].ToString();
             s_NightShiftStartTime.Description = "S_NightShiftStartTime";
-            s_NightShiftStartTime.Scope = LanvoLor.Domain.ScopeType.System;
-            s_NightShiftStartTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_NightShiftStartTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            s_NightShiftStartTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_NightShiftStartTime.IsTime = true;
             s_NightShiftStartTime.IsBaseParameter = true;
             s_NightShiftStartTime.Dimension = 1;
@@ -113,8 +113,8 @@ namespace LanvoLor.GUI
             s_NightShiftEndTime.Name = "S_NightShiftEndTime";
             s_NightShiftEndTime.Title = Application.Current.Resources["S_NightShiftEndTime"].ToString();
             s_NightShiftEndTime.Description = "S_NightShiftEndTime";
-            s_NightShiftEndTime.Scope = LanvoLor.Domain.ScopeType.System;
-            s_NightShiftEndTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_NightShiftEndTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            s_NightShiftEndTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_NightShiftEndTime.IsTime = true;
             s_NightShiftEndTime.IsBaseParameter = true;
             s_NightShiftEndTime.Dimension = 1;
@@ -127,8 +127,8 @@ namespace LanvoLor.GUI
             G_MaxDayOvertime.Name = "G_MaxDayOvertime";
             G_MaxDayOvertime.Title = Application.Current.Resources["G_MaxDayOvertime"].ToString();
             G_MaxDayOvertime.Description = "G_MaxDayOvertime";
-            G_MaxDayOvertime.Scope = LanvoLor.Domain.ScopeType.System;
-            G_MaxDayOvertime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            G_MaxDayOvertime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            G_MaxDayOvertime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             G_MaxDayOvertime.IsTime = true;
             G_MaxDayOvertime.IsBaseParameter = true;
             G_MaxDayOvertime.Dimension = 1;
@@ -144,8 +144,8 @@ namespace LanvoLor.GUI
             G_MaxNightOvertime.Name = "G_MaxNightOvertime";
             G_MaxNightOvertime.Title = Application.Current.Resources["G_MaxNightOvertime"].ToString();
             G_MaxNightOvertime.Description = "G_MaxNightOvertime";
-            G_MaxNightOvertime.Scope = LanvoLor.Domain.ScopeType.System;
-            G_MaxNightOvertime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            G_MaxNightOvertime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            G_MaxNightOvertime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             G_MaxNightOvertime.IsTime = true;
             G_MaxNightOvertime.IsBaseParameter = true;
             G_MaxNightOvertime.Dimension = 1;
@@ -161,8 +161,8 @@ namespace LanvoLor.GUI
             G_LunchCost.Name = "G_LunchCost";
             G_LunchCost.Title = Application.Current.Resources["G_LunchCost"].ToString();
             G_LunchCost.Description = "G_LunchCost";
-            G_LunchCost.Scope = LanvoLor.Domain.ScopeType.System;
-            G_LunchCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            G_LunchCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            G_LunchCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             G_LunchCost.IsTime = false;
             G_LunchCost.IsBaseParameter = true;
             G_LunchCost.Dimension = 1;
@@ -180,8 +180,8 @@ namespace LanvoLor.GUI
             G_DinnerCost.Name = "G_DinnerCost";
             G_DinnerCost.Title = Application.Current.Resources["G_DinnerCost"].ToString();
             G_DinnerCost.Description = "G_DinnerCost";
-            G_DinnerCost.Scope = LanvoLor.Domain.ScopeType.System;
-            G_DinnerCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            G_DinnerCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            G_DinnerCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             G_DinnerCost.IsTime = false;
             G_DinnerCost.IsBaseParameter = true;
             G_DinnerCost.Dimension = 1;
@@ -198,8 +198,8 @@ namespace LanvoLor.GUI
             S_DriverFixCost.Name = "S_DriverFixCost";
             S_DriverFixCost.Title = Application.Current.Resources["S_DriverFixCost"].ToString();
             S_DriverFixCost.Description = "S_DriverFixCostDescription";
-            S_DriverFixCost.Scope = LanvoLor.Domain.ScopeType.System;
-            S_DriverFixCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            S_DriverFixCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_DriverFixCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             S_DriverFixCost.IsTime = false;
             S_DriverFixCost.IsBaseParameter = true;
             S_DriverFixCost.Dimension = 1;
@@ -216,8 +216,8 @@ namespace LanvoLor.GUI
             S_AdditionalCostNormalNocturnalWorkHour.Name = "S_AdditionalCostNormalNocturnalWorkHour";
             S_AdditionalCostNormalNocturnalWorkHour.Title = Application.Current.Resources["S_AdditionalCostNormalNocturnalWorkHour"].ToString();
             S_AdditionalCostNormalNocturnalWorkHour.Description = "S_AdditionalCostNormalNocturnalWorkHour";
-            S_AdditionalCostNormalNocturnalWorkHour.Scope = LanvoLor.Domain.ScopeType.System;
-            S_AdditionalCostNormalNocturnalWorkHour.UseType = LanvoLor.Domain.UseTypes.tmp;
+            S_AdditionalCostNormalNocturnalWorkHour.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_AdditionalCostNormalNocturnalWorkHour.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             S_AdditionalCostNormalNocturnalWorkHour.IsTime = false;
             S_AdditionalCostNormalNocturnalWorkHour.IsBaseParameter = true;
             S_AdditionalCostNormalNocturnalWorkHour.Dimension = 1;
@@ -233,8 +233,8 @@ namespace LanvoLor.GUI
             S_AdditionalCostOvertimeNocturnalWorkHour.Name = "S_AdditionalCostOvertimeNocturnalWorkHour";
             S_AdditionalCostOvertimeNocturnalWorkHour.Title = Application.Current.Resources["S_AdditionalCostOvertimeNocturnalWorkHour"].ToString();
             S_AdditionalCostOvertimeNocturnalWorkHour.Description = "S_AdditionalCostOvertimeNocturnalWorkHour";
-            S_AdditionalCostOvertimeNocturnalWorkHour.Scope = LanvoLor.Domain.ScopeType.System;
-            S_AdditionalCostOvertimeNocturnalWorkHour.UseType = LanvoLor.Domain.UseTypes.tmp;
+            S_AdditionalCostOvertimeNocturnalWorkHour.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_AdditionalCostOvertimeNocturnalWorkHour.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             S_AdditionalCostOvertimeNocturnalWorkHour.IsTime = false;
             S_AdditionalCostOvertimeNocturnalWorkHour.IsBaseParameter = true;
             S_AdditionalCostOvertimeNocturnalWorkHour.Dimension = 1;
@@ -250,8 +250,8 @@ namespace LanvoLor.GUI
             S_OvertimeNumberOfPeriods.Name = "S_OvertimeNumberOfPeriods";
             S_OvertimeNumberOfPeriods.Title = Application.Current.Resources["S_OvertimeNumberOfPeriods"].ToString();
             S_OvertimeNumberOfPeriods.Description = "S_OvertimeNumberOfPeriods";
-            S_OvertimeNumberOfPeriods.Scope = LanvoLor.Domain.ScopeType.System;
-            S_OvertimeNumberOfPeriods.UseType = LanvoLor.Domain.UseTypes.val;
+            S_OvertimeNumberOfPeriods.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_OvertimeNumberOfPeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.VectorSize;
             S_OvertimeNumberOfPeriods.IsTime = false;
             S_OvertimeNumberOfPeriods.IsBaseParameter = true;
             // No fixed dimension. This count sets the size of the parameters that use it as their
@@ -269,8 +269,8 @@ namespace LanvoLor.GUI
             S_MaxDurationOfOvertimePeriods.Name = "S_MaxDurationOfOvertimePeriods";
             S_MaxDurationOfOvertimePeriods.Title = Application.Current.Resources["S_MaxDurationOfOvertimePeriods"].ToString();
             S_MaxDurationOfOvertimePeriods.Description = "S_MaxDurationOfOvertimePeriods";
-            S_MaxDurationOfOvertimePeriods.Scope = LanvoLor.Domain.ScopeType.System;
-            S_MaxDurationOfOvertimePeriods.UseType = LanvoLor.Domain.UseTypes.tmp;
+            S_MaxDurationOfOvertimePeriods.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_MaxDurationOfOvertimePeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             S_MaxDurationOfOvertimePeriods.IsTime = true;
             S_MaxDurationOfOvertimePeriods.IsBaseParameter = true;
             S_MaxDurationOfOvertimePeriods.DimensionParameter = S_OvertimeNumberOfPeriods;
@@ -288,8 +288,8 @@ namespace LanvoLor.GUI
             S_CostOfOvertimePeriods.Name = "S_CostOfOvertimePeriods";
             S_CostOfOvertimePeriods.Title = Application.Current.Resources["S_CostOfOvertimePeriods"].ToString();
             S_CostOfOvertimePeriods.Description = "S_CostOfOvertimePeriods";
-            S_CostOfOvertimePeriods.Scope = LanvoLor.Domain.ScopeType.System;
-            S_CostOfOvertimePeriods.UseType = LanvoLor.Domain.UseTypes.tmp;
+            S_CostOfOvertimePeriods.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            S_CostOfOvertimePeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             S_CostOfOvertimePeriods.IsTime = false;
             S_CostOfOvertimePeriods.IsBaseParameter = true;
             S_CostOfOvertimePeriods.Dimension = null;
@@ -316,8 +316,8 @@ namespace LanvoLor.GUI
             g_MaxShiftDuration.Name = "G_MaxShiftDuration";
             g_MaxShiftDuration.Title = Application.Current.Resources["G_MaxShiftDuration"].ToString();
             g_MaxShiftDuration.Description = "G_MaxShiftDuration";
-            g_MaxShiftDuration.Scope = LanvoLor.Domain.ScopeType.System;
-            g_MaxShiftDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_MaxShiftDuration.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_MaxShiftDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_MaxShiftDuration.IsTime = true;
             g_MaxShiftDuration.IsBaseParameter = true;
             g_MaxShiftDuration.Dimension = 1;
@@ -332,8 +332,8 @@ namespace LanvoLor.GUI
             g_MinTerminusStopTime.Name = "G_MinTerminusStopTime";
             g_MinTerminusStopTime.Title = Application.Current.Resources["G_MinTerminusStopTime"].ToString();
             g_MinTerminusStopTime.Description = "G_MinTerminusStopTime";
-            g_MinTerminusStopTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_MinTerminusStopTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_MinTerminusStopTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_MinTerminusStopTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_MinTerminusStopTime.IsTime = true;
             g_MinTerminusStopTime.IsBaseParameter = true;
             g_MinTerminusStopTime.Dimension = 1;
@@ -347,8 +347,8 @@ namespace LanvoLor.GUI
             g_MaxTerminusStopTime.Name = "G_MaxTerminusStopTime";
             g_MaxTerminusStopTime.Title = Application.Current.Resources["G_MaxTerminusStopTime"].ToString();
             g_MaxTerminusStopTime.Description = "G_MaxTerminusStopTime";
-            g_MaxTerminusStopTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_MaxTerminusStopTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_MaxTerminusStopTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_MaxTerminusStopTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_MaxTerminusStopTime.IsTime = true;
             g_MaxTerminusStopTime.IsBaseParameter = true;
             g_MaxTerminusStopTime.Dimension = 1;
@@ -363,8 +363,8 @@ namespace LanvoLor.GUI
             g_MinDepotStopTime.Name = "G_MinDepotStopTime";
             g_MinDepotStopTime.Title = Application.Current.Resources["G_MinDepotStopTime"].ToString();
             g_MinDepotStopTime.Description = "G_MinDepotStopTime";
-            g_MinDepotStopTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_MinDepotStopTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_MinDepotStopTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_MinDepotStopTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_MinDepotStopTime.IsTime = true;
             g_MinDepotStopTime.IsBaseParameter = true;
             g_MinDepotStopTime.Dimension = 1;
@@ -378,8 +378,8 @@ namespace LanvoLor.GUI
             g_MaxDepotStopTime.Name = "G_MaxDepotStopTime";
             g_MaxDepotStopTime.Title = Application.Current.Resources["G_MaxDepotStopTime"].ToString();
             g_MaxDepotStopTime.Description = "G_MaxDepotStopTime";
-            g_MaxDepotStopTime.Scope = LanvoLor.Domain.ScopeType.System;
-            g_MaxDepotStopTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_MaxDepotStopTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_MaxDepotStopTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_MaxDepotStopTime.IsTime = true;
             g_MaxDepotStopTime.IsBaseParameter = true;
             g_MaxDepotStopTime.Dimension = 1;
@@ -393,8 +393,8 @@ namespace LanvoLor.GUI
             g_DieselCost.Name = "G_DieselCost";
             g_DieselCost.Title = Application.Current.Resources["G_DieselCost"].ToString();
             g_DieselCost.Description = "G_DieselCostDescription";
-            g_DieselCost.Scope = LanvoLor.Domain.ScopeType.System;
-            g_DieselCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_DieselCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_DieselCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_DieselCost.IsTime = false;
             g_DieselCost.IsBaseParameter = true;
             g_DieselCost.Dimension = 1;
@@ -412,8 +412,8 @@ namespace LanvoLor.GUI
             g_GasolineCost.Name = "G_GasolineCost";
             g_GasolineCost.Title = Application.Current.Resources["G_GasolineCost"].ToString();
             g_GasolineCost.Description = "G_GasolineCostDescription";
-            g_GasolineCost.Scope = LanvoLor.Domain.ScopeType.System;
-            g_GasolineCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_GasolineCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_GasolineCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_GasolineCost.IsTime = false;
             g_GasolineCost.IsBaseParameter = true;
             g_GasolineCost.Dimension = 1;
@@ -429,8 +429,8 @@ namespace LanvoLor.GUI
             g_LGPCost.Name = "G_LGPCost";
             g_LGPCost.Title = Application.Current.Resources["G_LGPCost"].ToString();
             g_LGPCost.Description = "G_LGPCostDescription";
-            g_LGPCost.Scope = LanvoLor.Domain.ScopeType.System;
-            g_LGPCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_LGPCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_LGPCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_LGPCost.IsTime = false;
             g_LGPCost.IsBaseParameter = true;
             g_LGPCost.Dimension = 1;
@@ -446,8 +446,8 @@ namespace LanvoLor.GUI
             g_HydrogenCost.Name = "G_HydrogenCost";
             g_HydrogenCost.Title = Application.Current.Resources["G_HydrogenCost"].ToString();
             g_HydrogenCost.Description = "G_HydrogenCostDescription";
-            g_HydrogenCost.Scope = LanvoLor.Domain.ScopeType.System;
-            g_HydrogenCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            g_HydrogenCost.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+            g_HydrogenCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             g_HydrogenCost.IsTime = false;
             g_HydrogenCost.IsBaseParameter = true;
             g_HydrogenCost.Dimension = 1;
@@ -467,8 +467,8 @@ namespace LanvoLor.GUI
             t_MaxDurationSmallInterruption.Description = "T_MaxDurationSmallInterruption";
             // From here on the parameters are User scope and get no schedule value. Null defaults
             // mean not set.
-            t_MaxDurationSmallInterruption.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxDurationSmallInterruption.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxDurationSmallInterruption.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxDurationSmallInterruption.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxDurationSmallInterruption.IsTime = true;
             t_MaxDurationSmallInterruption.IsBaseParameter = true;
             t_MaxDurationSmallInterruption.Dimension = 1;
@@ -478,8 +478,8 @@ namespace LanvoLor.GUI
             t_MinNumberRuns.Name = "T_MinNumberRuns";
             t_MinNumberRuns.Title = Application.Current.Resources["T_MinNumberRuns"].ToString();
             t_MinNumberRuns.Description = "T_MinNumberRuns";
-            t_MinNumberRuns.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinNumberRuns.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinNumberRuns.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinNumberRuns.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinNumberRuns.IsTime = false;
             t_MinNumberRuns.IsBaseParameter = true;
             t_MinNumberRuns.Dimension = 1;
@@ -491,8 +491,8 @@ namespace LanvoLor.GUI
             t_MaxNumberRuns.Name = "T_MaxNumberRuns";
             t_MaxNumberRuns.Title = Application.Current.Resources["T_MaxNumberRuns"].ToString();
             t_MaxNumberRuns.Description = "T_MaxNumberRuns";
-            t_MaxNumberRuns.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNumberRuns.UseType = LanvoLor.Domain.UseTypes.val;
+            t_MaxNumberRuns.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNumberRuns.UseType = (int)LanvoLor.Domain.ParameterUseType.VectorSize;
             t_MaxNumberRuns.IsTime = false;
             t_MaxNumberRuns.IsBaseParameter = true;
             t_MaxNumberRuns.Dimension = null;
@@ -504,8 +504,8 @@ namespace LanvoLor.GUI
             t_MinRunDuration.Name = "T_MinRunDuration";
             t_MinRunDuration.Title = Application.Current.Resources["T_MinRunDuration"].ToString();
             t_MinRunDuration.Description = "T_MinRunDuration";
-            t_MinRunDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinRunDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinRunDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinRunDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinRunDuration.IsTime = true;
             t_MinRunDuration.IsBaseParameter = true;
             t_MinRunDuration.Dimension = null;
@@ -518,8 +518,8 @@ namespace LanvoLor.GUI
             t_MaxRunDuration.Name = "T_MaxRunDuration";
             t_MaxRunDuration.Title = Application.Current.Resources["T_MaxRunDuration"].ToString();
             t_MaxRunDuration.Description = "T_MaxRunDuration";
-            t_MaxRunDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxRunDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxRunDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxRunDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxRunDuration.IsTime = true;
             t_MaxRunDuration.IsBaseParameter = true;
             t_MaxRunDuration.Dimension = null;
@@ -531,8 +531,8 @@ namespace LanvoLor.GUI
             t_MinBreakDuration.Name = "T_MinBreakDuration";
             t_MinBreakDuration.Title = Application.Current.Resources["T_MinBreakDuration"].ToString();
             t_MinBreakDuration.Description = "T_MinBreakDuration";
-            t_MinBreakDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinBreakDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinBreakDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinBreakDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinBreakDuration.IsTime = true;
             t_MinBreakDuration.IsBaseParameter = true;
             t_MinBreakDuration.Dimension = null;
@@ -547,8 +547,8 @@ namespace LanvoLor.GUI
             t_MaxBreakDuration.Name = "T_MaxBreakDuration";
             t_MaxBreakDuration.Title = Application.Current.Resources["T_MaxBreakDuration"].ToString();
             t_MaxBreakDuration.Description = "T_MaxBreakDuration";
-            t_MaxBreakDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxBreakDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxBreakDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxBreakDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxBreakDuration.IsTime = true;
             t_MaxBreakDuration.IsBaseParameter = true;
             t_MaxBreakDuration.Dimension = null;
@@ -561,8 +561,8 @@ namespace LanvoLor.GUI
             t_MinAmplitude.Name = "T_MinAmplitude";
             t_MinAmplitude.Title = Application.Current.Resources["T_MinAmplitude"].ToString();
             t_MinAmplitude.Description = "T_MinAmplitude";
-            t_MinAmplitude.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinAmplitude.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinAmplitude.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinAmplitude.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinAmplitude.IsTime = true;
             t_MinAmplitude.IsBaseParameter = true;
             t_MinAmplitude.Dimension = 1;
@@ -575,8 +575,8 @@ namespace LanvoLor.GUI
             t_MaxAmplitude.Name = "T_MaxAmplitude";
             t_MaxAmplitude.Title = Application.Current.Resources["T_MaxAmplitude"].ToString();
             t_MaxAmplitude.Description = "T_MaxAmplitude";
-            t_MaxAmplitude.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxAmplitude.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxAmplitude.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxAmplitude.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxAmplitude.IsTime = true;
             t_MaxAmplitude.IsBaseParameter = true;
             t_MaxAmplitude.Dimension = 1;
@@ -589,8 +589,8 @@ namespace LanvoLor.GUI
             t_MinDriveTime.Name = "T_MinDriveTime";
             t_MinDriveTime.Title = Application.Current.Resources["T_MinDriveTime"].ToString();
             t_MinDriveTime.Description = "T_MinDriveTime";
-            t_MinDriveTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinDriveTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinDriveTime.IsTime = true;
             t_MinDriveTime.IsBaseParameter = true;
             t_MinDriveTime.Dimension = 1;
@@ -603,8 +603,8 @@ namespace LanvoLor.GUI
             t_MaxDriveTime.Name = "T_MaxDriveTime";
             t_MaxDriveTime.Title = Application.Current.Resources["T_MaxDriveTime"].ToString();
             t_MaxDriveTime.Description = "T_MaxDriveTime";
-            t_MaxDriveTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxDriveTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxDriveTime.IsTime = true;
             t_MaxDriveTime.IsBaseParameter = true;
             t_MaxDriveTime.Dimension = 1;
@@ -617,8 +617,8 @@ namespace LanvoLor.GUI
             t_MinConsecutiveDriveTime.Name = "T_MinConsecutiveDriveTime";
             t_MinConsecutiveDriveTime.Title = Application.Current.Resources["T_MinConsecutiveDriveTime"].ToString();
             t_MinConsecutiveDriveTime.Description = "T_MinConsecutiveDriveTime";
-            t_MinConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinConsecutiveDriveTime.IsTime = true;
             t_MinConsecutiveDriveTime.IsBaseParameter = true;
             t_MinConsecutiveDriveTime.Dimension = 1;
@@ -631,8 +631,8 @@ namespace LanvoLor.GUI
             t_MaxConsecutiveDriveTime.Name = "T_MaxConsecutiveDriveTime";
             t_MaxConsecutiveDriveTime.Title = Application.Current.Resources["T_MaxConsecutiveDriveTime"].ToString();
             t_MaxConsecutiveDriveTime.Description = "T_MaxConsecutiveDriveTime";
-            t_MaxConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxConsecutiveDriveTime.IsTime = true;
             t_MaxConsecutiveDriveTime.IsBaseParameter = true;
             t_MaxConsecutiveDriveTime.Dimension = 1;
@@ -645,8 +645,8 @@ namespace LanvoLor.GUI
             t_MinMealTime.Name = "T_MinMealTime";
             t_MinMealTime.Title = Application.Current.Resources["T_MinMealTime"].ToString();
             t_MinMealTime.Description = "T_MinMealTime";
-            t_MinMealTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinMealTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinMealTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinMealTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinMealTime.IsTime = true;
             t_MinMealTime.IsBaseParameter = true;
             t_MinMealTime.Dimension = 1;
@@ -659,8 +659,8 @@ namespace LanvoLor.GUI
             t_MinNormalWorkTime.Name = "T_MinNormalWorkTime";
             t_MinNormalWorkTime.Title = Application.Current.Resources["T_MinNormalWorkTime"].ToString();
             t_MinNormalWorkTime.Description = "T_MinNormalWorkTime";
-            t_MinNormalWorkTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinNormalWorkTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinNormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinNormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinNormalWorkTime.IsTime = true;
             t_MinNormalWorkTime.IsBaseParameter = true;
             t_MinNormalWorkTime.Dimension = 1;
@@ -673,8 +673,8 @@ namespace LanvoLor.GUI
             t_MaxNormalWorkTime.Name = "T_MaxNormalWorkTime";
             t_MaxNormalWorkTime.Title = Application.Current.Resources["T_MaxNormalWorkTime"].ToString();
             t_MaxNormalWorkTime.Description = "T_MaxNormalWorkTimeDescription";
-            t_MaxNormalWorkTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNormalWorkTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxNormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxNormalWorkTime.IsTime = true;
             t_MaxNormalWorkTime.IsBaseParameter = true;
             t_MaxNormalWorkTime.Dimension = 1;
@@ -687,8 +687,8 @@ namespace LanvoLor.GUI
             t_MaxOvertimeWorkTime.Name = "T_MaxOvertimeWorkTime";
             t_MaxOvertimeWorkTime.Title = Application.Current.Resources["T_MaxOvertimeWorkTime"].ToString();
             t_MaxOvertimeWorkTime.Description = "T_MaxOvertimeWorkTime";
-            t_MaxOvertimeWorkTime.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxOvertimeWorkTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxOvertimeWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxOvertimeWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxOvertimeWorkTime.IsTime = true;
             t_MaxOvertimeWorkTime.IsBaseParameter = true;
             t_MaxOvertimeWorkTime.Dimension = 1;
@@ -701,8 +701,8 @@ namespace LanvoLor.GUI
             t_MaxNumberSmallInterruptions.Name = "T_MaxNumberSmallInterruptions";
             t_MaxNumberSmallInterruptions.Title = Application.Current.Resources["T_MaxNumberSmallInterruptions"].ToString();
             t_MaxNumberSmallInterruptions.Description = "T_MaxNumberSmallInterruptions";
-            t_MaxNumberSmallInterruptions.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNumberSmallInterruptions.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxNumberSmallInterruptions.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNumberSmallInterruptions.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxNumberSmallInterruptions.IsTime = false;
             t_MaxNumberSmallInterruptions.IsBaseParameter = true;
             t_MaxNumberSmallInterruptions.Dimension = 1;
@@ -713,8 +713,8 @@ namespace LanvoLor.GUI
             t_MaxNumberSmallInterruptionsByRun.Name = "T_MaxNumberSmallInterruptionsByRun";
             t_MaxNumberSmallInterruptionsByRun.Title = Application.Current.Resources["T_MaxNumberSmallInterruptionsByRun"].ToString();
             t_MaxNumberSmallInterruptionsByRun.Description = "T_MaxNumberSmallInterruptionsByRun";
-            t_MaxNumberSmallInterruptionsByRun.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNumberSmallInterruptionsByRun.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxNumberSmallInterruptionsByRun.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNumberSmallInterruptionsByRun.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxNumberSmallInterruptionsByRun.IsTime = false;
             t_MaxNumberSmallInterruptionsByRun.IsBaseParameter = true;
             t_MaxNumberSmallInterruptionsByRun.Dimension = 1;
@@ -726,8 +726,8 @@ namespace LanvoLor.GUI
             t_MaxNumberVehicleChanges.Name = "T_MaxNumberVehicleChanges";
             t_MaxNumberVehicleChanges.Title = Application.Current.Resources["T_MaxNumberVehicleChanges"].ToString();
             t_MaxNumberVehicleChanges.Description = "T_MaxNumberVehicleChanges";
-            t_MaxNumberVehicleChanges.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNumberVehicleChanges.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxNumberVehicleChanges.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNumberVehicleChanges.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxNumberVehicleChanges.IsTime = false;
             t_MaxNumberVehicleChanges.IsBaseParameter = true;
             t_MaxNumberVehicleChanges.Dimension = 1;
@@ -739,8 +739,8 @@ namespace LanvoLor.GUI
             t_MaxNumberVehicleChangesByRun.Name = "T_MaxNumberVehicleChangesByRun";
             t_MaxNumberVehicleChangesByRun.Title = Application.Current.Resources["T_MaxNumberVehicleChangesByRun"].ToString();
             t_MaxNumberVehicleChangesByRun.Description = "T_MaxNumberVehicleChangesByRun";
-            t_MaxNumberVehicleChangesByRun.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MaxNumberVehicleChangesByRun.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MaxNumberVehicleChangesByRun.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MaxNumberVehicleChangesByRun.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MaxNumberVehicleChangesByRun.IsTime = false;
             t_MaxNumberVehicleChangesByRun.IsBaseParameter = true;
             t_MaxNumberVehicleChangesByRun.Dimension = 1;
@@ -759,8 +759,8 @@ namespace LanvoLor.GUI
             userNightShiftStartTime.Name = "S_NightShiftStartTime";
             userNightShiftStartTime.Title = Application.Current.Resources["S_NightShiftStartTime"].ToString();
             userNightShiftStartTime.Description = "S_NightShiftStartTime";
-            userNightShiftStartTime.Scope = LanvoLor.Domain.ScopeType.User;
-            userNightShiftStartTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            userNightShiftStartTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            userNightShiftStartTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             userNightShiftStartTime.IsTime = true;
             userNightShiftStartTime.IsBaseParameter = true;
             userNightShiftStartTime.Dimension = 1;
@@ -771,8 +771,8 @@ namespace LanvoLor.GUI
             userNightShiftEndTime.Name = "S_NightShiftEndTime";
             userNightShiftEndTime.Title = Application.Current.Resources["S_NightShiftEndTime"].ToString();
             userNightShiftEndTime.Description = "S_NightShiftEndTime";
-            userNightShiftEndTime.Scope = LanvoLor.Domain.ScopeType.User;
-            userNightShiftEndTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+            userNightShiftEndTime.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            userNightShiftEndTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             userNightShiftEndTime.IsTime = true;
             userNightShiftEndTime.IsBaseParameter = true;
             userNightShiftEndTime.Dimension = 1;
@@ -782,8 +782,8 @@ namespace LanvoLor.GUI
             s_AdditionalCostNormalNocturnalWorkHour.Name = "S_AdditionalCostNormalNocturnalWorkHour";
             s_AdditionalCostNormalNocturnalWorkHour.Title = Application.Current.Resources["S_AdditionalCostNormalNocturnalWorkHour"].ToString();
             s_AdditionalCostNormalNocturnalWorkHour.Description = "S_AdditionalCostNormalNocturnalWorkHour";
-            s_AdditionalCostNormalNocturnalWorkHour.Scope = LanvoLor.Domain.ScopeType.User;
-            s_AdditionalCostNormalNocturnalWorkHour.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_AdditionalCostNormalNocturnalWorkHour.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_AdditionalCostNormalNocturnalWorkHour.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_AdditionalCostNormalNocturnalWorkHour.IsTime = false;
             s_AdditionalCostNormalNocturnalWorkHour.IsBaseParameter = true;
             s_AdditionalCostNormalNocturnalWorkHour.Dimension = 1;
@@ -796,8 +796,8 @@ namespace LanvoLor.GUI
             s_AdditionalCostOvertimeNocturnalWorkHour.Name = "S_AdditionalCostOvertimeNocturnalWorkHour";
             s_AdditionalCostOvertimeNocturnalWorkHour.Title = Application.Current.Resources["S_AdditionalCostOvertimeNocturnalWorkHour"].ToString();
             s_AdditionalCostOvertimeNocturnalWorkHour.Description = "S_AdditionalCostOvertimeNocturnalWorkHour";
-            s_AdditionalCostOvertimeNocturnalWorkHour.Scope = LanvoLor.Domain.ScopeType.User;
-            s_AdditionalCostOvertimeNocturnalWorkHour.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_AdditionalCostOvertimeNocturnalWorkHour.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_AdditionalCostOvertimeNocturnalWorkHour.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_AdditionalCostOvertimeNocturnalWorkHour.IsTime = false;
             s_AdditionalCostOvertimeNocturnalWorkHour.IsBaseParameter = true;
             s_AdditionalCostOvertimeNocturnalWorkHour.Dimension = 1;
@@ -810,8 +810,8 @@ namespace LanvoLor.GUI
             s_DriverFixCost.Name = "S_DriverFixCost";
             s_DriverFixCost.Title = Application.Current.Resources["S_DriverFixCost"].ToString();
             s_DriverFixCost.Description = "S_DriverFixCostDescription";
-            s_DriverFixCost.Scope = LanvoLor.Domain.ScopeType.User;
-            s_DriverFixCost.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_DriverFixCost.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_DriverFixCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_DriverFixCost.IsTime = false;
             s_DriverFixCost.IsBaseParameter = true;
             s_DriverFixCost.Dimension = 1;
@@ -824,8 +824,8 @@ namespace LanvoLor.GUI
             t_TotalBreakMinimumDuration.Name = "T_TotalBreakMinimumDuration";
             t_TotalBreakMinimumDuration.Title = Application.Current.Resources["T_TotalBreakMinimumDuration"].ToString();
             t_TotalBreakMinimumDuration.Description = "T_TotalBreakMinimumDuration";
-            t_TotalBreakMinimumDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_TotalBreakMinimumDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_TotalBreakMinimumDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_TotalBreakMinimumDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_TotalBreakMinimumDuration.IsTime = true;
             t_TotalBreakMinimumDuration.IsBaseParameter = true;
             t_TotalBreakMinimumDuration.Dimension = 1;
@@ -835,8 +835,8 @@ namespace LanvoLor.GUI
             t_TotalBreakMaximumDuration.Name = "T_TotalBreakMaximumDuration";
             t_TotalBreakMaximumDuration.Title = Application.Current.Resources["T_TotalBreakMaximumDuration"].ToString();
             t_TotalBreakMaximumDuration.Description = "T_TotalBreakMaximumDuration";
-            t_TotalBreakMaximumDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_TotalBreakMaximumDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_TotalBreakMaximumDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_TotalBreakMaximumDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_TotalBreakMaximumDuration.IsTime = true;
             t_TotalBreakMaximumDuration.IsBaseParameter = true;
             t_TotalBreakMaximumDuration.Dimension = 1;
@@ -846,8 +846,8 @@ namespace LanvoLor.GUI
             t_NormalWorkTimeDesiredDuration.Name = "T_NormalWorkTimeDesiredDuration";
             t_NormalWorkTimeDesiredDuration.Title = Application.Current.Resources["T_NormalWorkTimeDesiredDuration"].ToString();
             t_NormalWorkTimeDesiredDuration.Description = "T_NormalWorkTimeDesiredDurationDescription";
-            t_NormalWorkTimeDesiredDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_NormalWorkTimeDesiredDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_NormalWorkTimeDesiredDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_NormalWorkTimeDesiredDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_NormalWorkTimeDesiredDuration.IsTime = true;
             t_NormalWorkTimeDesiredDuration.IsBaseParameter = true;
             t_NormalWorkTimeDesiredDuration.Dimension = 1;
@@ -860,8 +860,8 @@ namespace LanvoLor.GUI
             t_TotalWorkTimeDesiredDuration.Name = "T_TotalWorkTimeDesiredDuration";
             t_TotalWorkTimeDesiredDuration.Title = Application.Current.Resources["T_TotalWorkTimeDesiredDuration"].ToString();
             t_TotalWorkTimeDesiredDuration.Description = "T_TotalWorkTimeDesiredDurationDescription";
-            t_TotalWorkTimeDesiredDuration.Scope = LanvoLor.Domain.ScopeType.User;
-            t_TotalWorkTimeDesiredDuration.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_TotalWorkTimeDesiredDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_TotalWorkTimeDesiredDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_TotalWorkTimeDesiredDuration.IsTime = true;
             t_TotalWorkTimeDesiredDuration.IsBaseParameter = true;
             t_TotalWorkTimeDesiredDuration.Dimension = 1;
@@ -874,8 +874,8 @@ namespace LanvoLor.GUI
             t_MinimumDurationBeforeVehicleChange.Name = "T_MinimumDurationBeforeVehicleChange";
             t_MinimumDurationBeforeVehicleChange.Title = Application.Current.Resources["T_MinimumDurationBeforeVehicleChange"].ToString();
             t_MinimumDurationBeforeVehicleChange.Description = "T_MinimumDurationBeforeVehicleChangeDescription";
-            t_MinimumDurationBeforeVehicleChange.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MinimumDurationBeforeVehicleChange.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_MinimumDurationBeforeVehicleChange.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MinimumDurationBeforeVehicleChange.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_MinimumDurationBeforeVehicleChange.IsTime = true;
             t_MinimumDurationBeforeVehicleChange.IsBaseParameter = true;
             t_MinimumDurationBeforeVehicleChange.Dimension = 1;
@@ -885,8 +885,8 @@ namespace LanvoLor.GUI
             t_DutyTypePenalty.Name = "T_DutyTypePenalty";
             t_DutyTypePenalty.Title = Application.Current.Resources["T_DutyTypePenalty"].ToString();
             t_DutyTypePenalty.Description = "T_DutyTypePenalty";
-            t_DutyTypePenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_DutyTypePenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_DutyTypePenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_DutyTypePenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_DutyTypePenalty.IsTime = false;
             t_DutyTypePenalty.IsBaseParameter = true;
             t_DutyTypePenalty.Dimension = 1;
@@ -899,8 +899,8 @@ namespace LanvoLor.GUI
             t_NormalWorkTimeDesiredDeviationPenalty.Name = "T_NormalWorkTimeDesiredDeviationPenalty";
             t_NormalWorkTimeDesiredDeviationPenalty.Title = Application.Current.Resources["T_NormalWorkTimeDesiredDeviationPenalty"].ToString();
             t_NormalWorkTimeDesiredDeviationPenalty.Description = "T_NormalWorkTimeDesiredDeviationPenalty";
-            t_NormalWorkTimeDesiredDeviationPenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_NormalWorkTimeDesiredDeviationPenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_NormalWorkTimeDesiredDeviationPenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_NormalWorkTimeDesiredDeviationPenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_NormalWorkTimeDesiredDeviationPenalty.IsTime = false;
             t_NormalWorkTimeDesiredDeviationPenalty.IsBaseParameter = true;
             t_NormalWorkTimeDesiredDeviationPenalty.Dimension = 1;
@@ -913,8 +913,8 @@ namespace LanvoLor.GUI
             t_TotalWorkTimeDesiredDeviationPenalty.Name = "T_TotalWorkTimeDesiredDeviationPenalty";
             t_TotalWorkTimeDesiredDeviationPenalty.Title = Application.Current.Resources["T_TotalWorkTimeDesiredDeviationPenalty"].ToString();
             t_TotalWorkTimeDesiredDeviationPenalty.Description = "T_TotalWorkTimeDesiredDeviationPenalty";
-            t_TotalWorkTimeDesiredDeviationPenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_TotalWorkTimeDesiredDeviationPenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_TotalWorkTimeDesiredDeviationPenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_TotalWorkTimeDesiredDeviationPenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_TotalWorkTimeDesiredDeviationPenalty.IsTime = false;
             t_TotalWorkTimeDesiredDeviationPenalty.IsBaseParameter = true;
             t_TotalWorkTimeDesiredDeviationPenalty.Dimension = 1;
@@ -927,8 +927,8 @@ namespace LanvoLor.GUI
             t_VehicleChangePenalty.Name = "T_VehicleChangePenalty";
             t_VehicleChangePenalty.Title = Application.Current.Resources["T_VehicleChangePenalty"].ToString();
             t_VehicleChangePenalty.Description = "T_VehicleChangePenaltyDescription";
-            t_VehicleChangePenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_VehicleChangePenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_VehicleChangePenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_VehicleChangePenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_VehicleChangePenalty.IsTime = false;
             t_VehicleChangePenalty.IsBaseParameter = true;
             t_VehicleChangePenalty.Dimension = 1;
@@ -941,8 +941,8 @@ namespace LanvoLor.GUI
             t_SmallInterruptionPenalty.Name = "T_SmallInterruptionPenalty";
             t_SmallInterruptionPenalty.Title = Application.Current.Resources["T_SmallInterruptionPenalty"].ToString();
             t_SmallInterruptionPenalty.Description = "T_SmallInterruptionPenaltyDescription";
-            t_SmallInterruptionPenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_SmallInterruptionPenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_SmallInterruptionPenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_SmallInterruptionPenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_SmallInterruptionPenalty.IsTime = false;
             t_SmallInterruptionPenalty.IsBaseParameter = true;
             t_SmallInterruptionPenalty.Dimension = 1;
@@ -955,8 +955,8 @@ namespace LanvoLor.GUI
             t_ReliefOutsideDepotPenalty.Name = "T_ReliefOutsideDepotPenalty";
             t_ReliefOutsideDepotPenalty.Title = Application.Current.Resources["T_ReliefOutsideDepotPenalty"].ToString();
             t_ReliefOutsideDepotPenalty.Description = "T_ReliefOutsideDepotPenaltyDescription";
-            t_ReliefOutsideDepotPenalty.Scope = LanvoLor.Domain.ScopeType.User;
-            t_ReliefOutsideDepotPenalty.UseType = LanvoLor.Domain.UseTypes.tmp;
+            t_ReliefOutsideDepotPenalty.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_ReliefOutsideDepotPenalty.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             t_ReliefOutsideDepotPenalty.IsTime = false;
             t_ReliefOutsideDepotPenalty.IsBaseParameter = true;
             t_ReliefOutsideDepotPenalty.Dimension = 1;
@@ -978,8 +978,8 @@ namespace LanvoLor.GUI
             s_OvertimeNumberOfPeriods.Name = "S_OvertimeNumberOfPeriods";
             s_OvertimeNumberOfPeriods.Title = Application.Current.Resources["S_OvertimeNumberOfPeriods"].ToString();
             s_OvertimeNumberOfPeriods.Description = "S_OvertimeNumberOfPeriods";
-            s_OvertimeNumberOfPeriods.Scope = LanvoLor.Domain.ScopeType.User;
-            s_OvertimeNumberOfPeriods.UseType = LanvoLor.Domain.UseTypes.val;
+            s_OvertimeNumberOfPeriods.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_OvertimeNumberOfPeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.VectorSize;
             s_OvertimeNumberOfPeriods.IsTime = false;
             s_OvertimeNumberOfPeriods.IsBaseParameter = true;
             s_OvertimeNumberOfPeriods.Dimension = null;
@@ -991,8 +991,8 @@ namespace LanvoLor.GUI
             s_MaxDurationOfOvertimePeriods.Name = "S_MaxDurationOfOvertimePeriods";
             s_MaxDurationOfOvertimePeriods.Title = Application.Current.Resources["S_MaxDurationOfOvertimePeriods"].ToString();
             s_MaxDurationOfOvertimePeriods.Description = "S_MaxDurationOfOvertimePeriods";
-            s_MaxDurationOfOvertimePeriods.Scope = LanvoLor.Domain.ScopeType.User;
-            s_MaxDurationOfOvertimePeriods.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_MaxDurationOfOvertimePeriods.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_MaxDurationOfOvertimePeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_MaxDurationOfOvertimePeriods.IsTime = true;
             s_MaxDurationOfOvertimePeriods.IsBaseParameter = true;
             // User-scope copy of the overtime period layout. Its maximum duration also uses a
@@ -1007,8 +1007,8 @@ namespace LanvoLor.GUI
             s_CostOfOvertimePeriods.Name = "S_CostOfOvertimePeriods";
             s_CostOfOvertimePeriods.Title = Application.Current.Resources["S_CostOfOvertimePeriods"].ToString();
             s_CostOfOvertimePeriods.Description = "S_CostOfOvertimePeriods";
-            s_CostOfOvertimePeriods.Scope = LanvoLor.Domain.ScopeType.User;
-            s_CostOfOvertimePeriods.UseType = LanvoLor.Domain.UseTypes.tmp;
+            s_CostOfOvertimePeriods.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            s_CostOfOvertimePeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
             s_CostOfOvertimePeriods.IsTime = false;
             s_CostOfOvertimePeriods.IsBaseParameter = true;
             s_CostOfOvertimePeriods.Dimension = null;
@@ -1023,8 +1023,8 @@ namespace LanvoLor.GUI
             d_ValidateMinNumberRuns.Title = Application.Current.Resources["D_ValidateMinNumberRuns"].ToString();
             d_ValidateMinNumberRuns.Description = "D_ValidateMinNumberRuns";
             d_ValidateMinNumberRuns.Message = "Validation_MinNumberRuns";
-            d_ValidateMinNumberRuns.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinNumberRuns.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinNumberRuns.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinNumberRuns.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinNumberRuns.IsBaseParameter = true;
             d_ValidateMinNumberRuns.Procedure = "D_NumberRuns >= T_MinNumberRuns";
 
@@ -1033,8 +1033,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNumberRuns.Title = Application.Current.Resources["D_ValidateMaxNumberRuns"].ToString();
             d_ValidateMaxNumberRuns.Description = "D_ValidateMaxNumberRuns";
             d_ValidateMaxNumberRuns.Message = "Validation_MaxNumberRuns";
-            d_ValidateMaxNumberRuns.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNumberRuns.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNumberRuns.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNumberRuns.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNumberRuns.IsBaseParameter = true;
             d_ValidateMaxNumberRuns.Procedure = "D_NumberRuns <= T_MaxNumberRuns";
 
@@ -1043,8 +1043,8 @@ namespace LanvoLor.GUI
             d_ValidateMinRunDuration.Title = Application.Current.Resources["D_ValidateMinRunDuration"].ToString();
             d_ValidateMinRunDuration.Description = "D_ValidateMinRunDuration";
             d_ValidateMinRunDuration.Message = "Validation_MinRunDuration";
-            d_ValidateMinRunDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinRunDuration.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinRunDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinRunDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinRunDuration.IsBaseParameter = true;
             d_ValidateMinRunDuration.Procedure = "T_MinRunDuration <= D_RunsDurations[i]";
 
@@ -1053,8 +1053,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxRunDuration.Title = Application.Current.Resources["D_ValidateMaxRunDuration"].ToString();
             d_ValidateMaxRunDuration.Description = "D_ValidateMaxRunDuration";
             d_ValidateMaxRunDuration.Message = "Validation_MaxRunDuration";
-            d_ValidateMaxRunDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxRunDuration.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxRunDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxRunDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxRunDuration.IsBaseParameter = true;
             d_ValidateMaxRunDuration.Procedure = "T_MaxRunDuration >= D_RunsDurations[i]";
 
@@ -1063,8 +1063,8 @@ namespace LanvoLor.GUI
             d_ValidateMinBreakDuration.Title = Application.Current.Resources["D_ValidateMinBreakDuration"].ToString();
             d_ValidateMinBreakDuration.Description = "D_ValidateMinBreakDuration";
             d_ValidateMinBreakDuration.Message = "Validation_MinBreakDuration";
-            d_ValidateMinBreakDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinBreakDuration.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinBreakDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinBreakDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinBreakDuration.IsBaseParameter = true;
             d_ValidateMinBreakDuration.Procedure = "T_MinBreakDuration <= D_BreaksDurations[i]";
 
@@ -1073,8 +1073,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxBreakDuration.Title = Application.Current.Resources["D_ValidateMaxBreakDuration"].ToString();
             d_ValidateMaxBreakDuration.Description = "D_ValidateMaxBreakDuration";
             d_ValidateMaxBreakDuration.Message = "Validation_MaxBreakDuration";
-            d_ValidateMaxBreakDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxBreakDuration.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxBreakDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxBreakDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxBreakDuration.IsBaseParameter = true;
             d_ValidateMaxBreakDuration.Procedure = "T_MaxBreakDuration >= D_BreaksDurations[i]";
 
@@ -1083,8 +1083,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxSmallInterruptionDuration.Title = Application.Current.Resources["D_ValidateMaxSmallInterruptionDuration"].ToString();
             d_ValidateMaxSmallInterruptionDuration.Description = "D_ValidateMaxSmallInterruptionDuration";
             d_ValidateMaxSmallInterruptionDuration.Message = "Validation_MaxSmallInterruptionDuration";
-            d_ValidateMaxSmallInterruptionDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxSmallInterruptionDuration.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxSmallInterruptionDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxSmallInterruptionDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxSmallInterruptionDuration.IsBaseParameter = true;
             d_ValidateMaxSmallInterruptionDuration.Procedure = "T_MaxDurationSmallInterruption >= D_SmallInterruptionsDurations[i]";
 
@@ -1092,8 +1092,8 @@ namespace LanvoLor.GUI
             d_Amplitude.Name = "D_Amplitude";
             d_Amplitude.Title = Application.Current.Resources["D_Amplitude"].ToString();
             d_Amplitude.Description = "D_Amplitude";
-            d_Amplitude.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_Amplitude.UseType = LanvoLor.Domain.UseTypes.def;
+            d_Amplitude.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_Amplitude.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_Amplitude.IsBaseParameter = true;
             d_Amplitude.IsTime = true;
             // Span from the start of the first work block to the end of the last. Blocks from
@@ -1105,8 +1105,8 @@ namespace LanvoLor.GUI
             d_ValidateMinAmplitude.Title = Application.Current.Resources["D_ValidateMinAmplitude"].ToString();
             d_ValidateMinAmplitude.Description = "D_ValidateMinAmplitude";
             d_ValidateMinAmplitude.Message = "Validation_MinAmplitude";
-            d_ValidateMinAmplitude.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinAmplitude.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinAmplitude.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinAmplitude.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinAmplitude.IsBaseParameter = true;
             d_ValidateMinAmplitude.Procedure = "D_Amplitude >= T_MinAmplitude";
 
@@ -1115,8 +1115,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxAmplitude.Title = Application.Current.Resources["D_ValidateMaxAmplitude"].ToString();
             d_ValidateMaxAmplitude.Description = "D_ValidateMaxAmplitude";
             d_ValidateMaxAmplitude.Message = "Validation_MaxAmplitude";
-            d_ValidateMaxAmplitude.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxAmplitude.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxAmplitude.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxAmplitude.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxAmplitude.IsBaseParameter = true;
             d_ValidateMaxAmplitude.Procedure = "D_Amplitude <= T_MaxAmplitude";
 
@@ -1125,8 +1125,8 @@ namespace LanvoLor.GUI
             d_ValidateMinDriveTime.Title = Application.Current.Resources["D_ValidateMinDriveTime"].ToString();
             d_ValidateMinDriveTime.Description = "D_ValidateMinDriveTime";
             d_ValidateMinDriveTime.Message = "Validation_MinDriveTime";
-            d_ValidateMinDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinDriveTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinDriveTime.IsBaseParameter = true;
             d_ValidateMinDriveTime.Procedure = "D_DrivingDuration >= T_MinDriveTime";
 
@@ -1135,8 +1135,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxDriveTime.Title = Application.Current.Resources["D_ValidateMaxDriveTime"].ToString();
             d_ValidateMaxDriveTime.Description = "D_ValidateMaxDriveTime";
             d_ValidateMaxDriveTime.Message = "Validation_MaxDriveTime";
-            d_ValidateMaxDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxDriveTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxDriveTime.IsBaseParameter = true;
             d_ValidateMaxDriveTime.Procedure = "D_DrivingDuration <= T_MaxDriveTime";
 
@@ -1145,8 +1145,8 @@ namespace LanvoLor.GUI
             d_ValidateMinConsecutiveDriveTime.Title = Application.Current.Resources["D_ValidateMinConsecutiveDriveTime"].ToString();
             d_ValidateMinConsecutiveDriveTime.Description = "D_ValidateMinConsecutiveDriveTime";
             d_ValidateMinConsecutiveDriveTime.Message = "Validation_MinConsecutiveDriveTime";
-            d_ValidateMinConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinConsecutiveDriveTime.IsBaseParameter = true;
             d_ValidateMinConsecutiveDriveTime.Procedure = "D_MinConsecutiveDriveTime >= T_MinConsecutiveDriveTime";
 
@@ -1155,8 +1155,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxConsecutiveDriveTime.Title = Application.Current.Resources["D_ValidateMaxConsecutiveDriveTime"].ToString();
             d_ValidateMaxConsecutiveDriveTime.Description = "D_ValidateMaxConsecutiveDriveTime";
             d_ValidateMaxConsecutiveDriveTime.Message = "Validation_MaxConsecutiveDriveTime";
-            d_ValidateMaxConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxConsecutiveDriveTime.IsBaseParameter = true;
             d_ValidateMaxConsecutiveDriveTime.Procedure = "D_MaxConsecutiveDriveTime <= T_MaxConsecutiveDriveTime";
 
@@ -1165,8 +1165,8 @@ namespace LanvoLor.GUI
             d_ValidateMinLunchTime.Title = Application.Current.Resources["D_ValidateMinLunchTime"].ToString();
             d_ValidateMinLunchTime.Description = "D_ValidateMinLunchTime";
             d_ValidateMinLunchTime.Message = "Validation_MinLunchTime";
-            d_ValidateMinLunchTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinLunchTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinLunchTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinLunchTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinLunchTime.IsBaseParameter = true;
             d_ValidateMinLunchTime.Procedure = "D_LunchDurations[i] >= T_MinMealTime";
 
@@ -1175,8 +1175,8 @@ namespace LanvoLor.GUI
             d_ValidateMinDinnerTime.Title = Application.Current.Resources["D_ValidateMinDinnerTime"].ToString();
             d_ValidateMinDinnerTime.Description = "D_ValidateMinDinnerTime";
             d_ValidateMinDinnerTime.Message = "ValidateMinDinnerTime";
-            d_ValidateMinDinnerTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinDinnerTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinDinnerTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinDinnerTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinDinnerTime.IsBaseParameter = true;
             d_ValidateMinDinnerTime.Procedure = "D_DinnerDurations[i] >= T_MinMealTime";
 
@@ -1185,8 +1185,8 @@ namespace LanvoLor.GUI
             d_ValidateMinNormalWorkTime.Title = Application.Current.Resources["D_ValidateMinNormalWorkTime"].ToString();
             d_ValidateMinNormalWorkTime.Description = "D_ValidateMinNormalWorkTime";
             d_ValidateMinNormalWorkTime.Message = "Validation_MinNormalWorkTime";
-            d_ValidateMinNormalWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMinNormalWorkTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMinNormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMinNormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMinNormalWorkTime.IsBaseParameter = true;
             d_ValidateMinNormalWorkTime.Procedure = "D_NormalWorkTime >= T_MinNormalWorkTime";
 
@@ -1195,8 +1195,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNormalWorkTime.Title = Application.Current.Resources["D_ValidateMaxNormalWorkTime"].ToString();
             d_ValidateMaxNormalWorkTime.Description = "D_ValidateMaxNormalWorkTime";
             d_ValidateMaxNormalWorkTime.Message = "Validation_MaxNormalWorkTime";
-            d_ValidateMaxNormalWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNormalWorkTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNormalWorkTime.IsBaseParameter = true;
             d_ValidateMaxNormalWorkTime.Procedure = "D_NormalWorkTime <= T_MaxNormalWorkTime";
 
@@ -1205,8 +1205,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxOvertimeWorkTime.Title = Application.Current.Resources["D_ValidateMaxOvertimeWorkTime"].ToString();
             d_ValidateMaxOvertimeWorkTime.Description = "D_ValidateMaxOvertimeWorkTime";
             d_ValidateMaxOvertimeWorkTime.Message = "Validation_MaxOvertimeWorkTime";
-            d_ValidateMaxOvertimeWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxOvertimeWorkTime.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxOvertimeWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxOvertimeWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxOvertimeWorkTime.IsBaseParameter = true;
             d_ValidateMaxOvertimeWorkTime.Procedure = "D_OvertimeWorkTime <= T_MaxOvertimeWorkTime";
 
@@ -1215,8 +1215,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNumberSmallInterruptions.Title = Application.Current.Resources["D_ValidateMaxNumberSmallInterruptions"].ToString();
             d_ValidateMaxNumberSmallInterruptions.Description = "D_ValidateMaxNumberSmallInterruptions";
             d_ValidateMaxNumberSmallInterruptions.Message = "Validation_MaxNumberSmallInterruptions";
-            d_ValidateMaxNumberSmallInterruptions.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNumberSmallInterruptions.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNumberSmallInterruptions.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNumberSmallInterruptions.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNumberSmallInterruptions.IsBaseParameter = true;
             d_ValidateMaxNumberSmallInterruptions.Procedure = "D_NumberSmallInterruptions <= T_MaxNumberSmallInterruptions";
 
@@ -1225,8 +1225,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNumberSmallInterruptionsByRun.Title = Application.Current.Resources["D_ValidateMaxNumberSmallInterruptionsByRun"].ToString();
             d_ValidateMaxNumberSmallInterruptionsByRun.Description = "D_ValidateMaxNumberSmallInterruptionsByRun";
             d_ValidateMaxNumberSmallInterruptionsByRun.Message = "Validation_MaxNumberSmallInterruptionsByRun";
-            d_ValidateMaxNumberSmallInterruptionsByRun.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNumberSmallInterruptionsByRun.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNumberSmallInterruptionsByRun.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNumberSmallInterruptionsByRun.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNumberSmallInterruptionsByRun.IsBaseParameter = true;
             d_ValidateMaxNumberSmallInterruptionsByRun.Procedure = "D_NumberSmallInterruptionsByRun[i] <= T_MaxNumberSmallInterruptionsByRun[i]";
 
@@ -1235,8 +1235,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNumberVehicleChanges.Title = Application.Current.Resources["D_ValidateMaxNumberVehicleChanges"].ToString();
             d_ValidateMaxNumberVehicleChanges.Description = "D_ValidateMaxNumberVehicleChanges";
             d_ValidateMaxNumberVehicleChanges.Message = "Validation_MaxNumberVehicleChanges";
-            d_ValidateMaxNumberVehicleChanges.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNumberVehicleChanges.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNumberVehicleChanges.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNumberVehicleChanges.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNumberVehicleChanges.IsBaseParameter = true;
             d_ValidateMaxNumberVehicleChanges.Procedure = "D_NumberVehicleChanges <= T_MaxNumberVehicleChanges";
 
@@ -1245,8 +1245,8 @@ namespace LanvoLor.GUI
             d_ValidateMaxNumberVehicleChangesByRun.Title = Application.Current.Resources["D_ValidateMaxNumberVehicleChangesByRun"].ToString();
             d_ValidateMaxNumberVehicleChangesByRun.Description = "D_ValidateMaxNumberVehicleChangesByRun";
             d_ValidateMaxNumberVehicleChangesByRun.Message = "Validation_MaxNumberVehicleChangesByRun";
-            d_ValidateMaxNumberVehicleChangesByRun.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_ValidateMaxNumberVehicleChangesByRun.UseType = LanvoLor.Domain.UseTypes.cns;
+            d_ValidateMaxNumberVehicleChangesByRun.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_ValidateMaxNumberVehicleChangesByRun.UseType = (int)LanvoLor.Domain.ParameterUseType.Validation;
             d_ValidateMaxNumberVehicleChangesByRun.IsBaseParameter = true;
             d_ValidateMaxNumberVehicleChangesByRun.Procedure = "D_NumberVehicleChangesByRun[i] <= T_MaxNumberVehicleChangesByRun[i]";
 
@@ -1258,8 +1258,8 @@ namespace LanvoLor.GUI
             d_TotalDistance.Name = "D_TotalDistance";
             d_TotalDistance.Title = Application.Current.Resources["D_TotalDistance"].ToString();
             d_TotalDistance.Description = "D_TotalDistanceDescription";
-            d_TotalDistance.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_TotalDistance.UseType = LanvoLor.Domain.UseTypes.def;
+            d_TotalDistance.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_TotalDistance.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_TotalDistance.IsBaseParameter = true;
             d_TotalDistance.IsTime = false;
             d_TotalDistance.Procedure = "D_CommercialDistance + D_EmptyDistance";
@@ -1269,8 +1269,8 @@ namespace LanvoLor.GUI
             d_CommercialDuration.Name = "D_CommercialDuration";
             d_CommercialDuration.Title = Application.Current.Resources["D_CommercialDuration"].ToString();
             d_CommercialDuration.Description = "D_CommercialDurationDescription";
-            d_CommercialDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_CommercialDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            d_CommercialDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_CommercialDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_CommercialDuration.IsBaseParameter = true;
             d_CommercialDuration.IsTime = true;
             d_CommercialDuration.Procedure = "sum(D_CommercialTripsEndTimes[i] - D_CommercialTripsStartTimes[i])";
@@ -1280,8 +1280,8 @@ namespace LanvoLor.GUI
             d_EmptyDuration.Name = "D_EmptyDuration";
             d_EmptyDuration.Title = Application.Current.Resources["D_EmptyDuration"].ToString();
             d_EmptyDuration.Description = "D_EmptyDurationDescription";
-            d_EmptyDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_EmptyDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            d_EmptyDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_EmptyDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_EmptyDuration.IsBaseParameter = true;
             d_EmptyDuration.IsTime = true;
             d_EmptyDuration.Procedure = "sum(D_EmptyTripsEndTimes[i] - D_EmptyTripsStartTimes[i])";
@@ -1291,8 +1291,8 @@ namespace LanvoLor.GUI
             d_InTripDuration.Name = "D_InTripDuration";
             d_InTripDuration.Title = Application.Current.Resources["D_InTripDuration"].ToString();
             d_InTripDuration.Description = "D_InTripDurationDescription";
-            d_InTripDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_InTripDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            d_InTripDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_InTripDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_InTripDuration.IsBaseParameter = true;
             d_InTripDuration.IsTime = true;
             d_InTripDuration.Procedure = "D_CommercialDuration + D_EmptyDuration";
@@ -1302,8 +1302,8 @@ namespace LanvoLor.GUI
             d_DrivingDuration.Name = "D_DrivingDuration";
             d_DrivingDuration.Title = Application.Current.Resources["D_DrivingDuration"].ToString();
             d_DrivingDuration.Description = "D_DrivingDurationDescription";
-            d_DrivingDuration.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_DrivingDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            d_DrivingDuration.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_DrivingDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_DrivingDuration.IsBaseParameter = true;
             d_DrivingDuration.IsTime = true;
             d_DrivingDuration.Procedure = "sum(D_VehiclePortionsEndTimes[i]-D_VehiclePortionsStartTimes[i])";
@@ -1313,8 +1313,8 @@ namespace LanvoLor.GUI
             d_MinConsecutiveDriveTime.Name = "D_MinConsecutiveDriveTime";
             d_MinConsecutiveDriveTime.Title = Application.Current.Resources["D_MinConsecutiveDriveTime"].ToString();
             d_MinConsecutiveDriveTime.Description = "D_MinConsecutiveDriveTimeDescription";
-            d_MinConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_MinConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_MinConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_MinConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_MinConsecutiveDriveTime.IsBaseParameter = true;
             d_MinConsecutiveDriveTime.IsTime = true;
             d_MinConsecutiveDriveTime.Procedure = "min(D_VehiclePortionsEndTimes[i]-D_VehiclePortionsStartTimes[i])";
@@ -1324,8 +1324,8 @@ namespace LanvoLor.GUI
             d_MaxConsecutiveDriveTime.Name = "D_MaxConsecutiveDriveTime";
             d_MaxConsecutiveDriveTime.Title = Application.Current.Resources["D_MaxConsecutiveDriveTime"].ToString();
             d_MaxConsecutiveDriveTime.Description = "D_MaxConsecutiveDriveTimeDescription";
-            d_MaxConsecutiveDriveTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_MaxConsecutiveDriveTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_MaxConsecutiveDriveTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_MaxConsecutiveDriveTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_MaxConsecutiveDriveTime.IsBaseParameter = true;
             d_MaxConsecutiveDriveTime.IsTime = true;
             d_MaxConsecutiveDriveTime.Procedure = "max(D_VehiclePortionsEndTimes[i]-D_VehiclePortionsStartTimes[i])";
@@ -1335,8 +1335,8 @@ namespace LanvoLor.GUI
             d_NormalWorkTime.Name = "D_NormalWorkTime";
             d_NormalWorkTime.Title = Application.Current.Resources["D_NormalWorkTime"].ToString();
             d_NormalWorkTime.Description = "D_NormalWorkTime";
-            d_NormalWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_NormalWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_NormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_NormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_NormalWorkTime.IsBaseParameter = true;
             d_NormalWorkTime.IsTime = true;
             // Normal time is what is left after overtime. 30000 total with 1200 overtime gives
@@ -1348,8 +1348,8 @@ namespace LanvoLor.GUI
             d_DayOvertimeWorkTime.Name = "D_DayOvertimeWorkTime";
             d_DayOvertimeWorkTime.Title = Application.Current.Resources["D_DayOvertimeWorkTime"].ToString();
             d_DayOvertimeWorkTime.Description = "D_DayOvertimeWorkTimeDescription";
-            d_DayOvertimeWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_DayOvertimeWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_DayOvertimeWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_DayOvertimeWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_DayOvertimeWorkTime.IsBaseParameter = true;
             d_DayOvertimeWorkTime.IsTime = true;
             d_DayOvertimeWorkTime.Procedure = "D_OvertimeWorkTime-D_NightOvertimeWorkTime";
@@ -1359,8 +1359,8 @@ namespace LanvoLor.GUI
             d_NightOvertimeWorkTime.Name = "D_NightOvertimeWorkTime";
             d_NightOvertimeWorkTime.Title = Application.Current.Resources["D_NightOvertimeWorkTime"].ToString();
             d_NightOvertimeWorkTime.Description = "D_NightOvertimeWorkTime";
-            d_NightOvertimeWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_NightOvertimeWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_NightOvertimeWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_NightOvertimeWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_NightOvertimeWorkTime.IsBaseParameter = true;
             d_NightOvertimeWorkTime.IsTime = true;
             // Night overtime is the overtime lying before the end of the night shift, plus the
@@ -1373,8 +1373,8 @@ namespace LanvoLor.GUI
             d_NightNormalWorkTime.Name = "D_NightNormalWorkTime";
             d_NightNormalWorkTime.Title = Application.Current.Resources["D_NightNormalWorkTime"].ToString();
             d_NightNormalWorkTime.Description = "D_NightNormalWorkTime";
-            d_NightNormalWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_NightNormalWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_NightNormalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_NightNormalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_NightNormalWorkTime.IsBaseParameter = true;
             d_NightNormalWorkTime.IsTime = true;
             // Night normal time is the non-overtime work inside the night window. isNaN covers
@@ -1387,8 +1387,8 @@ namespace LanvoLor.GUI
             d_OvertimeWorkTime.Name = "D_OvertimeWorkTime";
             d_OvertimeWorkTime.Title = Application.Current.Resources["D_OvertimeWorkTime"].ToString();
             d_OvertimeWorkTime.Description = "D_OvertimeWorkTime";
-            d_OvertimeWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_OvertimeWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_OvertimeWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_OvertimeWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_OvertimeWorkTime.IsBaseParameter = true;
             d_OvertimeWorkTime.IsTime = true;
             // Only time above the normal maximum counts as overtime. A total of 30000 against a
@@ -1400,8 +1400,8 @@ namespace LanvoLor.GUI
             d_TotalWorkTime.Name = "D_TotalWorkTime";
             d_TotalWorkTime.Title = Application.Current.Resources["D_TotalWorkTime"].ToString();
             d_TotalWorkTime.Description = "D_TotalWorkTimeDescription";
-            d_TotalWorkTime.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_TotalWorkTime.UseType = LanvoLor.Domain.UseTypes.def;
+            d_TotalWorkTime.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_TotalWorkTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_TotalWorkTime.IsBaseParameter = true;
             d_TotalWorkTime.IsTime = true;
             d_TotalWorkTime.Procedure = "sum(D_RunsDurations[i])";
@@ -1411,8 +1411,8 @@ namespace LanvoLor.GUI
             d_DayOvertimeWorkTimePeriods.Name = "D_DayOvertimeWorkTimePeriods";
             d_DayOvertimeWorkTimePeriods.Title = Application.Current.Resources["D_DayOvertimeWorkTimePeriods"].ToString();
             d_DayOvertimeWorkTimePeriods.Description = "D_DayOvertimeWorkTimePeriodsDescription";
-            d_DayOvertimeWorkTimePeriods.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_DayOvertimeWorkTimePeriods.UseType = LanvoLor.Domain.UseTypes.def;
+            d_DayOvertimeWorkTimePeriods.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_DayOvertimeWorkTimePeriods.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_DayOvertimeWorkTimePeriods.IsBaseParameter = true;
             d_DayOvertimeWorkTimePeriods.DimensionParameter = s_OvertimeNumberOfPeriods;
             d_DayOvertimeWorkTimePeriods.IsTime = true;
@@ -1430,8 +1430,8 @@ namespace LanvoLor.GUI
             d_NightNormalPeriodCost.Name = "D_NightNormalPeriodCost";
             d_NightNormalPeriodCost.Title = Application.Current.Resources["D_NightNormalPeriodCost"].ToString();
             d_NightNormalPeriodCost.Description = "D_NightNormalPeriodCost";
-            d_NightNormalPeriodCost.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_NightNormalPeriodCost.UseType = LanvoLor.Domain.UseTypes.def;
+            d_NightNormalPeriodCost.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_NightNormalPeriodCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_NightNormalPeriodCost.IsBaseParameter = true;
             d_NightNormalPeriodCost.IsTime = false;
             // Seconds are converted to hours before the hourly rate is applied, and a missing
@@ -1443,8 +1443,8 @@ namespace LanvoLor.GUI
             d_NightOvertimeWorkTimeCost.Name = "D_NightOvertimeWorkTimeCost";
             d_NightOvertimeWorkTimeCost.Title = Application.Current.Resources["D_NightOvertimeWorkTimeCost"].ToString();
             d_NightOvertimeWorkTimeCost.Description = "D_NightOvertimeWorkTimeCost";
-            d_NightOvertimeWorkTimeCost.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_NightOvertimeWorkTimeCost.UseType = LanvoLor.Domain.UseTypes.def;
+            d_NightOvertimeWorkTimeCost.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_NightOvertimeWorkTimeCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_NightOvertimeWorkTimeCost.IsBaseParameter = true;
             d_NightOvertimeWorkTimeCost.IsTime = false;
             d_NightOvertimeWorkTimeCost.Procedure = "((val(D_NightOvertimeWorkTime,0)/3600)*S_AdditionalCostOvertimeNocturnalWorkHour)";
@@ -1454,8 +1454,8 @@ namespace LanvoLor.GUI
             d_OvertimePeriodsCost.Name = "D_OvertimePeriodsCost";
             d_OvertimePeriodsCost.Title = Application.Current.Resources["D_OvertimePeriodsCost"].ToString();
             d_OvertimePeriodsCost.Description = "D_OvertimePeriodsCost";
-            d_OvertimePeriodsCost.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_OvertimePeriodsCost.UseType = LanvoLor.Domain.UseTypes.def;
+            d_OvertimePeriodsCost.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_OvertimePeriodsCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_OvertimePeriodsCost.IsBaseParameter = true;
             d_OvertimePeriodsCost.IsTime = false;
             // Each period's hours are multiplied by that period's rate, and night overtime cost is
@@ -1467,8 +1467,8 @@ namespace LanvoLor.GUI
             d_MealsCost.Name = "D_MealsCost";
             d_MealsCost.Title = Application.Current.Resources["D_MealsCost"].ToString();
             d_MealsCost.Description = "D_MealsCostDescription";
-            d_MealsCost.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_MealsCost.UseType = LanvoLor.Domain.UseTypes.def;
+            d_MealsCost.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_MealsCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_MealsCost.IsBaseParameter = true;
             d_MealsCost.IsTime = false;
             d_MealsCost.Procedure = "val(sum(if(D_LunchDurations[i]>T_MinMealTime,G_LunchCost,0))+sum(if(D_DinnerDurations[i]>T_MinMealTime,G_DinnerCost,0)),0)";
@@ -1478,8 +1478,8 @@ namespace LanvoLor.GUI
             d_TotalCost.Name = "D_TotalCost";
             d_TotalCost.Title = Application.Current.Resources["D_TotalCost"].ToString();
             d_TotalCost.Description = "D_TotalCostDescription";
-            d_TotalCost.Scope = LanvoLor.Domain.ScopeType.Artifact;
-            d_TotalCost.UseType = LanvoLor.Domain.UseTypes.def;
+            d_TotalCost.Scope = (int)LanvoLor.Domain.ParameterScope.DriverDuty;
+            d_TotalCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             d_TotalCost.IsBaseParameter = true;
             d_TotalCost.IsTime = false;
             // Fixed cost, meals, overtime and night normal time. A missing overtime cost counts as
@@ -1494,8 +1494,8 @@ namespace LanvoLor.GUI
             v_TotalDistance.Name = "V_TotalDistance";
             v_TotalDistance.Title = Application.Current.Resources["V_TotalDistance"].ToString();
             v_TotalDistance.Description = "V_TotalDistanceDescription";
-            v_TotalDistance.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_TotalDistance.UseType = LanvoLor.Domain.UseTypes.def;
+            v_TotalDistance.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_TotalDistance.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_TotalDistance.IsBaseParameter = true;
             v_TotalDistance.IsTime = false;
             v_TotalDistance.Procedure = "V_CommercialDistance+V_EmptyDistance";
@@ -1505,8 +1505,8 @@ namespace LanvoLor.GUI
             v_CommercialDuration.Name = "V_CommercialDuration";
             v_CommercialDuration.Title = Application.Current.Resources["V_CommercialDuration"].ToString();
             v_CommercialDuration.Description = "V_CommercialDurationDescription";
-            v_CommercialDuration.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_CommercialDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            v_CommercialDuration.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_CommercialDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_CommercialDuration.IsBaseParameter = true;
             v_CommercialDuration.IsTime = true;
             v_CommercialDuration.Procedure = "sum(V_CommercialTripsEndTimes[i]-V_CommercialTripsStartTimes[i])";
@@ -1516,8 +1516,8 @@ namespace LanvoLor.GUI
             v_EmptyDuration.Name = "V_EmptyDuration";
             v_EmptyDuration.Title = Application.Current.Resources["V_EmptyDuration"].ToString();
             v_EmptyDuration.Description = "V_EmptyDurationDescription";
-            v_EmptyDuration.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_EmptyDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            v_EmptyDuration.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_EmptyDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_EmptyDuration.IsBaseParameter = true;
             v_EmptyDuration.IsTime = true;
             v_EmptyDuration.Procedure = "sum(V_EmptyTripsEndTimes[i]-V_EmptyTripsStartTimes[i])";
@@ -1527,8 +1527,8 @@ namespace LanvoLor.GUI
             v_SupportDuration.Name = "V_SupportDuration";
             v_SupportDuration.Title = Application.Current.Resources["V_SupportDuration"].ToString();
             v_SupportDuration.Description = "V_SupportDurationDescription";
-            v_SupportDuration.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_SupportDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            v_SupportDuration.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_SupportDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_SupportDuration.IsBaseParameter = true;
             v_SupportDuration.IsTime = true;
             // Counts the gap between consecutive trips only when both belong to the same portion.
@@ -1539,8 +1539,8 @@ namespace LanvoLor.GUI
             v_TotalDuration.Name = "V_TotalDuration";
             v_TotalDuration.Title = Application.Current.Resources["V_TotalDuration"].ToString();
             v_TotalDuration.Description = "V_TotalDurationDescription";
-            v_TotalDuration.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_TotalDuration.UseType = LanvoLor.Domain.UseTypes.def;
+            v_TotalDuration.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_TotalDuration.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_TotalDuration.IsBaseParameter = true;
             v_TotalDuration.IsTime = true;
             v_TotalDuration.Procedure = "V_CommercialDuration+V_EmptyDuration+V_SupportDuration";
@@ -1550,8 +1550,8 @@ namespace LanvoLor.GUI
             v_CommercialConsumption.Name = "V_CommercialConsumption";
             v_CommercialConsumption.Title = Application.Current.Resources["V_CommercialConsumption"].ToString();
             v_CommercialConsumption.Description = "V_CommercialConsumptionDescription";
-            v_CommercialConsumption.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_CommercialConsumption.UseType = LanvoLor.Domain.UseTypes.def;
+            v_CommercialConsumption.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_CommercialConsumption.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_CommercialConsumption.IsBaseParameter = true;
             v_CommercialConsumption.IsTime = false;
             // Consumption is given per 100 km and distance in metres. A rate of 40 over 50000 m
@@ -1563,8 +1563,8 @@ namespace LanvoLor.GUI
             v_EmptyConsumption.Name = "V_EmptyConsumption";
             v_EmptyConsumption.Title = Application.Current.Resources["V_EmptyConsumption"].ToString();
             v_EmptyConsumption.Description = "V_EmptyConsumptionDescription";
-            v_EmptyConsumption.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_EmptyConsumption.UseType = LanvoLor.Domain.UseTypes.def;
+            v_EmptyConsumption.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_EmptyConsumption.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_EmptyConsumption.IsBaseParameter = true;
             v_EmptyConsumption.IsTime = false;
             v_EmptyConsumption.Procedure = "(V_Consumption/100)*(V_EmptyDistance/1000.0)";
@@ -1574,8 +1574,8 @@ namespace LanvoLor.GUI
             v_TotalEmissions.Name = "V_TotalEmissions";
             v_TotalEmissions.Title = Application.Current.Resources["V_TotalEmissions"].ToString();
             v_TotalEmissions.Description = "V_TotalEmissionsDescription";
-            v_TotalEmissions.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_TotalEmissions.UseType = LanvoLor.Domain.UseTypes.def;
+            v_TotalEmissions.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_TotalEmissions.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_TotalEmissions.IsBaseParameter = true;
             v_TotalEmissions.IsTime = false;
             // Emissions are per km. 30000 m at 1.2 gives 36.
@@ -1586,8 +1586,8 @@ namespace LanvoLor.GUI
             v_CommercialSpeed.Name = "V_CommercialSpeed";
             v_CommercialSpeed.Title = Application.Current.Resources["V_CommercialSpeed"].ToString();
             v_CommercialSpeed.Description = "V_CommercialSpeedDescription";
-            v_CommercialSpeed.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_CommercialSpeed.UseType = LanvoLor.Domain.UseTypes.def;
+            v_CommercialSpeed.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_CommercialSpeed.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_CommercialSpeed.IsBaseParameter = true;
             v_CommercialSpeed.IsTime = false;
             // Result is in km/h. 30000 m over 3600 s gives 30.
@@ -1598,8 +1598,8 @@ namespace LanvoLor.GUI
             v_EmptySpeed.Name = "V_EmptySpeed";
             v_EmptySpeed.Title = Application.Current.Resources["V_EmptySpeed"].ToString();
             v_EmptySpeed.Description = "V_EmptySpeedDescription";
-            v_EmptySpeed.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_EmptySpeed.UseType = LanvoLor.Domain.UseTypes.def;
+            v_EmptySpeed.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_EmptySpeed.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_EmptySpeed.IsBaseParameter = true;
             v_EmptySpeed.IsTime = false;
             v_EmptySpeed.Procedure = "((V_EmptyDistance/1000.0)*3600)/V_EmptyDuration";
@@ -1609,8 +1609,8 @@ namespace LanvoLor.GUI
             v_AverageSpeed.Name = "V_AverageSpeed";
             v_AverageSpeed.Title = Application.Current.Resources["V_AverageSpeed"].ToString();
             v_AverageSpeed.Description = "V_AverageSpeedDescription";
-            v_AverageSpeed.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_AverageSpeed.UseType = LanvoLor.Domain.UseTypes.def;
+            v_AverageSpeed.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_AverageSpeed.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_AverageSpeed.IsBaseParameter = true;
             v_AverageSpeed.IsTime = false;
             // A speed average weighted by distance. The result is undefined when both distances
@@ -1622,8 +1622,8 @@ namespace LanvoLor.GUI
             v_CommercialCost.Name = "V_CommercialCost";
             v_CommercialCost.Title = Application.Current.Resources["V_CommercialCost"].ToString();
             v_CommercialCost.Description = "V_CommercialCostDescription";
-            v_CommercialCost.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_CommercialCost.UseType = LanvoLor.Domain.UseTypes.def;
+            v_CommercialCost.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_CommercialCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_CommercialCost.IsBaseParameter = true;
             v_CommercialCost.IsTime = false;
             v_CommercialCost.Procedure = "V_EnergySourceCost*V_CommercialConsumption";
@@ -1633,8 +1633,8 @@ namespace LanvoLor.GUI
             v_EmptyCost.Name = "V_EmptyCost";
             v_EmptyCost.Title = Application.Current.Resources["V_EmptyCost"].ToString();
             v_EmptyCost.Description = "V_EmptyCostDescription";
-            v_EmptyCost.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_EmptyCost.UseType = LanvoLor.Domain.UseTypes.def;
+            v_EmptyCost.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_EmptyCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_EmptyCost.IsBaseParameter = true;
             v_EmptyCost.IsTime = false;
             v_EmptyCost.Procedure = "V_EnergySourceCost*V_EmptyConsumption";
@@ -1644,8 +1644,8 @@ namespace LanvoLor.GUI
             v_TotalCost.Name = "V_TotalCost";
             v_TotalCost.Title = Application.Current.Resources["V_TotalCost"].ToString();
             v_TotalCost.Description = "V_TotalCostDescription";
-            v_TotalCost.Scope = LanvoLor.Domain.ScopeType.Vehicle;
-            v_TotalCost.UseType = LanvoLor.Domain.UseTypes.def;
+            v_TotalCost.Scope = (int)LanvoLor.Domain.ParameterScope.VehicleDuty;
+            v_TotalCost.UseType = (int)LanvoLor.Domain.ParameterUseType.Calculation;
             v_TotalCost.IsBaseParameter = true;
             v_TotalCost.IsTime = false;
             v_TotalCost.Procedure = "V_FixedCost + V_CommercialCost + V_EmptyCost";
@@ -1664,8 +1664,8 @@ namespace LanvoLor.GUI
                 g_MaxDelayTime.Name = "G_MaxDelayTime";
                 g_MaxDelayTime.Title = Application.Current.Resources["G_MaxDelayTime"].ToString();
                 g_MaxDelayTime.Description = "G_MaxDelayTime";
-                g_MaxDelayTime.Scope = LanvoLor.Domain.ScopeType.System;
-                g_MaxDelayTime.UseType = LanvoLor.Domain.UseTypes.tmp;
+                g_MaxDelayTime.Scope = (int)LanvoLor.Domain.ParameterScope.Global;
+                g_MaxDelayTime.UseType = (int)LanvoLor.Domain.ParameterUseType.Value;
                 g_MaxDelayTime.IsTime = true;
                 g_MaxDelayTime.IsBaseParameter = true;
                 g_MaxDelayTime.Dimension = 1;
@@ -1690,8 +1690,8 @@ namespace LanvoLor.GUI
             t_AssignmentOfCrewTravelTimes.Name = "T_AssignmentOfCrewTravelTimes";
             t_AssignmentOfCrewTravelTimes.Title = Application.Current.Resources["T_AssignmentOfCrewTravelTimes"].ToString();
             t_AssignmentOfCrewTravelTimes.Description = "T_AssignmentOfCrewTravelTimes";
-            t_AssignmentOfCrewTravelTimes.Scope = LanvoLor.Domain.ScopeType.User;
-            t_AssignmentOfCrewTravelTimes.UseType = LanvoLor.Domain.UseTypes.enm;
+            t_AssignmentOfCrewTravelTimes.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_AssignmentOfCrewTravelTimes.UseType = (int)LanvoLor.Domain.ParameterUseType.Enumerator;
             t_AssignmentOfCrewTravelTimes.IsBaseParameter = true;
             ParameterEnumerator t_AssignmentOfCrewTravelTimesEnumerator01 = t_AssignmentOfCrewTravelTimes.CreateParameterEnumerator();
             t_AssignmentOfCrewTravelTimesEnumerator01.Name = Application.Current.Resources["AssignmentOfCrewTravelTimes_DoNotSet"].ToString();
@@ -1713,8 +1713,8 @@ namespace LanvoLor.GUI
             t_MealsToValidate.Name = "T_MealsToValidate";
             t_MealsToValidate.Title = Application.Current.Resources["T_MealsToValidate"].ToString();
             t_MealsToValidate.Description = "T_MealsToValidate";
-            t_MealsToValidate.Scope = LanvoLor.Domain.ScopeType.User;
-            t_MealsToValidate.UseType = LanvoLor.Domain.UseTypes.enm;
+            t_MealsToValidate.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+            t_MealsToValidate.UseType = (int)LanvoLor.Domain.ParameterUseType.Enumerator;
             t_MealsToValidate.IsBaseParameter = true;
              ParameterEnumerator t_MealsToValidateEnumerator01 = t_MealsToValidate.CreateParameterEnumerator();
              t_MealsToValidateEnumerator01.Name = Application.Current.Resources["MealsToValidate_None"].ToString();
@@ -1736,8 +1736,8 @@ namespace LanvoLor.GUI
              t_Depots.Name = "T_Depots";
              t_Depots.Title = Application.Current.Resources["T_Depots"].ToString();
              t_Depots.Description = "T_Depots";
-             t_Depots.Scope = LanvoLor.Domain.ScopeType.User;
-             t_Depots.UseType = LanvoLor.Domain.UseTypes.enm;
+             t_Depots.Scope = (int)LanvoLor.Domain.ParameterScope.DutyType;
+             t_Depots.UseType = (int)LanvoLor.Domain.ParameterUseType.Enumerator;
              t_Depots.IsBaseParameter = true;
              ParameterEnumerator t_DepotsEnumerator01 = t_Depots.CreateParameterEnumerator();
              t_DepotsEnumerator01.Name = Application.Current.Resources["Depots_StartAndEnd"].ToString();
@@ -1824,7 +1824,7 @@ namespace LanvoLor.GUI
 
             switch (scheduleContainer.LastSelectedScheduleControl)
             {
-                case ScheduleControlTypes.VehicleDutiesScheduleControl:
+                case ScheduleControlTypes.VehicleDuties:
 
                     List<WorkBlock> workBlocksToJoin = new List<WorkBlock>();
                     // When a duty id is given, the caller's selection list is cleared and refilled
@@ -2068,7 +2068,7 @@ namespace LanvoLor.GUI
                         }
                     }
                     break;
-                case ScheduleControlTypes.DriverDutiesScheduleControl:
+                case ScheduleControlTypes.DriverDuties:
 
                     List<WorkBlock> workBlocksToJoinDriver = new List<WorkBlock>();
                     if (dutyId != -1)
@@ -2436,13 +2436,13 @@ namespace LanvoLor.GUI
             ScheduleControlTypes scheduleControlType = scheduleContainer.LastOverScheduleControl;
             switch (scheduleControlType)
             {
-                case ScheduleControlTypes.TripsScheduleControl:
+                case ScheduleControlTypes.Trips:
                     ViewTripsFitHeightCommand_Executed(owner, scheduleContainer);
                     break;
-                case ScheduleControlTypes.VehicleDutiesScheduleControl:
+                case ScheduleControlTypes.VehicleDuties:
                     ViewVehicleDutiesFitHeightCommand_Executed(owner, scheduleContainer);
                     break;
-                case ScheduleControlTypes.DriverDutiesScheduleControl:
+                case ScheduleControlTypes.DriverDuties:
                     ViewDriverDutiesFitHeightCommand_Executed(owner, scheduleContainer);
                     break;
                 default:
@@ -2485,7 +2485,7 @@ namespace LanvoLor.GUI
 
                     scheduleContainer.BringThumbsToFront();
                     scheduleContainer.TripsScheduleControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));
-                    UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+                    UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.Trips);
                 }
             }
             catch (Exception ex)
@@ -2527,7 +2527,7 @@ namespace LanvoLor.GUI
 
                 scheduleContainer.BringThumbsToFront();
                 scheduleContainer.TripsScheduleControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));
-                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.TripsScheduleControl);
+                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.Trips);
             }
             catch (Exception ex)
             {
@@ -2562,7 +2562,7 @@ namespace LanvoLor.GUI
                 scheduleContainer.SetVehicleDutiesLevelsVisuals(dictionaryVisuals);
                 scheduleContainer.VehicleDutyScheduleControl.DutyControl.UpdateLevels(true);
                 scheduleContainer.VehicleDutyScheduleControl.DutyControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));
-                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.VehicleDutiesScheduleControl);
+                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.VehicleDuties);
             }
             catch (Exception ex)
             {
@@ -2596,7 +2596,7 @@ namespace LanvoLor.GUI
 
                 scheduleContainer.BringThumbsToFront();
                 scheduleContainer.VehicleDutyScheduleControl.DutyControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));
-                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.VehicleDutiesScheduleControl);
+                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.VehicleDuties);
             }
             catch (Exception ex)
             {
@@ -2628,7 +2628,7 @@ namespace LanvoLor.GUI
                 scheduleContainer.SetDriverDutiesLevelsVisuals(dictionaryVisuals);
                 scheduleContainer.DriverDutyScheduleControl.DutyControl.UpdateLevels(true);
                 scheduleContainer.DriverDutyScheduleControl.DutyControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));            
-                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.DriverDutiesScheduleControl);
+                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.DriverDuties);
             }
             catch (Exception ex)
             {
@@ -2661,7 +2661,7 @@ namespace LanvoLor.GUI
 
                 scheduleContainer.BringThumbsToFront();
                 scheduleContainer.DriverDutyScheduleControl.DutyControl.ScheduleControl.IsLevelsMinOrMaxZoom(dictionaryToListDouble(dictionaryVisuals));
-                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.DriverDutiesScheduleControl);
+                UpdateZoomButtonsState(owner, scheduleContainer, ScheduleControlTypes.DriverDuties);
             }
             catch (Exception ex)
             {
@@ -2709,7 +2709,7 @@ namespace LanvoLor.GUI
 
                 switch (scheduleControlType)
                 {
-                    case ScheduleControlTypes.TripsScheduleControl:
+                    case ScheduleControlTypes.Trips:
                         ((MainWindow)owner).scheduleContainer.TripsScheduleControl.IsContextMenuEnabled = true;
                         break;
                 }
@@ -2746,7 +2746,7 @@ namespace LanvoLor.GUI
             #region Trips/Driver/Vechicle ScheduleControl Levels
             switch (scheduleControlType)
             {
-                case ScheduleControlTypes.TripsScheduleControl:
+                case ScheduleControlTypes.Trips:
                     #region Trips Levels
                     if (scheduleContainer.TripsScheduleControl.ScheduleControl.IsLevelsZoomInMax)
                         ((MainWindow)owner).LevelsZoomIn.IsEnabled = false;
@@ -2794,8 +2794,8 @@ namespace LanvoLor.GUI
         public static bool IsDisabled(Window owner, ScheduleControlTypes? scheduleControlType)
         {
             if (((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.All
-                || (scheduleControlType == ScheduleControlTypes.TripsScheduleControl && ((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.Trips)
-                || ((scheduleControlType == ScheduleControlTypes.DriverDutiesScheduleControl || scheduleControlType == ScheduleControlTypes.VehicleDutiesScheduleControl)
+                || (scheduleControlType == ScheduleControlTypes.Trips && ((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.Trips)
+                || ((scheduleControlType == ScheduleControlTypes.DriverDuties || scheduleControlType == ScheduleControlTypes.VehicleDuties)
                     && ((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.ScheduleControls))
                 return true;
             else
@@ -2822,7 +2822,7 @@ namespace LanvoLor.GUI
             }
             switch (scheduleControlType)
             {
-                case ScheduleControlTypes.TripsScheduleControl:
+                case ScheduleControlTypes.Trips:
                     ((MainWindow)owner).LevelsAutoSort.IsEnabled = isToEnable;
                     ((MainWindow)owner).LevelsSort.IsEnabled = isToEnable;
 
@@ -2892,7 +2892,7 @@ namespace LanvoLor.GUI
             }
             switch (scheduleControlType)
             {
-                case ScheduleControlTypes.TripsScheduleControl:
+                case ScheduleControlTypes.Trips:
                     foreach (object child in ((MainWindow)owner).scheduleContainer.TripsScheduleControl.ScheduleControl.GridLevelsPanel.Children)
                     {
                         if (child is GridSplitter) ((GridSplitter)child).IsEnabled = isEnable;
@@ -2944,7 +2944,7 @@ namespace LanvoLor.GUI
 
                 switch (scheduleControlType)
                 {
-                    case ScheduleControlTypes.TripsScheduleControl:
+                    case ScheduleControlTypes.Trips:
                         ((MainWindow)owner).scheduleContainer.TripsScheduleControl.IsContextMenuEnabled = false;
                         ((MainWindow)owner).LevelsZoomIn.IsEnabled = false;
                         ((MainWindow)owner).LevelsZoomOut.IsEnabled = false;
@@ -2976,7 +2976,7 @@ namespace LanvoLor.GUI
         {
             if (((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.Maximized)
             {
-                if (scheduleControlType == ScheduleControlTypes.TripsScheduleControl)
+                if (scheduleControlType == ScheduleControlTypes.Trips)
                 {
                     ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.Trips;
                 }
@@ -2985,9 +2985,9 @@ namespace LanvoLor.GUI
                     ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.ScheduleControls;
                 }
             }
-            else if ((((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.Trips && (scheduleControlType == ScheduleControlTypes.DriverDutiesScheduleControl
-                                                                                                                   || scheduleControlType == ScheduleControlTypes.VehicleDutiesScheduleControl))
-                || (((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.ScheduleControls && scheduleControlType == ScheduleControlTypes.TripsScheduleControl))
+            else if ((((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.Trips && (scheduleControlType == ScheduleControlTypes.DriverDuties
+                                                                                                                   || scheduleControlType == ScheduleControlTypes.VehicleDuties))
+                || (((MainWindow)owner).ScheduleControlsZoomDisabled == ScheduleControlsDisabled.ScheduleControls && scheduleControlType == ScheduleControlTypes.Trips))
             {
                 ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.All;
             }
@@ -3002,7 +3002,7 @@ namespace LanvoLor.GUI
             switch (((MainWindow)owner).ScheduleControlsZoomDisabled)
             {
                 case ScheduleControlsDisabled.All:
-                    if (scheduleControlType == ScheduleControlTypes.TripsScheduleControl)
+                    if (scheduleControlType == ScheduleControlTypes.Trips)
                     {
                         ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.ScheduleControls;
                     }
@@ -3012,14 +3012,14 @@ namespace LanvoLor.GUI
                     }
                     break;
                 case ScheduleControlsDisabled.ScheduleControls:
-                    if (scheduleControlType == ScheduleControlTypes.DriverDutiesScheduleControl
-                        || scheduleControlType == ScheduleControlTypes.VehicleDutiesScheduleControl)
+                    if (scheduleControlType == ScheduleControlTypes.DriverDuties
+                        || scheduleControlType == ScheduleControlTypes.VehicleDuties)
                     {
                         ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.Maximized;
                     }
                 break;
                 case ScheduleControlsDisabled.Trips:
-                if (scheduleControlType == ScheduleControlTypes.TripsScheduleControl)
+                if (scheduleControlType == ScheduleControlTypes.Trips)
                 {
                     ((MainWindow)owner).ScheduleControlsZoomDisabled = ScheduleControlsDisabled.Maximized;
                 }

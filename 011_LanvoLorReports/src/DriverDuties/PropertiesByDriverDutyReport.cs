@@ -255,11 +255,11 @@ namespace LanvoLor.Reports.DriverDuties
         {
             switch (selectedDriverDuty.DutyState)
             {
-                case Domain.States.OK:
+                case Domain.States.Green:
                     return this.Resources["dutyReport_Valid"].ToString();
-                case Domain.States.NOT_OK:
+                case Domain.States.Red:
                     return this.Resources["dutyReport_NotValid"].ToString();
-                case Domain.States.WARNING:
+                case Domain.States.Yellow:
                     return this.Resources["dutyReport_Warning"].ToString();
                 default:
                     return string.Empty;

@@ -1,8 +1,9 @@
-namespace LanvoLor.Reports.LineDataSetTableAdapters {
+namespace LanvoLor.Reports.Lines {
     
-    public class LineDataSet {
+    public partial class LineDataSet : global::System.Data.DataSet {
         
         public LineDataSet() {
+            this.InitClass();
         }
     }
 }

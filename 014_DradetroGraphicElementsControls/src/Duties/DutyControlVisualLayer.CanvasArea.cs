@@ -194,7 +194,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
                 DesignerElementVisualLayer element = elements[0];
                 WorkBlock workBlock = (WorkBlock)element.DomainData;
-                Rect bounds = ((DrawingVisual)element.UiElement).Drawing.Bounds;
+                Drawing drawing = ((DrawingVisual)element.UiElement).Drawing;
+                Rect bounds = drawing != null ? drawing.Bounds : Rect.Empty;
                 bool isStart = Math.Abs(clickedPoint.X - bounds.Left) <= PointerTolerance;
                 bool isEdgeInPosition = isStart || Math.Abs(clickedPoint.X - bounds.Right) <= PointerTolerance;
 

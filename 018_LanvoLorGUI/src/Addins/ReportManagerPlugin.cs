@@ -8,6 +8,9 @@ using Dradetro.Reports.Base;
 
 namespace LanvoLor.GUI.Addins
 {
+    // Inside the namespace, "ReportSelector" would otherwise name the LanvoLor.ReportSelector namespace.
+    using ReportSelector = Dradetro.Reports.Base.ReportSelector;
+
     /// <summary>
     /// The data contract serializer calls GetKnownTypes to learn the concrete Report types, so
     /// report subclasses from add-ins can be serialized.

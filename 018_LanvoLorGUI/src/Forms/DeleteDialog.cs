@@ -17,7 +17,7 @@ namespace LanvoLor.GUI.Forms
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <typeparam name="TK"></typeparam>
-    public class DeleteDialog<T, TK> where T : GL.BusinessLogic.IAction<TK>, new() where TK : class
+    public class DeleteDialog<T, TK> where T : LanvoLor.BusinessLogic.IAction<TK>, new() where TK : class
     {
         /// <summary>
         /// Show

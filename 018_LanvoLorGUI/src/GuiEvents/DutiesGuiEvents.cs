@@ -223,7 +223,7 @@ namespace LanvoLor.GUI.GuiEvents
                         validation = new DynamicVisualValidation (Application.Current.Resources,
                                                                 glElements.GlWorld.GlDocument);
                     }
-                    glElements.RefreshTrips (anotherDutyId.Trips, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                    glElements.RefreshTrips (anotherDutyId.Trips, Operations.Update, OperationScope.Duties, validation);
                 }
 
                 glElements.GlWorld.ConfirmChanges ();
@@ -551,7 +551,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // Add needed trips to others workblocks
                                                         foreach (var trip in dutyWorkBlock.Trips)
                                                         {
-                                                            if (itemInWorkBlockList.CoversTrip (trip) == Covers.Completly  && !itemInWorkBlockList.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) == Covers.TripFullyCovered  && !itemInWorkBlockList.Trips.Contains (trip))
                                                             {
                                                                 itemInWorkBlockList.AddTrip (trip);
                                                             }
@@ -562,7 +562,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // add trips from other workblock
                                                         foreach (var trip in itemInWorkBlockList.Trips)
                                                         {
-                                                            if (dutyWorkBlock.CoversTrip (trip) == Covers.Completly  && !dutyWorkBlock.Trips.Contains (trip))
+                                                            if (dutyWorkBlock.CoversTrip (trip) == Covers.TripFullyCovered  && !dutyWorkBlock.Trips.Contains (trip))
                                                             {
                                                                 dutyWorkBlock.AddTrip (trip);
                                                             }
@@ -590,7 +590,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                             // resize-end branch (!= Completly rather than ==
                                                             // Completly). Keep both branches in step with each
                                                             // other when editing either one.
-                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.Completly  && !itemInWorkBlockList.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.TripFullyCovered  && !itemInWorkBlockList.Trips.Contains (trip))
                                                             {
                                                                 itemInWorkBlockList.AddTrip (trip);
                                                             }
@@ -602,7 +602,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // add trips from other workblock
                                                         foreach (var trip in itemInWorkBlockList.Trips)
                                                         {
-                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.Completly  && !dutyWorkBlock.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.TripFullyCovered  && !dutyWorkBlock.Trips.Contains (trip))
                                                             {
                                                                 dutyWorkBlock.AddTrip (trip);
                                                             }
@@ -1065,7 +1065,7 @@ namespace LanvoLor.GUI.GuiEvents
                             mainWindow._glElements.RefreshWorkBlock (workBlock, true, validation);
                         }
 
-                        mainWindow._glElements.RefreshTrips (tripsToRefresh, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                        mainWindow._glElements.RefreshTrips (tripsToRefresh, Operations.Update, OperationScope.Duties, validation);
 
                         if (mainWindow.SelectedDriverDuty != null && driverDuty == mainWindow.SelectedDriverDuty)
                         {
@@ -1263,7 +1263,7 @@ namespace LanvoLor.GUI.GuiEvents
                         validation = new DynamicVisualValidation(Application.Current.Resources,
                                                                 glElements.GlWorld.GlDocument);
                     }
-                    glElements.RefreshTrips (anotherDutyId.Trips, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                    glElements.RefreshTrips (anotherDutyId.Trips, Operations.Update, OperationScope.Duties, validation);
                 }
 
                 // Refresh selection
@@ -1352,7 +1352,7 @@ namespace LanvoLor.GUI.GuiEvents
                 {
                     foreach (var trip in driverDuty.Trips)
                     {
-                        glElements.RefreshTrip(trip, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                        glElements.RefreshTrip(trip, Operations.Update, OperationScope.Duties, validation);
                         refreshTrips = true;
                     }
                 }
@@ -1481,7 +1481,7 @@ namespace LanvoLor.GUI.GuiEvents
                 var distinctTrips = allTrips.Distinct();
                 foreach (var trip in distinctTrips)
                 {
-                    glElements.RefreshTrip(trip, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                    glElements.RefreshTrip(trip, Operations.Update, OperationScope.Duties, validation);
                 }
                 glElements.ScheduleContainer.TripsScheduleControl.ConnectVehicleDutiesTrips();
             }
@@ -1876,7 +1876,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // Add needed trips to others workblocks
                                                         foreach (var trip in vehicleWorkBlock.Trips)
                                                         {
-                                                            if (itemInWorkBlockList.CoversTrip (trip) == Covers.Completly && !itemInWorkBlockList.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) == Covers.TripFullyCovered && !itemInWorkBlockList.Trips.Contains (trip))
                                                             {
                                                                 itemInWorkBlockList.AddTrip (trip);
                                                             }
@@ -1887,7 +1887,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // add trips from other workblock
                                                         foreach (var trip in itemInWorkBlockList.Trips)
                                                         {
-                                                            if (vehicleWorkBlock.CoversTrip (trip) == Covers.Completly && !vehicleWorkBlock.Trips.Contains (trip))
+                                                            if (vehicleWorkBlock.CoversTrip (trip) == Covers.TripFullyCovered && !vehicleWorkBlock.Trips.Contains (trip))
                                                             {
                                                                 vehicleWorkBlock.AddTrip (trip);
                                                             }
@@ -1909,7 +1909,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // Add needed trips to others workblocks
                                                         foreach (var trip in vehicleWorkBlock.Trips)
                                                         {
-                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.Completly && !itemInWorkBlockList.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.TripFullyCovered && !itemInWorkBlockList.Trips.Contains (trip))
                                                             {
                                                                 itemInWorkBlockList.AddTrip (trip);
                                                             }
@@ -1921,7 +1921,7 @@ namespace LanvoLor.GUI.GuiEvents
                                                         // add trips from other workblock
                                                         foreach (var trip in itemInWorkBlockList.Trips)
                                                         {
-                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.Completly && !vehicleWorkBlock.Trips.Contains (trip))
+                                                            if (itemInWorkBlockList.CoversTrip (trip) != Covers.TripFullyCovered && !vehicleWorkBlock.Trips.Contains (trip))
                                                             {
                                                                 vehicleWorkBlock.AddTrip (trip);
                                                             }
@@ -2203,7 +2203,7 @@ namespace LanvoLor.GUI.GuiEvents
                 var validation = new DynamicVisualValidation (Application.Current.Resources,
                                                               mainWindow._glElements.GlWorld.GlDocument);
 
-                mainWindow._glElements.RefreshTrips (allTrips, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                mainWindow._glElements.RefreshTrips (allTrips, Operations.Update, OperationScope.Duties, validation);
 
                 mainWindow._glElements.DeleteWorkBlocksFromVehicleDuty (vehicleDutyList, dbWorkBlocks, dbWorkBlocksTrips, driverDutiesToUpdate, validation);
 
@@ -2438,7 +2438,7 @@ namespace LanvoLor.GUI.GuiEvents
                             mainWindow._glElements.RefreshWorkBlock (workBlock, true, validation);
                         }
                                                 
-                        mainWindow._glElements.RefreshTrips (tripsToRefresh, Operations.ValidationRescan, OperationScope.Neighbour, validation);
+                        mainWindow._glElements.RefreshTrips (tripsToRefresh, Operations.Update, OperationScope.Duties, validation);
 
                         if (mainWindow.SelectedVehicleDuty != null && currentVehicleDuty == mainWindow.SelectedVehicleDuty)
                         {

@@ -395,7 +395,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
                 }
                 else
                 {
-                    _planningAlgorithmAdapter.StartConfigurationUI(this, (Style)Application.Current.Resources["StyleToolWindow"], (ImageSource)Application.Current.Resources["Image_GistLightIcon32"], _world);
+                    _planningAlgorithmAdapter.StartConfigurationUI(this, (Style)Application.Current.Resources["StyleToolWindow"], (ImageSource)Application.Current.Resources["Image_GISTLightIcon32"], _world);
                     IsConfigurationChanged = true;
                 }
             }

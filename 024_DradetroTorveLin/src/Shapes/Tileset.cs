@@ -264,15 +264,20 @@ namespace Dradetro.TorveLin.Shapes
             {
                 _isDisposed = true;
                 LoadingWaitHandle.Set();
-                lock (_memoryTiles)
+                // Managed parts are released only on an explicit Dispose; from the finalizer they
+                // may already be finalized themselves.
+                if (disposing)
                 {
-                    foreach (Tile tile in _memoryTiles.Values)
+                    lock (_memoryTiles)
                     {
-                        tile.Dispose();
+                        foreach (Tile tile in _memoryTiles.Values)
+                        {
+                            tile.Dispose();
+                        }
+                        _memoryTiles.Clear();
                     }
-                    _memoryTiles.Clear();
+                    _configuration.Dispose();
                 }
-                _configuration.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -94,12 +94,12 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         DriverDutyType driverDutyType = driverDuty.DriverDutyType;
                         switch(driverDutyType.AssignmentOfCrewTravelTimes)
                         {
-                        case (int)AssignmentOfCrewTravelTimesType.BeginningOfTheDuty:
+                        case (int)AssignmentOfCrewTravelTimes.BeginningOfTheDuty:
                             InsertInTheBeginning(driverDuty);
                             _glElements.GlWorld.ConfirmChanges();
                             break;
 
-                        case (int)AssignmentOfCrewTravelTimesType.EndOfTheDuty:
+                        case (int)AssignmentOfCrewTravelTimes.EndOfTheDuty:
                             InsertInTheEnd(driverDuty);
                             _glElements.GlWorld.ConfirmChanges();
                             break;
@@ -107,7 +107,7 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         // Tries insertion at the start of each gap and counts the errors, then
                         // rolls back and tries the end; the start variant is restored unless the
                         // end variant gives strictly fewer errors, so ties favour the start.
-                        case (int)AssignmentOfCrewTravelTimesType.BestDistribution:
+                        case (int)AssignmentOfCrewTravelTimes.BestDistribution:
                             InsertInTheBeginning(driverDuty);
                             var scheduleValidation = new DynamicVisualValidation(Application.Current.Resources, _glElements.GlWorld.GlDocument);
                             int numErrorsBefore = scheduleValidation.ValidateDriverDuty(driverDuty);
@@ -123,7 +123,7 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                             _glElements.GlWorld.ConfirmChanges();
                             break;
 
-                        case (int)AssignmentOfCrewTravelTimesType.DoNothing:
+                        case (int)AssignmentOfCrewTravelTimes.DoNothing:
                         default:
                             break;
                         }

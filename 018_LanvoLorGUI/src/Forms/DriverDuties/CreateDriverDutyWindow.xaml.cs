@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Dradetro.FieldValues;
 using LanvoLor.BusinessLogic.Generic;
-using LanvoLor.BusinessLogic.GlDocument;
 using LanvoLor.BusinessLogic.Schedule;
 using LanvoLor.BusinessLogic.Validation;
 using LanvoLor.Domain;

@@ -31,7 +31,6 @@ using Dradetro.FieldValues.Changes;
 using Dradetro.FieldValues.Gui;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Schedule;
-using LanvoLor.GUI.Forms.Schedule;
 using LanvoLor.GUI.Help;
 using Dradetro.WPF.UI.Controls;
 
@@ -985,7 +984,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 
             foreach (Trip trip in selectedTripsList)
             {
-                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.Remove) && _driverDuty.RemoveTrip(trip))
+                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.RemoveTrip) && _driverDuty.RemoveTrip(trip))
                 {
                     LoadListViewCurrentTripsItemsSource();
                     LoadListViewAvailableTripsItemsSource();

@@ -19,7 +19,7 @@ using Dradetro.FieldValues;
 using Dradetro.FieldValues.Base;
 using Dradetro.FieldValues.Gui;
 using Dradetro.WPF.UI.Controls;
-using Utils = LanvoLor.GUI.Help.Utils;
+using Utils = LanvoLor.GUI.Forms.Utils;
 
 namespace LanvoLor.GUI.Forms.DriverDutyTypes
 {
@@ -449,7 +449,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                 filterWindow.Style = Style;
                 filterWindow.Icon = Icon;
 
-                filterWindow.Resources.Add("colorSchemeKey", Help.Utils.GetResourceDictionaryByColorScheme());
+                filterWindow.Resources.Add("colorSchemeKey", Utils.GetResourceDictionaryByColorScheme());
 
                 filterWindow.ShowDialog();
 

@@ -176,7 +176,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
 
                 SetFieldsEditor();
 
-                DynamicParametersUtils dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.DriverDutyType);
+                DynamicParametersUtils dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.DutyType);
                 // The screen edits this list, ordered by Id. The duty type's own values are
                 // reconciled with it only in btnOkClick.
                 _parametersValues = dynamicParametersUtils.SetParametersValues(this, _driverDutyType.ParametersValues.OrderBy(parameterValue => parameterValue.Id).ToList(), this.dynamicParametersListControl);
@@ -438,7 +438,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
         {
             // Only vehicle-use parameter values are recorded, keyed by instance. The first old
             // value is kept, and later changes do not overwrite it.
-            this.dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.DriverDutyType, _parametersValues);
+            this.dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.DutyType, _parametersValues);
 
             double? oldParameterValue = parameterValue.GetOld<double?>("Value");
 

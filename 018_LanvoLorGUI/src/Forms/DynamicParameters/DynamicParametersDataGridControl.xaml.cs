@@ -20,6 +20,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
     using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
     using DataGridRowEventArgs = Microsoft.Windows.Controls.DataGridRowEventArgs;
     using DataGridSelectionUnit = Microsoft.Windows.Controls.DataGridSelectionUnit;
+    using Utils = Dradetro.WPF.UI.Utils;
 
     public partial class DynamicParametersDataGridControl
     {

@@ -74,7 +74,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
         /// </summary>
         public void RemoveDuplicatedParametersTexts() {
             foreach (var row in RowsToClear) {
-                var cells = row.FindAllChild<DataGridCell>();
+                var cells = Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(row);
                 if (cells.Count == 3) {
                     var cell = cells[0];
                     cell.Content = string.Empty;
@@ -159,10 +159,10 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
             var dataGridCell = sender as DataGridCell;
             if (dataGridCell != null && !dataGridCell.IsReadOnly) {
-                var parent = dataGridCell.FindVisualParent<DataGrid>();
-                var parentRow = dataGridCell.FindVisualParent<DataGridRow>();
+                var parent = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(dataGridCell);
+                var parentRow = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(dataGridCell);
 
-                var rows = parent.FindAllChild<DataGridRow>();
+                var rows = Dradetro.WPF.UI.Utils.FindAllChild<DataGridRow>(parent);
 
                 if (parentRow != null)
                     for (var i = 0; i < rows.Count; i++) {
@@ -171,7 +171,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
                             if (i + multiplier >= rows.Count || i + multiplier < 0)
                                 return;
 
-                            var cells = parentRow.FindAllChild<DataGridCell>();
+                            var cells = Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(parentRow);
                             // The third cell is the value column; rows without exactly three cells
                             // are skipped.
                             if (cells.Count == 3) {
@@ -180,7 +180,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
                             }
 
                             var nextRow = rows[i + multiplier];
-                            var nextCells = nextRow.FindAllChild<DataGridCell>();
+                            var nextCells = Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(nextRow);
                             if (nextCells.Count != 3)
                                 break;
 
@@ -203,13 +203,13 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
                 if (!dataGridCell.IsFocused) {
                     dataGridCell.Focus();
                 }
-                var dataGrid = dataGridCell.FindVisualParent<DataGrid>();
+                var dataGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(dataGridCell);
                 if (dataGrid != null) {
                     if (dataGrid.SelectionUnit != DataGridSelectionUnit.FullRow) {
                         if (!dataGridCell.IsSelected)
                             dataGridCell.IsSelected = true;
                     } else {
-                        var row = dataGridCell.FindVisualParent<DataGridRow>();
+                        var row = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(dataGridCell);
                         if (row != null && !row.IsSelected) {
                             row.IsSelected = true;
                         }

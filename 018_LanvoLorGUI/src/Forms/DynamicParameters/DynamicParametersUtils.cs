@@ -265,7 +265,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 				//for each vector parameter with dimensionparameter = vectorSizeParameter (changedVectorSizeParameter)
 				foreach (var curParameter in _glDocument.Config.Parameters) {
 					if(curParameter.Scope == (int)ParameterScope.Environment &&
-						curParameter.UseType == (int)ParameterUseType.Vector &&
+						curParameter.UseType == (int)ParameterUseType.VectorSize &&
 						curParameter.DimensionParameter == vectorSizeParameter) {
 
 						// Each duty is entered at most once, so it gets exactly diff new values
@@ -351,7 +351,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 				//varre cada vector parameter que depende do vectorsizeparameter (realParameter)
 				foreach (var curParameter in _glDocument.Config.Parameters) {
 					if(curParameter.Scope == (int)ParameterScope.Vehicle &&
-						curParameter.UseType == (int)ParameterUseType.Vector &&
+						curParameter.UseType == (int)ParameterUseType.VectorSize &&
 						curParameter.DimensionParameter == vectorSizeParameter) {
 
 						var blockTypeParamValuesToCreate = new Dictionary<DriverDutyType, int>(); //driverdutytype, #diffs

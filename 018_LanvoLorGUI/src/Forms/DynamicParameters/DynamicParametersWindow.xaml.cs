@@ -400,7 +400,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                 {
                     foreach (var parameterValue in driverDutyType.ParametersValues)
                     {
-                        parameterNameValueIndexList.Add(new ParameterNameValueIndex(driverDutyType.Id, parameterValue.Parameter.Name, parameterValue.Index, parameterValue.Value, ParameterScope.DriverDutyType));
+                        parameterNameValueIndexList.Add(new ParameterNameValueIndex(driverDutyType.Id, parameterValue.Parameter.Name, parameterValue.Index, parameterValue.Value, ParameterScope.DutyType));
                     }
                     driverDutyType.ClearParameterValues();
                 }
@@ -495,7 +495,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
         /// </summary>
         private bool FilterParametersScopeDutyType(object param)
         {
-            return (((Parameter)param).Scope == (int)ParameterScope.DriverDutyType);
+            return (((Parameter)param).Scope == (int)ParameterScope.DutyType);
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
         /// </summary>
         private bool FilterParametersValue(object param)
         {
-            return (((Parameter)param).UseType == (int)ParameterUseType.ValueParameter);
+            return (((Parameter)param).UseType == (int)ParameterUseType.Value);
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
         /// </summary>
         private bool FilterParametersValidation(object param)
         {
-            return (((Parameter)param).UseType == (int)ParameterUseType.ValidationParameter);
+            return (((Parameter)param).UseType == (int)ParameterUseType.Validation);
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
         /// </summary>
         private bool FilterParametersCalculation(object param)
         {
-            return (((Parameter)param).UseType == (int)ParameterUseType.CalculationParameter);
+            return (((Parameter)param).UseType == (int)ParameterUseType.Calculation);
         }
 
         /// <summary>

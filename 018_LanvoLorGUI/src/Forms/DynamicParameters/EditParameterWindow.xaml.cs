@@ -362,7 +362,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     }
                     break;
 
-                case (int)ParameterScope.DriverDuties:
+                case (int)ParameterScope.DriverDuty:
                     foreach (var driverDuty in _glDocument.Schedule.DriverDuties)
                     {
                         var existPvs = driverDuty.GetParameterValueCount(_parameter);
@@ -389,7 +389,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     }
                     break;
 
-                case (int)ParameterScope.DriverDutyTypes:
+                case (int)ParameterScope.DutyType:
                     foreach (var driverDutyType in _glDocument.Schedule.DriverDutyTypes)
                     {
                         var existPvs = driverDutyType.GetParameterValueCount(_parameter);
@@ -416,7 +416,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     }
                     break;
 
-                case (int)ParameterScope.VehicleDuties:
+                case (int)ParameterScope.VehicleDuty:
                     foreach (var vehicleDuty in _glDocument.Schedule.VehicleDuties)
                     {
                         var existPvs = vehicleDuty.GetParameterValueCount(_parameter);
@@ -443,7 +443,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     }
                     break;
             
-                case (int)ParameterScope.VehicleTypes:
+                case (int)ParameterScope.VehicleType:
                     foreach (var vehicleType in _glDocument.Network.VehicleTypes)
                     {
                         var existPvs = vehicleType.GetParameterValueCount(_parameter);
@@ -499,7 +499,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     }
 
                     break;
-                case (int)ParameterScope.DriverDuties:
+                case (int)ParameterScope.DriverDuty:
                     foreach (var driverDuty in _glDocument.Schedule.DriverDuties)
                     {
                         for (int i = 0; i < numberElementsToDelete; ++i)
@@ -515,7 +515,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         }
                     }
                     break;
-                case (int)ParameterScope.DriverDutyTypes:
+                case (int)ParameterScope.DutyType:
                     foreach (var driverDutyType in _glDocument.Schedule.DriverDutyTypes)
                     {
                         for (int i = 0; i < numberElementsToDelete; ++i)
@@ -531,7 +531,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         }
                     }
                     break;
-                case (int)ParameterScope.VehicleDuties:
+                case (int)ParameterScope.VehicleDuty:
                     foreach (var vehicleDuty in _glDocument.Schedule.VehicleDuties)
                     {
                         for (int i = 0; i < numberElementsToDelete; ++i)
@@ -547,7 +547,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         }
                     }
                     break;
-                case (int)ParameterScope.VehicleTypes:
+                case (int)ParameterScope.VehicleType:
                     foreach (var vehicleType in _glDocument.Network.VehicleTypes)
                     {
                         for (int i = 0; i < numberElementsToDelete; ++i)
@@ -966,7 +966,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             // order of the combo items must match the enum order.
             switch((ParameterScope)scopeComboBox.SelectedIndex + 1)
             {
-                case ParameterScope.DriverDuties:
+                case ParameterScope.DriverDuty:
                     {
                         if (!fieldsEditor.FieldsDisabled.Contains("UseType"))
                         {
@@ -987,7 +987,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         fieldsEditorGroup.Visibility = Visibility.Collapsed;
                     }
                     break;
-                case ParameterScope.DriverDutyTypes:
+                case ParameterScope.DutyType:
                     {
                         if (!fieldsEditor.FieldsDisabled.Contains("UseType"))
                         {
@@ -1023,7 +1023,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         fieldsEditorGroup.Visibility = Visibility.Visible;
                     }
                     break;
-                case ParameterScope.VehicleDuties:
+                case ParameterScope.VehicleDuty:
                     {
                         if (!fieldsEditor.FieldsDisabled.Contains("UseType"))
                         {
@@ -1041,7 +1041,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         fieldsEditorGroup.Visibility = Visibility.Collapsed;
                     }
                     break;
-                case ParameterScope.VehicleTypes:
+                case ParameterScope.VehicleType:
                     {
                         if (!fieldsEditor.FieldsDisabled.Contains("UseType"))
                         {
@@ -1441,7 +1441,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                                         pv.Value = _parameter.DefaultValue;
                                         break;
 
-                                    case ParameterScope.DriverDuties:
+                                    case ParameterScope.DriverDuty:
                                         foreach (var driverDuty in _glDocument.Schedule.DriverDuties)
                                         {
                                             var driverPv = driverDuty.CreateParameterValue();
@@ -1451,7 +1451,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                                         }
                                         break;
 
-                                    case ParameterScope.DriverDutyTypes:
+                                    case ParameterScope.DutyType:
                                         foreach (var driverDutyType in _glDocument.Schedule.DriverDutyTypes)
                                         {
                                             var driverTypePv = driverDutyType.CreateParameterValue();
@@ -1461,7 +1461,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                                         }
                                         break;
 
-                                    case ParameterScope.VehicleDuties:
+                                    case ParameterScope.VehicleDuty:
                                         foreach (var vehicleDuty in _glDocument.Schedule.VehicleDuties)
                                         {
                                             var vehiclePv = vehicleDuty.CreateParameterValue();
@@ -1471,7 +1471,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                                         }
                                         break;
 
-                                    case ParameterScope.VehicleTypes:
+                                    case ParameterScope.VehicleType:
                                         foreach (var vehicleType in _glDocument.Network.VehicleTypes)
                                         {
                                             var vehicleTypePv = vehicleType.CreateParameterValue();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 using LanvoLor.BusinessLogic.Generic;
-using LanvoLor.GlobalResources;
 using Dradetro.WPF.UI.Controls;
 using System.Windows.Controls;
 using System;

@@ -1,4 +1,3 @@
-using Dradetro.TorveLin.MapDecorations;
 
 namespace LanvoLor.GUI.Forms.GeoMap
 {

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Dradetro.Collections;
 using Dradetro.FieldValues.Changes;
-using Dradetro.FieldValues.Properties;
 using Dradetro.TorveLin;
 using Dradetro.TorveLin.Gis;
 using Dradetro.TorveLin.Shapes;
@@ -20,10 +19,10 @@ using LanvoLor.GUI.Forms.Nodes;
 using LanvoLor.GUI.Forms.Paths;
 using LanvoLor.GUI.Help;
 using LanvoLor.GUI.Properties;
-using LanvoLor.GUI.Resources;
 using Dradetro.WPF.UI.Controls;
 using Point=System.Windows.Point;
 using Color=System.Windows.Media.Color;
+using Network = LanvoLor.Domain.Network.Network;
 
 namespace LanvoLor.GUI.Forms.GeoMap
 {
@@ -97,9 +96,9 @@ namespace LanvoLor.GUI.Forms.GeoMap
             }
         }
         
-        private Style GetStyleForSeparator()
+        private System.Windows.Style GetStyleForSeparator()
         {
-            Style separatorStyle = new Style { TargetType = typeof(Separator) };
+            System.Windows.Style separatorStyle = new System.Windows.Style { TargetType = typeof(Separator) };
             separatorStyle.Setters.Add(new Setter(Control.BorderBrushProperty, Application.Current.Resources["SolidBorderBrush"]));
             separatorStyle.Setters.Add(new Setter(Control.BorderThicknessProperty, new Thickness(1)));
 

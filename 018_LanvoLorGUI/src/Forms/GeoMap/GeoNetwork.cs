@@ -6,7 +6,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using LanvoLor.Domain.Network;
-using LanvoLor.Domain.Shape;
 using LanvoLor.GUI.Properties;
 using Dradetro.TorveLin;
 using Dradetro.TorveLin.Drawing;
@@ -17,6 +16,7 @@ using Dradetro.TorveLin.Shapes;
 using Dradetro.TorveLin.Shapes.Decorations;
 using Dradetro.TorveLin.Shapes.IO;
 using Path = LanvoLor.Domain.Network.Path;
+using Network = LanvoLor.Domain.Network.Network;
 
 namespace LanvoLor.GUI.Forms.GeoMap
 {

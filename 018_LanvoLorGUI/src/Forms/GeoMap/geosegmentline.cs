@@ -11,6 +11,7 @@ using LanvoLor.Domain.Network;
 using LanvoLor.GUI.Forms.GeoMap.Style;
 using LanvoLor.GUI.Properties;
 using Network = LanvoLor.Domain.Network.Network;
+using Line = LanvoLor.Domain.Network.Line;
 
 namespace LanvoLor.GUI.Forms.GeoMap
 {

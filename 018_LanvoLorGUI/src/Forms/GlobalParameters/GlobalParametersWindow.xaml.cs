@@ -312,7 +312,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
             var useType = parameterValue.Parameter.UseType;
             // Only the first old value of each vector parameter is kept, so repeated edits keep
             // the value from before the first change.
-            if (useType == ParameterUseType.Vector && !_changedVectorSizeParameter.ContainsKey(parameterValue) && useType != null)
+            if (useType == ParameterUseType.VectorSize && !_changedVectorSizeParameter.ContainsKey(parameterValue) && useType != null)
             {
                 _changedVectorSizeParameter.Add(parameterValue, oldValue);
             }
@@ -415,7 +415,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                     _parametersValuesVehicle.Add(parameterValue);
 
                 var useType = parameterValue.Parameter.UseType;
-                var isVector = (useType == ParameterUseType.Vector && useType != null);
+                var isVector = (useType == ParameterUseType.VectorSize && useType != null);
                 if (isVector)
                 {
                     if (parameterValue.Value != null)
@@ -429,7 +429,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                 }
             }
 
-            var dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.Duties);
+            var dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.Duty);
 
             // The returned lists replace the fields. Later code must use these returned lists, not
             // the ones filled above.

@@ -6,7 +6,7 @@ namespace LanvoLor.GUI.Forms.Import
   using System.Windows;
   using System.Windows.Input;
   using Domain;
-  using FieldValues.Changes;
+  using Dradetro.FieldValues.Changes;
   using LanvoLor.Import;
   using Microsoft.Win32;
   using BusinessLogic.Generic;

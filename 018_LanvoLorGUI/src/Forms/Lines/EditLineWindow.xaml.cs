@@ -9,10 +9,10 @@ namespace LanvoLor.GUI.Forms.Lines
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Input;
-    using FieldValues;
-    using FieldValues.Base;
-    using FieldValues.Changes;
-    using FieldValues.Gui;
+    using Dradetro.FieldValues;
+    using Dradetro.FieldValues.Base;
+    using Dradetro.FieldValues.Changes;
+    using Dradetro.FieldValues.Gui;
     using BusinessLogic;
     using BusinessLogic.Generic;
     using BusinessLogic.Network;
@@ -21,7 +21,8 @@ namespace LanvoLor.GUI.Forms.Lines
     using Domain.Network;
     using Domain.Schedule;
     using Help;
-    using WPF.UI.Controls;
+    using Dradetro.WPF.UI.Controls;
+    using Utils = LanvoLor.GUI.Forms.Utils;
 
     public partial class EditLineWindow : Window
     {
@@ -207,13 +208,13 @@ namespace LanvoLor.GUI.Forms.Lines
                     if (IsFirstLevelWindow)
                     {
                         _line = _glDocument.Network.CreateLine();
-                        _line.Color = new System.Windows.Media.SolidColorBrush(WPF.UI.Controls.Utils.GetNewColor());
+                        _line.Color = new System.Windows.Media.SolidColorBrush(Dradetro.WPF.UI.Controls.Utils.GetNewColor());
                     }
                     else
                     {
                         _line = new Line(_glDocument.GetTemporaryNextNewId("Line"))
                         {
-                            Color = new System.Windows.Media.SolidColorBrush(WPF.UI.Controls.Utils.GetNewColor())
+                            Color = new System.Windows.Media.SolidColorBrush(Dradetro.WPF.UI.Controls.Utils.GetNewColor())
                         };
                     }
                 }

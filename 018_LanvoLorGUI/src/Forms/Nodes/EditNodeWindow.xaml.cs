@@ -9,14 +9,12 @@ using Dradetro.FieldValues.Changes;
 using Dradetro.FieldValues.Gui;
 using LanvoLor.BusinessLogic;
 using LanvoLor.BusinessLogic.Generic;
-using LanvoLor.BusinessLogic.LineRoute;
 using LanvoLor.BusinessLogic.Network;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
 using LanvoLor.GUI.Help;
 using Dradetro.WPF.UI.Controls;
 using RoutedEventArgs = System.Windows.RoutedEventArgs;
-using LanvoLor.BusinessLogic.Graphics;
 using System.Text;
 
 namespace LanvoLor.GUI.Forms.Nodes

@@ -9,7 +9,6 @@ using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
 using LanvoLor.GUI.Forms.Paths;
-using LanvoLor.GUI.Forms.Passings;
 using LanvoLor.GUI.Forms.WorkBlocks;
 #endregion
 

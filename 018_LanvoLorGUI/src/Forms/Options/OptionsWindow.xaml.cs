@@ -14,6 +14,7 @@ namespace LanvoLor.GUI.Forms.Options
   using Help;
   using Properties;
   using Dradetro.WPF.UI.Controls;
+  using Utils = LanvoLor.GUI.Forms.Utils;
 
 
 

@@ -14,15 +14,12 @@ using Dradetro.FieldValues;
 using LanvoLor.BusinessLogic.Network;
 using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.Domain;
-using LanvoLor.Domain.Filters;
 using LanvoLor.Domain.Network;
-using LanvoLor.GUI.Filters;
 using Dradetro.WPF.UI;
 using Dradetro.WPF.UI.Controls;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Dradetro.WPF.UI.Command;
 using DataGrid = Microsoft.Windows.Controls.DataGrid;
 using DataGridCell = Microsoft.Windows.Controls.DataGridCell;
 using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
@@ -584,10 +581,10 @@ namespace LanvoLor.GUI.Forms.Paths
             var dataGridCell = sender as DataGridCell;
             if (dataGridCell != null && !dataGridCell.IsReadOnly)
             {
-                var currentGrid = dataGridCell.FindVisualParent<DataGrid>();
-                var currentRow = dataGridCell.FindVisualParent<DataGridRow>();
+                var currentGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(dataGridCell);
+                var currentRow = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(dataGridCell);
 
-                List<DataGridRow> allRows = currentGrid.FindAllChild<DataGridRow>();
+                List<DataGridRow> allRows = Dradetro.WPF.UI.Utils.FindAllChild<DataGridRow>(currentGrid);
 
                 if (currentRow != null)
                 {
@@ -600,7 +597,7 @@ namespace LanvoLor.GUI.Forms.Paths
 
                             var nextRow = allRows[ifor + vertical];
                             
-                            List<DataGridCell> allNextRowCells = nextRow.FindAllChild<DataGridCell>();
+                            List<DataGridCell> allNextRowCells = Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(nextRow);
 
                             // Only rows whose three cells are realized are used, since the cell is
                             // found by its column display index.
@@ -636,7 +633,7 @@ namespace LanvoLor.GUI.Forms.Paths
                     dataGridCell.Focus();
                 }
 
-                var dataGrid = dataGridCell.FindVisualParent<DataGrid>();
+                var dataGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(dataGridCell);
                 if (dataGrid != null)
                 {
                     if (dataGrid.SelectionUnit != DataGridSelectionUnit.FullRow)
@@ -646,7 +643,7 @@ namespace LanvoLor.GUI.Forms.Paths
                     }
                     else
                     {
-                        DataGridRow row = dataGridCell.FindVisualParent<DataGridRow>();
+                        DataGridRow row = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(dataGridCell);
                         if (row != null && !row.IsSelected)
                         {
                             row.IsSelected = true;

@@ -14,7 +14,6 @@ using Trip = LanvoLor.Domain.Schedule.Trip;
 using LanvoLor.BusinessLogic;
 using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.BusinessLogic.Schedule;
-using LanvoLor.Import.Utilities;
 
 namespace LanvoLor.GUI.Forms.Trips
 {

@@ -53,12 +53,12 @@ namespace LanvoLor.GUI.Forms.Trips
             get
             {
                 if (rbAllTrips.IsChecked.Value)
-                    return PropagationOrientation.All;
+                    return PropagationOrientation.AllTrips;
                 if (rbPreviousTrips.IsChecked.Value)
-                    return PropagationOrientation.Previous;
+                    return PropagationOrientation.PreviousTrips;
                 if (rbLaterTrips.IsChecked.Value)
-                    return PropagationOrientation.Later;
-                return PropagationOrientation.None;
+                    return PropagationOrientation.LaterTrips;
+                return PropagationOrientation.DoNotPropagate;
             }
         }
 

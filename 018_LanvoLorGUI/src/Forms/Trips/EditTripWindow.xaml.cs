@@ -1510,9 +1510,9 @@ namespace LanvoLor.GUI.Forms.Trips
                     return;
                 }
 
-                DataGrid parentGrid = dataGridCell.FindVisualParent<DataGrid>();
-                DataGridRow dataGridRow = dataGridCell.FindVisualParent<DataGridRow>();
-                List<DataGridRow> dataGridRowList = parentGrid.FindAllChild<DataGridRow>();
+                DataGrid parentGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(dataGridCell);
+                DataGridRow dataGridRow = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(dataGridCell);
+                List<DataGridRow> dataGridRowList = Dradetro.WPF.UI.Utils.FindAllChild<DataGridRow>(parentGrid);
 
                 if (dataGridRow != null)
                 {
@@ -1529,7 +1529,7 @@ namespace LanvoLor.GUI.Forms.Trips
 
                             DataGridRow dataGridRowDown = dataGridRowList[i + direction];
                             List<DataGridCell> dataGridCellList =
-                                dataGridRowDown.FindAllChild<DataGridCell>();
+                                Dradetro.WPF.UI.Utils.FindAllChild<DataGridCell>(dataGridRowDown);
 
                             // The time cell is the second of the four columns. Rows that do not
                             // have exactly four cells are left alone.
@@ -1560,7 +1560,7 @@ namespace LanvoLor.GUI.Forms.Trips
             if (cell.IsEditing || cell.IsReadOnly) return;
             if (!cell.IsFocused) cell.Focus();
                 
-            var dataGrid = cell.FindVisualParent<DataGrid>();
+            var dataGrid = Dradetro.WPF.UI.Utils.FindVisualParent<DataGrid>(cell);
 
             if (dataGrid == null) return;
 
@@ -1571,7 +1571,7 @@ namespace LanvoLor.GUI.Forms.Trips
             }
             else
             {
-                var row = cell.FindVisualParent<DataGridRow>();
+                var row = Dradetro.WPF.UI.Utils.FindVisualParent<DataGridRow>(cell);
 
                 if (row == null) return;
 

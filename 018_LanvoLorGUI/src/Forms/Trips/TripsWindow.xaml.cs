@@ -16,7 +16,6 @@ using Dradetro.FieldValues.Gui;
 using LanvoLor.BusinessLogic;
 using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.BusinessLogic.Schedule;
-using LanvoLor.BusinessLogic.SpecificEntities;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Schedule;
 using LanvoLor.GUI.Help;
@@ -134,7 +133,7 @@ namespace LanvoLor.GUI.Forms.Trips
                     // The trip is reselected before the refresh and reload so that it stays
                     // selected after the list is rebuilt.
                     SelectElement(trip);
-                    _glElements.RefreshTrip(trip, Operations.Edit);
+                    _glElements.RefreshTrip(trip, Operations.Update);
                     LoadListViewItemsSource();
                 }
             }
@@ -341,11 +340,11 @@ namespace LanvoLor.GUI.Forms.Trips
 
                         SelectElement(trip);
                         AddedNodes addedNodes = _glElements.RefreshTrip(trip, Operations.Create);
-                        if (addedNodes == AddedNodes.StartNode)
+                        if (addedNodes == AddedNodes.Start)
                             ShowSuccessMessage("trips_createTripAddNodeWindowTitle", "trips_createTripAddNodeWindowMessageStartNode");
-                        else if (addedNodes == AddedNodes.EndNode)
+                        else if (addedNodes == AddedNodes.End)
                             ShowSuccessMessage("trips_createTripAddNodeWindowTitle", "trips_createTripAddNodeWindowMessageEndNode");
-                        else if (addedNodes == AddedNodes.StartAndEndNodes)
+                        else if (addedNodes == AddedNodes.Both)
                             ShowSuccessMessage("trips_createTripAddNodeWindowTitle", "trips_createTripAddNodeWindowMessageStartEndNode");
                     }
                 }

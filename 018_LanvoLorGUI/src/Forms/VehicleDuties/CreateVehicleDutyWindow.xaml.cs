@@ -180,7 +180,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
             {
                 foreach (Trip trip in vehicleDuty.Trips)
                 {
-                    _glElements.RefreshTrip(trip, Operations.Add);
+                    _glElements.RefreshTrip(trip, Operations.Create);
                 }
                 _glElements.ScheduleContainer.TripsScheduleControl.ConnectVehicleDutiesTrips();
             }

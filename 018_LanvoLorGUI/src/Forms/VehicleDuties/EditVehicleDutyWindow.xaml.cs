@@ -855,7 +855,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
             // one, so later trips are checked against the work blocks changed by earlier ones.
             foreach (Trip trip in selectedTripsList)
             {
-                if (DutiesValidationEngine.IsTripOperationValid(_vehicleDuty.WorkBlocks, trip, TripsOperations.ADD, true))
+                if (DutiesValidationEngine.IsTripOperationValid(_vehicleDuty.WorkBlocks, trip, TripsOperations.AddTrip, true))
                 {
                     VehicleDutyAction vehicleDutyAction = new VehicleDutyAction(_glDocument);
                     List<SelectedWorkBlock> selectedWorkBlocks = new List<SelectedWorkBlock>();
@@ -884,7 +884,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 
             foreach (Trip trip in selectedTripsList)
             {
-                if (DutiesValidationEngine.IsTripOperationValid(_vehicleDuty.WorkBlocks, trip, TripsOperations.REMOVE, true))
+                if (DutiesValidationEngine.IsTripOperationValid(_vehicleDuty.WorkBlocks, trip, TripsOperations.RemoveTrip, true))
                 {
                     VehicleDutyAction vehicleDutyAction = new VehicleDutyAction(_glDocument);
                     // The lists are reloaded only when the removal reports success.

@@ -66,7 +66,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 			return false;
 		}
 
-		private void WinSelectItem(FieldValues.IFieldValues element)
+		private void WinSelectItem(Dradetro.FieldValues.IFieldValues element)
 		{
 			fvListView.SelectedItems.Add(element);
 		}

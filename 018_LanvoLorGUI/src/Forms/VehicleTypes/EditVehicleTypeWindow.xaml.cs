@@ -145,7 +145,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
                 // Fields Editor
                 SetFieldsEditor();
 
-                DynamicParametersUtils dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.VehicleTypes);
+                DynamicParametersUtils dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.VehicleType);
                 // Parameter values are handed to the list control sorted by Id; the editable
                 // copies in _parametersValues keep that order, which the positional compare in
                 // Window_Closing relies on.
@@ -347,7 +347,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
         }
 
         private void DynamicVectorSizeParameterChanged(ParameterValue parameterValue) {
-            dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, ParameterScope.VehicleTypes, _parametersValues);
+            dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, ParameterScope.VehicleType, _parametersValues);
         }
 
     #endregion

@@ -5,8 +5,6 @@ using LanvoLor.BusinessLogic.Network;
 using LanvoLor.Domain.Network;
 using LanvoLor.GUI.Forms.Trips;
 using LanvoLor.Domain.Schedule;
-using LanvoLor.GUI.Forms.VehicleTypes.Edit;
-using LanvoLor.GUI.Gist;
 using Dradetro.WPF.UI.Controls;
 using LanvoLor.BusinessLogic.Generic;
 using System;
@@ -16,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using LanvoLor.GUI.Help;
-using LanvoLor.Domain.Parameters;
 using LanvoLor.Domain;
 using System.Collections.Generic;
 

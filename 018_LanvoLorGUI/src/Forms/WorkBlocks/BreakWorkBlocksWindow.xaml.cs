@@ -9,6 +9,7 @@ using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.BusinessLogic.Schedule;
 using LanvoLor.Domain;
 using Dradetro.GraphicElements.Controls;
+using Dradetro.GraphicElements.Controls.Duties;
 using Dradetro.WPF.UI.Controls;
 using Dradetro.WPF.UI.Converters;
 
@@ -121,11 +122,11 @@ namespace LanvoLor.GUI.Forms.WorkBlocks
                 {
                     switch (_glElements.ScheduleContainer.LastSelectedScheduleControl)
                     {
-                        case ScheduleControlTypes.DriverDuty:
+                        case ScheduleControlTypes.DriverDuties:
                             var driverDuty = _glElements.GlWorld.GlDocument.Schedule.GetDriverDuty(_dutyId);
                             ddAction.BreakWorkBlock(driverDuty, minDuration, calculatedDutyIds);
                             break;
-                        case ScheduleControlTypes.VehicleDuty:
+                        case ScheduleControlTypes.VehicleDuties:
                             var vehicleDuty = _glElements.GlWorld.GlDocument.Schedule.GetVehicleDuty(_dutyId);
                             vdAction.BreakWorkBlock(vehicleDuty, minDuration, calculatedDutyIds);
                             break;

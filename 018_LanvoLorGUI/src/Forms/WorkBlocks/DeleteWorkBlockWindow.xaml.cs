@@ -19,7 +19,7 @@ namespace LanvoLor.GUI.Forms.WorkBlocks {
     public DeleteWorkBlock DeleteWorkBlock { get; set; }
 
     private void btnCancel_Click(object sender, System.Windows.RoutedEventArgs e) {
-      DeleteWorkBlock = DeleteWorkBlock.Cancel;
+      DeleteWorkBlock = DeleteWorkBlock.None;
       DialogResult = false;
       Close();
     }

@@ -27,7 +27,7 @@ namespace LanvoLor.GUI.Forms.GeoMap.Style
         /// </summary>
         public SegmentStyle(Color color, bool empty, bool arrow) : base(
                 color,
-                new Distance(4 * GUI.Properties.Settings.Default.ElementsSize, DistanceUnit.Meter),
+                new Distance(4 * GUI.Properties.Settings.Default.ElementsSize, DistanceUnit.Meters),
                 color)
         {
             // Umring- und Linienbreite auf den Bildschrimdurchmesser der GL-Elemente einstellen
