@@ -5,7 +5,8 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using DataGrid = Microsoft.Windows.Controls.DataGrid;
-using DataGridColumn = Microsoft.Windows.Controls.DataGridColumn;
+// The toolkit grid (stubs/WPFToolkit) derives from WPF's own DataGrid, whose Columns hold WPF's DataGridColumn.
+using DataGridColumn = System.Windows.Controls.DataGridColumn;
 
 namespace Dradetro.FieldValues.Gui
 {

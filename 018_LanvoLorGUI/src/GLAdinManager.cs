@@ -445,7 +445,7 @@ namespace LanvoLor.GUI
         private string GetReportDirectory()
         {
             string locationOfNaviGis = Assembly.GetAssembly(typeof(MainWindow)).Location;
-            string startup = Path.GetDirectoryName(locationOfNaviGis);
+            string startup = System.IO.Path.GetDirectoryName(locationOfNaviGis);
             string reportsFolder = startup + "\\" + "Reports";
             return reportsFolder;
         }

@@ -476,7 +476,7 @@ namespace LanvoLor.GUI
             // Ignored when the node has no row in the trip chart.
             if(tripsNode != null)
             {
-                var graphInfoPoint = new GraphicElements.Controls.Trips.Model.NodeTimeInfo
+                var graphInfoPoint = new Dradetro.GraphicElements.Controls.Trips.Model.NodeTimeInfo
                 {
                     Hour = informationPoint.Hour,
                     Min = informationPoint.Min,

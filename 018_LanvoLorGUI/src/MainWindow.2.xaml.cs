@@ -227,7 +227,7 @@ namespace LanvoLor.GUI
             scheduleContainer.OnVehicleDutyLevelControlGenerateNewColorClickDelegate +=
                 VehicleDutyLevelControlGenerateNewColorClickDelegate;
             scheduleContainer.OnVehicleDutyLevelClickDelegate += VehicleDutyLevelClickDelegate;
-            scheduleContainer.OnVehicleDutyLevelJoinWorkBlocksDelegate += VehicleDutyLevelJoinWorkBlocksDelegate;
+            scheduleContainer.OnVehicleDutyLevelJoinWorkBlocksDelegate += DutyLevelControlJoinDutyWorkblocksDelegate;
             scheduleContainer.OnVehicleDutyLevelEditClickDelegate += VehicleDutyLevelDoubleClickDelegate;
             scheduleContainer.OnVehicleDutyLevelDeleteClickDelegate += VehicleDutyLevelDeleteDelegate;
             scheduleContainer.OnVehicleDutyLevelActivateDutyWorkBlocksClickDelegate += VehicleDutyLevelActivateDutyWorkLBlocksDelegate;
@@ -267,7 +267,7 @@ namespace LanvoLor.GUI
                 DriverDutyLevelControlGenerateNewColorClickDelegate;
             scheduleContainer.OnDriverDutyLevelControlGenerateCrewTravelTimesClickDelegate +=
     DriverDutyLevelControlGenerateCrewTravelTimesClickDelegate;
-            scheduleContainer.OnDriverDutyLevelJoinWorkBlocksDelegate += DriverDutyLevelJoinWorkBlocksDelegate;
+            scheduleContainer.OnDriverDutyLevelJoinWorkBlocksDelegate += DutyLevelControlJoinDutyWorkblocksDelegate;
             scheduleContainer.OnDriverDutyLevelEditClickDelegate += DriverDutyLevelDoubleClickDelegate;
             scheduleContainer.OnDriverDutyLevelDeleteClickDelegate += DriverDutyLevelDeleteDelegate;
 
@@ -353,11 +353,11 @@ namespace LanvoLor.GUI
 
             _glElements = new GlElements(glGlobalParameters, glWorld, scheduleContainer);
             _glElements.GlWorld.BeforeConfirm += WorldChanged;
-            // With the ReturnToGarage criterion, the gap between consecutive trips is not limited,
+            // With the ReturnToGarage criterion (0, "any interval"), the gap between consecutive trips is not limited,
             // which is expressed as int.MaxValue. Otherwise the configured maximum is cast to int.
             // The limits are static, so they are shared process-wide and are overwritten every
             // time Start runs.
-            if (glGlobalParameters.CriterionToAddTripsToVehicleDuty == CriterionForAddTripToVehicleDuty.ReturnToGarage)
+            if (glGlobalParameters.CriterionToAddTripsToVehicleDuty == 0)
             {
                 VehicleDutyRulesEngine.MaxIntervalTimeBetweenTrips = int.MaxValue;
                 DriverDutyRulesEngine.MaxIntervalTimeBetweenTrips = int.MaxValue;

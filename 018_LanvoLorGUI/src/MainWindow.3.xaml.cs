@@ -314,7 +314,7 @@ namespace LanvoLor.GUI
                 {
                     for (int i = nodesCount; i < _glElements.GlWorld.GlDocument.Network.Nodes.Count; i++)
                     {
-                        LanvoLor.Domain.Network.Node node = _glElements.GlWorld.GlDocument.Network.Nodes[i];
+                        LanvoLor.Domain.Network.Node node = _glElements.GlWorld.GlDocument.Network.Nodes.ElementAt(i);
                         if (!_glElements.ScheduleContainer.TripsNodesHeights.Contains(node.Id))
                         {
                             _glElements.ScheduleContainer.AddNodeHeight(node.Id);
@@ -353,7 +353,7 @@ namespace LanvoLor.GUI
                 {
                     for (int i = nodesCount; i < _glElements.GlWorld.GlDocument.Network.Nodes.Count; i++)
                     {
-                        LanvoLor.Domain.Network.Node node = _glElements.GlWorld.GlDocument.Network.Nodes[i];
+                        LanvoLor.Domain.Network.Node node = _glElements.GlWorld.GlDocument.Network.Nodes.ElementAt(i);
                         if (!_glElements.ScheduleContainer.TripsNodesHeights.Contains(node.Id))
                         {
                             _glElements.ScheduleContainer.AddNodeHeight(node.Id);

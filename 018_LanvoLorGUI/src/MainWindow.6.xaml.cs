@@ -31,6 +31,8 @@ using Dradetro.GraphicElements.Controls.Duties;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using Dradetro.WPF.UI.Controls;
 using ScheduleContainer = Dradetro.GraphicElements.Controls.ScheduleContainer;
+using Trip = LanvoLor.Domain.Schedule.Trip;
+using TripsColors = LanvoLor.Domain.TripsColors;
 
 namespace LanvoLor.GUI
 {
@@ -659,15 +661,14 @@ namespace LanvoLor.GUI
 
                         // Which duties count as related depends on how trips are currently
                         // coloured: driver duties when coloured by driver duty, vehicle duties
-                        // when coloured by line number.
+                        // when coloured by vehicle duty.
                         var linesColor = TripsLineColorsConverter.Convert(scheduleContainer.TripsLineColors);
 
                         switch (linesColor)
                         {
-                            // With Path or LinePerWorkblockNo colouring these options add no
-                            // trips.
-                            case TripsColors.Path:
-                            case TripsColors.LinePerWorkblockNo:
+                            // With Lines or no colouring these options add no trips.
+                            case TripsColors.Lines:
+                            case TripsColors.None:
                                 break;
                             case TripsColors.DriverDuty:
                                 foreach (var wb in fTrip.WorkBlocks)
@@ -691,7 +692,7 @@ namespace LanvoLor.GUI
                                     }
                                 }
                                 break;
-                            case TripsColors.LineNumber:
+                            case TripsColors.VehicleDuty:
                                 foreach (var wb in fTrip.WorkBlocks)
                                 {
                                     foreach (var vd in wb.VehicleDuties)

@@ -99,8 +99,8 @@ namespace LanvoLor.GUI
                         Mouse.OverrideCursor = Cursor = Cursors.Wait;
                         vd.Color = newSolidColorBrush;
                         _glElements.GlWorld.ConfirmChanges();
-                        _glElements.RefreshDuties();
-                        _glElements.RefreshTrips();
+                        _glElements.RefreshDuties(true);
+                        _glElements.RefreshTrips(true);
                         Cursor = null;
                         Mouse.OverrideCursor = null;
                     }
@@ -135,8 +135,8 @@ namespace LanvoLor.GUI
                 }
 
                 _glElements.GlWorld.ConfirmChanges();
-                _glElements.RefreshDuties();
-                _glElements.RefreshTrips();
+                _glElements.RefreshDuties(true);
+                _glElements.RefreshTrips(true);
                 Cursor = null;
                 Mouse.OverrideCursor = null;
             }
@@ -246,8 +246,8 @@ namespace LanvoLor.GUI
                         {
                             Mouse.OverrideCursor = Cursor = Cursors.Wait;
                             GuiEvents.DutiesGuiEvents.SetValidationWindowContent(vehicleDuty, _validationPopup);
-                            _glElements.RefreshDuties();
-                            _glElements.RefreshTrips();
+                            _glElements.RefreshDuties(true);
+                            _glElements.RefreshTrips(true);
                             UpdateVehicleDutyList();
                             Cursor = null;
                             Mouse.OverrideCursor = null;
@@ -647,7 +647,7 @@ namespace LanvoLor.GUI
             {
                 Mouse.OverrideCursor = Cursor = Cursors.Wait;
                 result &= VehicleDutyValidationEngine(vehicleDuty, true);
-                _glElements.RefreshTrips();
+                _glElements.RefreshTrips(true);
                 Cursor = null;
                 Mouse.OverrideCursor = null;
             }

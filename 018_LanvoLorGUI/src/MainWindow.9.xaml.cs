@@ -408,7 +408,7 @@ namespace LanvoLor.GUI
                     List<int> workBlockIds = null;
 
                     var driverDutyAction = new DriverDutyAction(_glElements.GlWorld.GlDocument);
-                    bool removed = driverDutyAction.RemoveTrip(driverDuty, workBlock, trip, toggleButtonAutoAdjustDriverDuties.IsChecked == true, toggleButtonAutoAdjustVehicleDuties.IsChecked == true, ref workBlocks, ref workBlocksDeteled, ref driverDutyIds, ref workBlockIds);
+                    bool removed = driverDutyAction.RemoveTrip(driverDuty, workBlock, trip, toggleButtonAutoAdjustDriverDuties.IsChecked == true, toggleButtonAutoAdjustVehicleDuties.IsChecked == true, out workBlocks, out workBlocksDeteled, out driverDutyIds, out workBlockIds);
 
                     if (removed)
                     {
@@ -671,7 +671,7 @@ namespace LanvoLor.GUI
         /// </summary>
         internal void DutiesBreakWorkBlock(object sender, ExecutedRoutedEventArgs e)
         {
-            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips)
+            if (scheduleContainer.LastOverScheduleControl == Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.VehicleDuties)
             {
                 scheduleContainer.VehicleDutyScheduleControl.DutyControl.BreakWorkBlock();
                 return;
@@ -709,7 +709,7 @@ namespace LanvoLor.GUI
                         ShowConfirmDeleteWorkBlockWindow(areManyWorkBlocks, null, driverDutiesSelectedWorkBlocks);
                     }
                     break;
-                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.Trips:
+                case Dradetro.GraphicElements.Controls.Duties.ScheduleControlTypes.VehicleDuties:
                     if (countVehicleDutiesSelectedWorkBlocks > 0)
                     {
                         bool areManyWorkBlocks = vehicleDutiesSelectedWorkBlocks.Count > 1;

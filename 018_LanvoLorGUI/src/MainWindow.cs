@@ -34,6 +34,8 @@ using WinForms = System.Windows.Forms;
 using System.Windows.Input;
 using Dradetro.GraphicElements.Controls.Trips.Model;
 using Trip = LanvoLor.Domain.Schedule.Trip;
+using Node = LanvoLor.Domain.Network.Node;
+using PassingTime = LanvoLor.Domain.Network.PassingTime;
 using LanvoLor.Domain.Graphic;
 using System.IO.Compression;
 using System.Xml.Serialization;
@@ -73,17 +75,17 @@ namespace LanvoLor.GUI
                     //configurando a barra de progresso
                     graphicManager = new GraphicManager(this);
                     // The count of 6 is the total number of steps for this bar. Each
-                    // UpdateProgressBar(true) call here advances it one step, and the file loader
+                    // UpdateProgressBar(true, ...) call here advances it one step, and the file loader
                     // receives the manager so it can advance it too.
                     graphicManager.CreateProgressBar(6);
-                    graphicManager.UpdateProgressBar(true);
+                    graphicManager.UpdateProgressBar(true, 1, 1);
 
                     FileStream fileStream;
                     // The returned stream is kept open as CurrentFileStream, so it is owned by the
                     // window after loading.
                     GlDocumentInfo glDocumentInfo = FilesPersisting.LoadFileData(SelectedFilePath, WorldChanged, out fileStream, graphicManager);
                     CurrentFileStream = fileStream;
-                    graphicManager.UpdateProgressBar(true);
+                    graphicManager.UpdateProgressBar(true, 1, 1);
                     SetDocumentTitle();
                     _fileOpen = true;
                     _isNewDoc = false;
@@ -130,7 +132,7 @@ namespace LanvoLor.GUI
 
                     MainWindowClass.SetAllZoomButtonsStatus(this, scheduleContainer);
                     MainWindowClass.UpdateZoomButtonsState(this, scheduleContainer);
-                    graphicManager.UpdateProgressBar(true);
+                    graphicManager.UpdateProgressBar(true, 1, 1);
                     scheduleContainer.Visibility = Visibility.Visible;
                     graphicManager.DisableProgressBar();
 
@@ -467,17 +469,17 @@ namespace LanvoLor.GUI
         {
             switch (colors)
             {
-                case GL.Domain.TripsColors.VehicleDuty:
+                case LanvoLor.Domain.TripsColors.VehicleDuty:
                     this.rmi_ViewTab_Trips_LineColorDriverDuty.IsChecked = false;
                     this.rmi_ViewTab_Trips_LineColorVehicleDuty.IsChecked = true;
                     this.rmi_ViewTab_Trips_LineColorLines.IsChecked = false;
                     break;
-                case GL.Domain.TripsColors.DriverDuty:
+                case LanvoLor.Domain.TripsColors.DriverDuty:
                     this.rmi_ViewTab_Trips_LineColorDriverDuty.IsChecked = true;
                     this.rmi_ViewTab_Trips_LineColorVehicleDuty.IsChecked = false;
                     this.rmi_ViewTab_Trips_LineColorLines.IsChecked = false;
                     break;
-                case GL.Domain.TripsColors.Line:
+                case LanvoLor.Domain.TripsColors.Lines:
                     this.rmi_ViewTab_Trips_LineColorDriverDuty.IsChecked = false;
                     this.rmi_ViewTab_Trips_LineColorVehicleDuty.IsChecked = false;
                     this.rmi_ViewTab_Trips_LineColorLines.IsChecked = true;
@@ -546,7 +548,7 @@ namespace LanvoLor.GUI
                             Mouse.OverrideCursor = Cursor = Cursors.Wait;
                             // The trips are refreshed after the dialog closes, whatever result it
                             // returns.
-                            _glElements.RefreshTrips();
+                            _glElements.RefreshTrips(true);
                             Cursor = null;
                             Mouse.OverrideCursor = null;
                         }
@@ -680,7 +682,7 @@ namespace LanvoLor.GUI
                     Cursor = Cursors.Wait;
                     Mouse.OverrideCursor = Cursors.Wait;
 
-                    AddedNodes added = _glElements.RefreshTrip(trip);
+                    AddedNodes added = _glElements.RefreshTrip(trip, Operations.Create);
 
                     // RefreshTrip reports whether the start or end node had to be added to the
                     // trips view. The cursor is cleared before each message so the message box is
@@ -727,9 +729,9 @@ namespace LanvoLor.GUI
         internal void ShowWorkBlockHasErrors(string errors, List<string> fieldsWithErrors)
         {
             if (fieldsWithErrors.Count == 1)
-                Dradetro.WPF.UI.Controls.Messages.ShowInfoWithDetails(this, MyResources["GenericDomainError"].ToString(), string.Format(MyResources["workBlock_editWorkBlockHasError"].ToString(), Utils.GetFieldsErrorMessage(fieldsWithErrors)), errors);
+                Dradetro.WPF.UI.Controls.Messages.ShowInfoWithDetails(this, MyResources["GenericDomainError"].ToString(), string.Format(MyResources["workBlock_editWorkBlockHasError"].ToString(), Forms.Utils.GetFieldsErrorMessage(fieldsWithErrors)), errors);
             else
-                Dradetro.WPF.UI.Controls.Messages.ShowInfoWithDetails(this, MyResources["GenericDomainError"].ToString(), string.Format(MyResources["workBlock_editWorkBlockHasErrors"].ToString(), Utils.GetFieldsErrorMessage(fieldsWithErrors)), errors);
+                Dradetro.WPF.UI.Controls.Messages.ShowInfoWithDetails(this, MyResources["GenericDomainError"].ToString(), string.Format(MyResources["workBlock_editWorkBlockHasErrors"].ToString(), Forms.Utils.GetFieldsErrorMessage(fieldsWithErrors)), errors);
 
             // Pending domain changes are cancelled after the errors are shown, so the invalid work
             // block edit is not kept.

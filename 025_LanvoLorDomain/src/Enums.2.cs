@@ -190,7 +190,9 @@ namespace LanvoLor.Domain
     {
         Undefined,
         Driver,
-        Vehicle
+        Vehicle,
+        // Appended: the group the vehicle type window lists as energy sources (no counterpart).
+        EnergySource
     }
 
     /// <summary>
@@ -204,7 +206,9 @@ namespace LanvoLor.Domain
         VehicleDuty = 4,
         VehicleType = 5,
         // The driver duty scope ("Duty") under the name the callers use.
-        DriverDuty = Duty
+        DriverDuty = Duty,
+        // Appended: the scope the vehicle type window reads energy sources from (no counterpart).
+        Network = 6
     }
 
     /// <summary>
@@ -216,7 +220,15 @@ namespace LanvoLor.Domain
         Calculation = 2,
         Validation = 3,
         VectorSize = 4,
-        Enumerator = 5
+        Enumerator = 5,
+        // Appended: use types the parameter screens test for and have no counterpart above.
+        List = 6,
+        Location = 7,
+        Float = 8,
+        InputWithSetOptions = 9,
+        InputLimited = 10,
+        Bizbus = 11,
+        Bsl = 12
     }
 
     /// <summary>

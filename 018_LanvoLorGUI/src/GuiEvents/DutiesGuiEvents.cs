@@ -229,7 +229,7 @@ namespace LanvoLor.GUI.GuiEvents
                 glElements.GlWorld.ConfirmChanges ();
 
                 // Refresh selection
-                glElements.ScheduleContainer.DriverDutyScheduleControl.DutyControl.SelectWorkBlocks (workBlockIds);
+                glElements.ScheduleContainer.DriverDutyScheduleControl.DutyControl.SelectWorkBlocks (workBlockIds, null);
 
                 Mouse.OverrideCursor = mainWindow.Cursor = null;
 
@@ -675,7 +675,7 @@ namespace LanvoLor.GUI.GuiEvents
                                     if (workBlockByTime != null && workBlockByTime != dutyWorkBlock)
                                     {
                                         var action = new WorkBlockAction (mainWindow._glElements.GlWorld.GlDocument);
-                                        if (action.AreWorkBlocksContiguous (dutyWorkBlock, workBlockByTime, Application.Current.Resources, ref otherDutyName))
+                                        if (action.AreWorkBlocksContiguous (dutyWorkBlock, workBlockByTime, Application.Current.Resources, out otherDutyName))
                                         {
                                             var decision = MainWindowClass.GetDecisionForOverlapBlocks(workBlockByTime, mainWindow, Application.Current.Resources);
 
@@ -732,7 +732,7 @@ namespace LanvoLor.GUI.GuiEvents
                                     if (workBlockByTime != null && workBlockByTime != dutyWorkBlock)
                                     {
                                         var action = new WorkBlockAction (mainWindow._glElements.GlWorld.GlDocument);
-                                        if (action.AreWorkBlocksContiguous (dutyWorkBlock, workBlockByTime, Application.Current.Resources, ref otherDutyName))
+                                        if (action.AreWorkBlocksContiguous (dutyWorkBlock, workBlockByTime, Application.Current.Resources, out otherDutyName))
                                         {
                                             var decision = MainWindowClass.GetDecisionForOverlapBlocks(workBlockByTime, mainWindow, Application.Current.Resources);
 
@@ -1123,7 +1123,7 @@ namespace LanvoLor.GUI.GuiEvents
                                     {
                                         // The vehicle-duty break compares passing times to hour
                                         // and minute precision, not exactly as on the driver side.
-                                        if (Utils.IsSameHourMin (passingTime.Time.Value, time))
+                                        if (LanvoLor.BusinessLogic.Generic.Utils.IsSameHourMin (passingTime.Time.Value, time))
                                         {
                                             // Break WorkBlock On PassingTime
                                             var newWorkBlock = workBlockAction.BreakWorkBlock (workBlock, (int) passingTime.Time, passingTime.Node);
@@ -1267,7 +1267,7 @@ namespace LanvoLor.GUI.GuiEvents
                 }
 
                 // Refresh selection
-                glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks(workBlockIds);
+                glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks(workBlockIds, null);
 
                 // On this path the selection is restored before the commit; the vehicle-duty
                 // delete does it after.
@@ -1362,7 +1362,7 @@ namespace LanvoLor.GUI.GuiEvents
                 glElements.ScheduleContainer.TripsScheduleControl.ConnectVehicleDutiesTrips();
 
             // Refresh selection
-            glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks (workBlockIds);
+            glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks (workBlockIds, null);
 
             if (validationPopup != null)
             {
@@ -1473,7 +1473,7 @@ namespace LanvoLor.GUI.GuiEvents
                 allTrips.AddRange(workBlock.Trips);
             }
 
-            glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks(workBlockIds);
+            glElements.ScheduleContainer.VehicleDutyScheduleControl.DutyControl.SelectWorkBlocks(workBlockIds, null);
 
             if (allTrips.Count > 0)
             {
@@ -1948,7 +1948,7 @@ namespace LanvoLor.GUI.GuiEvents
                                     if (workBlockByTime != null && workBlockByTime != vehicleWorkBlock)
                                     {
                                         var action = new WorkBlockAction (mainWindow._glElements.GlWorld.GlDocument);
-                                        if (action.AreWorkBlocksContiguous (vehicleWorkBlock, workBlockByTime, Application.Current.Resources, ref otherDutyName))
+                                        if (action.AreWorkBlocksContiguous (vehicleWorkBlock, workBlockByTime, Application.Current.Resources, out otherDutyName))
                                         {
                                             var decision = MainWindowClass.GetDecisionForOverlapBlocks (workBlockByTime, mainWindow, Application.Current.Resources);
 
@@ -2002,7 +2002,7 @@ namespace LanvoLor.GUI.GuiEvents
                                     if (workBlockByTime != null && workBlockByTime != vehicleWorkBlock)
                                     {
                                         var action = new WorkBlockAction (mainWindow._glElements.GlWorld.GlDocument);
-                                        if (action.AreWorkBlocksContiguous (vehicleWorkBlock, workBlockByTime, Application.Current.Resources, ref otherDutyName))
+                                        if (action.AreWorkBlocksContiguous (vehicleWorkBlock, workBlockByTime, Application.Current.Resources, out otherDutyName))
                                         {
                                             var decision = MainWindowClass.GetDecisionForOverlapBlocks (workBlockByTime, mainWindow, Application.Current.Resources);
 

@@ -164,6 +164,19 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         /// <summary>
+        /// Drops the tiles held in memory and the list of missing tiles, so the next repaint
+        /// loads them again (018 GeoMapWindow calls it before a repaint).
+        /// </summary>
+        public void ClearTileMemory()
+        {
+            lock (_memoryTiles)
+            {
+                _memoryTiles.Clear();
+            }
+            EmptyTiles.Clear();
+        }
+
+        /// <summary>
         /// True when the tile's file is in the tile folder.
         /// </summary>
         public bool TileExists(int zoomLevel, int x, int y, bool isGrayScale)

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using LanvoLor.BusinessLogic.Generic;
 using LanvoLor.BusinessLogic.Validation;
+using LanvoLor.Domain;
 using LanvoLor.Domain.Config;
 using LanvoLor.Domain.Network;
 using LanvoLor.Domain.Schedule;
@@ -94,12 +95,12 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         DriverDutyType driverDutyType = driverDuty.DriverDutyType;
                         switch(driverDutyType.AssignmentOfCrewTravelTimes)
                         {
-                        case (int)AssignmentOfCrewTravelTimes.BeginningOfTheDuty:
+                        case (int)AssignmentOfCrewTravelTimes.InTheBeginning:
                             InsertInTheBeginning(driverDuty);
                             _glElements.GlWorld.ConfirmChanges();
                             break;
 
-                        case (int)AssignmentOfCrewTravelTimes.EndOfTheDuty:
+                        case (int)AssignmentOfCrewTravelTimes.InTheEnd:
                             InsertInTheEnd(driverDuty);
                             _glElements.GlWorld.ConfirmChanges();
                             break;
@@ -107,7 +108,7 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         // Tries insertion at the start of each gap and counts the errors, then
                         // rolls back and tries the end; the start variant is restored unless the
                         // end variant gives strictly fewer errors, so ties favour the start.
-                        case (int)AssignmentOfCrewTravelTimes.BestDistribution:
+                        case (int)AssignmentOfCrewTravelTimes.StartEndValid:
                             InsertInTheBeginning(driverDuty);
                             var scheduleValidation = new DynamicVisualValidation(Application.Current.Resources, _glElements.GlWorld.GlDocument);
                             int numErrorsBefore = scheduleValidation.ValidateDriverDuty(driverDuty);
@@ -123,7 +124,7 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                             _glElements.GlWorld.ConfirmChanges();
                             break;
 
-                        case (int)AssignmentOfCrewTravelTimes.DoNothing:
+                        case (int)AssignmentOfCrewTravelTimes.DoNotSet:
                         default:
                             break;
                         }

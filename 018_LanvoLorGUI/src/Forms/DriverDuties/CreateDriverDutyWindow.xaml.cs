@@ -184,7 +184,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                 DynamicVisualValidation dynamicVisualValidation = new DynamicVisualValidation(Application.Current.Resources, _glElements.GlWorld.GlDocument);
                 foreach (Trip trip in driverDuty.Trips)
                 {
-                    _glElements.RefreshTrip(trip, Operations.UpdateTextElement, OperationScope.OnlyTextElement, dynamicVisualValidation);
+                    _glElements.RefreshTrip(trip, Operations.Update, OperationScope.Trips, dynamicVisualValidation);
                 }
                 _glElements.ScheduleContainer.TripsScheduleControl.ConnectVehicleDutiesTrips();
             }

@@ -954,7 +954,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
             {
                 // Trips that fail the check are skipped without any message. The lists are rebuilt
                 // after each trip that is added, so the next check sees the updated work blocks.
-                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.Add))
+                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.Add, false))
                 {
                     var newWorkBlocks = new List<WorkBlock>();
                     var workBlocksToRemove = new List<SelectedWorkBlock>();
@@ -984,7 +984,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 
             foreach (Trip trip in selectedTripsList)
             {
-                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.RemoveTrip) && _driverDuty.RemoveTrip(trip))
+                if (DutiesValidationEngine.IsTripOperationValid(_driverDuty.WorkBlocks, trip, TripsOperations.RemoveTrip, false) && _driverDuty.RemoveTrip(trip))
                 {
                     LoadListViewCurrentTripsItemsSource();
                     LoadListViewAvailableTripsItemsSource();
@@ -1331,7 +1331,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
         private void DynamicVectorSizeParameterChanged(ParameterValue parameterValue)
         {
             dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue,
-                _glDocument.Config.Parameters, ParameterScope.DriverDuty, _parametersValues);
+                _glDocument.Config.Parameters, (int)ParameterScope.DriverDuty, _parametersValues);
         }
 
         #endregion

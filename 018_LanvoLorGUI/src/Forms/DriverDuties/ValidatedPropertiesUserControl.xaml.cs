@@ -53,9 +53,9 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 
             lsParameters.AddRange(DutyParameters.GetSystemParameters());
             lsParameters.AddRange(_glDocument.Config.Parameters
-                .Where(parameter => parameter.Scope == (int)ScopeType.DriverDuty &&
-                                       (parameter.UseType != (int)UseType.User &&
-                                        parameter.UseType != (int)UseType.Config)));
+                .Where(parameter => parameter.Scope == (int)ParameterScope.DriverDuty &&
+                                       (parameter.UseType != (int)ParameterUseType.Value &&
+                                        parameter.UseType != (int)ParameterUseType.VectorSize)));
 
             var jsonScheduleValidation = new DynamicVisualValidation(Application.Current.Resources, _glDocument, true, _driverDuty);
             // The duty type and meal-time structure are set before any variable is read, so
@@ -91,7 +91,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                     }
                     else if (item.DimensionParameter != null)
                     {
-                        double? valueDimension = jsonScheduleValidation.GetVariable(item.DimensionParameter.Name, _driverDutyId);
+                        double? valueDimension = jsonScheduleValidation.GetVariable(item.DimensionParameter.Name, _driverDutyId, null);
                         if (valueDimension != null)
                         {
                             if (item.DimensionParameterDelta != null)
@@ -102,7 +102,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 
                     if (dimension == null)
                     {
-                        double? value = jsonScheduleValidation.GetVariable(item.Name, _driverDutyId);
+                        double? value = jsonScheduleValidation.GetVariable(item.Name, _driverDutyId, null);
                         string sValue = (value == null || double.IsNaN(value.Value) ? string.Empty : (item.IsTime ? intTimeConverter.ConvertIntToTime(Convert.ToInt32(value), "hh:mm") : value.ToString()));
                         AddValueRow(ref rowIndex, sValue, null);
                     }

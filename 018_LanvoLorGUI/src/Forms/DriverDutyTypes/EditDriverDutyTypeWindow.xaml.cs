@@ -442,7 +442,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
 
             double? oldParameterValue = parameterValue.GetOld<double?>("Value");
 
-            if (parameterValue.Parameter.UseType == (int)ParameterUseType.Vehicle && !this._changedVectorSizeParameter.ContainsKey(parameterValue))
+            if (parameterValue.Parameter.UseType == (int)ParameterUseType.VectorSize && !this._changedVectorSizeParameter.ContainsKey(parameterValue))
             {
                 this._changedVectorSizeParameter.Add(parameterValue, oldParameterValue);
             }

@@ -264,8 +264,8 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
 				//for each vector parameter with dimensionparameter = vectorSizeParameter (changedVectorSizeParameter)
 				foreach (var curParameter in _glDocument.Config.Parameters) {
-					if(curParameter.Scope == (int)ParameterScope.Environment &&
-						curParameter.UseType == (int)ParameterUseType.VectorSize &&
+					if(curParameter.Scope == (int)ParameterScope.DriverDuty &&
+						curParameter.UseType == (int)ParameterUseType.Value &&
 						curParameter.DimensionParameter == vectorSizeParameter) {
 
 						// Each duty is entered at most once, so it gets exactly diff new values
@@ -350,8 +350,8 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
 				//varre cada vector parameter que depende do vectorsizeparameter (realParameter)
 				foreach (var curParameter in _glDocument.Config.Parameters) {
-					if(curParameter.Scope == (int)ParameterScope.Vehicle &&
-						curParameter.UseType == (int)ParameterUseType.VectorSize &&
+					if(curParameter.Scope == (int)ParameterScope.DutyType &&
+						curParameter.UseType == (int)ParameterUseType.Value &&
 						curParameter.DimensionParameter == vectorSizeParameter) {
 
 						var blockTypeParamValuesToCreate = new Dictionary<DriverDutyType, int>(); //driverdutytype, #diffs

@@ -72,7 +72,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             // columns, the selection and the collection-changed handler are set up only once.
             if (!_isCreated)
             {
-                fvListView.CreateColumns(_glDocument.World.Model.GetElementType("Parameter"), "viewNameForList");
+                fvListView.CreateColumns((EntityType)_glDocument.World.Model.GetElementType("Parameter"), "viewNameForList");
                 LoadListViewItemSource();
 
                 fvListView.Focus();
@@ -279,7 +279,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
 
                         // Refresh runs before selection because it may rebuild the duties, which
                         // can change the selection.
-                        _glElements.RefreshDriverDutiesLevels(updateUserInterface: true, updateDatabase: true);
+                        _glElements.RefreshDriverDutiesLevels(true, true);
                         SelectElement(last);
                     }
                 }
@@ -338,7 +338,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                 var fvFilterWindow = new FVFilterWindow
                 {
                     Owner = this,
-                    EntityType = _glDocument.World.Model.GetElementType("Parameter")
+                    EntityType = (EntityType)_glDocument.World.Model.GetElementType("Parameter")
                 };
                 fvFilterWindow.SelectItem += WinSelectItem;
 

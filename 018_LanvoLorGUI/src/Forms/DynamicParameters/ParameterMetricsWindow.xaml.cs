@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using MTPARSERCOMLib;
@@ -83,7 +84,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             // field editors are set up only once.
             if (!_isCreated)
             {
-                fvListView.CreateColumns(_glDocument.World.Model.GetElementType("Parameter"), "viewNamesProcedureParameters");
+                fvListView.CreateColumns((EntityType)_glDocument.World.Model.GetElementType("Parameter"), "viewNamesProcedureParameters");
                 LoadListViewItemSource();
                 
                 fvListView.Focus();
@@ -191,7 +192,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     // The validator reads the duty type when resolving variables, so it is set per
                     // duty before GetVariable.
                     valid._driverDutyType = driverDuty.DriverDutyType;
-                    var value = valid.GetVariable(_parameter.Name, driverDuty.Id);
+                    var value = valid.GetVariable(_parameter.Name, driverDuty.Id, null);
                     if (value != null)
                     {
                         formelString.Append(value.Value);
@@ -318,7 +319,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             foreach (var customParameter in _glDocument.Config.Parameters)
             {
                 // Only includes parameters with duty scope
-                if (customParameter.Scope != (int)ParameterScopeType.Duty)
+                if (customParameter.Scope != (int)ParameterScope.Duty)
                     continue;
 
                 // && binds tighter than ||, so InputLimited parameters are listed whatever their

@@ -272,7 +272,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             if (!dynamicVal.TransformVal(ref parserString))
                 return false;
 
-            if (!dynamicVal.TransformVop(ref parserString))
+            if (!dynamicVal.TransformVop(ref parserString, null))
                 return false;
 
             // The visited list starts with the edited parameter's own name, so a formula that

@@ -23,6 +23,7 @@ using Dradetro.WPF.UI.Controls;
 using Point=System.Windows.Point;
 using Color=System.Windows.Media.Color;
 using Network = LanvoLor.Domain.Network.Network;
+using Line = LanvoLor.Domain.Network.Line;
 
 namespace LanvoLor.GUI.Forms.GeoMap
 {
@@ -223,7 +224,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // constroi o objeto do menu
                 myContextMenu = new ContextMenu();
                 ContextMenu = myContextMenu;
-                ContextMenu.Style = (Style) Application.Current.Resources["ContextMenuStyle"];
+                ContextMenu.Style = (System.Windows.Style) Application.Current.Resources["ContextMenuStyle"];
                 // myContextMenu and ContextMenu are the same object here, so both handlers run on
                 // one close: one resets the map mouse actions and the other may reopen the menu.
                 myContextMenu.Closed += MyContextMenu_Closed;
@@ -290,7 +291,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 count++;
                 MenuItem item = (new MenuItem
                 {
-                    Style = (Style) Application.Current.Resources["MenuItemStyle"],
+                    Style = (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                     Header =
                         string.Format(Application.Current.Resources["ContextMenu_MoveHere"].ToString(),
                                       geoNode.Node.Name.Replace("_", "__")),
@@ -335,7 +336,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                     count++;
                     MenuItem item = (new MenuItem
                     {
-                        Style = (Style) Application.Current.Resources["MenuItemStyle"],
+                        Style = (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                         Header =
                             string.Format(Application.Current.Resources["ContextMenu_LocateNodeHere"].ToString(),
                                           node.Name.Replace("_", "__")),
@@ -366,7 +367,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // opção para criar novo node
             MenuItem item = (new MenuItem
                                  {
-                                     Style = (Style) Application.Current.Resources["MenuItemStyle"],
+                                     Style = (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                                      Header = Application.Current.Resources["ContextMenu_CreateNode"].ToString(),
                                      CommandParameter = mousePosition,
                                      Command = cmdGeoNode,
@@ -402,7 +403,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                     MenuItem menuItemNode = new MenuItem
                                                 {
                                                     Style =
-                                                        (Style)
+                                                        (System.Windows.Style)
                                                         Application.Current.Resources["MenuItemStyle"],
                                                     Header =
                                                         ((GeoNode) geographicObject).Node.Name.Replace("_",
@@ -412,7 +413,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                     MenuItem subItemView = new MenuItem
                                                {
                                                    Style =
-                                                       (Style) Application.Current.Resources["MenuItemStyle"],
+                                                       (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                                                    Header = Application.Current.Resources["ContextMenu_View"].ToString(),
                                                    CommandParameter = ((GeoNode) geographicObject).Node,
                                                    Command = cmdGeoNode,
@@ -424,7 +425,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
 
                     MenuItem subItemEdit = new MenuItem
                     {
-                        Style = (Style)Application.Current.Resources["MenuItemStyle"],
+                        Style = (System.Windows.Style)Application.Current.Resources["MenuItemStyle"],
                         Header = Application.Current.Resources["ContextMenu_Edit"].ToString(),
                         CommandParameter = ((GeoNode)geographicObject).Node,
                         Command = cmdGeoNode
@@ -464,7 +465,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                     {
                         // placeholder para o ícone de percurso
                         Icon = GetImage("Image_Path16"),
-                        Style = (Style) Application.Current.Resources["MenuItemStyle"],
+                        Style = (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                         Header =
                             string.Format("{0}-{1}",
                                           ((GeoSegment) geographicObject).Path.StartNode.Name.Replace("_", "__"),
@@ -474,7 +475,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                     MenuItem subItemView = new MenuItem
                                                {
                                                    Style =
-                                                       (Style) Application.Current.Resources["MenuItemStyle"],
+                                                       (System.Windows.Style) Application.Current.Resources["MenuItemStyle"],
                                                    Header = Application.Current.Resources["ContextMenu_View"].ToString(),
                                                    CommandParameter = ((GeoSegment) geographicObject).Path,
                                                    Command = cmdGeoNode,
@@ -486,7 +487,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
 
                     MenuItem subItemEdit = new MenuItem
                     {
-                        Style = (Style)Application.Current.Resources["MenuItemStyle"],
+                        Style = (System.Windows.Style)Application.Current.Resources["MenuItemStyle"],
                         Header = Application.Current.Resources["ContextMenu_Edit"].ToString(),
                         CommandParameter = ((GeoSegment)geographicObject).Path,
                         Command = cmdGeoNode,
@@ -688,8 +689,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // Exactly one line must be selected, because the list allows multiple selection.
                 if (lbxLines.SelectedItem == null || lbxLines.SelectedItems.Count > 1)
                 {
-                    Messages.ShowError(this, Title, Application.Current.Resources["line_SelectOneLine"].ToString(),
-                                       Style, Icon);
+                    Messages.ShowError(this, Title, Application.Current.Resources["line_SelectOneLine"].ToString());
                     return;
                 }
                 Line line = (Line) lbxLines.SelectedItem;
@@ -762,13 +762,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                                                                                                           Resources[
                                                                                                               "WebException"]
                                                                                                           .ToString
-                                                                                                          (),
-                                                                                                      (Style)
-                                                                                                      Application.
-                                                                                                          Current.
-                                                                                                          Resources[
-                                                                                                              "WindowStyle"],
-                                                                                                      Icon);
+                                                                                                          ());
                                                                                           }
                                                                                   ));
                     

@@ -347,10 +347,10 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // gets the stored file for each entry.
                 if (!this._mapShpFiles.Contains(mapName))
                 {
-                    this._mapShpFiles.Add(mapName, Dradetro.TorveLin.Shapes.IO.StyledGeographicFile.Open(mapName));
+                    this._mapShpFiles.Add(mapName, Dradetro.TorveLin.Shapes.IO.GeographicDataSource.Open(mapName));
                 }
 
-                this._geographicLayer.Add(_mapShpFiles[mapName] as StyledGeographicFile);
+                this._geographicLayer.Add(_mapShpFiles[mapName] as GeographicDataSource);
             }
             this._geographicLayer.Add(new Background());
         }

@@ -296,13 +296,13 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
 
         private void DynamicVectorSizeParameterChangedDriver(ParameterValue parameterValue)
         {
-            dynamicParametersListControlDriver.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, ViewType.WinDuties, _parametersValuesDriver);
+            dynamicParametersListControlDriver.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.Global, _parametersValuesDriver);
             AddChangedParameterValue(parameterValue);
         }
 
         private void DynamicVectorSizeParameterChangedVehicle(ParameterValue parameterValue)
         {
-            dynamicParametersListControlVehicle.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, ViewType.WinDuties, _parametersValuesVehicle);
+            dynamicParametersListControlVehicle.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.Global, _parametersValuesVehicle);
             AddChangedParameterValue(parameterValue);
         }
 
@@ -312,7 +312,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
             var useType = parameterValue.Parameter.UseType;
             // Only the first old value of each vector parameter is kept, so repeated edits keep
             // the value from before the first change.
-            if (useType == ParameterUseType.VectorSize && !_changedVectorSizeParameter.ContainsKey(parameterValue) && useType != null)
+            if (useType == (int)ParameterUseType.VectorSize && !_changedVectorSizeParameter.ContainsKey(parameterValue) && useType != null)
             {
                 _changedVectorSizeParameter.Add(parameterValue, oldValue);
             }
@@ -408,22 +408,22 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
             {
                 // Each schedule value goes to the Driver tab, the Vehicle tab, or neither,
                 // depending on its group.
-                if (parameterValue.Parameter.Group == ParameterGroup.Driver)
+                if (parameterValue.Parameter.Group == (int)ParameterGroup.Driver)
                     _parametersValuesDriver.Add(parameterValue);
 
-                if (parameterValue.Parameter.Group == ParameterGroup.Vehicle)
+                if (parameterValue.Parameter.Group == (int)ParameterGroup.Vehicle)
                     _parametersValuesVehicle.Add(parameterValue);
 
                 var useType = parameterValue.Parameter.UseType;
-                var isVector = (useType == ParameterUseType.VectorSize && useType != null);
+                var isVector = (useType == (int)ParameterUseType.VectorSize && useType != null);
                 if (isVector)
                 {
                     if (parameterValue.Value != null)
                     {
-                        if (parameterValue.Parameter.Group == ParameterGroup.Driver)
+                        if (parameterValue.Parameter.Group == (int)ParameterGroup.Driver)
                             dynamicParametersListControlDriver.ParameterVectorSize.Add(parameterValue.Parameter, (int)parameterValue.Value.Value);
 
-                        if (parameterValue.Parameter.Group == ParameterGroup.Vehicle)
+                        if (parameterValue.Parameter.Group == (int)ParameterGroup.Vehicle)
                             dynamicParametersListControlVehicle.ParameterVectorSize.Add(parameterValue.Parameter, (int)parameterValue.Value.Value);
                     }
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -351,7 +352,7 @@ namespace LanvoLor.GUI.Forms.Lines
         {
           var lines = _glDocument.Network.Lines;
           LoadListViewItemsSource();
-          SelectElement(lines[lines.Count - 1]);
+          SelectElement(lines.ElementAt(lines.Count - 1));
         }
       }
       catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -358,7 +359,7 @@ namespace LanvoLor.GUI.Forms.Nodes
                     // Select created node
                     var nodes = _glDocument.Network.Nodes;
                     // Assumes the new node was appended at the end of the Nodes collection.
-                    var node = nodes[nodes.Count - 1];
+                    var node = nodes.ElementAt(nodes.Count - 1);
                     SelectElement(node);
 
                     // Set new node height

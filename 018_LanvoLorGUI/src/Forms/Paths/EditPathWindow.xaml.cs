@@ -87,7 +87,7 @@ namespace LanvoLor.GUI.Forms.Paths
 
         #region Constructors
 
-        public EditPathWindow(GlElements glElements) : this(glElements, null)
+        public EditPathWindow(GlElements glElements) : this(glElements, (Path)null)
         {
         }
 
@@ -139,7 +139,7 @@ namespace LanvoLor.GUI.Forms.Paths
 			Path path = document.Network.CreatePath();
             foreach (Node node in nodes)
             {
-                path.CreatePathNode(node);
+                path.CreatePathNode(node, null, null);
             }
 	       InitializePathWindow(path, glElements);
         }

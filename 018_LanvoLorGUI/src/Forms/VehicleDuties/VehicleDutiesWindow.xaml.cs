@@ -384,7 +384,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 				if (fvListView.SelectedItems.Count > 0)
 					fvListView.SelectedItems.Clear();
 				
-				var window = new FieldValues.Gui.FVFilterWindow
+				var window = new Dradetro.FieldValues.Gui.FVFilterWindow
 					                 {
 										 Owner = this,
 					                     EntityType =  VehicleDuty.EntityType
@@ -446,7 +446,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 				// VehicleDuties set.
 				int vehicleDutysCount = _glDocument.Schedule.GetCount("VehicleDuties");
 				var frm =
-					new FieldValues.Gui.FVRenameAllWindows(vehicleDutys, "Name", vehicleDutysCount)
+					new Dradetro.FieldValues.Gui.FVRenameAllWindows(vehicleDutys, "Name", vehicleDutysCount)
 					{
 					Style = (Style) Application.Current.Resources["StyleToolWindow"],
 					Icon = (ImageSource) Application.Current.Resources["Image_GISTLightIcon32"],

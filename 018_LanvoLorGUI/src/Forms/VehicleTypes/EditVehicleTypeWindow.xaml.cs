@@ -165,8 +165,8 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
                 foreach (Domain.Config.Parameter parameter in _glDocument.Config.Parameters) {
                     // Only energy-source parameters of network scope that hold a plain float, not
                     // a time, are offered.
-                    if (parameter.Scope == ParameterScope.Network && parameter.Group == Domain.Config.Parameter.ParameterGroup.EnergySource
-                        && parameter.UseType == Domain.Config.Parameter.ParameterUseType.Float && !parameter.IsTime) {
+                    if (parameter.Scope == (int)ParameterScope.Network && parameter.Group == (int)ParameterGroup.EnergySource
+                        && parameter.UseType == (int)ParameterUseType.Float && !parameter.IsTime) {
                         // The blank first entry is added only when at least one parameter
                         // qualifies, so that the energy source can be cleared; with none, the list
                         // stays empty.
@@ -347,7 +347,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
         }
 
         private void DynamicVectorSizeParameterChanged(ParameterValue parameterValue) {
-            dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, ParameterScope.VehicleType, _parametersValues);
+            dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.VehicleType, _parametersValues);
         }
 
     #endregion
