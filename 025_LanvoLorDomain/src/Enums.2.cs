@@ -101,24 +101,25 @@ namespace LanvoLor.Domain
         TripEndsInside,
         TripStartsInside,
         WorkBlockFullyCovered,
-        // Relations the rules engines and duty actions test, then "not covered" and the full
-        // cover under the names they use.
-        Contained_Inside_End,
-        Contained_Inside_Start,
-        Contains,
-        Equals,
-        Intersects,
-        IsArrivalCover,
+        // Names the rules engines and duty actions use for the relations above: "not covered",
+        // the trip covered fully or in part (CoversTrip, TripCovered) and the overlaps of
+        // GetTimeIntersected. IsDepartureCover and Pull (a trip in a duty break) have no counterpart.
         IsDepartureCover,
-        Perfectly,
         Pull,
-        Start,
-        StartEnd,
-        Wraps,
         None = NotCovered,
         No = NotCovered,
         Nothing = NotCovered,
-        IsTotalCover = TripFullyCovered
+        IsTotalCover = TripFullyCovered,
+        Equals = TripFullyCovered,
+        Perfectly = TripFullyCovered,
+        StartEnd = TripFullyCovered,
+        IsArrivalCover = TripPartiallyCovered,
+        Intersects = TripPartiallyCovered,
+        Start = TripPartiallyCovered,
+        Wraps = TripPartiallyCovered,
+        Contained_Inside_Start = TripEndsInside,
+        Contained_Inside_End = TripStartsInside,
+        Contains = WorkBlockFullyCovered
     }
 
     public enum DeleteWorkBlock

@@ -158,7 +158,7 @@ namespace LanvoLor.BusinessLogic.Rules
                             return AddTripOperations.VehicleOvertime;
 
                         //Rule 1.9    
-                        case Covers.Pull:
+                        case Covers.TripPartiallyCovered:
                             return AddTripOperations.VehiclePulltime;
 
                         //Rule 2.1
@@ -227,7 +227,7 @@ namespace LanvoLor.BusinessLogic.Rules
                             return AddTripOperations.VehicleOvertime;
 
                         //Rule 1.8
-                        case Covers.Pull:
+                        case Covers.TripPartiallyCovered:
                             return AddTripOperations.VehiclePulltime;
 
                         //Rule 2.2
@@ -361,7 +361,7 @@ namespace LanvoLor.BusinessLogic.Rules
                 case Covers.Nothing:
                     return AddTripOperations.Deadheadtime;
 
-                case Covers.Pull:
+                case Covers.TripPartiallyCovered:
                     return AddTripOperations.DeadheadPulltime;
 
                 case Covers.StartEnd:

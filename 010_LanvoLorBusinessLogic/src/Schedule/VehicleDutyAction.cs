@@ -1031,19 +1031,19 @@ namespace LanvoLor.BusinessLogic.Schedule
                     {
                         // If the block overlaps the trip's start side, its start moves to the trip
                         // end. If it wraps, its end moves to the trip start.
-                        case Covers.Intersects:
+                        case Covers.TripEndsInside:
                             {
                                 workBlock.StartTime = tripToAdd.EndTimeInt;
                                 workBlock.StartNode = tripToAdd.EndNode;
                                 break;
                             }
-                        case Covers.Wraps:
+                        case Covers.TripStartsInside:
                             {
                                 workBlock.EndTime = tripToAdd.StartTimeInt;
                                 workBlock.EndNode = tripToAdd.StartNode;
                                 break;
                             }
-                        case Covers.Perfectly:
+                        case Covers.WorkBlockFullyCovered:
                             {
                                 // Deletion is deferred until after the loop so the duty's blocks
                                 // are not modified during enumeration.

@@ -3,86 +3,120 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using LanvoLor.Domain;
 using LanvoLor.Domain.Network;
-using LanvoLor.BusinessLogic.Generic;
+using Dradetro.WPF.UI.Controls;
+using Dradetro.WPF.UI.Converters;
 
 namespace LanvoLor.GUI.Forms.CrewTravelTimes
 {
     /// <summary>
-    /// The crew travel times between the nodes as a matrix: a row per node the crew leaves from, a
-    /// column per node it goes to, each cell the travel time in minutes (empty: none). OK stores
-    /// the changed cells in the nodes' crew travel times and confirms the changes.
+    /// The crew travel times of the network as a matrix: one row per node (from), one column per
+    /// node (to), each cell the travel time "hh:mm"; an empty cell means no crew travel time.
+    /// OK writes the matrix back into the nodes' crew travel times (MainWindow opens it from the
+    /// nodes crew travel times command and revalidates the driver duties when it returns true).
     /// </summary>
     public partial class NodesCrewTravelTimesMatrixWindow
     {
         private readonly GlDocument _glDocument;
         private readonly List<Node> _nodes;
-        private readonly DataTable _matrix;
+        private readonly DataTable _matrix = new DataTable();
+        private readonly IntTimeConverter _intTimeConverter = new IntTimeConverter();
 
         public NodesCrewTravelTimesMatrixWindow(GlDocument glDocument)
         {
-            InitializeComponent();
             _glDocument = glDocument;
-            _nodes = glDocument.Network.Nodes.OrderBy(node => node.Name).ToList();
+            _nodes = glDocument.Network.Nodes.OrderBy(n => n.Name).ToList();
+            InitializeComponent();
+        }
 
-            _matrix = new DataTable();
-            _matrix.Columns.Add(" ", typeof(string)).ReadOnly = true;
+        private static string ColumnName(Node node)
+        {
+            return "N" + node.Id;
+        }
+
+        private void WindowLoaded(object sender, RoutedEventArgs e)
+        {
+            _matrix.Columns.Add("Node", typeof(string));
             foreach (Node node in _nodes)
-                _matrix.Columns.Add("N" + node.Id, typeof(int)).Caption = node.Name;
-
-            foreach (Node fromNode in _nodes)
+            {
+                _matrix.Columns.Add(ColumnName(node), typeof(string)).Caption = node.Name;
+            }
+            foreach (Node from in _nodes)
             {
                 DataRow row = _matrix.NewRow();
-                row[0] = fromNode.Name;
-                foreach (CrewTravelTime crewTravelTime in fromNode.CrewTravelTimes)
+                row["Node"] = from.Name;
+                foreach (CrewTravelTime crewTravelTime in from.CrewTravelTimes)
                 {
-                    if (crewTravelTime.Duration.HasValue && _matrix.Columns.Contains("N" + crewTravelTime.Node.Id))
-                        row["N" + crewTravelTime.Node.Id] = crewTravelTime.Duration.Value / 60;
+                    if (crewTravelTime.Node != null && _matrix.Columns.Contains(ColumnName(crewTravelTime.Node)))
+                    {
+                        row[ColumnName(crewTravelTime.Node)] = _intTimeConverter.ConvertIntToTime(crewTravelTime.Duration, "hh:mm");
+                    }
                 }
                 _matrix.Rows.Add(row);
             }
-
-            dataGridMatrix.AutoGeneratingColumn += (sender, e) => e.Column.Header = _matrix.Columns[e.PropertyName].Caption;
             dataGridMatrix.ItemsSource = _matrix.DefaultView;
         }
 
-        private void btnOkClick(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Node names head the columns (the column names are node ids so that any name binds);
+        /// the node column is not edited (the diagonal is not read back).
+        /// </summary>
+        private void DataGridMatrix_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        {
+            e.Column.Header = _matrix.Columns[e.PropertyName].Caption;
+            if (e.PropertyName == "Node")
+            {
+                e.Column.IsReadOnly = true;
+            }
+        }
+
+        private void BtnOkClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                dataGridMatrix.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
+                dataGridMatrix.CommitEdit();
                 for (int i = 0; i < _nodes.Count; i++)
                 {
-                    Node fromNode = _nodes[i];
-                    DataRow row = _matrix.Rows[i];
-                    foreach (Node toNode in _nodes)
+                    Node from = _nodes[i];
+                    foreach (Node to in _nodes)
                     {
-                        object cell = row["N" + toNode.Id];
-                        int? duration = cell == DBNull.Value ? (int?)null : (int)cell * 60;
-                        CrewTravelTime crewTravelTime = fromNode.CrewTravelTimes.FirstOrDefault(ctt => ctt.Node == toNode);
-                        if (crewTravelTime == null)
+                        if (to == from) continue;
+                        object cell = _matrix.Rows[i][ColumnName(to)];
+                        int? duration = _intTimeConverter.ConvertTimeToInt(cell == DBNull.Value ? string.Empty : cell.ToString().Trim(), "hh:mm");
+                        CrewTravelTime existing = from.CrewTravelTimes.FirstOrDefault(c => c.Node == to);
+                        if (duration == null)
                         {
-                            if (duration.HasValue)
-                                fromNode.CreateCrewTravelTime(toNode, duration);
+                            if (existing != null) from.RemoveCrewTravelTime(existing);
                         }
-                        else if (!duration.HasValue)
+                        else if (existing != null)
                         {
-                            fromNode.RemoveCrewTravelTime(crewTravelTime);
+                            existing.Duration = duration;
                         }
-                        else if (crewTravelTime.Duration != duration)
+                        else
                         {
-                            crewTravelTime.Duration = duration;
+                            from.CreateCrewTravelTime(to, duration);
                         }
                     }
                 }
                 _glDocument.World.ConfirmChanges();
-                DialogResult = true;
             }
             catch (Exception ex)
             {
-                GistErrors.GenericError(this, ex);
+                // A cell that is no time leaves the document as it was.
+                _glDocument.World.CancelChanges();
+                Messages.ShowError(this, Title, ex.Message);
+                return;
             }
+            DialogResult = true;
+            Close();
+        }
+
+        private void BtnCancelClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+            Close();
         }
     }
 }
