@@ -436,7 +436,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
 
         private void DynamicVectorSizeParameterChanged(ParameterValue parameterValue)
         {
-            // Only vehicle-use parameter values are recorded, keyed by instance. The first old
+            // Only vector-size parameter values are recorded, keyed by instance. The first old
             // value is kept, and later changes do not overwrite it.
             this.dynamicParametersListControl.DynamicVectorSizeParameterChanged(parameterValue, _glDocument.Config.Parameters, (int)ParameterScope.DutyType, _parametersValues);
 

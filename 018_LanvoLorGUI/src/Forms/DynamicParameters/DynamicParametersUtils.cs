@@ -248,7 +248,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
 		/// <summary>
 		/// Keys hold the new size and values the old one; a null on either side counts as 0. Only
-		/// Environment-scope vectors on driver duties are resized.
+		/// driver-duty-scope vectors on driver duties are resized.
 		/// </summary>
 		public void UpdateParamValuesDriverDuty(Dictionary<ParameterValue, double?> changedVectorSizeParameter) {
 			foreach (var kvp in changedVectorSizeParameter) {
@@ -334,7 +334,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 		}
 
 		/// <summary>
-		/// Same resizing as for driver duties, but for Vehicle-scope vectors on driver duty types.
+		/// Same resizing as for driver duties, but for duty-type-scope vectors on driver duty types.
 		/// </summary>
 		public void UpdateParamValuesDriverDutyType(Dictionary<ParameterValue, double?> changedVectorSizeParameter) {
 			foreach (var kvp in changedVectorSizeParameter) {

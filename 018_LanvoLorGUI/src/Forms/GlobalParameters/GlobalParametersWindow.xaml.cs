@@ -429,7 +429,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                 }
             }
 
-            var dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.Duty);
+            var dynamicParametersUtils = new DynamicParametersUtils(_glDocument, ParameterScope.Global);
 
             // The returned lists replace the fields. Later code must use these returned lists, not
             // the ones filled above.
