@@ -120,6 +120,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GenTDriverDutiesAlgorithm_FailedGenerationGivesNullAndDoesNotContinue()
+        {
+            // An exception raised during generation (here by a progress subscriber, as the
+            // program's window handlers are) is swallowed and the run is not marked as continuable.
+            var algorithm = new GenTDriverDutiesAlgorithm();
+            HtxSchedule htx = MakeSchedule();
+            htx.OnGenTStatusUpdated += (code, percentage) => { throw new InvalidOperationException("progress display failed"); };
+
+            Assert.Null(algorithm.Generate(htx));
+            Assert.False(htx.IsContinueRunning);
+            htx.Dispose();
+        }
+
+        [Fact]
+        public void GenTDriverDutiesAlgorithm_CleanWithoutTempFolderDoesNotThrow()
+        {
+            var algorithm = new GenTDriverDutiesAlgorithm();
+            HtxSchedule htx = MakeSchedule();
+            algorithm.Generate(htx);
+
+            Assert.False(Directory.Exists("TempGenT"));
+            Assert.Null(Record.Exception(() => algorithm.Clean(htx)));
+        }
+
+        [Fact]
         public void MBridge_StartsTheGenTEngine()
         {
             Assert.Equal(0, CSBridgeIN.start_GenT());
