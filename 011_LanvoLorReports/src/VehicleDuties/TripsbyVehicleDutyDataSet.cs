@@ -1,52 +1,15 @@
-// Typed data set of the TripsByVehicleDutyReport (its .xsd and designer file were not shipped): the MainTable
-// the report fills and hands to the report document, with the columns the report writes.
+// Typed data set of the TripsByVehicleDutyReport (its .xsd and designer file were not shipped): the same
+// MainTable, with the same columns, as the driver-duty trips data set, under this report's data set name.
 namespace LanvoLor.Reports.VehicleDuties
 {
     /// <summary>
     /// Data set holding the MainTable of the report.
     /// </summary>
-    public class TripsbyVehicleDutyDataSet : global::System.Data.DataSet
+    public class TripsbyVehicleDutyDataSet : LanvoLor.Reports.DriverDuties.TripsbyDriverDutyDataSet
     {
-        private MainTableDataTable tableMainTable;
-
         public TripsbyVehicleDutyDataSet()
         {
-            this.InitClass();
-        }
-
-        private void InitClass()
-        {
             this.DataSetName = "TripsbyVehicleDutyDataSet";
-            this.tableMainTable = new MainTableDataTable();
-            this.Tables.Add(this.tableMainTable);
-        }
-
-        /// <summary>
-        /// The report rows, one column per report field.
-        /// </summary>
-        public class MainTableDataTable : global::System.Data.DataTable
-        {
-            public MainTableDataTable()
-            {
-                this.TableName = "MainTable";
-                this.Columns.Add("DriverDuty", typeof(string));
-                this.Columns.Add("VehicleDuty", typeof(string));
-                this.Columns.Add("WorkBlock", typeof(int));
-                this.Columns.Add("Trip", typeof(string));
-                this.Columns.Add("WBStartNode", typeof(string));
-                this.Columns.Add("WBEndNode", typeof(string));
-                this.Columns.Add("WBStartTime", typeof(string));
-                this.Columns.Add("WBEndTime", typeof(string));
-                this.Columns.Add("WBDuration", typeof(string));
-                this.Columns.Add("WBDistance", typeof(string));
-                this.Columns.Add("Trip_StartNode", typeof(string));
-                this.Columns.Add("Trip_EndNode", typeof(string));
-                this.Columns.Add("Trip_StartTime", typeof(string));
-                this.Columns.Add("Trip_EndTime", typeof(string));
-                this.Columns.Add("Trip_Duration", typeof(string));
-                this.Columns.Add("Trip_Distance", typeof(string));
-                this.Columns.Add("Obs", typeof(string));
-            }
         }
     }
 }

@@ -1,43 +1,15 @@
-// Typed data set of the VehicleDutyReport (its .xsd and designer file were not shipped): the MainTable
-// the report fills and hands to the report document, with the columns the report writes.
+// Typed data set of the VehicleDutyReport (its .xsd and designer file were not shipped): the same MainTable,
+// with the same columns, as the driver-duty data set, under this report's data set name.
 namespace LanvoLor.Reports.VehicleDuties
 {
     /// <summary>
     /// Data set holding the MainTable of the report.
     /// </summary>
-    public class VehicleDutyDataSet : global::System.Data.DataSet
+    public class VehicleDutyDataSet : LanvoLor.Reports.DriverDuties.DriverDutyDataSet
     {
-        private MainTableDataTable tableMainTable;
-
         public VehicleDutyDataSet()
         {
-            this.InitClass();
-        }
-
-        private void InitClass()
-        {
             this.DataSetName = "VehicleDutyDataSet";
-            this.tableMainTable = new MainTableDataTable();
-            this.Tables.Add(this.tableMainTable);
-        }
-
-        /// <summary>
-        /// The report rows, one column per report field.
-        /// </summary>
-        public class MainTableDataTable : global::System.Data.DataTable
-        {
-            public MainTableDataTable()
-            {
-                this.TableName = "MainTable";
-                this.Columns.Add("VehicleDuty", typeof(string));
-                this.Columns.Add("DriverDuty", typeof(string));
-                this.Columns.Add("StartTime", typeof(string));
-                this.Columns.Add("EndTime", typeof(string));
-                this.Columns.Add("StartNode", typeof(string));
-                this.Columns.Add("EndNode", typeof(string));
-                this.Columns.Add("Duration", typeof(string));
-                this.Columns.Add("Distance", typeof(string));
-            }
         }
     }
 }
