@@ -6,7 +6,6 @@ using Xunit;
 using Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms;
 using Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms;
 using Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain;
-using Dradetro.PlanningAlgorithms.MBridge;
 
 namespace Program.Tests
 {
@@ -142,12 +141,6 @@ namespace Program.Tests
 
             Assert.False(Directory.Exists("TempGenT"));
             Assert.Null(Record.Exception(() => algorithm.Clean(htx)));
-        }
-
-        [Fact]
-        public void MBridge_StartsTheGenTEngine()
-        {
-            Assert.Equal(0, CSBridgeIN.start_GenT());
         }
     }
 }

@@ -141,19 +141,19 @@ namespace Program.Tests
                         form.Show();
                         Application.DoEvents();
 
-                        // As the GeoMap window does: nodes are markers, segments are lines, each on
-                        // its own layer.
+                        // As the GeoMap window does: nodes are markers with a radius in pixels
+                        // (GeoNode), segments are lines with a width in pixels (SegmentLineStyle).
                         Layer segments = new Layer();
-                        segments.Add(new Line(new OutlinedStyle(Color.Blue, Distance.FromKilometers(3)),
-                            At(-23.5505, -46.6333), At(-22.9068, -43.1729)));
+                        segments.Add(new Line(new OutlinedFilledStyle(Color.Blue, new Distance(25F, DistanceUnit.Pixels), Color.Blue),
+                            At(-23.5505, -46.6333), At(-23.5525, -46.6233)));
                         Layer nodes = new Layer();
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromKilometers(1), Color.Red),
-                            At(-23.5505, -46.6333), Distance.FromKilometers(15)));
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromKilometers(1), Color.Red),
-                            At(-22.9068, -43.1729), Distance.FromKilometers(15)));
+                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                            At(-23.5505, -46.6333), new Distance(70, DistanceUnit.Pixels)));
+                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                            At(-23.5505, -46.6233), new Distance(70, DistanceUnit.Pixels)));
                         map.Add(segments);
                         map.Add(nodes);
-                        map.ZoomToRectangle(new GeographicRectangle(new Latitude(-21.5), new Longitude(-48), new Latitude(-25), new Longitude(-42)));
+                        map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
 
                         bitmap = map.ToBitmap();
                         form.Close();

@@ -1,3 +1,5 @@
+// Stand-in for the decoder of the encrypted add-in configuration: it decodes nothing, so no
+// add-in configuration is ever read (see README, Stand-ins).
 using System;
 
 namespace LicenseHelper

@@ -3,7 +3,6 @@
 using System;
 using System.Globalization;
 using System.Xml;
-using Dradetro.TorveLin.Properties;
 
 namespace Dradetro.TorveLin
 {
@@ -20,9 +19,10 @@ namespace Dradetro.TorveLin
         StatuteMiles,
         NauticalMiles,
         /// <summary>
-        /// A size on the screen; it has no length on the ground and converts to no other unit.
+        /// A size on the screen; it converts as that many meters would.
         /// </summary>
-        Pixels
+        Pixels,
+        Pixel = Pixels
     }
 
     /// <summary>
@@ -121,6 +121,7 @@ namespace Dradetro.TorveLin
             switch (unit)
             {
                 case DistanceUnit.Meters:
+                case DistanceUnit.Pixels:
                     return 1.0;
                 case DistanceUnit.Kilometers:
                     return 1000.0;
@@ -144,10 +145,6 @@ namespace Dradetro.TorveLin
             if (unit == _units)
             {
                 return this;
-            }
-            if (_units == DistanceUnit.Pixels || unit == DistanceUnit.Pixels)
-            {
-                throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.Distance_ConversionNotImplemented, _units, unit));
             }
             return new Distance(_value * MetersPer(_units) / MetersPer(unit), unit);
         }

@@ -45,7 +45,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
             _node.PropertyChanged+=new PropertyChangedEventHandler(_node_PropertyChanged);
 
             // The radius scales with the ElementsSize setting, at 70 pixels per unit.
-            this.Radius=new Distance((70 * LanvoLor.GUI.Properties.Settings.Default.ElementsSize), DistanceUnit.Pixels);
+            this.Radius=new Distance((70 * LanvoLor.GUI.Properties.Settings.Default.ElementsSize), DistanceUnit.Pixel);
         }
 
         #endregion Constructor
