@@ -286,13 +286,14 @@ namespace LanvoLor.GUI
         {
             foreach(RibbonGroup ribbonGroup in ribbonAutomatedGenerationTab.Items)
             {
-                // This compares against "Adins", which differs from the "Addins" name given to the
-                // groups in CreateAlgorithmsUI. Each button's context-menu Tag holds the algorithm
-                // name the menu is rebuilt from.
-                if (ribbonGroup.Name == "Adins")
+                // Each button's context-menu Tag holds the algorithm name the menu is rebuilt from.
+                // "Driver" buttons are in an "Addins" group too but have no context menu.
+                if (ribbonGroup.Name == "Addins")
                 {
                     foreach(RibbonButton button in ribbonGroup.Items)
                     {
+                        if (button.ContextMenu == null)
+                            continue;
                         string typeOfAlgorithm = (string) button.ContextMenu.Tag;
                         button.ContextMenu = GetAlgorithmContextMenu(typeOfAlgorithm);
                     }

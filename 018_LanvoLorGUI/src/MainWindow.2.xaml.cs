@@ -98,6 +98,7 @@ namespace LanvoLor.GUI
                 LastAutoRecoverTime = DateTime.Now;
                 scheduleContainer.Owner = this;
                 scheduleContainer.IsEmptySpaceReliefPointsVisible = LanvoLor.GUI.Properties.Settings.Default.IsEmptySpaceReliefPointsVisible;
+                ApplyStyle();
 
 
 

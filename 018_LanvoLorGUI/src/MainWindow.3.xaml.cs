@@ -472,6 +472,7 @@ namespace LanvoLor.GUI
                 if (result == true)
                 {
                     _glElements.GLGlobalParameters = optionsWindow.GlGlobalParameters;
+                    ApplyStyle();
                     RefreshGridetailsStatus();
                     _glAddinManager.UpdateAlgorithmContextMenu(RibbonAutomatedGenerationTab);
 
@@ -505,9 +506,9 @@ namespace LanvoLor.GUI
 
             if (sbFilterTripsByLine.Items.Count > 0)
             {
-                // The first item of the line-filter menu is assumed to be its ScrollViewer. It is
+                // The first item of the line-filter menu is its "All" RibbonMenuItem. It is
                 // recoloured here because it does not pick up the new dictionary on its own.
-                System.Windows.Controls.ScrollViewer scrollViewer = (System.Windows.Controls.ScrollViewer)sbFilterTripsByLine.Items[0];
+                RibbonMenuItem scrollViewer = (RibbonMenuItem)sbFilterTripsByLine.Items[0];
                 scrollViewer.Background = (System.Windows.Media.Brush)MyResources["RibbonMenuItemBackground"];
                 scrollViewer.Foreground = (System.Windows.Media.Brush)MyResources["RibbonMenuItemForeground"];
             }
