@@ -153,7 +153,7 @@ namespace LanvoLor.GUI
             case PassingTimesPropagate.AllShiftMaintainProportion:
                // This mode lets DragTrip carry out the propagation for the chosen orientation.
                // Nothing is collected here.
-               TripsGuiEvents.DragTrip( this , _glElements , trip , dislocation , false , true , propagationOrientation );
+               TripsGuiEvents.DragTrip( this , _glElements , trip , dislocation , true , true , propagationOrientation );
                break;
             case PassingTimesPropagate.AllShiftAndPathMaintainPropotion:
                List<Trip> tripsInDutiesAndPath = GetTripsInShiftAndPath( trip , propagationOrientation );
@@ -208,6 +208,7 @@ namespace LanvoLor.GUI
                   _glElements.GlWorld.CancelChanges();
                   break;
                }
+               _glElements.GlWorld.ConfirmChanges();
                foreach ( Trip tripToAdjust in tripToPropagate )
                {
                   // The validation object is created once, on first need, and reused for the
@@ -274,6 +275,7 @@ namespace LanvoLor.GUI
                   _glElements.GlWorld.CancelChanges();
                   break;
                }
+               _glElements.GlWorld.ConfirmChanges();
                break;
             default:
                throw new ArgumentOutOfRangeException( "propagate" );

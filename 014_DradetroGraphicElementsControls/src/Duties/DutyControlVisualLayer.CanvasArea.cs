@@ -194,6 +194,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
                 DesignerElementVisualLayer element = elements[0];
                 WorkBlock workBlock = (WorkBlock)element.DomainData;
+                _contextMenuElements = new ContextMenuElements { WorkBlocks = new List<WorkBlock> { workBlock }, Trips = workBlock.Trips };
                 Drawing drawing = ((DrawingVisual)element.UiElement).Drawing;
                 Rect bounds = drawing != null ? drawing.Bounds : Rect.Empty;
                 bool isStart = Math.Abs(clickedPoint.X - bounds.Left) <= PointerTolerance;

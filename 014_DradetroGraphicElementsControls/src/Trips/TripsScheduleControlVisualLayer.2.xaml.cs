@@ -10,10 +10,12 @@ namespace Dradetro.GraphicElements.Controls.Trips
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Documents;
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Media.Effects;
     using System.Windows.Shapes;
+    using Dradetro.GraphicElements.Controls.Adorners;
     using Dradetro.WPF.UI.Converters;
     using Model;
 
@@ -174,6 +176,17 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     var count = scheduleControl.SelectedItems.Count();
                     if (count == 0)
                     {
+                        // Nothing to drag: the drag draws a rubber band that selects the trips
+                        // inside it. The band takes the mouse from here and removes itself on
+                        // release.
+                        var adornerLayer = AdornerLayer.GetAdornerLayer(scheduleControl.CanvasArea);
+                        if (adornerLayer != null)
+                        {
+                            var rubberbandAdorner = new RubberbandAdorner(scheduleControl.CanvasArea, _dragStartPoint);
+                            rubberbandAdorner.OnMouseMoveEventDelegate += RubberbandAdornerUpdateSelection;
+                            adornerLayer.Add(rubberbandAdorner);
+                            _dragStartPoint = null;
+                        }
                         return;
                     }
 
