@@ -27,6 +27,8 @@ namespace LanvoLor.GUI
 
         private SecureLicense _license;
 
+        private bool _validated;
+
         private LicenseHelper()
         {
         }
@@ -58,6 +60,7 @@ namespace LanvoLor.GUI
         {
             LicenseValidationRequestInfo requestInfo = new LicenseValidationRequestInfo();
             requestInfo.DontShowForms = silent;
+            _validated = true;
             try
             {
                 _license = SecureLicenseManager.Validate(this, typeof(LicenseHelper), requestInfo);
@@ -71,12 +74,14 @@ namespace LanvoLor.GUI
 
         /// <summary>
         /// Edition named by the licence's "LicenseType" value (Standard when it names none);
-        /// None without a licence.
+        /// None without a licence. Read before any validation, it validates silently first.
         /// </summary>
         public LicenseType Type
         {
             get
             {
+                if (!_validated)
+                    Required(true);
                 if (_license == null)
                     return LicenseType.None;
                 string edition = _license.Values["LicenseType"];

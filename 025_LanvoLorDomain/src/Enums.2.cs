@@ -222,8 +222,9 @@ namespace LanvoLor.Domain
         Validation = 3,
         VectorSize = 4,
         Enumerator = 5,
+        // The dimensioned value use type ("Value") under the name the callers use.
+        List = Value,
         // Appended: use types the parameter screens test for and have no counterpart above.
-        List = 6,
         Location = 7,
         Float = 8,
         InputWithSetOptions = 9,
