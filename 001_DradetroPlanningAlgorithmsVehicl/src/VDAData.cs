@@ -256,6 +256,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Domain
                 return null;
             }
             List<VDATrip> trips = new List<VDATrip>();
+            double tempEndTime = startTime;
+            tempPaths.Reverse();
             foreach (VDAPath path in tempPaths)
             {
                 if (path != null)
@@ -264,13 +266,14 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Domain
                     trip.Path = path;
                     trip.IsNew = true;
                     trip.IsEmpty = true;
-                    // Every leg gets the same end time and is not chained, so with two legs
-                    // through a depot both legs end at startTime.
-                    trip.EndTime = startTime;
+                    // Legs are chained backward: the last leg ends at startTime and each earlier
+                    // leg ends where the following one begins.
+                    trip.EndTime = tempEndTime;
                     double duration = path.GetDuration(startTime);
-                    trip.StartTime = startTime - duration;
+                    tempEndTime -= duration;
+                    trip.StartTime = tempEndTime;
                     trip.Name = start.Key + " to " + end.Key;
-                    trips.Add(trip);
+                    trips.Insert(0, trip);
                 }
             }
             if (trips.Count == 0)
@@ -377,13 +380,22 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Domain
             if (firstTripNode != depotNode)
             {
                 trips = CreateConnectionTrip(firstTripNode, depotNode, firstTripEnd);
+                if (trips == null)
+                {
+                    return null;
+                }
             }
 
             if (depotNode != secondTripNode)
             {
                 // The legs from the depot into the next duty are timed backward so that they
                 // arrive by secondTripStart.
-                trips.AddRange(CreateConnectionTripTo(depotNode, secondTripNode, secondTripStart));
+                List<VDATrip> toTrips = CreateConnectionTripTo(depotNode, secondTripNode, secondTripStart);
+                if (toTrips == null)
+                {
+                    return null;
+                }
+                trips.AddRange(toTrips);
             }
 
             return trips;
