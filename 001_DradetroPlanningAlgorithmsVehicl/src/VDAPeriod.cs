@@ -23,8 +23,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Domain
 
         #region DataMember:ish
 
+        [DataMember]
         public double StartTime { get; set; }
 
+        [DataMember]
         public double EndTime { get; set; }
 
         #endregion
