@@ -138,8 +138,8 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
 
             // Looks up the field index on the entity type of the element the path resolved to;
             // this cast throws InvalidCastException unless that element is a
-            // VehicleDutiesMultiAlgorithmParameters.
-            return selectedElement.Get<T>(((VehicleDutiesMultiAlgorithmParameters)(object)selectedElement).GetEntityType().GetIndex(fieldName));
+            // DriverDutiesBasicAlgorithmParameters.
+            return selectedElement.Get<T>(((DriverDutiesBasicAlgorithmParameters)(object)selectedElement).GetEntityType().GetIndex(fieldName));
         }
 
         public virtual void Set<T>(string fieldPath, T value)
