@@ -550,7 +550,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             string fieldName;
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
             if (element == null) return default(T);
-            return element.Get<T>(((DriverDutiesGenTAlgorithmParameters)element).GetEntityType().GetIndex(fieldName));
+            return element.Get<T>(((DriverDutiesGenTDDTypesParameters)element).GetEntityType().GetIndex(fieldName));
         }
 
         public virtual void Set<T>(string fieldPath, T value)
