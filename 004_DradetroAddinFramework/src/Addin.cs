@@ -58,7 +58,7 @@ namespace Dradetro.AddinFramework
 
         public string Version
         {
-          get{ return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
+          get{ return this.GetType().Assembly.GetName().Version.ToString(); }
         }
 
         public bool IsEmpty
