@@ -212,11 +212,12 @@ namespace Dradetro.AddinFramework
                     {
                         foreach (System.Type _addinType in addinTypes)
                         {                                                                            
-                            Type _dummyTypeFound= _type.GetInterface(typeof(IAddin).FullName);
+                            Type _dummyTypeFound= _type.GetInterface(_addinType.FullName);
                             
-                            if (_dummyTypeFound != null)
+                            if (_dummyTypeFound != null || _type.IsSubclassOf(_addinType))
                             {                                                                                                                                                
-                                _dummyAddins.Add(_type);                                                                                                                                                                             
+                                _dummyAddins.Add(_type);
+                                break;
                             }
                                 
                         }
