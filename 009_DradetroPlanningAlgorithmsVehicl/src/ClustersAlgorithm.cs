@@ -502,12 +502,12 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            // Keeps one entry per duty. Removing inside the loop shifts later entries down, so the
-            // entry that follows a removed one is not compared with i in that pass.
+            // Keeps one entry per duty. Later entries that share the duty of entry i are removed,
+            // scanning from the end so that no index before j moves.
             for (int i = 0; i < newClusterList.Count; i++)
             {
 
-                for (int j = 0; j < newClusterList.Count; j++)
+                for (int j = newClusterList.Count - 1; j > i; j--)
                 {
 
                     if (i != j)
@@ -516,7 +516,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         if (newClusterList[i].VehicleDuty == newClusterList[j].VehicleDuty)
                         {
 
-                            newClusterList.Remove(newClusterList[j]);
+                            newClusterList.RemoveAt(j);
                         }
                     }
                 }
@@ -796,10 +796,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                                         double emptyTripCost = _vehiclesDutiesConstructor.CalculateTripCost(emptyTrip);
                                         double totalExtraCost = emptyTripCost + extraCost;
 
-                                        // Here the stop limit is compared with the duration of the
-                                        // empty run, while CalculateClusterAssignmentCost compares
-                                        // it with the waiting time.
-                                        if (_vehiclesDutiesConstructor.CalculateTripDuration(emptyTrip) > maxTransfer && maxTransfer > 0)
+                                        // Here the stop limit is compared with the waiting time,
+                                        // as in CalculateClusterAssignmentCost.
+                                        if (difference > maxTransfer && maxTransfer > 0)
                                         {
 
                                             cost[column][row] = Double.MaxValue;
@@ -1199,16 +1198,15 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         if (vehicleDuty.Trips.Count > 1)
                         {
 
-                            // Collects types that are feasible for consecutive trip pairs, without
-                            // duplicates. This is a union over pairs, not an intersection over the
-                            // whole duty.
+                            // Collects types that are feasible for every trip of the duty, without
+                            // duplicates. This is an intersection over the whole duty.
                             for (int i = 0; i < vehicleDuty.Trips.Count - 1; i++)
                             {
 
                                 foreach (VDAVehicleType vt in vehicleDuty.Trips[i + 1].FeasibleVehicleTypes)
                                 {
 
-                                    if (_vehiclesDutiesConstructor.IsVehicleTypeFeasible(vehicleDuty.Trips[i], vt) && !fictiousTrip.FeasibleVehicleTypes.Contains(vt))
+                                    if (vehicleDuty.Trips.All(t => _vehiclesDutiesConstructor.IsVehicleTypeFeasible(t, vt)) && !fictiousTrip.FeasibleVehicleTypes.Contains(vt))
                                     {
 
                                         fictiousTrip.FeasibleVehicleTypes.Add(vt);
