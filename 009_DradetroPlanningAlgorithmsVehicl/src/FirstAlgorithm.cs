@@ -176,9 +176,12 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 {
                     // Same limit as in the later rounds. The duty is sorted only when it has more
                     // than one trip, because a single trip has nothing after it.
-                    if (T1[i].VehicleDuty.Trips.Count > 1 && T1[i].VehicleDuty.Trips.IndexOf(T1[i]) < T1[i].VehicleDuty.Trips.Count - 1)
+                    if (T1[i].VehicleDuty.Trips.Count > 1)
                     {
                         _vehiclesDutiesConstructor.OrderTrips(T1[i].VehicleDuty.Trips);
+                    }
+                    if (T1[i].VehicleDuty.Trips.Count > 1 && T1[i].VehicleDuty.Trips.IndexOf(T1[i]) < T1[i].VehicleDuty.Trips.Count - 1)
+                    {
                         VDATrip previousTrip = new VDATrip();
                         previousTrip = T1[i].VehicleDuty.Trips[T1[i].VehicleDuty.Trips.IndexOf(T1[i]) + 1];
                         if (T2[j].EndTime > previousTrip.StartTime || (T2[j].EndTime == previousTrip.StartTime && T2[j].EndNode != previousTrip.StartNode))
@@ -496,6 +499,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                             if (T1[i].VehicleDuty.Equals(T1[j].VehicleDuty))
                             {
                                 T1.Remove(T1[i]);
+                                i--;
+                                break;
                             }
                         }
                     }
@@ -558,6 +563,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         found = true;
                         TMinusT1.Remove(T2[i]);
                         T2.Remove(T2[i]);
+                        break;
                     }
                 }
             }
