@@ -85,6 +85,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
                         // Several CBNDepot entries (one per vehicle type) share the same pair of
                         // nodes. Find returns only the first of them.
                         CBNDepot depot = _depots.Find(m => m.ArrivalNode == node || m.ExitNode == node);
+                        if (depot == null) continue;
                         toBeRemoved.Add(depot.ExitNode);
                         toBeRemoved.Add(depot.ArrivalNode);
                         _depots.Remove(depot);
@@ -198,7 +199,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
                         List<KeyValuePair<VDANode, VDANode>> oItens = keys.FindAll(m => m.Value == oFirstPath.StartNode);
                         foreach (KeyValuePair<VDANode, VDANode> keyValuePair in oItens)
                         {
-                            if (_toNodes.Contains(oFirstPath.EndNode))
+                            if (_toNodes.Contains(oFirstPath.EndNode) && keyValuePair.Key != oFirstPath.EndNode)
                             {
                                 KeyValuePair<VDANode, VDANode> newKey = new KeyValuePair<VDANode, VDANode>(keyValuePair.Key, oFirstPath.EndNode);
                                 if (newPaths.Keys.Contains(newKey))
@@ -944,7 +945,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
                     }
                     newTrips.Clear();
                     name = null;
-                    _data.VehicleDuties.Add(duty);
+                    if (!_data.VehicleDuties.Contains(duty))
+                        _data.VehicleDuties.Add(duty);
                     duty = new VDAVehicleDuty();
                 }
                     // Segundo nó chegada no depot, primeiro nó do depot ganha atributo do tipo do veículo
@@ -1168,9 +1170,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
         }
 
         /// <summary>
-        /// Probability = (1 - exploitation) * weight / total weight + exploitation. For example,
-        /// exploitation 0.2, weight 3 and total 6 give 0.8 * 0.5 + 0.2 = 0.6. Every node must have
-        /// at least one link.
+        /// Probability = (1 - exploitation) * weight / total weight, plus exploitation for the best
+        /// link only. For example, for the best link, exploitation 0.2, weight 3 and total 6 give
+        /// 0.8 * 0.5 + 0.2 = 0.6. Every node must have at least one link.
         /// </summary>
         internal void CalculateProbabilityPick(double exploitation)
         {
@@ -1189,7 +1191,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
                 foreach (CBNLink link in node.Links)
                 {
                     link.Probability = (1 - exploitation) * link.ACSWeight/totalSum;
-                    link.Probability += exploitation;
+                    if (link == best)
+                        link.Probability += exploitation;
                 }
             }
         }
