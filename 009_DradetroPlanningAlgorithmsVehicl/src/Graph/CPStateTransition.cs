@@ -585,9 +585,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
             if (_assignedNodes.Count != 0)
             {
                 assignedNode = _assignedNodes.Peek();
-                assignedNode.Assigned = false;
                 if (assignedNode == assignedLink.Direction || assignedNode == assignedLink.Parent)
                 {
+                    assignedNode.Assigned = false;
                     _remaining.Add(_assignedNodes.Pop());
                 }
             }
