@@ -647,8 +647,9 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
         /// <summary>
         /// Undoes the top state. If it still has untried links, the search resumes there. Otherwise
         /// the state is popped and the next one down is tried. When the last state is popped and
-        /// its node can still use a depot directly, every link on the opposite side of that node is
-        /// removed for all depots, and the search restarts without the option that failed.
+        /// its node can still use a depot directly, every candidate link of that node (back links
+        /// for a start, forward links for an end) is removed for all depots, and the search
+        /// restarts without the option that failed.
         /// </summary>
         private void GoBack(Stack<CPStateTransition> _states)
         {
@@ -664,10 +665,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
                     CPNode node = transition.GetNode();
                     if (node.LinkedDepots.Count != 0)
                     {
-                        List<CPLink> edges = node.IsStart ? node.Links : node.BackLinks;
+                        List<CPLink> edges = new List<CPLink>(node.IsStart ? node.BackLinks : node.Links);
                         foreach (CPLink link in edges)
                         {
-                            foreach (CBNDepot depot in link.Depots)
+                            foreach (CBNDepot depot in new List<CBNDepot>(link.Depots))
                             {
                                 transition.RemoveLink(link, depot);
                             }
