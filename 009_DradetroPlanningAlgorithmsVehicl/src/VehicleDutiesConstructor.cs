@@ -644,7 +644,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                                 duty1.RemoveTrip(prevTrip);
                                 Trips.Remove(prevTrip);
                                 duty1.AddTrip(newTrip);
-                                Trips.Add(newTrip);
+                                if (!Trips.Contains(newTrip))
+                                {
+                                    Trips.Add(newTrip);
+                                }
                             }
                             else
                             {
@@ -686,7 +689,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                             if (trip2.EndNode != trip.EndNode)
                             {
                                 VDATrip newTrip = CreateConnectionTrip(trip2.EndNode, trip.EndNode, trip2.EndTime);
-                                newTrip.IsEmptyToDepot = prevTrip.IsEmptyToDepot;
+                                newTrip.IsEmptyToDepot = trip.IsEmptyToDepot;
                                 newTrip.VehicleType = trip.VehicleType;
                                 duty1.AddTrip(newTrip);
                                 Trips.Add(newTrip);
@@ -752,7 +755,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                     {
                         RemoveTripFromDuty(trip, oldVD);
                         InsertTripInDuty(prevTrip, trip, actualTrip, newVD);
-                        return;
+                        break;
                     }
                     prevTrip = actualTrip;
                 }
@@ -912,6 +915,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         if (prevTrip.EndNode != trip1.StartNode)
                         {
                             VDATrip newTrip = CreateConnectionTrip(prevTrip.EndNode,trip1.StartNode,prevTrip.EndTime);
+                            if (newTrip == null)
+                            {
+                                return;
+                            }
                             newTrip.VehicleType = prevTrip.VehicleType;
                             oldVD.AddTrip(newTrip);                        
                         }
@@ -964,7 +971,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             newVD.AddTrip(trip);
             if (nextTrip.IsEmptyToDepot)
             {
-                VDATrip newTrip = CreateEmptyTripToDepot(trip,prevTrip.EndNode, false);
+                VDATrip newTrip = CreateEmptyTripToDepot(trip,nextTrip.EndNode, false);
                 newVD.RemoveTrip(nextTrip);
                 Trips.Remove(nextTrip);
                 newVD.AddTrip(newTrip);
@@ -1781,8 +1788,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         }
                     }
 
-                    // A trip that already ends at this depot costs nothing to park there.
-                    if (depotList[j] == lastTrips[i].EndNode)
+                    // A trip that already starts (pull-out) or ends (pull-in) at this depot costs nothing.
+                    if (depotList[j] == (fromDepot ? lastTrips[i].StartNode : lastTrips[i].EndNode))
                     {
                         emptyBackPath.Duration = 0;
                     }
@@ -2508,7 +2515,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                         VDATrip t2 = bd.Trips[bd.Trips.Count - 3];
 
                         // lastTrip is taken to be the pull-in leg and beginK the other duty's
-                        // pull-out leg. Both are deleted when a move is made.
+                        // pull-out leg. Each is deleted when a move is made, if it is a depot leg.
                         if (t1.VehicleDuty.IsNew)
                         {
                             List<VDANode> depots = new List<VDANode>();
@@ -2728,12 +2735,18 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                                 t1.ClearVehicleDuty();
                                 swapTo.AddTrip(t1);
                                 t1.VehicleType = swapTo.Trips[1].VehicleType;
-                                bd.RemoveTrip(lastTrip);
-                                lastTrip.ClearVehicleDuty();
-                                Trips.Remove(lastTrip);
-                                swapTo.RemoveTrip(k1Begin);
-                                k1Begin.ClearVehicleDuty();
-                                Trips.Remove(k1Begin);
+                                if (lastTrip.IsEmptyToDepot)
+                                {
+                                    bd.RemoveTrip(lastTrip);
+                                    lastTrip.ClearVehicleDuty();
+                                    Trips.Remove(lastTrip);
+                                }
+                                if (k1Begin.IsEmptyToDepot)
+                                {
+                                    swapTo.RemoveTrip(k1Begin);
+                                    k1Begin.ClearVehicleDuty();
+                                    Trips.Remove(k1Begin);
+                                }
                                 done = false;
                                 break;
                             }
