@@ -91,8 +91,6 @@ namespace LanvoLor.BusinessLogic
                 {
                     var pathNode = (PathNode)pathNodesList[i];
                     int distance = 0;
-                    if (pathNode.Distance.HasValue)
-                        distance += pathNode.Distance.Value;
                     var nextPathNode = (PathNode)pathNodesList[i + 1];
                     if (nextPathNode.Distance.HasValue)
                         distance += nextPathNode.Distance.Value;
