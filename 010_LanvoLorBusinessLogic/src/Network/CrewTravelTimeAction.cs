@@ -20,12 +20,31 @@ namespace LanvoLor.BusinessLogic.Network
 
 		public override bool Edit(CrewTravelTime newCrewTravelTime)
 		{
-			return Edit(newCrewTravelTime, null);
+			Domain.Network.Node parentNode = FindParentNode(newCrewTravelTime);
+			return parentNode != null && Edit(newCrewTravelTime, parentNode);
+		}
+
+		private Domain.Network.Node FindParentNode(CrewTravelTime crewTravelTime)
+		{
+			foreach (Domain.Network.Node node in _glDocument.Network.Nodes)
+			{
+				if (crewTravelTime.Parent != null && node.Id == ((Domain.Network.Node)crewTravelTime.Parent).Id)
+				{
+					return node;
+				}
+				foreach (CrewTravelTime ctt in node.CrewTravelTimes)
+				{
+					if (ctt.Id == crewTravelTime.Id)
+					{
+						return node;
+					}
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
-		/// parentNode is required here; the single-argument overload passes null, so it only works
-		/// if parentNode is not dereferenced.
+		/// parentNode is required here; the single-argument overload looks it up from the network.
 		/// </summary>
 		public bool Edit(CrewTravelTime newCrewTravelTime, Domain.Network.Node parentNode)
 		{
