@@ -20,15 +20,15 @@ namespace LanvoLor.BusinessLogic.Network
 
         public override bool Edit(InformationPoint newInformationPoint)
         {
-            return Edit(newInformationPoint, null);
+            return Edit(newInformationPoint, (Node)newInformationPoint.Parent);
         }
 
         public bool Edit(InformationPoint newInformationPoint, Node parentNode)
         {
             // An id above the world's last issued id for InformationPoint marks a point not yet
             // stored; anything else is treated as an edit of an existing point. parentNode is
-            // dereferenced on both paths, so the single-argument overload, which passes null,
-            // reaches this with no node.
+            // dereferenced on both paths; the single-argument overload passes the point's own
+            // Parent as the node.
             if (newInformationPoint.Id > _glDocument.World.GetLastId(typeof(InformationPoint).Name))
             {
                 // A node already in a world creates the point through the node, so only time and
