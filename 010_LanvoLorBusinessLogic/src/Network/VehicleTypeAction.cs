@@ -101,12 +101,16 @@ namespace LanvoLor.BusinessLogic.Network
 		/// <returns>The copied VehicleType</returns>
 		public override VehicleType Copy(VehicleType vehicleType)
 		{
-			// This copy carries Id, Name, Autonomy and Cost only.
+			// This copy carries Id and all editable fields.
 			VehicleType vehicleTypeCopy = new VehicleType(vehicleType.Id)
 			{
 				Name = vehicleType.Name,
 				Autonomy = vehicleType.Autonomy,
                 Cost = vehicleType.Cost,
+                Emissions = vehicleType.Emissions,
+                Consumption = vehicleType.Consumption,
+                AverageSpeed = vehicleType.AverageSpeed,
+                EnergySource = vehicleType.EnergySource,
 				IsCopy = true
 			};
 			return vehicleTypeCopy;
