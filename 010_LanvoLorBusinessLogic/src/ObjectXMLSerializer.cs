@@ -172,7 +172,7 @@ namespace LanvoLor.BusinessLogic
             }
             else
             {
-                return new FileStream(path, fileMode);
+                return new FileStream(path, fileMode, fileMode == FileMode.Open ? FileAccess.Read : FileAccess.ReadWrite);
             }
         }
 
@@ -188,7 +188,7 @@ namespace LanvoLor.BusinessLogic
         private static T LoadFromDocumentFormat(string path)
         {
 
-            using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 XmlDictionaryReaderQuotas quotas = new XmlDictionaryReaderQuotas();
                 quotas.MaxStringContentLength = int.MaxValue;
