@@ -1172,7 +1172,8 @@ namespace LanvoLor.BusinessLogic.Schedule
                         workBlockFullyVehicleDutyCovered, workBlock);
                     workBlockAction.Edit(breakWorkBlockBefore, driverDuty);
                     var breakWorkBlockAdded = driverDuty.GetLastWorkBlock();
-                    vehicleDutyFullyCovered.AddWorkBlock(breakWorkBlockAdded);
+                    if (vehicleDutyFullyCovered != null)
+                        vehicleDutyFullyCovered.AddWorkBlock(breakWorkBlockAdded);
                 }
                 else if (workBlock.StartTime < workBlockFullyVehicleDutyCoveredForIter.EndTime
                          && workBlock.EndTime > workBlockFullyVehicleDutyCoveredForIter.EndTime)

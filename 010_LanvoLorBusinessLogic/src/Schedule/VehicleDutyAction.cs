@@ -1157,7 +1157,8 @@ namespace LanvoLor.BusinessLogic.Schedule
                         var newWorkBlock = workBlockAction.JoinWorkBlockWithBreakExistingEnd(ref nextWorkBlockId, workBlockFullyDriverDutyCovered, workBlock);
                         workBlockAction.Edit(newWorkBlock, vehicleDuty);
                         var newWorkBlockAdded = vehicleDuty.GetLastWorkBlock();
-                        driverDutyFullyCovered.AddWorkBlock(newWorkBlockAdded);
+                        if (driverDutyFullyCovered != null)
+                            driverDutyFullyCovered.AddWorkBlock(newWorkBlockAdded);
                     }
                         
                 }
