@@ -78,9 +78,9 @@ namespace LanvoLor.BusinessLogic.Schedule
             if (driverDuty != null)
             {
                 ICollection<WorkBlock> workBlocks = driverDuty.WorkBlocks;
-                // This test uses Contains, while the search below matches by id. A block with the
-                // same id that is a different instance is therefore added as a new block.
-                if (workBlocks.Contains(newWorkBlock))
+                // This test matches by id, like the search below, so a different instance with the
+                // same id updates the existing block.
+                if (workBlocks.Any(wb => wb.Id == newWorkBlock.Id))
                 {
                     foreach (WorkBlock workBlock in workBlocks)
                     {
@@ -777,10 +777,10 @@ namespace LanvoLor.BusinessLogic.Schedule
                     workBlock.ClearTrips();
                     if (!result)
                     {
-                        // This rollback restores the first block's times, nodes, duties and trips
-                        // from the snapshot. The second block's trips have already been cleared by
-                        // this point.
-                        this.Copy(newFirstWorkBlock, firstWorkBlock);
+                        // This rollback restores the first block's times, nodes and trips from the
+                        // snapshot and leaves its duties as they are. The second block's trips have
+                        // already been cleared by this point.
+                        this.CopyWithoutDuties(newFirstWorkBlock, firstWorkBlock);
                         
                     }
                 }
@@ -793,7 +793,7 @@ namespace LanvoLor.BusinessLogic.Schedule
                     workBlock.ClearTrips();
                     if (!result)
                     {
-                        this.Copy(newFirstWorkBlock, firstWorkBlock); 
+                        this.CopyWithoutDuties(newFirstWorkBlock, firstWorkBlock); 
                     }
                 }
                     
@@ -1067,7 +1067,7 @@ namespace LanvoLor.BusinessLogic.Schedule
                     workBlock.StartTime < tripToAdd.EndTimeInt &&
                     workBlock.EndTime >= tripToAdd.EndTimeInt) //El fin del viaje cae en este intervalo
                 {
-                    if (startTimeUncovered != -1 && startTimeUncovered != workBlock.StartTime)
+                    if (startTimeUncovered == -1 || startTimeUncovered != workBlock.StartTime)
                     {//Hay algún hueco entre los anteriores
                         startTimeUncovered = -1;
                         workBlocks.Clear();
@@ -1083,7 +1083,7 @@ namespace LanvoLor.BusinessLogic.Schedule
                 if (workBlock.StartTime > tripToAdd.StartTimeInt &&
                     workBlock.EndTime < tripToAdd.EndTimeInt)
                 {   //El bloque está todo en medio del viaje, así que no está cubierto
-                    if (startTimeUncovered != -1 && startTimeUncovered != workBlock.StartTime)
+                    if (startTimeUncovered == -1 || startTimeUncovered != workBlock.StartTime)
                     {//Hay algún hueco entre los anteriores
                         startTimeUncovered = -1;
                         workBlocks.Clear();
