@@ -64,6 +64,7 @@ namespace LanvoLor.BusinessLogic.Validation
             {
                 // A single duty is loaded together with its report figures. Otherwise all duties
                 // of the schedule are loaded.
+                this.DriverDuty = driverDuty;
                 _driverDutiesParameters.Add(driverDuty.Id, this.LoadDriverDutyValidationStructure(driverDuty));
                 this.LoadDynamicParameterIntoParametersListForReportPurposes(driverDuty);
             }
@@ -216,7 +217,8 @@ namespace LanvoLor.BusinessLogic.Validation
                         varStart = i;
                         if (character == '[')
                         {
-                            i = procedure.IndexOf(']', i);
+                            var closeIndex = procedure.IndexOf(']', i);
+                            i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                             varStart = i;
                         }
 
@@ -254,7 +256,8 @@ namespace LanvoLor.BusinessLogic.Validation
 
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                         varStart = i;
                     }
                 }
@@ -545,11 +548,11 @@ namespace LanvoLor.BusinessLogic.Validation
                                 }
                             }
 
-                            // Names that are functions are followed through OpenBranch. Configured
-                            // parameter names are not.
-                            if (IsFunction(variable))
+                            // Names that are not functions are followed through OpenBranch, each
+                            // branch with its own copy of the chain.
+                            if (!IsFunction(variable) && !variables.Contains(variable))
                             {
-                                valid &= this.OpenBranch(parameterName, variable, variables);
+                                valid &= this.OpenBranch(parameterName, variable, new List<string>(variables));
                             }
                         }
                     }
@@ -558,7 +561,8 @@ namespace LanvoLor.BusinessLogic.Validation
                     digitsOperatorIndex = -1;
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                         varStart = i;
                     }
                 }
@@ -748,6 +752,11 @@ namespace LanvoLor.BusinessLogic.Validation
                     // Duty entry without value and no type entry: the schedule entry is returned
                     // if present, even one with a null value.
                     return this.GetGlobalParameter(schedule, parameterName, index) ?? driverDutyParameter;
+                }
+
+                if (driverDutyTypeParameter.Value != null)
+                {
+                    return driverDutyTypeParameter;
                 }
 
                 if (driverDutyTypeParameter.Value == null)
@@ -1154,7 +1163,7 @@ namespace LanvoLor.BusinessLogic.Validation
                 {
                     var systemParameterValueList = (List<int>)systemParameterValue;
                     // An index beyond the list has no value; for example index 3 on a list of 3.
-                    if (systemParameterValueList.Count > index)
+                    if (index >= 0 && systemParameterValueList.Count > index)
                     {
                         var systemParameterValueItem = systemParameterValueList[index.Value];
                         AddVariableValue(
@@ -2268,7 +2277,8 @@ namespace LanvoLor.BusinessLogic.Validation
                     // "name[...]" text, so the brackets are not copied.
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                     }
                     else
                     {
@@ -2894,6 +2904,10 @@ namespace LanvoLor.BusinessLogic.Validation
                     tmpNumberVehicleChangesInRun++;
                     numberStartVehicleDuties = vehicleDuties.Count;
                 }
+                else
+                {
+                    numberStartVehicleDuties -= degradedVehicleDuties.Count;
+                }
             }
         }
 
@@ -3450,11 +3464,15 @@ namespace LanvoLor.BusinessLogic.Validation
         {
             // Duties already loaded are skipped, so loading again does not add duplicate keys.
             var driverDuties = _glDocument.Schedule.DriverDuties;
+            var previousDriverDuty = this.DriverDuty;
             foreach (var driverDuty in driverDuties.Where(driverDuty => !_driverDutiesParameters.ContainsKey(driverDuty.Id)))
             {
+                this.DriverDuty = driverDuty;
                 _driverDutiesParameters.Add(driverDuty.Id, this.LoadDriverDutyValidationStructure(driverDuty));
                 this.LoadDynamicParameterIntoParametersListForReportPurposes(driverDuty);
             }
+
+            this.DriverDuty = previousDriverDuty;
         }
 
         /// <summary>
