@@ -10,8 +10,8 @@ namespace LanvoLor.BusinessLogic.Validation
 
         public string Id { get; set; }
         /// <summary>
-        /// Higher values bind tighter: "^" 700, "*" "/" 600, "+" "-" 500, "==" 300, "&amp;" 200,
-        /// "|" 100. "!=" and any unknown symbol get 0, the lowest.
+        /// Higher values bind tighter: "^" 700, "*" "/" 600, "+" "-" 500, "==" "!=" 300, "&amp;" 200,
+        /// "|" 100. Any unknown symbol gets 0, the lowest.
         /// </summary>
         public static int GetOperatorPrecedenteValue(string c)
        {
@@ -30,7 +30,7 @@ namespace LanvoLor.BusinessLogic.Validation
                case "&":
                    return 200;
                case "!=":
-                   return 0;
+                   return 300;
                case "==":
                    return 300;
                case "^":
