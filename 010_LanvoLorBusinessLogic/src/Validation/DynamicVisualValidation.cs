@@ -49,8 +49,7 @@ namespace LanvoLor.BusinessLogic.Validation
         /// </param>
         public DynamicVisualValidation(ResourceDictionary resourceDictionary, GlDocument glDocument, bool isToLoadDriverDuties, DriverDuty driverDuty)
         {
-            // The resource dictionary may be null with the single-argument constructor. Messages
-            // are then unavailable to anything that reads them.
+            // The single-argument constructor passes the application resources.
             _resourceDictionary = resourceDictionary;
             _glDocument = glDocument;
             _numberHours = glDocument.Graphic.NumberHours.Value;
@@ -112,7 +111,7 @@ namespace LanvoLor.BusinessLogic.Validation
         ///     The GL Document object.
         /// </param>
         public DynamicVisualValidation(GlDocument glDocument)
-            : this(null, glDocument, true)
+            : this(Application.Current.Resources, glDocument, true)
         {
         }
 

@@ -36,7 +36,7 @@ namespace LanvoLor.BusinessLogic.Validation
         /// Konstruktor, vstupním prmaetrem je dokument
         /// </summary>
         /// <param name="glDocument"></param>
-        public VisualValidation(GlDocument glDocument): this(null, null, glDocument)
+        public VisualValidation(GlDocument glDocument): this(Application.Current.Resources, null, glDocument)
         {
             
         }
@@ -54,8 +54,8 @@ namespace LanvoLor.BusinessLogic.Validation
         /// <param name="glDocument"></param>
         public VisualValidation( ResourceDictionary resourceDictionary, GlGlobalParameters glGlobalParameters, GlDocument glDocument)
         {
-            // The one-argument constructor passes null for both; any validation reading the
-            // resource dictionary or OverlapTime then throws.
+            // The one-argument constructor passes the application resources and no global
+            // parameters; without global parameters the overlap check always passes.
             _resourceDictionary = resourceDictionary;
             _glGlobalParameters = glGlobalParameters;
             _glDocument = glDocument;
@@ -457,7 +457,7 @@ namespace LanvoLor.BusinessLogic.Validation
 
         private bool CheckWorkBlockTripsOverlap(IEnumerable<Trip> trips)
         {
-            int? overlapTime = _glGlobalParameters.OverlapTime;
+            int? overlapTime = _glGlobalParameters != null ? _glGlobalParameters.OverlapTime : null;
 
             Trip lastTrip = null;
             foreach (var trip in trips)
