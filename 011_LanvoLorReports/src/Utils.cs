@@ -490,9 +490,23 @@ namespace LanvoLor.Reports
               }
             }
 
+            // A trip that also starts before the block is cut at the last passing time equal to
+            // the block start.
+            int startIndex = 0;
+            if (wb.StartTime > trip.GetPassingTime(0).Time && wb.StartTime != null && trip.GetPassingTime(0).Time != null)
+            {
+              for (int index = 1; index < trip.PassingTimes.Count; index++)
+              {
+                if (wb.StartTime == trip.GetPassingTime(index).Time)
+                {
+                  startIndex = index;
+                }
+              }
+            }
+
             if (indexTime != -1)
             {
-              var newTrip = CreateTrip(trip, 0, indexTime);
+              var newTrip = CreateTrip(trip, startIndex, indexTime);
 
               if (!wb.Trips.Contains(newTrip))
               {
