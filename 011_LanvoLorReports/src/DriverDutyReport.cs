@@ -95,8 +95,11 @@ namespace LanvoLor.Reports
             // Parameters are set before the report source so the viewer has every field value when
             // it first renders.
             viewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
-            viewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
+            var reportDoc = (ReportDocument)GetReportLayout(reportLayoutPath);
+            viewer.CrystalReportViewer.ReportSource = reportDoc;
             viewer.ShowDialog();
+            reportDoc.Close();
+            reportDoc.Dispose();
         }
 
         #endregion

@@ -71,10 +71,13 @@ namespace LanvoLor.Reports
       viewer.Owner = owner;
       viewer.Title = title;
 
-      viewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
+      var reportDoc = GetReportLayout(reportLayoutPath);
+      viewer.CrystalReportViewer.ReportSource = reportDoc;
       viewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
 
       viewer.ShowDialog();
+      reportDoc.Close();
+      reportDoc.Dispose();
     }
 
     private ReportDocument GetReportLayout(string reportLayoutPath)

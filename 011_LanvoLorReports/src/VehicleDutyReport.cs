@@ -53,9 +53,18 @@ namespace LanvoLor.Reports
             var reportViewer = new ReportViewerWindow {Owner = owner, Title = title};
 
             reportViewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
-            reportViewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
+            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)GetReportLayout(reportLayoutPath);
+            reportViewer.CrystalReportViewer.ReportSource = reportDoc;
             // ShowDialog blocks until the viewer window is closed.
-            reportViewer.ShowDialog();
+            try
+            {
+                reportViewer.ShowDialog();
+            }
+            finally
+            {
+                reportDoc.Close();
+                reportDoc.Dispose();
+            }
         }
 
         object GetReportLayout(string reportLayoutPath)

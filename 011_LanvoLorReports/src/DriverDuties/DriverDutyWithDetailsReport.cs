@@ -87,10 +87,13 @@ namespace LanvoLor.Reports.DriverDuties
             // Parameter values are attached before the report source, so the viewer already has
             // them when it binds the document.
             viewer.CrystalReportViewer.ParameterFieldInfo = this.GetParameterFieldInfo();
-            viewer.CrystalReportViewer.ReportSource = this.GetReportLayout(reportLayoutPath);
+            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)this.GetReportLayout(reportLayoutPath);
+            viewer.CrystalReportViewer.ReportSource = reportDoc;
             // This call blocks until the viewer closes, and the owner stays disabled while it is
             // open.
             viewer.ShowDialog();
+            reportDoc.Close();
+            reportDoc.Dispose();
         }
         #endregion Public Methods
 

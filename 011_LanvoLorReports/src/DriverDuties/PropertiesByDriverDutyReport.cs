@@ -89,8 +89,11 @@ namespace LanvoLor.Reports.DriverDuties
             viewer.Owner = owner;
             viewer.Title = title;
             viewer.CrystalReportViewer.ParameterFieldInfo = this.GetParameterFieldInfo();
-            viewer.CrystalReportViewer.ReportSource = this.GetReportLayout(reportLayoutPath);
+            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)this.GetReportLayout(reportLayoutPath);
+            viewer.CrystalReportViewer.ReportSource = reportDoc;
             viewer.ShowDialog();
+            reportDoc.Close();
+            reportDoc.Dispose();
         }
         #endregion Public Methods
 

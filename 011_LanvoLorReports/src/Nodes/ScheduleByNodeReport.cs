@@ -58,8 +58,11 @@ namespace LanvoLor.Reports.Nodes
             // The input is kept in a field because the data table is filled later, while the
             // report layout is built.
             _elements = (IEnumerable)input;
-            var reportViewer = new ReportViewerWindow { Owner = owner, Title = title, CrystalReportViewer = { ReportSource = GetReportLayout(reportLayoutPath), ParameterFieldInfo = GetParameterFieldInfo() } };
+            var reportDoc = (ReportDocument)GetReportLayout(reportLayoutPath);
+            var reportViewer = new ReportViewerWindow { Owner = owner, Title = title, CrystalReportViewer = { ReportSource = reportDoc, ParameterFieldInfo = GetParameterFieldInfo() } };
             reportViewer.ShowDialog();
+            reportDoc.Close();
+            reportDoc.Dispose();
         }
 
         private object GetReportLayout(string reportLayoutPath)

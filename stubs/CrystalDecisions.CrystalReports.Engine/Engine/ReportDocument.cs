@@ -37,6 +37,13 @@ namespace CrystalDecisions.CrystalReports.Engine
             FileName = filename;
         }
 
+        /// <summary>Lets go of the layout and the data.</summary>
+        public void Close()
+        {
+            FileName = null;
+            DataSource = null;
+        }
+
         public void SetDataSource(DataTable dataTable)
         {
             DataSource = dataTable;
