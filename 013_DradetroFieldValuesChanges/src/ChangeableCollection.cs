@@ -30,8 +30,8 @@ namespace Dradetro.FieldValues.Changes
 		private readonly ICollection<T> _coll;
 		private bool _isChanged;
 		/// <summary>
-		/// Keyed by the item itself, so each distinct item is tracked at most once as added or
-		/// removed.
+		/// Keyed by the item itself, or by a fresh key for a null or repeated item, so every
+		/// addition or removal is tracked.
 		/// </summary>
 		private Dictionary<object, T> _added;
 		private Dictionary<object, T> _removed;
@@ -58,6 +58,25 @@ namespace Dradetro.FieldValues.Changes
 			_isChanged = true;
 		}
 
+		private static void Track(Dictionary<object, T> changes, T item) {
+			if (item == null || changes.ContainsKey(item))
+				changes.Add(new object(), item);
+			else
+				changes.Add(item, item);
+		}
+
+		private static bool Untrack(Dictionary<object, T> changes, T item) {
+			if (item != null && changes.Remove(item))
+				return true;
+			foreach (KeyValuePair<object, T> pair in changes) {
+				if (EqualityComparer<T>.Default.Equals(pair.Value, item)) {
+					changes.Remove(pair.Key);
+					return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>
 		/// Add a new element to this collection.
 		/// </summary>
@@ -65,10 +84,9 @@ namespace Dradetro.FieldValues.Changes
 		public void Add(T item) {
 			StartChanges();
 			_coll.Add(item);
-			// Re-adding an item removed in this pending change cancels the removal. Adding an
-			// equal item twice while neither is in the removed set throws from Dictionary.Add.
-			if (!_removed.Remove(item))
-				_added.Add(item, item);
+			// Re-adding an item removed in this pending change cancels one removal of it.
+			if (!Untrack(_removed, item))
+				Track(_added, item);
 		}
 
 		/// <summary>
@@ -122,8 +140,8 @@ namespace Dradetro.FieldValues.Changes
 			// Nothing is recorded unless the inner collection actually removed the item.
 			if (_coll.Remove(item)) {
 				StartChanges();
-				if (!_added.Remove(item))
-					_removed.Add(item, item);
+				if (!Untrack(_added, item))
+					Track(_removed, item);
 				return true;
 			}
 			return false;
@@ -176,11 +194,11 @@ namespace Dradetro.FieldValues.Changes
 			object elem;
 			// Undoes the net change on the inner collection by taking added items out and putting
 			// removed items back.
-			foreach (T iter in _added.Keys) {
+			foreach (T iter in _added.Values) {
 				elem = iter;
 				_coll.Remove((T)elem);
 			}
-			foreach (T iter in _removed.Keys) {
+			foreach (T iter in _removed.Values) {
 				elem = iter;
 				_coll.Add((T)elem);
 			}
