@@ -251,8 +251,9 @@ namespace Dradetro.FieldValues.Changes
                                 element.Set(field.Name, ConvertToSolidColorBrush(attribute.Value));
 							    break;
 							case "date" : 
-								// Parsed with the current culture from the yyyy/MM/dd text written
-								// on save.
+								// Parsed with the current culture from the yyyy/MM/dd text (with a
+								// 24-hour time for dateTime) written on save.
+							case "dateTime" :
 								element.Set( field.Name, (Convert.ToDateTime (attribute.Value))); 
 								break;
 							case "bool":
@@ -712,9 +713,8 @@ namespace Dradetro.FieldValues.Changes
 					if (valor != null)
 					{
 						var fecha = ((DateTime)valor);
-						// "hh" is a 12-hour clock without an AM/PM marker, so afternoon times read
-						// back as morning.
-						valorS = fecha.ToString("yyyy/MM/dd hh:mm:ss");
+						// "HH" is a 24-hour clock, so afternoon times keep their hour.
+						valorS = fecha.ToString("yyyy/MM/dd HH:mm:ss");
 					}
 					break;
 				}
