@@ -529,7 +529,7 @@ namespace Dradetro.FieldValues.Changes {
                         _listAddChanges.Sort((IListChange ce1, IListChange ce2) => {
                             return ce2.Position-ce1.Position;
                         });
-                        IEnumerable<IListChange> newChanges = _listDelChanges.Concat(_listAddChanges);
+                        IEnumerable<IListChange> newChanges = _listAddChanges.Concat(_listDelChanges);
                         foreach (IListChange item in newChanges) {
                             switch (item.Operation) {
                                     case ListOperation.Remove:
