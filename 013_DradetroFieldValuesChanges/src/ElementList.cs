@@ -288,13 +288,13 @@ namespace Dradetro.FieldValues.Changes
 			get	{ return _elements[index]; }
             set
             {
-                // Replacing an element changes the counts but not Added or Removed.
+                // Replacing an element records the old one as removed and the new one as added.
                 T oldElem = _elements[index];
                 T newElem = (T)value;
                 StartChanges();
-                DecrementCount(oldElem);
+                RemovedElement(oldElem);
                 _elements[index] = newElem;
-                IncrementCount(newElem);
+                AddedElement(newElem);
             }
 		}
 
@@ -320,6 +320,8 @@ namespace Dradetro.FieldValues.Changes
 				// A key cannot be both added and removed, so its removed entry is cleared.
 				_removed.Remove(element.GetKey());
 			}
+			else if (GetCount(element.GetKey()) == GetOldCount(element.GetKey()))
+				_removed.Remove(element.GetKey());
 		}
 
 		private void RemovedElement(T element)
@@ -333,6 +335,8 @@ namespace Dradetro.FieldValues.Changes
 				_removed[element.GetKey()] = element;
 				_added.Remove(element.GetKey());
 			}
+			else if (GetCount(element.GetKey()) == GetOldCount(element.GetKey()))
+				_added.Remove(element.GetKey());
 		}
 
 		/// <summary>
@@ -341,11 +345,11 @@ namespace Dradetro.FieldValues.Changes
 		public void Clear()
 		{
 			StartChanges();
-			// Removed is rebuilt from the current elements, not from the snapshot, and Added is
+			// Removed is rebuilt from the snapshot, and Added is
 			// emptied.
 			this._removed.Clear();
 			IElement element;
-			foreach (T elem in _elements) {
+			foreach (T elem in _oldElems) {
 				element = elem;
 				this._removed[element.GetKey()] = element;
 			}
