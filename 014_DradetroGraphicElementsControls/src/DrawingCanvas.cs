@@ -123,8 +123,9 @@ namespace Dradetro.GraphicElements.Controls
 
         public void RemoveChild(Visual element)
         {
-            // The cast throws if the element is not a UIElement. Visuals is left unchanged.
+            // The cast throws if the element is not a UIElement. The element is also dropped from Visuals.
             Children.Remove((UIElement)element);
+            Visuals.Remove(element);
         }
 
         public void RemoveVisual(Visual visual)
