@@ -301,7 +301,11 @@ namespace Dradetro.GraphicElements.Controls.Duties
                     {
                         visualCollection.Add(visualLayer);
                                                 
-                        scheduleControl.CanvasArea.Children.Remove((UIElement)visualLayer.UiElement);
+                        var uiElement = visualLayer.UiElement as UIElement;
+                        if (uiElement != null)
+                        {
+                            scheduleControl.CanvasArea.Children.Remove(uiElement);
+                        }
                         scheduleControl.CanvasArea.RemoveVisual(visualLayer.UiElement);
                     }
                 }
