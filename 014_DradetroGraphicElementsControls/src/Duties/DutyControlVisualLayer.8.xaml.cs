@@ -334,6 +334,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
             {
                 this.scheduleControl.CanvasArea.RemoveVisual(designerElement.UiElement);
                 this.scheduleControl.DesignerElements.Remove(designerElement);
+                if (designerElement.DesignerElementType == DesignerElementType.Trip)
+                    this.scheduleControl.TripsDesignerElements.Remove(designerElement);
             }
 
             this.scheduleControl.GroupDesignerElements[elementGroupName].Clear();
