@@ -130,6 +130,10 @@ namespace Dradetro.GraphicElements.Controls.Duties.WorkBlocks
         {
             Canvas.Children.Clear();
             ((Grid) mainBorder.Child).Children.Clear();
+            if (!drawingGrid.Children.Contains(Canvas))
+            {
+                drawingGrid.Children.Insert(0, Canvas);
+            }
             drawingGrid.RowDefinitions.Clear();
         }
 
@@ -675,8 +679,11 @@ namespace Dradetro.GraphicElements.Controls.Duties.WorkBlocks
                     newReliefPoint.SetValue(Panel.ZIndexProperty, ZIndexReliefPointControl);
                     newReliefPoint.MouseLeftButtonDown += CanvasMouseLeftButtonDown;
                     ReliefPointCanvas.AddVisual(newReliefPoint);
-                    // This handler is added on every insert and removed once in ClearReliefPoint.
+                    // These handlers are attached at most once per canvas. The layout handler is
+                    // removed in ClearReliefPoint.
+                    ReliefPointCanvas.LayoutUpdated -= CanvasLayoutUpdated;
                     ReliefPointCanvas.LayoutUpdated += CanvasLayoutUpdated;
+                    ReliefPointCanvas.MouseLeftButtonDown -= CanvasMouseLeftButtonDown;
                     ReliefPointCanvas.MouseLeftButtonDown += CanvasMouseLeftButtonDown;
 
                     // The relief canvas is re-added if ClearAllReliefPointCanvas removed it from
