@@ -73,13 +73,13 @@ namespace Dradetro.GraphicElements.Controls
             }
 
             var minutes1 = (time1 / 60) - (hr1 * 60);
-            if ((time1 % 60) >= 0.50)
+            if ((time1 % 60) / 60.0 >= 0.50)
             {
                 minutes1 = minutes1 + 1;
             }
             
             var minutes2 = (time2 / 60) - (hr2 * 60);
-            if ((time2 % 60) >= 0.50)
+            if ((time2 % 60) / 60.0 >= 0.50)
             {
                 minutes2 = minutes2 + 1;
             }
