@@ -2908,15 +2908,14 @@ namespace Dradetro.GraphicElements.Controls
                     firstTime = (int)Math.Floor((double)(firstTime - 3600) / 3600);
                 }
             }
-            // Within the last hour of the grid, lastTime becomes columns×3600 and the hour
+            // Within the last hour of the grid, lastTime becomes the column count and the hour
             // conversion below does not run. Example with 24 columns: any time from 82800 s gives
-            // 86400.
+            // 24.
             if (lastTime > -1 && lastTime >= tripsScheduleControl.scheduleControl.GridHoursPanel.ColumnDefinitions.Count * 3600 - 3600)
             {
-                lastTime = tripsScheduleControl.scheduleControl.GridHoursPanel.ColumnDefinitions.Count * 3600;
+                lastTime = tripsScheduleControl.scheduleControl.GridHoursPanel.ColumnDefinitions.Count;
             }
-
-            if (lastTime < tripsScheduleControl.scheduleControl.GridHoursPanel.ColumnDefinitions.Count * 3600)
+            else if (lastTime < tripsScheduleControl.scheduleControl.GridHoursPanel.ColumnDefinitions.Count * 3600)
             {
                 // Example: 50000 s has 3200 s past the hour, so the result is ceil(53600/3600) =
                 // 15. 48600 s (13:30) gives ceil(13.5) = 14. An exact hour such as 36000 gives 11.
