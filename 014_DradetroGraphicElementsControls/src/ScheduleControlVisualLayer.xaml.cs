@@ -1773,7 +1773,7 @@ namespace Dradetro.GraphicElements.Controls
                 sum += this.gridLevelsPanel.RowDefinitions[level++].Height.Value;
             }
 
-            lastLevelHeight = this.gridLevelsPanel.RowDefinitions[level].Height.Value;
+            lastLevelHeight = level < rowMax ? this.gridLevelsPanel.RowDefinitions[level].Height.Value : 0;
 
             return sum;
         }

@@ -458,9 +458,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 i++;
             }
 
-            // When y lies below every row, i equals total here, so this lookup needs y to fall
-            // inside the rows.
-            lastLevelHeight = scheduleControl.gridLevelsPanel.RowDefinitions[i].Height.Value;
+            // When y lies below every row, i equals total here and the height is 0.
+            lastLevelHeight = i < total ? scheduleControl.gridLevelsPanel.RowDefinitions[i].Height.Value : 0;
             startY = actHeight + 1;
 
             return y - actHeight <= _workBlockLabelsSize;
