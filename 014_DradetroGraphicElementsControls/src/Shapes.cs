@@ -198,8 +198,14 @@ namespace Dradetro.GraphicElements.Controls
 			// Define position of start and end node.
 			double pos1 = x1 < x2 ? x1 : x2;
 			// Points are ordered so the arc always runs left to right, whichever x is larger; y1
-			// stays the start height and y2 the end height even when the xs are swapped.
+			// and y2 are swapped along with the xs so each height stays with its point.
 			double pos2 = x2 > x1 ? x2 : x1;
+			if (x1 > x2)
+			{
+				double tmpY = y1;
+				y1 = y2;
+				y2 = tmpY;
+			}
 
 			// A negative height is clamped to zero, giving a flat arc.
 			if (height < 0)
