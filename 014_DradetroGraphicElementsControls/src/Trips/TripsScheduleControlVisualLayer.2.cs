@@ -133,6 +133,10 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 }
 
                 DrawNode(node, nodeId, existingLabel, gridLevelsPanel, ref index);
+                if (existingLabel != null)
+                {
+                    index++;
+                }
             }
         }
 
