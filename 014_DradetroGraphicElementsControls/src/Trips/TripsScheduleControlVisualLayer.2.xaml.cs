@@ -42,7 +42,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 {
                     if (narray.Contains(element))
                     {
-                        FillCanvasContextMenu(true, false, count / 9);
+                        // A selected trip has several selected elements, so the trips are counted.
+                        FillCanvasContextMenu(true, false, SelectedItems.Where(item => item.DomainData is Trip).Select(item => item.DomainData).Distinct().Count());
                         return;
                     }
                 }
