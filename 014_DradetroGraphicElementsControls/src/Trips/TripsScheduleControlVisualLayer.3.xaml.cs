@@ -538,6 +538,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
                     var connectorsStroke = (TripsLineColors == TripsColors.VehicleDuty) ? tripPrevious.VehicleDutyColor ?? LineColor : LineColor;
                     polyline.Stroke = connectorsStroke;
+                    // Connectors rebuilt after the canvas was cleared are already on it.
+                    if (!isToRemoveFromVisuals && !scheduleControl.CanvasArea.Visuals.Contains(polyline))
+                        scheduleControl.CanvasArea.AddVisual(polyline);
 
                     break;
                 case DesignerElementType.Trip:
@@ -612,6 +615,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                                 break;
                         }
                         line.Stroke = lineColor;
+                        if (!isToRemoveFromVisuals)
+                            scheduleControl.CanvasArea.AddVisual(line);
                     }
                     else
                     {
