@@ -858,8 +858,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
 
                         // Information points without a domain id are never matched, so nothing is
                         // removed for them. The lookup above returns null for an unknown id, which
-                        // makes this line throw.
-                        if (informationPoint.DomainId != null && domainId == (int)informationPoint.DomainId)
+                        // matches nothing.
+                        if (informationPoint != null && informationPoint.DomainId != null && domainId == (int)informationPoint.DomainId)
                         {
                             var elementUid = ((UIElement)child).Uid;
 
