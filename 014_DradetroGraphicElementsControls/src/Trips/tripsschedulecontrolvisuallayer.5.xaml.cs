@@ -81,9 +81,9 @@ namespace Dradetro.GraphicElements.Controls.Trips
                   List<PassingTime> passingTimes = GetOrderedActivePassingTimes(trip.PassingTimes);
                   // A trip whose first and last active stops are the same node only has its flag
                   // set here; it is redrawn through UpdateTrip after the loop rather than by
-                  // editing points in place. This indexing throws when the trip has no active
-                  // passing times.
-                  if (passingTimes[0].NodeId == passingTimes[passingTimes.Count - 1].NodeId)
+                  // editing points in place. A trip with no active passing times takes the other
+                  // branch.
+                  if (passingTimes.Count > 0 && passingTimes[0].NodeId == passingTimes[passingTimes.Count - 1].NodeId)
                   {
                     // A straight line trip
                     Model.Trip linhaRetaIdaVolta = (Model.Trip)designerElement.DomainData;
