@@ -10,19 +10,23 @@ namespace Dradetro.WPF.UI.Controls
     public partial class ComboWithCheckboxes : UserControl
     {
         public static readonly DependencyProperty ItemsSourceProperty =
-            DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboWithCheckboxes), new UIPropertyMetadata((object)null));
+            DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboWithCheckboxes), new UIPropertyMetadata((object)null, OnItemsSourceChanged));
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ComboWithCheckboxes)d).SetText();
+        }
 
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(ComboWithCheckboxes), new UIPropertyMetadata(string.Empty));
 
         public static readonly DependencyProperty DefaultTextProperty =
-            DependencyProperty.Register("DefaultText", typeof(string), typeof(ComboWithCheckboxes), new UIPropertyMetadata(string.Empty));
+            DependencyProperty.Register("DefaultText", typeof(string), typeof(ComboWithCheckboxes), new UIPropertyMetadata(string.Empty, OnItemsSourceChanged));
 
         public delegate void SelectionChangedDelegate(object sender, RoutedEventArgs e);
 
         /// <summary>
-        /// Only assignments through this wrapper refresh Text. A binding or a direct SetValue skips
-        /// SetText, so Text stays as it was until a checkbox is clicked.
+        /// Assignments through this wrapper, a binding or a direct SetValue all refresh Text.
         /// </summary>
         public object ItemsSource
         {
