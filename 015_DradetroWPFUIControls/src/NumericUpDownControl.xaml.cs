@@ -1,6 +1,7 @@
 namespace Dradetro.WPF.UI.Controls
 {
     using System;
+    using System.Globalization;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -86,11 +87,11 @@ namespace Dradetro.WPF.UI.Controls
         [PropertyComparisonValidator("MinValue", ComparisonOperator.GreaterThanEqual, MessageTemplate = "0$Domain_Options_MinValueError")]
         public double? Value
         {
-            // Empty text reads as null. Other text is parsed with the current culture.
+            // Empty text reads as null. Other text is parsed with a dot or comma as the decimal point.
             get
             {
                 if (!string.IsNullOrEmpty(this.txtValue.Text))
-                    return Convert.ToDouble(this.txtValue.Text);
+                    return Convert.ToDouble(this.txtValue.Text.Replace(",", "."), CultureInfo.InvariantCulture);
                 else
                     return null;
             }
