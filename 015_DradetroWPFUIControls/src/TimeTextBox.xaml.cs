@@ -28,6 +28,10 @@ namespace Dradetro.WPF.UI.Controls
         {
             if (Text.Length < 5 && Text.Length > 0)
             {
+                if (Text.Length > 1 && Text[1] == ':')
+                {
+                    Text = "0" + Text;
+                }
                 string h = string.Empty;
                 string m = string.Empty;
                 if (Text.Length == 1)
@@ -56,9 +60,9 @@ namespace Dradetro.WPF.UI.Controls
 
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
-            // Only "hh:mm" is handled. Any other HourFormat, including an unset one, makes every
-            // typed character throw.
-            if (_hourFormat == "hh:mm")
+            // Only "hh:mm" is handled; an unset HourFormat is treated as "hh:mm". Any other
+            // HourFormat makes every typed character throw.
+            if (_hourFormat == null || _hourFormat == "hh:mm")
             {
                 // Once the text is full (5 characters), input is accepted in two cases. One is
                 // overwriting a single selected non-colon character; the other is replacing the
@@ -170,12 +174,17 @@ namespace Dradetro.WPF.UI.Controls
             }
 
             // Inserts the separator after two hour digits, e.g. "123" becomes "12:3", with the
-            // caret at the end.
+            // caret at the end. A one-digit hour is padded: "7:3" becomes "07:3".
             if (((TimeTextBox)e.OriginalSource).Text.Length == 3)
             {
                 string h = ((TimeTextBox)e.OriginalSource).Text.Substring(0, 2);
                 string m = ((TimeTextBox)e.OriginalSource).Text.Substring(2);
-                if (!m.Equals(":"))
+                if (h[1] == ':')
+                {
+                    ((TimeTextBox)e.OriginalSource).Text = "0" + ((TimeTextBox)e.OriginalSource).Text;
+                    ((TimeTextBox)e.OriginalSource).SelectionStart = 4;
+                }
+                else if (!m.Equals(":"))
                 {
                     ((TimeTextBox)e.OriginalSource).Text = h + ":" + m;
                     ((TimeTextBox)e.OriginalSource).SelectionStart = 4;
