@@ -110,7 +110,7 @@ namespace Dradetro.FieldValues.Gui
 
                         // The raw int is kept as the condition value, and the text shown is its
                         // hh:mm rendering from IntTimeConverter.
-                        if (field.FieldType is FTInt)
+                        if (field.FieldType is FTIntTime)
                         {
                             int v = (int)fieldsEditor.GetValue(field.Name);
                             WPF.UI.Converters.IntTimeConverter c = new WPF.UI.Converters.IntTimeConverter();
@@ -323,7 +323,14 @@ namespace Dradetro.FieldValues.Gui
 
         private void btnSubFilter_Click(object sender, RoutedEventArgs e)
         {
-            AddFilter(new MultiFilter());
+            try
+            {
+                AddFilter(new MultiFilter());
+            }
+            catch (Exception ex)
+            {
+                Messages.ShowError(Window.GetWindow(this), Window.GetWindow(this).Title, ex.Message);
+            }
         }
 
         private void btnRemove_Click(object sender, RoutedEventArgs e)
@@ -381,11 +388,18 @@ namespace Dradetro.FieldValues.Gui
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            SaveFileDialog f = new SaveFileDialog();
-            f.Filter = "Gist Filter (*.gfx)|*.gfx";
-            if (f.ShowDialog().Value)
+            try
             {
-                Utils.SaveFilter(_filter, f.FileName, this.Resources);
+                SaveFileDialog f = new SaveFileDialog();
+                f.Filter = "Gist Filter (*.gfx)|*.gfx";
+                if (f.ShowDialog().Value)
+                {
+                    Utils.SaveFilter(_filter, f.FileName, this.Resources);
+                }
+            }
+            catch (Exception ex)
+            {
+                Messages.ShowError(Window.GetWindow(this), Window.GetWindow(this).Title, ex.Message);
             }
         }
 
