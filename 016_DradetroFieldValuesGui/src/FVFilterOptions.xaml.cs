@@ -85,7 +85,7 @@ namespace Dradetro.FieldValues.Gui
 
             // Time and bool conditions keep both the raw value and a display text. For example, a
             // bool true is stored with the "trueValue" resource text.
-            if (field.FieldType is FTIntTime || field.FieldType is FTBool)
+            if (!rbtnField.IsChecked.Value && (field.FieldType is FTIntTime || field.FieldType is FTBool))
             {
                 string Value = string.Empty;
 
@@ -108,7 +108,7 @@ namespace Dradetro.FieldValues.Gui
                 condition = new Condition(binding, labelValue, conditionOperator, this.GetValue(), Value);
 
             }
-            else if (field.FieldType is FTInt || field.FieldType is FTFloat || field.FieldType is FTIntNullable || field.FieldType is FTDoubleNullable || field.FieldType is FTDouble || field.FieldType is FTDecimalNullable || field.FieldType is FTDecimal)
+            else if (!rbtnField.IsChecked.Value && (field.FieldType is FTInt || field.FieldType is FTFloat || field.FieldType is FTIntNullable || field.FieldType is FTDoubleNullable || field.FieldType is FTDouble || field.FieldType is FTDecimalNullable || field.FieldType is FTDecimal))
             {
                 var value = this.GetValue();
                 object min = null, max = null;
@@ -123,7 +123,7 @@ namespace Dradetro.FieldValues.Gui
                 }
                 else if (field.FieldType is FTDoubleNullable || field.FieldType is FTDouble)
                 {
-                    verify = ((IFTNum<decimal>)field.FieldType).Verify((decimal)value);
+                    verify = ((IFTNum<double>)field.FieldType).Verify((double)value);
                     min = ((IFTNum<double>)field.FieldType).Min;
                     max = ((IFTNum<double>)field.FieldType).Max;
                 }
@@ -167,7 +167,7 @@ namespace Dradetro.FieldValues.Gui
                 {
                     condition = new Condition(binding, labelValue, conditionOperator, this.GetValue());
                 }
-                else if (field.FieldType.IsEnum)
+                else if (rbtnField.IsChecked.Value == false && field.FieldType.IsEnum)
                 {
                     string Value = string.Empty;
                     var enumType = (IEnum)field.FieldType;
