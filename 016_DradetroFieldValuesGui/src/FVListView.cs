@@ -854,7 +854,7 @@ namespace Dradetro.FieldValues.Gui {
             int start = (_inputText.Length > 1 && this.SelectedIndex > -1) ? this.SelectedIndex : this.SelectedIndex + 1;
             for (int i = start; i < this.Items.Count; i++) {
               var item = this.Items[i];
-              if (prop.GetValue(item, null).ToString().ToUpper().StartsWith(_inputText)) {
+              if (Convert.ToString(prop.GetValue(item, null)).ToUpper().StartsWith(_inputText)) {
                 this.SelectedItem = item;
                 success = true;
                 break;
@@ -866,7 +866,7 @@ namespace Dradetro.FieldValues.Gui {
             if (!success) {
               for (int k = 0; k < this.SelectedIndex; k++) {
                 var item = this.Items[k];
-                if (prop.GetValue(item, null).ToString().ToUpper().StartsWith(_inputText)) {
+                if (Convert.ToString(prop.GetValue(item, null)).ToUpper().StartsWith(_inputText)) {
                   this.SelectedItem = item;
                   success = true;
                   break;
@@ -904,11 +904,11 @@ namespace Dradetro.FieldValues.Gui {
         _lastDirection = direction;
         ICollectionView view = null;
 
-        // The view is taken from ItemsSource first, then from DataContext, then from Items, so
-        // sorting works whichever way the rows were supplied.
+        // The view is taken from ItemsSource first, then from DataContext while no rows were
+        // added to Items, then from Items, so sorting works whichever way the rows were supplied.
         if (ItemsSource != null) {
           view = CollectionViewSource.GetDefaultView(ItemsSource);
-        } else if (DataContext != null) {
+        } else if (DataContext != null && Items.IsEmpty) {
           view = CollectionViewSource.GetDefaultView(DataContext);
         } else if (this.Items != null) {
           view = CollectionViewSource.GetDefaultView(Items);
