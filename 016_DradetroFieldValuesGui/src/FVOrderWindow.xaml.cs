@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using Microsoft.Windows.Controls;
 
@@ -84,7 +85,7 @@ namespace Dradetro.FieldValues.Gui
             int index;
             // Each selected item moves one row up, and an item already at row 0 stays. With A,B,C
             // and C selected, the order becomes A,C,B.
-            foreach (FVOrder item in dataGrid.SelectedItems)
+            foreach (FVOrder item in dataGrid.SelectedItems.Cast<FVOrder>().OrderBy(i => _elementsToOrder.IndexOf(i)).ToList())
             {
                 index = _elementsToOrder.IndexOf(item);
                 if ((index - 1) >= 0)
@@ -97,7 +98,7 @@ namespace Dradetro.FieldValues.Gui
         private void BtnDownClick(object sender, RoutedEventArgs e)
         {
             int index;
-            foreach (FVOrder item in dataGrid.SelectedItems)
+            foreach (FVOrder item in dataGrid.SelectedItems.Cast<FVOrder>().OrderByDescending(i => _elementsToOrder.IndexOf(i)).ToList())
             {
                 index = _elementsToOrder.IndexOf(item);
                 // An item already on the last row stays where it is.
