@@ -70,8 +70,12 @@ namespace Dradetro.FieldValues.Gui
         {
             string prefix = txtPrefix.Text;
             string sufix = txtSufix.Text;
-            int initialValue = Convert.ToInt32(txtInitialValue.Text);
-            int increment = Convert.ToInt32(txtIncrement.Text);
+            int initialValue;
+            int increment;
+            if (!int.TryParse(txtInitialValue.Text, out initialValue) || !int.TryParse(txtIncrement.Text, out increment))
+            {
+                return;
+            }
             bool useLeadingZeros = cbPaddingLeadingZeros.IsChecked == true;
             // Width of the record count, e.g. 120 records give 3 digits, so 7 becomes "007".
             int numberDigits = _numberElements.ToString().Length;
@@ -82,16 +86,17 @@ namespace Dradetro.FieldValues.Gui
                 string newName;
                 if (useLeadingZeros)
                 {
-                    // The value is initialValue - 1 + increment and then rises by one per record,
+                    // The value starts at initialValue and then rises by increment per record,
                     // e.g. initial 5 and increment 1 give 5, 6, 7.
-                    newName = prefix + String.Format("{0:D" + numberDigits + "}", initialValue - 1 + increment++) + sufix;
+                    newName = prefix + String.Format("{0:D" + numberDigits + "}", initialValue) + sufix;
                 }
                 else
                 {
-                    newName = prefix + (initialValue - 1 + increment++) + sufix;
+                    newName = prefix + initialValue + sufix;
                 }
 
                 elm.Set(_fieldName, newName);
+                initialValue += increment;
             }
 
             DialogResult = true;
