@@ -239,6 +239,7 @@ namespace Dradetro.FieldValues.Gui
                 case "Double?":
                     return leftValue.Equals(rightValue);
                 case "Float":
+                case "Single":
                     return leftValue.Equals(rightValue);
                 case "Boolean":
                     return leftValue.Equals(rightValue);
@@ -269,7 +270,7 @@ namespace Dradetro.FieldValues.Gui
                     }
                     return true;
                 default:
-                    // Any other runtime type, such as Int16, Single or Int64, ends up here and
+                    // Any other runtime type, such as Int16 or Int64, ends up here and
                     // throws.
                     throw new Exception();
             }
@@ -299,8 +300,7 @@ namespace Dradetro.FieldValues.Gui
                 return false;
             }
 
-            // Int16 is listed here, but unboxing a boxed short as int throws. The same applies to
-            // "Float", since a float's runtime name is "Single".
+            // Int16 is listed here, but unboxing a boxed short as int throws.
             switch (leftValue.GetType().Name)
             {
                 case "Int?":
@@ -318,6 +318,7 @@ namespace Dradetro.FieldValues.Gui
                     if ((decimal)leftValue <= (decimal)rightValue) { return false; }
                     break;
                 case "Float":
+                case "Single":
                     if ((float)leftValue <= (float)rightValue) { return false; }
                     break;
                 case "DateTime":
@@ -330,18 +331,9 @@ namespace Dradetro.FieldValues.Gui
                 case "String":
                     string stringLeft = ((string)leftValue).ToLower();
                     string stringRight = ((string)rightValue).ToLower();
-                    // Text ordering looks only at the first letter of the left value and requires
-                    // it to exceed every letter of the right value. "zeta" > "abc" is true because
-                    // 'z' beats 'a', 'b' and 'c'. An empty right value gives true, and an empty
-                    // left value with a non-empty right throws.
-                    for (int i = 0; i < stringRight.Length; i++)
-                    {
-                        var rightChar = stringRight[i];
-                        if ((int)stringLeft[0] <= (int)rightChar)
-                        {
-                            return false;
-                        }
-                    }
+                    // Text ordering is an ordinal comparison of the lowered strings. "zeta" > "abc"
+                    // is true, and an empty left value is never bigger.
+                    if (string.CompareOrdinal(stringLeft, stringRight) <= 0) { return false; }
                     break;
                 default:
                     throw new Exception();
@@ -381,6 +373,7 @@ namespace Dradetro.FieldValues.Gui
                     if ((decimal)leftValue >= (decimal)rightValue) { return false; }
                     break;
                 case "Float":
+                case "Single":
                     if ((float)leftValue >= (float)rightValue) { return false; }
                     break;
                 case "DateTime":
@@ -391,16 +384,9 @@ namespace Dradetro.FieldValues.Gui
                 case "String":
                     string stringLeft = ((string)leftValue).ToLower();
                     string stringRight = ((string)rightValue).ToLower();
-                    // The left value's first letter must be below every letter of the right value.
-                    // For example, "apple" < "xyz" holds, but "apple" < "xa" fails on 'a'.
-                    for (int i = 0; i < stringRight.Length; i++)
-                    {
-                        var rightChar = stringRight[i];
-                        if ((int)stringLeft[0] >= (int)rightChar)
-                        {
-                            return false;
-                        }
-                    }
+                    // The lowered strings are compared ordinally.
+                    // For example, "apple" < "xyz" and "apple" < "xa" both hold.
+                    if (string.CompareOrdinal(stringLeft, stringRight) >= 0) { return false; }
                     break;
                 default:
                     throw new Exception();
@@ -440,6 +426,7 @@ namespace Dradetro.FieldValues.Gui
                     if ((decimal)leftValue < (decimal)rightValue) { return false; }
                     break;
                 case "Float":
+                case "Single":
                     if ((float)leftValue < (float)rightValue) { return false; }
                     break;
                 case "DateTime":
@@ -450,16 +437,9 @@ namespace Dradetro.FieldValues.Gui
                 case "String":
                     string stringLeft = ((string)leftValue).ToLower();
                     string stringRight = ((string)rightValue).ToLower();
-                    // The first letter of the left value must be at least every letter of the
-                    // right value. "b" >= "ab" holds, but "b" >= "bc" fails on 'c'.
-                    for (int i = 0; i < stringRight.Length; i++)
-                    {
-                        var rightChar = stringRight[i];
-                        if ((int)stringLeft[0] < (int)rightChar)
-                        {
-                            return false;
-                        }
-                    }
+                    // The lowered strings are compared ordinally.
+                    // "b" >= "ab" holds, but "b" >= "bc" fails.
+                    if (string.CompareOrdinal(stringLeft, stringRight) < 0) { return false; }
                     break;
                 default:
                     throw new Exception();
@@ -498,6 +478,7 @@ namespace Dradetro.FieldValues.Gui
                     if ((decimal)leftValue > (decimal)rightValue) { return false; }
                     break;
                 case "Float":
+                case "Single":
                     if ((float)leftValue > (float)rightValue) { return false; }
                     break;
                 case "DateTime":
@@ -508,16 +489,9 @@ namespace Dradetro.FieldValues.Gui
                 case "String":
                     string stringLeft = ((string)leftValue).ToLower();
                     string stringRight = ((string)rightValue).ToLower();
-                    // The first letter of the left value must be at most every letter of the right
-                    // value. "a" <= "ab" holds, but "c" <= "ab" fails.
-                    for (int i = 0; i < stringRight.Length; i++)
-                    {
-                        var rightChar = stringRight[i];
-                        if ((int)stringLeft[0] > (int)rightChar)
-                        {
-                            return false;
-                        }
-                    }
+                    // The lowered strings are compared ordinally.
+                    // "a" <= "ab" holds, but "c" <= "ab" fails.
+                    if (string.CompareOrdinal(stringLeft, stringRight) > 0) { return false; }
                     break;
                 default:
                     throw new Exception();
