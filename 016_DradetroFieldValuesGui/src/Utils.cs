@@ -292,9 +292,9 @@ namespace Dradetro.FieldValues.Gui
 
                 if (node.Name == "filter")
                 {
-                    // A nested empty filter element only merges its attributes into the parent
-                    // filter, and a child group is only created for an element with content.
-                    if (node.ChildNodes.Count > 0)
+                    // A nested empty filter element that only includes another file merges its
+                    // attributes into the parent filter; any other filter element becomes a child group.
+                    if (node.ChildNodes.Count > 0 || node.Attributes["include"] == null)
                     {
                         filter.AddFilter(ReadMultiFilter(node, entityType, resources));
                     }
