@@ -132,7 +132,7 @@ namespace Dradetro.FieldValues.Gui
                 if (c.Field.Name == GetAttributeValue("column", definition))
                 {
                     c.Width = Double.Parse(GetAttributeValue("columnWidth", definition),
-                                        System.Globalization.CultureInfo.GetCultureInfo("pt-PT").NumberFormat);
+                                        System.Globalization.CultureInfo.CurrentCulture.NumberFormat);
                     int index = Int32.Parse(GetAttributeValue("columnIndex", definition));
                     moveValues.Add(((GridView)fvListView.View).Columns.IndexOf(c), index);
                 }
