@@ -258,7 +258,7 @@ namespace Dradetro.FieldValues.Gui
 
                 if (this._binding != null)
                 {
-                    this._binding.ConverterParameter = this._converterParameter;
+                    this.CreateControl();
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace Dradetro.FieldValues.Gui
 
                 if (this._binding != null)
                 {
-                    this._binding.Converter = this._converter;
+                    this.CreateControl();
                 }
             }
         }
@@ -292,7 +292,7 @@ namespace Dradetro.FieldValues.Gui
 
                 if (this._binding != null)
                 {
-                    this._binding.Mode = this._bindingMode;
+                    this.CreateControl();
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace Dradetro.FieldValues.Gui
 
                 if (this._binding != null)
                 {
-                    this._binding.UpdateSourceTrigger = this._updateSourceTrigger;
+                    this.CreateControl();
                 }
             }
         }
@@ -492,9 +492,9 @@ namespace Dradetro.FieldValues.Gui
                         this.CreateDatePicker();
                         break;
                     case "bool":
-                        // A bound, non-null bool is a check box. In filter or nullable mode it is
-                        // a combo box, so a third, empty "any" choice is possible.
-                        if (!this.IsForFilter())
+                        // A bound bool is a check box, three-state when null is allowed. In filter
+                        // mode it is a combo box, so a third, empty "any" choice is possible.
+                        if (this._allowBinding)
                         {
                             this.CreateCheckBox();
                         }
@@ -523,7 +523,7 @@ namespace Dradetro.FieldValues.Gui
             {
                 // A field that does not allow null gets a sorted list. A nullable field gets an
                 // EmptyItem first and keeps the order the picker returned, unsorted.
-                // GetReferenceElements must not return null here, or the foreach throws.
+                // When GetReferenceElements returns null, a nullable list holds only the EmptyItem.
                 if (!this._field.AllowNull)
                 {
                     ((ComboBox)this._controlChild).ItemsSource = this.GetReferenceElements();
@@ -534,7 +534,7 @@ namespace Dradetro.FieldValues.Gui
                 {
                     var list = new List<object> { new EmptyItem { Name = string.Empty } };
 
-                    foreach (IFieldValues item in this.GetReferenceElements())
+                    foreach (IFieldValues item in this.GetReferenceElements() ?? new object[0])
                     {
                         list.Add(item);
                     }
@@ -570,7 +570,7 @@ namespace Dradetro.FieldValues.Gui
                 // reflects the current element.
                 if (((ComboBox)this._controlChild).IsEnabled && this._field.FieldType.IsReference)
                 {
-                    ((ComboBox)this._controlChild).ItemsSource = this.GetReferenceElements();
+                    this.UpdateReferences();
                 }
             }
 
@@ -959,8 +959,8 @@ namespace Dradetro.FieldValues.Gui
         {
             var txb = (TextBox)sender;
 
-            // A lone "-" or "+" passes so a signed number can be typed. Later "-5" fails the digit
-            // check and clears the box; only the keystroke check allows it.
+            // A lone "-" or "+" passes so a signed number can be typed, and a leading "-" followed
+            // by digits, such as "-5", passes too.
             if (!this.AreAllValidIntChars(txb.Text))
             {
                 txb.Text = string.Empty;
@@ -1053,6 +1053,11 @@ namespace Dradetro.FieldValues.Gui
                 str == NumberFormatInfo.CurrentInfo.PositiveSign)
             {
                 return true;
+            }
+
+            if (str.StartsWith(NumberFormatInfo.CurrentInfo.NegativeSign, StringComparison.Ordinal))
+            {
+                return this.AreAllCharsDigits(str.Substring(NumberFormatInfo.CurrentInfo.NegativeSign.Length), false);
             }
 
             return this.AreAllCharsDigits(str, false);
@@ -1311,10 +1316,9 @@ namespace Dradetro.FieldValues.Gui
 
             if (!this._allowNull)
             {
-                // Start values differ by mode: without the empty choice the start is SelectedIndex
-                // - 1, with it SelectedIndex. With no empty choice and index 0 the start is -1,
-                // and GetControlValue returns 0, so IsChanged reports a change.
-                this._initialValue = cmb.SelectedIndex - 1;
+                // In both modes the start is SelectedIndex, the same raw index GetControlValue
+                // returns.
+                this._initialValue = cmb.SelectedIndex;
             }
             else
             {
@@ -1328,8 +1332,8 @@ namespace Dradetro.FieldValues.Gui
         {
             IEnumerable elements = null;
 
-            // Returns null when the type has no picker; callers that add an empty item iterate the
-            // result and would throw on null.
+            // Returns null when the type has no picker; callers that add an empty item then list
+            // only that item.
             if (this._field.FieldType.IsReference && ((FTReference)this._field.FieldType).Picker != null)
             {
                 elements = ((FTReference)this._field.FieldType).Picker.GetElements(this._element, this._field.Name);
@@ -1424,7 +1428,7 @@ namespace Dradetro.FieldValues.Gui
             {
                 var list = new List<object> { new EmptyItem { Name = string.Empty } };
 
-                foreach (IFieldValues item in this.GetReferenceElements())
+                foreach (IFieldValues item in this.GetReferenceElements() ?? new object[0])
                 {
                     list.Add(item);
                 }
@@ -1432,9 +1436,8 @@ namespace Dradetro.FieldValues.Gui
                 cmb.ItemsSource = list;
             }
 
-            // The start value is the selected index, but GetControlValue returns SelectedValue, so
-            // IsChanged compares an int with an item.
-            this._initialValue = cmb.SelectedIndex;
+            // The start value is the selected value, the same item GetControlValue returns.
+            this._initialValue = cmb.SelectedValue;
 
             this.ControlChild = cmb;
         }
@@ -1459,8 +1462,8 @@ namespace Dradetro.FieldValues.Gui
             btn.Click += this.BrushButtonClick;
             btn.FillColorChanged += this.button_FillColorChanged;
 
-            // Throws when the converted background is not a SolidColorBrush or is null.
-            this._initialValue = ((SolidColorBrush)btn.Background).Color;
+            // The start value is the background brush, the same object GetControlValue returns.
+            this._initialValue = btn.Background;
             this.ControlChild = btn;
         }
 
@@ -1622,6 +1625,7 @@ namespace Dradetro.FieldValues.Gui
             chb.Content = ResourcesManager.GetLabel(System.Windows.Application.Current.Resources,
                this._field);
             chb.IsEnabled = !this._isReadOnly;
+            chb.IsThreeState = this._allowNull;
 
             // A null IsChecked leaves the start value null.
             if (chb.IsChecked != null)
