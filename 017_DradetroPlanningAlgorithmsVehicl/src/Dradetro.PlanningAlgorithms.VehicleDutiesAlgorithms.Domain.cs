@@ -80,7 +80,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms.Domain {
         public void AddTrip(VDATrip newTrip) {
             // A trip may belong to at most one duty and appear only once in its list. Moving a
             // trip therefore needs RemoveTrip on the old duty first.
-            if (newTrip == null || newTrip.VehicleDuty != null || _trips.Contains(newTrip))
+            if (newTrip == null || newTrip.VehicleDuty != null || Trips.Contains(newTrip))
                 throw new Exception();
 
             InternalAddTrip(newTrip);
@@ -314,7 +314,10 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms.Domain {
 
                 // Assigning the duty twice throws, since the first assignment sets the back link;
                 // this setter is a one-time link, not a way to move a trip between duties. Null
-                // also throws, so a duty cannot be detached through this property.
+                // is ignored while no duty is set and throws otherwise, so a duty cannot be
+                // detached through this property.
+                if (newVehicleDuty == null && _vehicleDuty == null)
+                    return;
                 if (newVehicleDuty == null || _vehicleDuty != null || newVehicleDuty.Trips.Contains(this))
                     throw new Exception();
                 // Sets the trip side before the duty side, so the back link exists by the time the
