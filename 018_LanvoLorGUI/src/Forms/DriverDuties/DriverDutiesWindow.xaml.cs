@@ -182,8 +182,13 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 			var currentCollectionView =
 				CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
 			if (sortDescriptionCollection != null)
-				foreach (var sortDescription in sortDescriptionCollection)
+			{
+				var sortDescriptions = new SortDescription[sortDescriptionCollection.Count];
+				sortDescriptionCollection.CopyTo(sortDescriptions, 0);
+				currentCollectionView.SortDescriptions.Clear();
+				foreach (var sortDescription in sortDescriptions)
 					currentCollectionView.SortDescriptions.Add(sortDescription);
+			}
 
 			if (predicate != null)
 				currentCollectionView.Filter = predicate;
