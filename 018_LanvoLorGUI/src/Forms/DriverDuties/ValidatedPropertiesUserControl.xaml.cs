@@ -92,7 +92,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                     else if (item.DimensionParameter != null)
                     {
                         double? valueDimension = jsonScheduleValidation.GetVariable(item.DimensionParameter.Name, _driverDutyId, null);
-                        if (valueDimension != null)
+                        if (valueDimension != null && !double.IsNaN(valueDimension.Value))
                         {
                             if (item.DimensionParameterDelta != null)
                                 valueDimension += (double)item.DimensionParameterDelta;
@@ -116,7 +116,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                         do
                         {
                             value = jsonScheduleValidation.GetVariable(item.Name, _driverDutyId, valueItem++);
-                            string sValue = (value == null ? string.Empty : (item.IsTime ? intTimeConverter.ConvertIntToTime(Convert.ToInt32(value), "hh:mm") : value.ToString()));
+                            string sValue = (value == null || double.IsNaN(value.Value) ? string.Empty : (item.IsTime ? intTimeConverter.ConvertIntToTime(Convert.ToInt32(value), "hh:mm") : value.ToString()));
                             if (value != null || valueItem == 1)
                                 AddValueRow(ref rowIndex, sValue, valueItem);
                         } while (value != null && valueItem < dimension);
