@@ -229,7 +229,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
 
                 Boolean parameterValueChanged = false;
 
-                if (_driverDutyType.ParametersValues.Count() != _driverDutyType.ParametersValues.Count)
+                if (_parametersValues.Count != _previousParametersValues.Count)
                 {
                     parameterValueChanged = true;
                 }
@@ -241,7 +241,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                         // makes the indexer return null, and that value is not flagged as changed.
                         Boolean parameterValueElemExists = _previousParametersValues.Contains(parameterValue.Id);
                         double? newValue = parameterValue.Value;
-                        double? oldValue = (double?)_previousParametersValues[parameterValue.Id];
+                        double? oldValue = (double?)_previousParametersValues[(object)parameterValue.Id];
 
                         if (newValue != oldValue)
                         {
