@@ -332,6 +332,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
                         if (containsKeyParameter) {
                             if (pSize > 0)
                                 pSize = pSize + (int)parameter.DimensionParameterDelta;
+                            _parameterVectorSizeNew[currentParameter] = (int)parameterValue.Value;
                         } else {
                             // The new size is only staged here; ParameterVectorSize is swapped for
                             // the staged sizes at the end, so the comparisons in this loop keep
@@ -365,11 +366,11 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
                             }                                                        
                         }
                     } else {
-                        // A dimension parameter without a recorded size gets one staged with this
-                        // value, and pSize stays 0, so all rows from index 0 up to the value are
-                        // added below.
+                        // A dimension parameter without a recorded size gets one staged with its
+                        // own value (sizes are kept without the delta), and pSize stays 0, so all
+                        // rows from index 0 up to the value are added below.
                         if (!_parameterVectorSizeNew.ContainsKey(currentParameter))
-                            _parameterVectorSizeNew.Add(parameterValue.Parameter, (int) value);
+                            _parameterVectorSizeNew.Add(parameterValue.Parameter, (int) (containsKeyParameter ? parameterValue.Value : value));
                     }
 
                     if (value > 0 && pSize >= 0) {
@@ -394,6 +395,10 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
             // The staged sizes replace the current ones, so the next change compares against the
             // sizes set here.
+            foreach (var pv in ParameterVectorSize) {
+                if (!_parameterVectorSizeNew.ContainsKey(pv.Key))
+                    _parameterVectorSizeNew.Add(pv.Key, pv.Value);
+            }
             ParameterVectorSize.Clear();
             foreach (var pv in _parameterVectorSizeNew) {
                 ParameterVectorSize.Add(pv.Key, pv.Value);
