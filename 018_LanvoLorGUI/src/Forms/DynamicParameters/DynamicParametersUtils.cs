@@ -166,7 +166,8 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 							//depende de outro parametro que marca o tamanho da lista
 
 							//coleciona tamanhos se não tem ainda
-							if(!dynamicParametersListControl.ParameterVectorSize.ContainsKey(curParameter.DimensionParameter)) {
+							var size = 0;
+							if(dynamicParametersListControl == null || !dynamicParametersListControl.ParameterVectorSize.ContainsKey(curParameter.DimensionParameter)) {
 								var foundSize = false;
 								//busca na lista de collections
 								foreach (ParameterValue potentialCollectionParameterValue in parameterValues) {
@@ -178,7 +179,10 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 										}
 										// Convert.ToInt32 rounds half to even, so a size of 2.5
 										// becomes 2 and 3.5 becomes 4.
-										dynamicParametersListControl.ParameterVectorSize.Add(curParameter.DimensionParameter, Convert.ToInt32(potentialCollectionParameterValue.Value.Value));
+										size = Convert.ToInt32(potentialCollectionParameterValue.Value.Value);
+										if(dynamicParametersListControl != null) {
+											dynamicParametersListControl.ParameterVectorSize.Add(curParameter.DimensionParameter, size);
+										}
 										foundSize = true;
 										break;
 									}
@@ -187,9 +191,9 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 								if(!foundSize) {
 									continue;
 								}
+							} else {
+								size = dynamicParametersListControl.ParameterVectorSize[curParameter.DimensionParameter];
 							}
-
-							var size = dynamicParametersListControl.ParameterVectorSize[curParameter.DimensionParameter];
 
 							//totalmente dependente da collection correspondente (driverduties x params, ou kinds x params)
 							CreateParametersInCollection(curParameter, parameterValues, size, parent);
@@ -305,10 +309,11 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
 							//appendar todos (acontece só na primeira alteração do vector size (size old = 0)
 							if(!foundParameter) {
+								var valuesToCreate = newValue;
 								if(curParameter.DimensionParameterDelta != null) {
-									newValue += (double)curParameter.DimensionParameterDelta;
+									valuesToCreate += (double)curParameter.DimensionParameterDelta;
 								}
-								for (var i = 0; i < newValue; i++) {
+								for (var i = 0; i < valuesToCreate; i++) {
 									var paramValue = curDriverDuty.CreateParameterValue();
 									paramValue.Parameter = curParameter;
 									paramValue.Index = i;
@@ -392,10 +397,11 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
 							//appendar todos
 							if(!foundParameter) {
+								var valuesToCreate = newValue;
 								if(curParameter.DimensionParameterDelta != null) {
-									newValue += (double)curParameter.DimensionParameterDelta;
+									valuesToCreate += (double)curParameter.DimensionParameterDelta;
 								}
-								for (var i = 0; i < newValue; i++) {
+								for (var i = 0; i < valuesToCreate; i++) {
 									var paramValue = curBlockType.CreateParameterValue();
 									paramValue.Parameter = curParameter;
 									paramValue.Index = i;
