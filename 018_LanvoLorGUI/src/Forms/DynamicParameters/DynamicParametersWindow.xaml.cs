@@ -58,6 +58,11 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
         public void LoadListViewItemSource()
         {
             fvListView.ItemsSource = _glDocument.Config.Parameters.OrderBy(parameter => parameter.Id);
+            if (_isCreated)
+            {
+                CollectionViewSource.GetDefaultView(fvListView.ItemsSource).CollectionChanged += CollectionViewCollectionChanged;
+                CbxViewSelectionChanged(cbxView, null);
+            }
         }
         #endregion
 
