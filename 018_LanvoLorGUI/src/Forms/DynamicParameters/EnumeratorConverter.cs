@@ -20,9 +20,10 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             {
                 foreach (ParameterEnumerator pe in Parameter.Enumerators)
                 {
-                    // The incoming value is parsed as an int on every comparison, so a non-numeric
-                    // value throws here.
-                    if (pe.Value == int.Parse(value.ToString()))
+                    // The incoming value is parsed as an int on every comparison; a non-numeric
+                    // value matches no enumerator and is shown as it is.
+                    int parsed;
+                    if (int.TryParse(value.ToString(), out parsed) && pe.Value == parsed)
                         return pe.Name;
                 }
             }
