@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Text;
 using System.Windows;
 using System.Windows.Data;
@@ -195,7 +196,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                     var value = valid.GetVariable(_parameter.Name, driverDuty.Id, null);
                     if (value != null)
                     {
-                        formelString.Append(value.Value);
+                        formelString.Append(value.Value.ToString(CultureInfo.InvariantCulture));
                         formelString.Append(",");
 
                         allValues.Add(value.Value);
