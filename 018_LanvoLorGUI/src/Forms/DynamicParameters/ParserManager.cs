@@ -378,12 +378,21 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                 if (IsOperator(c.ToString()))
                 {
                     // An operator directly after another operator, or at position 0, is added
-                    // alone without flushing an operand, so "(" followed by "(" yields two tokens.
+                    // without flushing an operand, so "(" followed by "(" yields two tokens.
                     if (start_symbol == i - 1)
                     {
                         //START SYMBOL                        
                         start_symbol = i;
-                        list.Add(c.ToString());
+                        if (i + 1 < procedure.Length && IsOperator(string.Format("{0}{1}", c, procedure[i + 1])))
+                        {
+                            list.Add(string.Format("{0}{1}", c, procedure[i + 1]));
+                            i++;
+                            start_symbol = i;
+                        }
+                        else
+                        {
+                            list.Add(c.ToString());
+                        }
                     }
                     else
                     {
@@ -702,12 +711,18 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             int index = indexOperatorList.Count - 1;
             int minOperatorIndex = indexOperatorList[index];
             bool more = true;
-            // An operator at index 0 has no left operand. It is only dropped from the tracking
-            // lists and left in place.
-            if (minOperatorIndex == 0)
+            // An operator at index 0, or right after a function name, has no left operand. It is
+            // dropped from the tracking lists and grouped with its right operand alone.
+            if (minOperatorIndex == 0 ||
+                (expressionObjectList[minOperatorIndex - 1] is string && IsFunction((string)expressionObjectList[minOperatorIndex - 1])))
             {
                 indexOperatorList.Remove(minOperatorIndex);
                 operatorList.Remove(higherOperator);
+                if (minOperatorIndex + 1 < expressionObjectList.Count && expressionObjectList.Count > 2)
+                {
+                    expressionObjectList[minOperatorIndex] = new List<object> { higherOperator, expressionObjectList[minOperatorIndex + 1] };
+                    expressionObjectList.RemoveAt(minOperatorIndex + 1);
+                }
                 return;
             }
             expressionContainedInFunction.Insert(0, higherOperator);
@@ -895,12 +910,19 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                 }
                 else if (lastOpenBranchetIndex != -1 && lastCloseBranchetIndex != -1 && functions.Count > 0)
                 {
-                    // When functions are present, the token before "(" is taken as the function
-                    // name, so this assumes "(" is not at index 0.
-                    string function = (string)expressionObjectList[lastOpenBranchetIndex - 1];
+                    // When functions are present and the token before "(" is a function name, the
+                    // pair is folded as that function's call; otherwise it becomes a plain sublist.
+                    string function = lastOpenBranchetIndex > 0 ? expressionObjectList[lastOpenBranchetIndex - 1] as string : null;
 
-                    DefineStackForTreeByFunction(function, lastOpenBranchetIndex - 1, lastCloseBranchetIndex, functions, expressionObjectList);
-                    functions.Remove(function);
+                    if (function == null || !IsFunction(function))
+                    {
+                        DefineSubExpression(lastOpenBranchetIndex, lastCloseBranchetIndex, expressionObjectList);
+                    }
+                    else
+                    {
+                        DefineStackForTreeByFunction(function, lastOpenBranchetIndex - 1, lastCloseBranchetIndex, functions, expressionObjectList);
+                        functions.Remove(function);
+                    }
                 }
             }
         }
