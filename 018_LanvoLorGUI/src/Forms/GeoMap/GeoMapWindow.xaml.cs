@@ -111,16 +111,9 @@ namespace LanvoLor.GUI.Forms.GeoMap
         /// </summary>
         private void LoadMap()
         {
-            // If creating the network fails, the error is shown and _geoNetwork stays null. The
-            // constructor then reads GeoNetwork.Tileset, so it goes on with a null network.
-            try
-            {
-                _geoNetwork = new GeoNetwork(_network, MapViewer, this);
-            }
-            catch (Exception exception)
-            {
-                GistErrors.GenericError(this, exception);
-            }
+            // If creating the network fails, the error goes to the window's creator, which shows
+            // it, so the constructor does not go on with a null network.
+            _geoNetwork = new GeoNetwork(_network, MapViewer, this);
             MapViewer.MouseEnter += MapViewer_MouseEnter;
             Activated += Window_Activated;
             MouseWheel += MouseWheelMoved;
