@@ -316,7 +316,12 @@ namespace LanvoLor.GUI.Forms.GeoMap
         {
             IList<string> mapToOpen = new List<string>();
             // Empties the layer and the file table, so every call reopens all shapefiles found in
-            // the folder. The Background is added again at the end, after the files.
+            // the folder. The Background is added again at the end, after the files, followed by
+            // any other objects the layer held, such as the tileset or the pole polygons.
+            List<GeographicObject> keptObjects = new List<GeographicObject>();
+            foreach (GeographicObject item in this._geographicLayer)
+                if (!(item is GeographicDataSource) && !(item is Background))
+                    keptObjects.Add(item);
             this._geographicLayer.Clear();
             this._mapShpFiles = new Hashtable();
             //Cargo todos los mapas que se encuetran en la carpeta Maps/*.SHP
@@ -353,6 +358,8 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 this._geographicLayer.Add(_mapShpFiles[mapName] as GeographicDataSource);
             }
             this._geographicLayer.Add(new Background());
+            foreach (GeographicObject item in keptObjects)
+                this._geographicLayer.Add(item);
         }
 
         #endregion Map
