@@ -119,8 +119,10 @@ namespace LanvoLor.GUI.Forms.GeoMap
         {
           DrawArrow();
         }
-        // These subscriptions are added again on every GeoInfo change, so node handlers accumulate
-        // one per change.
+        // These subscriptions are renewed on every GeoInfo change, so each node keeps a single
+        // handler.
+        _startNode.PropertyChanged -= _segment_PropertyChanged;
+        _endNode.PropertyChanged -= _segment_PropertyChanged;
         _startNode.PropertyChanged += _segment_PropertyChanged;
         _endNode.PropertyChanged += _segment_PropertyChanged;
       }
