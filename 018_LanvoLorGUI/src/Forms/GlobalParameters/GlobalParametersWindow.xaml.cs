@@ -110,6 +110,8 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
 
                     if (!confirmOk)
                     {
+                        dynamicParametersListControlDriver.OnParameterValueChanged += DynamicVectorSizeParameterChangedDriver;
+                        dynamicParametersListControlVehicle.OnParameterValueChanged += DynamicVectorSizeParameterChangedVehicle;
                         return;
                     }
                 }
@@ -130,6 +132,8 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                         Messages.ShowInfoWithDetails(this, Title, string.Format(Application.Current.Resources["GlobalParametersWindow_HasErrors"].ToString(), Utils.GetFieldsErrorMessage(woCollectors)), errors);
                     }
 
+                    dynamicParametersListControlDriver.OnParameterValueChanged += DynamicVectorSizeParameterChangedDriver;
+                    dynamicParametersListControlVehicle.OnParameterValueChanged += DynamicVectorSizeParameterChangedVehicle;
                     return;
                 }
 
