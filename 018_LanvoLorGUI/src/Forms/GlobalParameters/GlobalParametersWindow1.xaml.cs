@@ -82,9 +82,10 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                             fieldsErrorMessage);
                     return;
                 }
-                // Only reached with no field errors. This line throws when the window was built
-                // with null, and the catch below then reports it.
-                this._globalParameters.Copy(this._globalParametersCopy);
+                // Only reached with no field errors. When the window was built with null there is
+                // no original to update, so the copy is not written back.
+                if (this._globalParameters != null)
+                    this._globalParameters.Copy(this._globalParametersCopy);
                 this.DialogResult = true;
                 this.Close();
             }
