@@ -72,12 +72,14 @@ namespace LanvoLor.GUI.Forms.Import
                 {
                     var fileParameterName = fileParameter.Name;
                     var glDocumentParameter = glDocumentParameters.FirstOrDefault(parameter => parameter.Name == fileParameterName);
-                    // When a name matches and overwrite is off, a new parameter is still created,
-                    // so the document can end up holding two parameters with the same name.
-                    if (glDocumentParameter != null
-                        && overwrite)
+                    // When a name matches and overwrite is off, the existing parameter is kept
+                    // as it is and no new parameter is created.
+                    if (glDocumentParameter != null)
                     {
-                        ClReflection.CopiarPropriedades(fileParameter, glDocumentParameter);
+                        if (overwrite)
+                        {
+                            ClReflection.CopiarPropriedades(fileParameter, glDocumentParameter);
+                        }
                     }
                     else
                     {
