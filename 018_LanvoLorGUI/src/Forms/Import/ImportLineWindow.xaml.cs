@@ -175,9 +175,9 @@ namespace LanvoLor.GUI.Forms.Import
 
         private void fvListViewLines_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs args)
         {
-            // Clicks on a column header are ignored. A double click on empty space below the rows
-            // still passes a null line.
-            if (!fvListView.IsHeaderClick)
+            // Clicks on a column header are ignored, as is a double click while no row is
+            // selected.
+            if (!fvListView.IsHeaderClick && fvListView.SelectedIndex != -1)
             {
                 ImportToLine((Line)fvListView.SelectedValue, false);
             }
@@ -197,6 +197,7 @@ namespace LanvoLor.GUI.Forms.Import
                            Application.Current.Resources["ImportLineWindow_WindowTitle"].ToString(),
                            Application.Current.Resources["ImportWindow_FileNameEmpty"].ToString());
 
+                if (isNewLine) _glDocument.CancelChanges();
                 return;
             }
 
@@ -215,6 +216,7 @@ namespace LanvoLor.GUI.Forms.Import
                         Application.Current.Resources["ImportLineWindow_WindowTitle"].ToString(),
                         Application.Current.Resources["ImportWindow_SeparatorEmpty_WindowMessage"].ToString());
 
+                    if (isNewLine) _glDocument.CancelChanges();
                     return;
                 }
 
