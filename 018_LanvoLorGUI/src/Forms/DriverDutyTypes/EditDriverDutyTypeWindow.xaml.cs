@@ -220,10 +220,10 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
             // Window definitions are saved even if the close is cancelled below.
             GLWindowDefinitions.UpdateGLWindowDefinitions("editDriverDutyType", this, this.dynamicParametersListControl.Parameters);
 
-            // btnOkClick focuses btnOk before closing, so a confirmed save skips the discard
+            // btnOkClick sets DialogResult before closing, so a confirmed save skips the discard
             // prompt. Moving focus to btnCancel commits a pending LostFocus edit before IsChanged
             // is checked.
-            if (!btnOk.IsFocused)
+            if (DialogResult != true)
             {
                 btnCancel.Focus();
 

@@ -795,10 +795,9 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
 
         private void WindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Focus on OK tells an OK-driven close apart from every other close, because
-            // btnOkClick focuses OK before it calls Close. This relies on OK still holding focus
-            // at that point.
-            if (!btnOk.IsFocused) // Check if btnOk was pressed
+            // DialogResult tells an OK-driven close apart from every other close, because
+            // btnOkClick sets it to true before it calls Close.
+            if (DialogResult != true) // Check if btnOk was pressed
             {
                 // Moving focus off the editors makes LostFocus bindings push pending text into the
                 // parameter before changes are checked.

@@ -327,9 +327,9 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
             var dataGridsToUpdate = new List<Microsoft.Windows.Controls.DataGrid> { dynamicParametersListControlDriver.Parameters, dynamicParametersListControlVehicle.Parameters };
             GLWindowDefinitions.UpdateGLWindowDefinitions("globalParameters", this, dataGridsToUpdate);
 
-            // When OK closes the window, btnOk has focus, so the unsaved-change check is skipped.
-            // Any other close (Cancel, Esc, title bar) goes through the comparison below.
-            if (!btnOk.IsFocused)
+            // When OK closes the window, DialogResult is true, so the unsaved-change check is
+            // skipped. Any other close (Cancel, Esc, title bar) goes through the comparison below.
+            if (DialogResult != true)
             {
                 // Moving focus off the current editor commits pending LostFocus bindings, so the
                 // comparison below sees the last typed values.

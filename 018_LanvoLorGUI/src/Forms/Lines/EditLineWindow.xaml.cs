@@ -287,13 +287,13 @@ namespace LanvoLor.GUI.Forms.Lines
         }
 
         /// <summary>
-        /// Runs on every close path except OK. btnOkClick focuses btnOk before calling Close, so a
-        /// confirmed save skips this check. Cancel, Escape and the title-bar close button all
+        /// Runs on every close path except OK. btnOkClick sets DialogResult before calling Close,
+        /// so a confirmed save skips this check. Cancel, Escape and the title-bar close button all
         /// arrive here.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (this.btnOk.IsFocused == false) 
+            if (this.DialogResult != true) 
             {
                 // Moving focus away from the fields editor forces its pending LostFocus bindings
                 // to write into _line before the state values are inspected.
@@ -351,8 +351,7 @@ namespace LanvoLor.GUI.Forms.Lines
         {
             try
             {
-                // Focusing OK commits LostFocus bindings before validation. It also makes
-                // Window_Closing skip its discard prompt.
+                // Focusing OK commits LostFocus bindings before validation.
                 this.btnOk.Focus();
 
                 _fieldsWithErrors.Clear();
