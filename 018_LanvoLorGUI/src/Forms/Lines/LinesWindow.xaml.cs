@@ -142,19 +142,20 @@ namespace LanvoLor.GUI.Forms.Lines
     {
       // Both stay null when nothing is bound yet, as on first load, so the new view keeps its
       // defaults.
-      SortDescriptionCollection sortDescriptions = null;
+      SortDescription[] sortDescriptions = null;
       Predicate<object> filter = null;
 
       ICollectionView view;
       if (fvListView.ItemsSource != null)
       {
         view = CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
-        sortDescriptions = view.SortDescriptions;
+        sortDescriptions = new SortDescription[view.SortDescriptions.Count];
+        view.SortDescriptions.CopyTo(sortDescriptions, 0);
         filter = view.Filter;
       }
 
       // If the same collection instance is assigned again, GetDefaultView returns the same view,
-      // and the saved descriptions are the live ones being re-added.
+      // so its descriptions are cleared before the saved copy is re-added.
       fvListView.ItemsSource = _glDocument.Network.Lines;
       view = CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
 
@@ -162,6 +163,7 @@ namespace LanvoLor.GUI.Forms.Lines
       // sort key.
       if(sortDescriptions!=null)
       {
+        view.SortDescriptions.Clear();
         foreach(SortDescription? sortDescription in sortDescriptions){
           view.SortDescriptions.Add(sortDescription.Value);
         }
@@ -390,7 +392,7 @@ namespace LanvoLor.GUI.Forms.Lines
       var filteredLines = ((MainWindow)Owner).GetSelectFilteredLines();
       // One selected line that is also in the main window's filtered set gets the "filtered"
       // confirmation text.
-      if ((filteredLines.Count != 0 ) && fvListView.SelectedItems.Count == 1 )
+      if ((filteredLines.Count != 0 ) && fvListView.SelectedItems.Count == 1 && filteredLines.Contains((Line)fvListView.SelectedItems[0]))
       {
         if(filteredLines.Contains((Line)fvListView.SelectedItems[0]))
         {
@@ -409,7 +411,7 @@ namespace LanvoLor.GUI.Forms.Lines
         }
       }
       else
-      if ((filteredLines.Count != 0) && (fvListView.SelectedItems.Count > 1))
+      if ((filteredLines.Count != 0) && (fvListView.SelectedItems.Count > 1) && fvListView.SelectedItems.Cast<Line>().Any(l => filteredLines.Contains(l)))
       {
         // With several lines selected, the delete dialog is shown at most once, when the first
         // selected line in the filtered set is found. The loop always stops after that.
