@@ -33,6 +33,7 @@ namespace LanvoLor.GUI.Forms.Nodes
         private InformationPoint _informationPoint;
         private bool _isReadOnly;
         private bool _isCreated;
+        private bool _isClosingFromOk;
         /// <summary>
         /// Filled by MessageErrors on each OK click; its count picks the singular or plural error
         /// message.
@@ -165,12 +166,12 @@ namespace LanvoLor.GUI.Forms.Nodes
         }
 
         /// <summary>
-        /// A focused OK button signals a close from btnOkClick, which skips the confirmation. Every
+        /// _isClosingFromOk signals a close from btnOkClick, which skips the confirmation. Every
         /// other close asks first and rolls back world changes if the user agrees.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!btnOk.IsFocused)
+            if (!_isClosingFromOk)
             {
                 // Moving focus off the fields commits any pending LostFocus binding before
                 // ConfirmExitWindow inspects the entity.
@@ -202,8 +203,7 @@ namespace LanvoLor.GUI.Forms.Nodes
         {
             try
             {
-                // Focus on OK commits the LostFocus bindings and also tells Window_Closing to skip
-                // the confirmation.
+                // Focus on OK commits the LostFocus bindings before validation.
                 btnOk.Focus();
                 _fieldsWithErrors.Clear();
 
@@ -227,11 +227,10 @@ namespace LanvoLor.GUI.Forms.Nodes
                         MessageErrors.GetMessageErrors(Application.Current.Resources, result, ref _fieldsWithErrors, ref errorFields);
                     }
 
-                    // An invalid new point is removed from the node, yet the window stays open
-                    // with _informationPoint still referring to it.
+                    // An invalid new point stays on the node and the window stays open; cancelling
+                    // reverts it.
                     if (ShowErrors(errorFields))
                     {
-                        _node.RemoveInformationPoint(_informationPoint);
                         return;
                     }
                 }
@@ -266,6 +265,7 @@ namespace LanvoLor.GUI.Forms.Nodes
                     _glDocument.World.ConfirmChanges();
                 }
 
+                _isClosingFromOk = true;
                 DialogResult = true;
                 Close();
             }
