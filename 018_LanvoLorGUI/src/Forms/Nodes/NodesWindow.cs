@@ -462,9 +462,10 @@ namespace LanvoLor.GUI.Forms.Nodes
                     var usedByPassingTime = action.UsedByPassingTime((Node) fvListView.SelectedItem);
                     var usedByWalkingTimes = action.UsedByCrewWalkingTimes((Node) fvListView.SelectedItem);
 
-                    // Passing times and walking times are gathered but do not decide this. A node
-                    // used only by those is reported as not used.
-                    if (usedByPaths.Count == 0 && usedByWorkBlocks.Count == 0)
+                    // Passing times and walking times count as usage too. A node is reported as
+                    // not used only when nothing references it.
+                    if (usedByPaths.Count == 0 && usedByWorkBlocks.Count == 0 &&
+                        usedByPassingTime.Count == 0 && usedByWalkingTimes.Count == 0)
                     {
                         Messages.ShowInfo(GetWindow(this), Title, (string) Application.Current.Resources["node_NotUsed"]);
                     }
