@@ -164,6 +164,8 @@ namespace LanvoLor.GUI.Forms.Options
     {
       // Adding items in SetCbxColorScheme can raise this handler before any selection exists,
       // leaving SelectedItem null.
+      if (cbxColorScheme.SelectedItem == null)
+        return;
       var selectedItem = cbxColorScheme.SelectedItem.ToString();
 
       if (selectedItem == Application.Current.Resources["optionsWindow_ColorSchemeBlue"].ToString())
