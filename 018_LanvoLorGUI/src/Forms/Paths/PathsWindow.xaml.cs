@@ -193,7 +193,7 @@ namespace LanvoLor.GUI.Forms.Paths
             fvListView.ItemsSource = _glDocument.Network.Paths;
             var view = CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
 
-            if (sortDescriptions != null)
+            if (sortDescriptions != null && !ReferenceEquals(sortDescriptions, view.SortDescriptions))
             {
                 // Each SortDescription is copied one by one into the view behind the new source.
                 foreach (var sd in sortDescriptions)

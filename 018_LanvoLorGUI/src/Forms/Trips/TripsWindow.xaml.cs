@@ -163,7 +163,7 @@ namespace LanvoLor.GUI.Forms.Trips
             
             // Keep the source and filter      
             ICollectionView view = CollectionViewSource.GetDefaultView(this.fvListView.ItemsSource);
-            if (sortDescriptions != null)
+            if (sortDescriptions != null && !ReferenceEquals(sortDescriptions, view.SortDescriptions))
                 foreach (SortDescription sortDescription in sortDescriptions)
                     view.SortDescriptions.Add(sortDescription);
             if (filter != null)

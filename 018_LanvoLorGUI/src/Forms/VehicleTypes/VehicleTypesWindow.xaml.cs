@@ -93,7 +93,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes
 
             this.fvListView.ItemsSource = this._glDocument.Network.VehicleTypes;
             ICollectionView icv = CollectionViewSource.GetDefaultView(this.fvListView.ItemsSource);
-            if (sdc != null)
+            if (sdc != null && !ReferenceEquals(sdc, icv.SortDescriptions))
             {
                 foreach (SortDescription sortDescription in sdc)
                 {
