@@ -855,7 +855,7 @@ namespace LanvoLor.GUI.Forms.Trips
             int currentIndex = indexOfFirstStopTime;
             var totalPath = 0.0;
 
-            while (indexOfNextStopTime <= indexOfLastStopTime)
+            while (indexOfNextStopTime != -1 && indexOfNextStopTime <= indexOfLastStopTime)
             {
                 double? segParam = 0; // is the sum of the duration of the nodes of a turno
                 totalPath = 0.0;
@@ -1290,7 +1290,7 @@ namespace LanvoLor.GUI.Forms.Trips
                             // The end node only counts once a start node has been found
                             // (firstOccurrenceOfStartNode != -1). Only its first occurrence is
                             // kept.
-                            if (checkStart && _tripStartNode != null && _tripEndNode.Id == _tripStartNode.Id)
+                            if (checkStart && firstOccurrenceOfStartNode != -1 && _tripStartNode != null && _tripEndNode.Id == _tripStartNode.Id)
                             {
                                 checkStart = false;
                             }
@@ -1733,7 +1733,7 @@ namespace LanvoLor.GUI.Forms.Trips
 
                     // A value that is marked changed but equals the old value again, such as after
                     // an edit and undo, does not count as a change.
-                    if (objValue.Equals(objValueNew)) continue;
+                    if (object.Equals(objValue, objValueNew)) continue;
 
                     contains = true;
                     break;
