@@ -79,9 +79,9 @@ namespace LanvoLor.GUI.Forms.Trips {
                     break;
             }
 
-            // A Direction of Ascending negates the result, so the ordering produced is the reverse
+            // A Direction of Descending negates the result, so the ordering produced is the reverse
             // of the comparisons above.
-            if (this.Direction == ListSortDirection.Ascending)
+            if (this.Direction == ListSortDirection.Descending)
                 result = -result;
             return result;
         }
