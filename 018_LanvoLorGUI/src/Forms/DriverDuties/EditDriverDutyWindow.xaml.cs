@@ -578,10 +578,10 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                 GLWindowDefinitions.UpdateGLWindowDefinitions("editDriverDuty", this, new List<Microsoft.Windows.Controls.DataGrid> { dynamicParametersListControl.Parameters }, fvListViews);
             }
 
-            // OK takes the focus before it closes, so this branch runs only for Cancel, Escape or
-            // the window's own close. Moving the focus to Cancel makes the field being edited
-            // commit its value, because fields update their source on LostFocus.
-            if (!btnOk.IsFocused)
+            // A successful OK sets DialogResult before it closes, so this branch runs only for
+            // Cancel, Escape or the window's own close. Moving the focus to Cancel makes the field
+            // being edited commit its value, because fields update their source on LostFocus.
+            if (DialogResult != true)
             {
                 btnCancel.Focus();
 

@@ -429,10 +429,10 @@ namespace LanvoLor.GUI.Forms.Nodes
 
         private void Window_Closing(object sender, CancelEventArgs e)
 		{
-			// When OK closes the window, btnOk has focus (btnOkClick focuses it first), so the
-			// discard confirmation is skipped. Any other close, including Esc, focuses Cancel and
-			// asks ConfirmExitWindow, which may cancel the close.
-			if (!btnOk.IsFocused)
+			// When OK closes the window, DialogResult is true, so the discard confirmation is
+			// skipped. Any other close, including Esc, focuses Cancel and asks ConfirmExitWindow,
+			// which may cancel the close.
+			if (DialogResult != true)
 			{
 				btnCancel.Focus();
 

@@ -260,9 +260,9 @@ namespace LanvoLor.GUI.Forms.Paths
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            // Clicking OK leaves the OK button focused, so a close caused by OK skips the
+            // A successful OK sets DialogResult, so a close caused by OK skips the
             // unsaved-changes confirmation; any other close asks and may be cancelled.
-            if (!btnOk.IsFocused)
+            if (DialogResult != true)
             {
                 // Moving focus commits any field still waiting on its LostFocus binding before
                 // changes are checked.

@@ -401,8 +401,7 @@ namespace LanvoLor.GUI.Forms.Paths
         {
             try
             {
-                // Moving focus to OK first commits any pending LostFocus binding, and
-                // Window_Closing later checks this focus to skip the exit prompt.
+                // Moving focus to OK first commits any pending LostFocus binding.
                 btnOk.Focus();
 
                 _fieldsWithErrors.Clear();
@@ -674,7 +673,7 @@ namespace LanvoLor.GUI.Forms.Paths
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!btnOk.IsFocused)
+            if (DialogResult != true)
             {
                 btnCancel.Focus();
                 e.Cancel = _glElements.ConfirmExitWindow(this, Title, _path, IsFirstLevelWindow);

@@ -1699,9 +1699,9 @@ namespace LanvoLor.GUI.Forms.Trips
                 GLWindowDefinitions.UpdateGLWindowDefinitions("editTripWindowDefinition", this, _dataGridList, _fVListViewList);
             }
 
-            // If OK has focus, the close comes from btnOkClick after a successful save, so there
-            // is no change check.
-            if (btnOk.IsFocused) return;
+            // A DialogResult of true means the close comes from btnOkClick after a successful
+            // save, so there is no change check.
+            if (DialogResult == true) return;
             
             // Moving focus commits a pending LostFocus binding in the fields editor before the
             // state values are read.

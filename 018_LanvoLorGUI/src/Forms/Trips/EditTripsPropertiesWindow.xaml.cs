@@ -365,6 +365,7 @@ System.Windows.Data.UpdateSourceTrigger.LostFocus;
             // The vehicle-type changes were already made on the trips; only orientation is applied
             // here before the world confirms all changes.
             _glElements.GlWorld.ConfirmChanges();
+            DialogResult = true;
             Close();
         }
 
@@ -375,9 +376,9 @@ System.Windows.Data.UpdateSourceTrigger.LostFocus;
 
         void Window_Closing(object sender, CancelEventArgs e)
         {
-            // The OK button has focus only when closing through OK, so every other close path
+            // DialogResult is true only when closing through OK, so every other close path
             // (Cancel, Escape, the title bar) counts as a cancel.
-            if (!btnOk.IsFocused)
+            if (DialogResult != true)
             {
                 // Moving focus away triggers the editor's LostFocus binding, so a typed
                 // orientation reaches _trip before the comparison below.

@@ -153,6 +153,17 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
             _isAutoAdjustDriverDuties = isAutoAdjustDriverDuties;
 
             Closing += Window_Closing;
+            Closed += (s, args) =>
+            {
+                if (fvListViewDriverDuties.ItemsSource != null)
+                {
+                    ICollectionView view = CollectionViewSource.GetDefaultView(fvListViewDriverDuties.ItemsSource);
+                    if (view != null)
+                    {
+                        view.Filter = null;
+                    }
+                }
+            };
 
             RoutedCommand btnCancel = new RoutedCommand();
             KeyGesture keyGestureBtnCancel = new KeyGesture(Key.Escape);
@@ -209,7 +220,8 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
                 if (fvListViewDriverDuties.ItemsSource != null)
                 {
                     // The filter is set on the schedule's default view, so it applies to every
-                    // list that shows that collection through the default view.
+                    // list that shows that collection through the default view until this
+                    // window closes.
                     view.Filter = FilterDriverDuties;
                 }
                 else
@@ -1232,8 +1244,8 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            // Only cancel event if the OK button isn't focused (or else we would wait for the field of focus to leave).
-            if (!btnOk.IsFocused)
+            // Only cancel event if the window isn't closing after a successful OK.
+            if (DialogResult != true)
             {
                 // To confirm the editing of last control.
                 btnCancel.Focus();

@@ -308,7 +308,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
 
         private void Window_Closing(object sender, CancelEventArgs e) {
             //Hack for error provider validates late bindings
-            if (!btnOk.IsFocused) {
+            if (DialogResult != true) {
                 // Check it any of the controls was changed
                 bool isChanged = false;
 

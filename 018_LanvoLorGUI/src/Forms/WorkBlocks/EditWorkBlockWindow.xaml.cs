@@ -399,11 +399,11 @@ namespace LanvoLor.GUI.Forms.WorkBlocks {
     }
 
     /// <summary>
-    /// Closing through OK skips the check because OK holds focus; focusing Cancel otherwise commits
-    /// any field being edited before comparing. Null nodes are not compared.
+    /// Closing after a successful OK skips the check; focusing Cancel otherwise commits any field
+    /// being edited before comparing. Null nodes are not compared.
     /// </summary>
     private void Window_Closing(object sender, CancelEventArgs e) {
-      if(btnOk.IsFocused == false) {
+      if(DialogResult != true) {
         btnCancel.Focus();
 
         // Verificar se foram feitas alterações;
