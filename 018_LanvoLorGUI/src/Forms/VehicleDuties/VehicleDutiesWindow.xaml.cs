@@ -124,13 +124,13 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 			// Reassigning ItemsSource can yield a different default view, so the current sort and
 			// filter are captured first and copied back after the reload. Without this an edit or
 			// delete would reset the user's ordering and view.
-			SortDescriptionCollection sortDescription = null;
+			List<SortDescription> sortDescription = null;
 			Predicate<object> filter = null;
 
 			if (fvListView.ItemsSource != null)
 			{
 				ICollectionView currentView = CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
-				sortDescription = currentView.SortDescriptions;
+				sortDescription = currentView.SortDescriptions.ToList();
 				filter = currentView.Filter;
 			}
 
@@ -139,6 +139,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 			ICollectionView collectionView = CollectionViewSource.GetDefaultView(fvListView.ItemsSource);
 			if (sortDescription != null)
 			{
+				collectionView.SortDescriptions.Clear();
 				foreach (SortDescription sd in sortDescription)
 					collectionView.SortDescriptions.Add(sd);
 			}
