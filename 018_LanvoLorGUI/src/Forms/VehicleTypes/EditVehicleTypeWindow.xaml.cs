@@ -295,15 +295,15 @@ namespace LanvoLor.GUI.Forms.VehicleTypes {
         }
 
         /// <summary>
-        /// Cancel rolls back world changes only on a first-level window, then closes, which still
-        /// runs the unsaved-changes check in Window_Closing.
+        /// Cancel closes, which still runs the unsaved-changes check in Window_Closing, and then
+        /// rolls back world changes only on a first-level window that really closed.
         /// </summary>
         private void btnCancelClick(object sender, RoutedEventArgs e) {
-            if (IsFirstLevelWindow) {
+            Close();
+
+            if (IsFirstLevelWindow && !IsVisible) {
                 _glDocument.World.CancelChanges();
             }
-
-            Close();
         }
 
         private void Window_Closing(object sender, CancelEventArgs e) {
