@@ -128,7 +128,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes
                         Application.Current.Resources["vehicleType_editVehicleTypeWindowTitle"],
                         ((VehicleType)this.fvListView.SelectedItem).Name),
                     Owner = this,
-                    IsNew = true,
+                    IsNew = false,
                     IsFirstLevelWindow = true
                 };
                 // The type is reselected only when the dialog confirms. The list is reloaded
