@@ -629,16 +629,16 @@ namespace LanvoLor.GUI.GuiEvents
                                 {
                                     // The offset is signed so that crew travel blocks follow the
                                     // dragged edge. Ending 7200 and resizing to 7500 gives +300;
-                                    // starting 3600 and resizing to 3300 gives 3600-3300 = +300,
+                                    // starting 3600 and resizing to 3300 gives 3300-3600 = -300,
                                     // which is added to the crew block.
                                     timeOffset = newTime - dutyWorkBlock.EndTime;
                                 }
                                 else
                                 {
-                                    // On the start edge the formula is reversed, so moving the
-                                    // start later gives a negative offset. Starting 3600 and
-                                    // resizing to 3900 gives -300.
-                                    timeOffset = dutyWorkBlock.StartTime - newTime;
+                                    // On the start edge the offset is also the new time minus the
+                                    // old edge, so moving the start later gives a positive offset.
+                                    // Starting 3600 and resizing to 3900 gives +300.
+                                    timeOffset = newTime - dutyWorkBlock.StartTime;
                                 }
 
                                 // move crew travel times attached to the resized edge
@@ -985,7 +985,7 @@ namespace LanvoLor.GUI.GuiEvents
                             {
                                 var affectedVehicleDuties = new List<VehicleDuty> ();
                                 var workBlock = driverDutyAction.AddTrip(driverDuty, trip, ref workBlocksToRefresh, ref overlappingWorkBlocksToUpdate, ref selectedWorkBlocks, ref affectedVehicleDuties);
-                                newValidationErrors = DutiesValidationEngine.GetDriverDutyValidation(driverDuty, workBlock, trip);
+                                newValidationErrors.AddRange(DutiesValidationEngine.GetDriverDutyValidation(driverDuty, workBlock, trip));
                                 foreach (var vehicleDuty in affectedVehicleDuties)
                                 {
                                     newValidationErrors.AddRange(DutiesValidationEngine.GetVehicleDutyValidation(vehicleDuty, workBlock, trip));
@@ -2367,9 +2367,8 @@ namespace LanvoLor.GUI.GuiEvents
                             foreach (var trip in tripsWithOverlapping)
                             {
                                 var workBlock = vehicleDutyAction.AddTrip(currentVehicleDuty, trip, ref workBlocksToDelete);
-                                // Only the errors from the last overlapping trip are kept, because
-                                // each pass replaces the list.
-                                newValidationErrors = DutiesValidationEngine.GetVehicleDutyValidation(currentVehicleDuty, workBlock, trip);
+                                // The errors from every overlapping trip are gathered in the list.
+                                newValidationErrors.AddRange(DutiesValidationEngine.GetVehicleDutyValidation(currentVehicleDuty, workBlock, trip));
                             }
                             if (newValidationErrors.Count > 0)
                             {
