@@ -114,11 +114,9 @@ namespace LanvoLor.GUI.Help
 
         private static void Executed(object sender, ExecutedRoutedEventArgs args)
         {
-            // The keyword is read only from the window containing the original source, while the
-            // file name is searched upward from the source itself.
+            // The keyword and the file name are both searched upward from the source itself.
             DependencyObject source = args.OriginalSource as DependencyObject;
-            DependencyObject window = Window.GetWindow(source);
-            var keyword = GetKeyword(window);
+            var keyword = FindKeyword(source);
             // With no keyword the help file opens at its default page.
             if (!string.IsNullOrEmpty(keyword))
             {
@@ -147,9 +145,31 @@ namespace LanvoLor.GUI.Help
                 {
                     return fileName;
                 }
+                if (!(sender is Visual || sender is System.Windows.Media.Media3D.Visual3D))
+                {
+                    return null;
+                }
                 return FindFilename(VisualTreeHelper.GetParent(sender));
             }
   
+            return null;
+        }
+
+        private static string FindKeyword(DependencyObject sender)
+        {
+            while (sender != null)
+            {
+                string keyword = GetKeyword(sender);
+                if (!string.IsNullOrEmpty(keyword))
+                {
+                    return keyword;
+                }
+                if (!(sender is Visual || sender is System.Windows.Media.Media3D.Visual3D))
+                {
+                    return null;
+                }
+                sender = VisualTreeHelper.GetParent(sender);
+            }
             return null;
         }
 
