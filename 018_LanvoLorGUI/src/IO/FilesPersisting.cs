@@ -526,7 +526,7 @@ namespace LanvoLor.GUI.IO
                     {
                         // Resolves only against parameters that are already in the config, meaning
                         // base parameters or ones converted earlier in this loop.
-                        modelParameter.DimensionParameter = modelConfig.GetParameter(dimensionParameter.GetKey());
+                        modelParameter.DimensionParameter = modelConfig.GetParameterByName(dimensionParameter.Get<string>("Name"));
                     }
 
                     modelParameter.DimensionParameterDelta = p.Get<int?>("DimensionParameterDelta");
@@ -617,8 +617,9 @@ namespace LanvoLor.GUI.IO
                     ParameterValue modelPV = (ParameterValue)currentWorld.NewElement(pv.GetKey());
                     modelPV.Value = pv.Get<double?>("Value");
                     modelPV.Index = pv.Get<int?>("Index");
-                    // Matched by key, so only non-base parameters copied above are found here.
-                    modelPV.Parameter = modelConfig.GetParameter(pv.Get<DomainElement>("Parameter").GetKey());
+                    // Matched by parameter name rather than by key, because old base parameters
+                    // were not copied and the new ones have their own keys.
+                    modelPV.Parameter = modelConfig.GetParameterByName(pv.Get<DomainElement>("Parameter").Get<string>("Name"));
 
                     modelDD.AddParameterValue(modelPV);
                 }
