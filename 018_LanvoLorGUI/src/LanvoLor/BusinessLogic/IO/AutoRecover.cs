@@ -57,9 +57,9 @@ namespace LanvoLor.BusinessLogic.IO
 
                 // Whole minutes since 1970 in local time; 10 minutes past the epoch produces a
                 // name ending "10.glx". Two unsaved documents saved in the same minute share the
-                // name.
+                // name, so the temporary copy carries a unique prefix.
                 glxFileName = resources["MainWindow_EmptyDocumentFileName"].ToString() + ((int)since1970.TotalMinutes) + ".glx";
-                glxFileNameTemp = "~" + glxFileName;
+                glxFileNameTemp = "~" + Guid.NewGuid().ToString("N") + "_" + glxFileName;
 
                 temporaryFilePath = _temporaryFilesFolderPath + "\\" + glxFileNameTemp;
 
@@ -91,10 +91,10 @@ namespace LanvoLor.BusinessLogic.IO
             }
             else
             {
-                // Named after the real file, so documents with the same name in different folders
-                // share one temporary copy.
+                // Named after the real file plus a hash of its full path, so documents with the
+                // same name in different folders get separate temporary copies.
                 glxFileName = Path.GetFileName(currentFilePath);
-                glxFileNameTemp = "~" + glxFileName;
+                glxFileNameTemp = "~" + currentFilePath.ToLowerInvariant().GetHashCode().ToString("X8") + "_" + glxFileName;
 
                 temporaryFilePath = _temporaryFilesFolderPath + "\\" + glxFileNameTemp;
 
