@@ -376,9 +376,11 @@ namespace LanvoLor.GUI {
                     ClearGridDetailsStatus();
                     WorkBlock workBlock = _glElements.GlWorld.GlDocument.Schedule.GetWorkBlock(workBlocksSelected[0].WorkBlockId);
                     if (workBlock != null) {
-                        // Unlike the vehicle-duty view, the duty here is not checked for null
+                        // As in the vehicle-duty view, the duty here is checked for null
                         // before its Name is read.
                         DriverDuty driverDuty = _glElements.GlWorld.GlDocument.Schedule.GetDriverDuty(workBlocksSelected[0].DutyId);
+                        if (driverDuty == null)
+                            break;
                         List<string> labelsContent =
                         new List<string>
                         {
