@@ -561,12 +561,15 @@ namespace LanvoLor.GUI
                     tripIsUsed = tripActionBl.IsUsed(tripToDelete);
                 }
 
-                // If the planner declines here, the method returns after trips earlier in the loop
-                // were already removed from the schedule, without refreshing the view or
-                // confirming the changes.
+                // If the planner declines here, the pending removals of trips earlier in the loop
+                // are cancelled before the method returns.
                 if (!userContinueDeleteTripUsed && tripIsUsed)
                 {
-                    if (!Messages.ShowYesNo(this, MyResources[windowTitle].ToString(), MyResources["trip_DeleteTripInUse"].ToString())) return;
+                    if (!Messages.ShowYesNo(this, MyResources[windowTitle].ToString(), MyResources["trip_DeleteTripInUse"].ToString()))
+                    {
+                        _glElements.GlWorld.CancelChanges();
+                        return;
+                    }
 
                     userContinueDeleteTripUsed = true;
                 }
