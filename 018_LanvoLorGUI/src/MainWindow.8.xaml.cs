@@ -660,8 +660,8 @@ namespace LanvoLor.GUI
                         if (arrErrors_.Count > 0)
                             MessageErrors.GetMessageErrors(MyResources, arrErrors_, ref arrErrors, ref messageErrors);
 
-                        // If there are errors, the dialog is shown, but nothing here cancels the
-                        // changes already made to the duties in memory. Only the path with no
+                        // If there are errors, ShowWorkBlockHasErrors shows the dialog and cancels
+                        // the changes already made to the duties in memory. Only the path with no
                         // errors confirms them and redraws.
                         if (!messageErrors.Equals(String.Empty))
                             ShowWorkBlockHasErrors(messageErrors, arrErrors);
