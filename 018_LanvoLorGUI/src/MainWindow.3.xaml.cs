@@ -32,11 +32,10 @@ namespace LanvoLor.GUI
                 else
                 {
                     int firstChar = CurrentFilePath.LastIndexOf("\\"),
-                        lastChar = CurrentFilePath.LastIndexOf(".") - 1;
+                        lastChar = CurrentFilePath.LastIndexOf(".") > firstChar ? CurrentFilePath.LastIndexOf(".") - 1 : CurrentFilePath.Length - 1;
                     // Takes the text between the last backslash and the last dot. For
                     // "C:\Plans\Route 5.glx", firstChar is 8 and lastChar is 15, giving "Route 5".
-                    // A path whose last dot comes before its last backslash gives a negative
-                    // length, and Substring throws.
+                    // A file name without a dot is taken whole.
                     documentTitle = CurrentFilePath.Substring(firstChar + 1, lastChar - firstChar);
                 }
                 var result = Messages.ShowWindow(MessageType.YesNoCancelWarning, this,
@@ -393,7 +392,7 @@ namespace LanvoLor.GUI
                 else
                 {
                     int firstChar = CurrentFilePath.LastIndexOf("\\"),
-                        lastChar = CurrentFilePath.LastIndexOf(".") - 1;
+                        lastChar = CurrentFilePath.LastIndexOf(".") > firstChar ? CurrentFilePath.LastIndexOf(".") - 1 : CurrentFilePath.Length - 1;
                     documentTitle = CurrentFilePath.Substring(firstChar + 1, lastChar - firstChar);
                 }
                 var result = Messages.ShowWindow(MessageType.YesNoCancelWarning, this,

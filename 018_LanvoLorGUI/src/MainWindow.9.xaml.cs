@@ -164,8 +164,8 @@ namespace LanvoLor.GUI
                         }
                         if (errors.Count > 0) MessageErrors.GetMessageErrors(MyResources, errors, ref messageForTable, ref titleTable);
                         // A non-empty table title is the signal that errors were found; when it is
-                        // set nothing is confirmed or moved and the duty changes made above stay
-                        // pending.
+                        // set nothing is confirmed or moved and ShowWorkBlockHasErrors rolls back the
+                        // duty changes made above.
                         if (!titleTable.Equals(string.Empty))
                         {
                             ShowWorkBlockHasErrors(titleTable, messageForTable);
@@ -614,8 +614,7 @@ namespace LanvoLor.GUI
         /// <summary>
         /// The title shows the file name without folder and extension, followed by the application
         /// title. For example, C:\a\plan.gl gives indexInit 4 and indexEnd 9, so the substring
-        /// starting at 5 with length 5 is "plan". A path without a dot gives a negative length,
-        /// which throws.
+        /// starting at 5 with length 5 is "plan". A file name without a dot is shown whole.
         /// </summary>
         private void SetDocumentTitle(bool isNew)
         {
@@ -628,7 +627,7 @@ namespace LanvoLor.GUI
             if (!String.IsNullOrEmpty(SelectedFilePath))
             {
                 int indexInit = SelectedFilePath.LastIndexOf("\\");
-                int indexEnd = SelectedFilePath.LastIndexOf(".") - 1;
+                int indexEnd = SelectedFilePath.LastIndexOf(".") > indexInit ? SelectedFilePath.LastIndexOf(".") - 1 : SelectedFilePath.Length - 1;
                 Title = string.Format("{0} - {1}", SelectedFilePath.Substring(indexInit + 1, indexEnd - indexInit), MyResources["MainWindow_Title"]);
             }
             else
