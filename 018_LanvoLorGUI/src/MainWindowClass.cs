@@ -2233,11 +2233,12 @@ namespace LanvoLor.GUI
                                     previousWorkBlock = workBlock;
 
                                     // Crew travel time blocks cannot be joined in the driver view.
-                                    // Meeting one returns false without cancelling, even if
-                                    // earlier pairs were already joined in this call.
+                                    // Meeting one cancels the pending changes, including pairs
+                                    // already joined in this call, and returns false.
                                     if (firstWorkBlock.IsCrewTravelTime || workBlock.IsCrewTravelTime)
                                     {
                                         Dradetro.WPF.UI.Controls.Messages.ShowError(owner, (string)resources["Message_JoinWorkBlocks_Error_WindowTitle"], (string)resources["Message_JoinWorkBlocks_CrewTravelTime_WindowMessage"]);
+                                        glElements.GlWorld.CancelChanges();
                                         return false;
                                     }
 
