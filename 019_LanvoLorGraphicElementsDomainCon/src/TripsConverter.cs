@@ -69,8 +69,8 @@ namespace LanvoLor.GraphicElementsDomainConverters
 
     /// <summary>
     /// Reuses an existing graph trip: ids, work-block times and driver colour are reset so stale
-    /// data from an earlier conversion does not survive. VehicleDutyColor is not reset, so a colour
-    /// from an earlier call stays and stops the vehicle lookup below from running again.
+    /// data from an earlier conversion does not survive. VehicleDutyColor is reset as well, so the
+    /// vehicle lookup below runs again on every call.
     /// </summary>
     public Trip ConvertTrip(Trip graphTrip, LanvoLor.Domain.Schedule.Trip trip, bool isToSetColor)
     {
@@ -81,6 +81,7 @@ namespace LanvoLor.GraphicElementsDomainConverters
       graphTrip.VehicleDutyIds.Clear();
       graphTrip.WorkBlocksTimes.Clear();
       graphTrip.DriverDutyColor = null;
+      graphTrip.VehicleDutyColor = null;
 
       if (isToSetColor)
       {
