@@ -344,7 +344,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 else
                 {
 
-                    if (pathIsSubPath(emptyTrip.PathId))
+                    if (pathIsSubPath(emptyTrip.PathId, emptyTrip.StartNodeId, emptyTrip.EndNodeId))
                     {
 
                         path = _world.GlDocument.Network.GetPathById(emptyTrip.PathId);
@@ -377,27 +377,30 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         }
 
         /// <summary>
-        /// Returns true as soon as any network path has more than two nodes; pathId is not used in
-        /// the test.
+        /// Returns true when the path with pathId has more than two nodes and the trip runs from
+        /// one of its nodes to a later one, other than the path's own first and last nodes.
         /// </summary>
-        public bool pathIsSubPath(int pathId)
+        public bool pathIsSubPath(int pathId, int startNodeId, int endNodeId)
         {
-            foreach (Path p in this._world.GlDocument.Network.Paths)
+            Path p = this._world.GlDocument.Network.GetPathById(pathId);
+            if (p == null) return false;
+            string startNodeKey = this._world.GlDocument.Network.GetNode(startNodeId).GetKey();
+            string endNodeKey = this._world.GlDocument.Network.GetNode(endNodeId).GetKey();
+            if (p.PathNodesCount > 2)
             {
-                if (p.PathNodesCount > 2)
+                List<string> nodeKeys = new List<string>();
+                foreach (PathNode pathNode in p.PathNodes) nodeKeys.Add(pathNode.Node.GetKey());
+                for (int i = 0; i < p.PathNodesCount - 1; i++)
                 {
-                    for (int i = 0; i < p.PathNodesCount - 1; i++)
+                    for (int j = 1; j < p.PathNodesCount; j++)
                     {
-                        for (int j = 1; j < p.PathNodesCount; j++)
+                        if (i == 0 && j == p.PathNodesCount - 1)
                         {
-                            if (i == 0 && j == p.PathNodesCount - 1)
-                            {
-                                continue;
-                            }
-                            if (i < j)
-                            {
-                                return true;
-                            }
+                            continue;
+                        }
+                        if (i < j && nodeKeys[i] == startNodeKey && nodeKeys[j] == endNodeKey)
+                        {
+                            return true;
                         }
                     }
                 }
