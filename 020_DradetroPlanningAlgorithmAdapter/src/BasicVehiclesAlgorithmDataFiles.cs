@@ -143,8 +143,9 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             using (StreamWriter streamWriter = new StreamWriter(@"Trips.dat"))
             {
                 
-                // This removes trips from schedule.Trips while enumerating that same collection.
-                // It also changes the schedule itself, not only the exported data.
+                // schedule.Trips is a fresh copy on every read, so trips can be removed from the
+                // schedule while it is enumerated. This changes the schedule itself, not only the
+                // exported data.
                 foreach (var t in schedule.Trips)
                 {
                     if (t.IsEmpty && t.IsGenerated && t.WorkBlocks.Count == 0)
@@ -216,14 +217,12 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     List<IElement> pathNodes = p.PathNodes.ToList();
                     int max = pathNodes.Count;
                     // For an empty path, every ordered pair of nodes (k<j) becomes a segment. Its
-                    // distance is the running sum from node k through node j. For example, 4 nodes
+                    // distance is the running sum of the legs after node k up to node j. For example, 4 nodes
                     // give 6 segments.
                     for (int k = 0; k < max; k++)
                     {
                         PathNode pathNode1 = (PathNode)pathNodes[k];
                         int duration = 0;
-                        if (pathNode1.Distance != null)
-                            duration += pathNode1.Distance.Value;
                         for (int j = k + 1; j < max; j++)
                         {
                             StringBuilder segment = new StringBuilder(" ");
