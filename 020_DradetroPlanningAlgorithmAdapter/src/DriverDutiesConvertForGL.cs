@@ -594,16 +594,15 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                                     }
                                     else
                                     {
-                                        foreach (Trip trip in workblock.OrderedTrips)
+                                        foreach (Trip trip in Enumerable.Reverse(workblock.OrderedTrips))
                                         {
                                             if (trip != null)
                                             {
-                                                // This takes the trip's first passing node even when
-                                                // resolving the end node, the same pattern as the
-                                                // start branch.
+                                                // This takes the last trip's last passing node when
+                                                // resolving the end node, mirroring the start branch.
                                                 if (trip.EndTimeInt <= endTime)
                                                 {
-                                                    endNodeId = trip.OrderedPassingTimes[0].Node.Id;
+                                                    endNodeId = trip.OrderedPassingTimes.Last().Node.Id;
                                                 }
                                                 else
                                                 {
