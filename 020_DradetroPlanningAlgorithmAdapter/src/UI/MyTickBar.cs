@@ -15,10 +15,10 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
             int tickcount;
             double d_ticksize;
 
-            // Example: Minimum 0, Maximum 10, TickFrequency 2 gives 6 then 5, so labels are drawn
+            // Example: Minimum 0, Maximum 10, TickFrequency 2 gives 5, so labels are drawn
             // for i = 0..5.
-            tickcount = (int)((Maximum - Minimum) / TickFrequency) + 1;
-            if ((Maximum - Minimum) % TickFrequency == 0) tickcount--;//所有分割线
+            tickcount = (int)Math.Ceiling((Maximum - Minimum) / TickFrequency);
+            if ((Maximum - Minimum) % TickFrequency != 0) tickcount--;//所有分割线
             // This is the pixel gap between labels. TickFrequency must be nonzero and Maximum must
             // differ from Minimum.
             d_ticksize = (double)actualSize.Width * TickFrequency / (Maximum - Minimum);//分割线之间的距离
