@@ -8,8 +8,7 @@ using System.Globalization;
 namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
 {
     /// <summary>
-    /// Draws only the Minimum and Maximum labels, placed where MyTickBar would put its first and
-    /// last labels.
+    /// Draws only the Minimum and Maximum labels, at the start and the end of the bar.
     /// </summary>
     public class MyTickBar_ShowMinMax : TickBar
     {
@@ -19,8 +18,8 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
             int tickcount;
             double d_ticksize;
 
-            // Example: range 0 to 7 with TickFrequency 2 gives tickcount 4, so the Maximum label
-            // sits at x = 4 * width * 2 / 7, beyond the width of the bar.
+            // Example: range 0 to 7 with TickFrequency 2 gives tickcount 4, so x = 4 * width * 2 / 7
+            // would lie beyond the width of the bar; the Maximum label is kept at the bar's end.
             tickcount = (int)((Maximum - Minimum) / TickFrequency) + 1;
             if ((Maximum - Minimum) % TickFrequency == 0) tickcount--;//所有分割线
             d_ticksize = (double)actualSize.Width * TickFrequency / (Maximum - Minimum);//分割线之间的距离
@@ -46,7 +45,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
             new Typeface("Verdana"),
             9,
             Brushes.Black);
-            dc.DrawText(text, new Point(d_ticksize * tickcount, 30));
+            dc.DrawText(text, new Point(Math.Min(d_ticksize * tickcount, actualSize.Width), 30));
         }
     }
 }
