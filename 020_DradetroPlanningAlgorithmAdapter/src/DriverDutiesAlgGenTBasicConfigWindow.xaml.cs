@@ -728,7 +728,14 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
     {
         if (!e.Cancelled)
         {
-            if (e.Result != null)
+            if (e.Error != null)
+            {
+                // A failed worker has no result to read; the error is shown and, as with no
+                // result, nothing is copied.
+                Messages.ShowErrorWithDetails(this, this.Title, e.Error.Message, e.Error.ToString());
+                _output = _world;
+            }
+            else if (e.Result != null)
             {
                 _output = e.Result;
             }

@@ -294,6 +294,13 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                btnCancel.IsEnabled = false;
+                UpdateProgressBar(0, String.Format("E_{0}", e.Error.Message));
+                Messages.ShowErrorWithDetails(this, this.Title, e.Error.Message, e.Error.ToString());
+                return;
+            }
             // A cancelled run leaves _world untouched and only appends the cancel message.
             if (!e.Cancelled)
             {
