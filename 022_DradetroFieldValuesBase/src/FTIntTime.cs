@@ -67,10 +67,12 @@ namespace Dradetro.FieldValues.Base
 
             if ( val.HasValue )
             {
-                // Only negative values are rejected here; the min and max given to the constructor
-                // are not checked by this method.
+                // Negative values are rejected here; the min and max given to the constructor
+                // are checked by the base class.
                 if ( val < 0 )
                     throw new FVException( string.Format( Resource.ValueBigger, 0 ) );
+
+                base.Validate( val.Value );
 
                 // An int can never be greater than int.MaxValue, so this test is always false.
                 if ( val > int.MaxValue )
