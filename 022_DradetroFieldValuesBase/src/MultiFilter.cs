@@ -47,8 +47,8 @@ namespace Dradetro.FieldValues.Base
 		#region IFilter Members
 
 		/// <summary>
-		/// Under AND, a child's IsNot is applied here, so each child's own Verify is expected to
-		/// ignore it. Under OR, a child's IsNot is not applied.
+		/// Under AND and OR, a condition child's IsNot is applied here, since its own Verify ignores
+		/// it. A MultiFilter child applies its own IsNot in its Verify, so it is not applied again.
 		/// </summary>
 		public override bool Verify(IFieldValues element)
 		{
@@ -68,9 +68,11 @@ namespace Dradetro.FieldValues.Base
 			List<bool> vals = new List<bool>();
 			foreach (IFilter filter in _filters)
 			{
+				// This cast throws if the child is an IFilter that does not derive from Filter.
+				bool isNot = ((Filter)filter).IsNot && !(filter is MultiFilter);
 				if (_isOr)
 				{
-					if (filter.Verify(element))
+					if (filter.Verify(element) != isNot)
 					{
 						val = true;
 						break;
@@ -80,9 +82,7 @@ namespace Dradetro.FieldValues.Base
 				{
 					if (filter.Verify(element))
 					{
-						// This cast throws if the child is an IFilter that does not derive from
-						// Filter.
-						if (((Filter)filter).IsNot)
+						if (isNot)
 						{
 							val = false;
 							break;
@@ -90,7 +90,7 @@ namespace Dradetro.FieldValues.Base
 					}
 					else
 					{
-						if (!((Filter)filter).IsNot)
+						if (!isNot)
 						{
 							val = false;
 							break;
