@@ -172,11 +172,15 @@ namespace Dradetro.TorveLin.Controls {
             get { return _graphicsSettings; }
             set {
                 // Changing quality repaints only when a buffer already exists. The new settings
-                // reach the buffer's Graphics only when CreateBuffer builds a new buffer, not on
-                // this repaint.
+                // are applied to the existing buffer's Graphics before this repaint.
                 if (!_graphicsSettings.Equals(value)) {
                     _graphicsSettings = value;
                     if (_backBuffer != null) {
+                        lock (this.BufferAccessSyncRoot) {
+                            if (_backBuffer != null) {
+                                _graphicsSettings.Apply(_backBuffer.Graphics);
+                            }
+                        }
                         this.Repaint();
                     }
                 }
@@ -261,8 +265,11 @@ namespace Dradetro.TorveLin.Controls {
             // TryEnter never blocks the UI thread. If a background paint holds the buffer, this
             // frame is skipped and the next Refresh redraws it.
             if (Monitor.TryEnter(this.BufferAccessSyncRoot)) {
-                e.Graphics.DrawImage(_backBuffer.BufferedImage, 0, 0);
-                Monitor.Exit(this.BufferAccessSyncRoot);
+                try {
+                    e.Graphics.DrawImage(_backBuffer.BufferedImage, 0, 0);
+                } finally {
+                    Monitor.Exit(this.BufferAccessSyncRoot);
+                }
             }
 
             base.OnPaint(e);

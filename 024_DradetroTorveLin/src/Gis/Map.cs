@@ -1535,8 +1535,14 @@ namespace Dradetro.TorveLin.Gis
             // skipped, and the next CombineBitmaps calls Refresh again.
             if (Monitor.TryEnter(BufferSwitchingSyncRoot))
             {
-                e.Graphics.DrawImage(_OffScreenBitmap, 0, 0);
-                Monitor.Exit(BufferSwitchingSyncRoot);
+                try
+                {
+                    e.Graphics.DrawImage(_OffScreenBitmap, 0, 0);
+                }
+                finally
+                {
+                    Monitor.Exit(BufferSwitchingSyncRoot);
+                }
             }
 
             base.OnPaint(e);
