@@ -90,7 +90,7 @@ namespace Dradetro.TorveLin.Controls {
 			if(endAngle < startAngle) {
 				endAngle += 360;
 
-				if(test < 180)
+				if(test < startAngle)
 					test += 360;
 			}
 
