@@ -109,7 +109,7 @@ namespace Dradetro.TorveLin.Drawing
 		{
 			// The clone gets a new bitmap and Graphics of the same size. The Projection and
 			// Settings instances are shared, not copied.
-			return new GraphicsContext(_Projection, _Settings, _ProjectedExtent, _PixelExtent, _BackColor, _Rotation, _PaintReason, _CanCancel);
+			return new GraphicsContext(_Projection, _Settings, _UnrotatedProjectedExtent, _PixelExtent, _BackColor, _Rotation, _PaintReason, _CanCancel);
 		}
 
 		/// <summary>
@@ -474,9 +474,13 @@ namespace Dradetro.TorveLin.Drawing
 				_ProjectedExtent = RectangleFHelper.RotateAt(_ProjectedExtent, _Rotation, RectangleFHelper.Center(_ProjectedExtent));
 			}
 
-			_ReverseTransform = _Transform.Clone();
-			_ReverseTransform.Invert();
-			_ReverseTransform = _UnrotatedReverseTransform.Clone();
+			if (_Rotation.IsEmpty)
+				_ReverseTransform = _UnrotatedReverseTransform.Clone();
+			else
+			{
+				_ReverseTransform = _Transform.Clone();
+				_ReverseTransform.Invert();
+			}
 
 			// Drawing on Graphics in projected coordinates lands on the bitmap through this
 			// matrix, rotation included.
