@@ -64,7 +64,7 @@ namespace Dradetro.TorveLin.Drawing
             {
                 // Rotation turns about the centre of the buffer, (Width/2, Height/2). It uses size
                 // only, not the screen X and Y.
-                _transform.RotateAt(rotationDegrees, center);
+                _transform.RotateAt(rotationDegrees, center, MatrixOrder.Append);
             }
 
             // Create the inverse matrix.
