@@ -133,6 +133,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 			{
 				// SizeF.ToSize truncates, so 31.8 x 20.4 pixels become a 31 x 20 cache key.
 				Size size = context.ToPixelSize(rectangle).ToSize();
+				if (size.Width <= 0 || size.Height <= 0)
+				{ return; }
 				
 				Image image;
 
@@ -155,7 +157,11 @@ namespace Dradetro.TorveLin.Drawing.Styles
 					// Emptying the cache before inserting once it holds over 100 sizes caps it at
 					// 101 entries.
 					if (_ScaledImages.Count > 100)
-					{ _ScaledImages.Clear(); }
+					{
+						foreach (Image cached in _ScaledImages.Values)
+						{ cached.Dispose(); }
+						_ScaledImages.Clear();
+					}
 
 					_ScaledImages.Add(size, image);
 					context.Graphics.DrawImage(image, rectangle);
