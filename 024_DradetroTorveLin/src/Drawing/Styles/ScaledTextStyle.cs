@@ -295,8 +295,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 					pixelSize.Height = _MinimumHeight;
 				else pixelSize.Height = _MaximumHeight;
 
-				// A path with zero height makes this a division by zero.
-				float scale = context.ToProjectedSize(pixelSize).Height / graphicsPathBoundingExtent.Height;
+				// A path of zero height has nothing to scale and keeps its size.
+				float scale = graphicsPathBoundingExtent.Height != 0.0f ? context.ToProjectedSize(pixelSize).Height / graphicsPathBoundingExtent.Height : 1.0f;
 				Matrix matrix = new Matrix();
 				matrix.Scale(scale, scale);
 
@@ -328,8 +328,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 					pixelSize.Height = _MinimumHeight;
 				else pixelSize.Height = _MaximumHeight;
 
-				// A rectangle of zero height makes this a division by zero.
-				float scale = context.ToProjectedSize(pixelSize).Height / rectangle.Height;
+				// A rectangle of zero height has nothing to scale and keeps its size.
+				float scale = rectangle.Height != 0.0f ? context.ToProjectedSize(pixelSize).Height / rectangle.Height : 1.0f;
 
 				PointF rectangleCenter = RectangleFHelper.Center(rectangle);
 				rectangle.Width *= scale;
