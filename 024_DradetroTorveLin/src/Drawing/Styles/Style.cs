@@ -40,15 +40,18 @@ namespace Dradetro.TorveLin.Drawing.Styles {
 		/// </summary>
 		protected readonly object SyncRoot;
 
+		private readonly PaintRelay paintRelay;
+
 		/// <summary>
 		/// Initializes a new instance of the <see cref="Style"/>
 		/// class.
 		/// </summary>
 		protected Style() {
 			SyncRoot = new object();
-			// PaintStarted is a static event, so its handler list keeps this instance reachable.
-			// The finalizer cannot run until Dispose unsubscribes it.
-			GraphicsContext.PaintStarted += GraphicsContext_PaintStarted;
+			// PaintStarted is a static event, so it holds only a relay with a weak reference to
+			// this instance. The instance stays collectable without Dispose.
+			paintRelay = new PaintRelay(this);
+			GraphicsContext.PaintStarted += paintRelay.Handle;
 		}
 
 		/// <summary>
@@ -113,11 +116,11 @@ namespace Dradetro.TorveLin.Drawing.Styles {
 		/// </summary>
 		/// <param name="disposing"></param>
 		protected virtual void Dispose(bool disposing) {
-			// Unsubscribing happens only on explicit Dispose. Any exception from removing the
-			// handler is swallowed.
+			// Explicit Dispose unsubscribes at once; otherwise the relay removes itself after
+			// collection. Any exception from removing the handler is swallowed.
 			if (disposing) {
 				try {
-					GraphicsContext.PaintStarted -= GraphicsContext_PaintStarted;
+					GraphicsContext.PaintStarted -= paintRelay.Handle;
 				} catch { }
 			}
 		}
@@ -125,6 +128,22 @@ namespace Dradetro.TorveLin.Drawing.Styles {
 
 		private void GraphicsContext_PaintStarted(object sender, GraphicsContextEventArgs e) {
 			OnPaintStarted(e.GraphicsContext);
+		}
+
+		private sealed class PaintRelay {
+			private readonly WeakReference target;
+
+			public PaintRelay(Style style) {
+				target = new WeakReference(style);
+			}
+
+			public void Handle(object sender, GraphicsContextEventArgs e) {
+				Style style = (Style)target.Target;
+				if (style != null)
+					style.GraphicsContext_PaintStarted(sender, e);
+				else
+					GraphicsContext.PaintStarted -= Handle;
+			}
 		}
 
 		/// <summary>
