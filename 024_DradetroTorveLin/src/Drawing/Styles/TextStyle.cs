@@ -59,8 +59,13 @@ namespace Dradetro.TorveLin.Drawing.Styles {
     #region ICloneable<TextStyle> Members
     public new TextStyle Clone() {
       // The clone gets its own font and a new brush built only from the colour. Angle, BackColor,
-      // TextHeight and IsAngleAutomatic are not carried over.
-      return new TextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision);
+      // TextHeight and IsAngleAutomatic are copied over.
+      TextStyle clone = new TextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision);
+      clone.Angle = Angle;
+      clone.BackColor = BackColor;
+      clone.TextHeight = TextHeight;
+      clone.IsAngleAutomatic = IsAngleAutomatic;
+      return clone;
     }
     #endregion
 
