@@ -126,7 +126,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
             writer.WriteString((penArgb & 0xFFFFFF).ToString("X6"));
             writer.WriteString(";");
             writer.WriteString("stroke-opacity:#");
-            writer.WriteString((penArgb & 0xFF000000L).ToString("X2"));
+            writer.WriteString(((penArgb >> 24) & 0xFF).ToString("X2"));
             writer.WriteString(";");
             writer.WriteString("stroke-width:#");
             writer.WriteString(Pen.Width.ToString("G7", CultureInfo.InvariantCulture));
@@ -136,7 +136,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
             writer.WriteString((brushArgb & 0xFFFFFF).ToString("X6"));
             writer.WriteString(";");
             writer.WriteString("fill-opacity:#");
-            writer.WriteString((brushArgb & 0xFF000000L).ToString("X2"));
+            writer.WriteString(((brushArgb >> 24) & 0xFF).ToString("X2"));
             writer.WriteString(";");
             writer.WriteEndElement();
         }
