@@ -118,7 +118,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
             writer.WriteString((penArgb & 0xFFFFFF).ToString("X6"));
             writer.WriteString(";");
             writer.WriteString("stroke-opacity:#");
-            writer.WriteString((penArgb & 0xFF000000L).ToString("X2"));
+            writer.WriteString(((penArgb >> 24) & 0xFF).ToString("X2"));
             writer.WriteString(";");
             writer.WriteString("stroke-width:#");
             // Invariant culture keeps '.' as the decimal separator whatever the current locale.
