@@ -174,7 +174,7 @@ namespace Dradetro.TorveLin.Geodesy
       // Undoes the column offset applied in FromPosition, subtracting 8·((zone − 1) % 3) and the
       // base (−1 or 9). Example: zone 33, AA, column value 20 gives 20 − 16 + 1 = 5, so 500,000 m
       // before the digits are added.
-      e += (int)ret._gridColumn - (8 * ((ret._zoneNumber - 1) % 3)) + (ret._orientation == GridOrientation.AL ? -9 : 1);
+      e += ((((int)ret._gridColumn - (8 * ((ret._zoneNumber - 1) % 3)) + (ret._orientation == GridOrientation.AL ? -9 : 1)) % 24) + 24) % 24;
       e *= 100000.0;
 
       RowLetter row = ret._gridRow;
