@@ -98,6 +98,8 @@ namespace Dradetro.TorveLin.Geodesy
     {
       // The scan runs whenever the cache is empty, so it repeats on every call if no type
       // qualifies.
+      lock (_EPSGTypes)
+      {
       if (_EPSGTypes.Count == 0)
       {
         foreach (Type t in Assembly.GetExecutingAssembly().GetTypes())
@@ -119,6 +121,7 @@ namespace Dradetro.TorveLin.Geodesy
             }
           }
         }
+      }
       }
 
       foreach (Type t in _EPSGTypes)
