@@ -1650,7 +1650,7 @@ namespace Dradetro.TorveLin.Gis
         public void Pan(Point delta)
         {
             PointF[] points = new PointF[] { new PointF(delta.X, delta.Y) };
-            _WorldReverseTransform.TransformPoints(points);
+            _WorldReverseTransform.TransformVectors(points);
             Pan(points[0]);
         }
 
@@ -1691,7 +1691,7 @@ namespace Dradetro.TorveLin.Gis
             Position centerPosition = Projection.ToPosition(RectangleFHelper.Center(_CurrentProjectedExtent));
             PointF center = RectangleFHelper.Center(_CurrentProjectedExtent);
             PointF destination = Projection.ToPointF(centerPosition.TranslateTo(direction, distance));
-            RectangleF movement = new RectangleF(center.X, center.Y, destination.X, destination.Y);
+            RectangleF movement = new RectangleF(center.X, center.Y, destination.X - center.X, destination.Y - center.Y);
             Percent percent = new Percent(RectangleFHelper.Hypotenuse(movement) / RectangleFHelper.Hypotenuse(_CurrentProjectedExtent));
             Pan(direction, percent);
         }
@@ -2088,10 +2088,10 @@ namespace Dradetro.TorveLin.Gis
                 if (ProposeNewExtent(_CurrentProjectedExtent))
                 {
                     ReTransformContexts();
-                    _PermanentItems.Sort();
-                    if (!_PixelExtent.IsEmpty)
-                        _PermanentItemsPaintingWaitHandle.Set();
                 }
+                _PermanentItems.Sort();
+                if (!_PixelExtent.IsEmpty)
+                    _PermanentItemsPaintingWaitHandle.Set();
                 return true;
             }
             return false;
