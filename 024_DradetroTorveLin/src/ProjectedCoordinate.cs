@@ -53,7 +53,7 @@ namespace Dradetro.TorveLin
         public ProjectedCoordinate(Distance easting, Distance northing)
             : this(((easting.Units == northing.Units) ? easting.Value : easting.ToMeters().Value), 
                    ((northing.Units == easting.Units) ? northing.Value : northing.ToMeters().Value), 
-                   DistanceUnit.Meters)
+                   ((easting.Units == northing.Units) ? easting.Units : DistanceUnit.Meters))
         {
         }
 
@@ -290,7 +290,7 @@ namespace Dradetro.TorveLin
         {
             // The result keeps this instance's LinearUnit. For example, (100, 200) m plus an
             // offset of (5, 5) gives (105, 205) m.
-            return Add(offset.CoordinateValue.X, offset.CoordinateValue.Y);
+            return Add(offset.Easting.ToUnitType(_linearUnit).Value, offset.Northing.ToUnitType(_linearUnit).Value);
         }
 
         /// <summary>
@@ -318,7 +318,7 @@ namespace Dradetro.TorveLin
         {
             // The result keeps this instance's LinearUnit. For example, (100, 200) m minus (5, 5)
             // gives (95, 195) m.
-            return Subtract(offset.CoordinateValue.X, offset.CoordinateValue.Y);
+            return Subtract(offset.Easting.ToUnitType(_linearUnit).Value, offset.Northing.ToUnitType(_linearUnit).Value);
         }
 
         /// <summary>
@@ -370,9 +370,9 @@ namespace Dradetro.TorveLin
         /// </summary>
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            // formatProvider must be a CultureInfo. Any other provider makes the cast throw, and
-            // null makes the TextInfo access throw.
-            CultureInfo culture = (CultureInfo)formatProvider;
+            // When formatProvider is not a CultureInfo, the current culture supplies the list
+            // separator.
+            CultureInfo culture = formatProvider as CultureInfo ?? CultureInfo.CurrentCulture;
             // The culture's list separator goes between the two parts, giving "<easting> East,
             // <northing> North" where the separator is a comma.
             return String.Format("{0} East" + culture.TextInfo.ListSeparator + " {1} North", Easting.ToString(format, formatProvider), Northing.ToString(format, formatProvider));

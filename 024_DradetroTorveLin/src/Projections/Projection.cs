@@ -628,7 +628,8 @@ namespace Dradetro.TorveLin.Projections
 
 		public Position ToPosition(ProjectedCoordinate point)
 		{
-			return InversePointD(point.CoordinateValue);
+			// The inverse works in metres, so a coordinate in another unit is converted first.
+			return InversePointD(new PointD(point.Easting.ToMeters().Value, point.Northing.ToMeters().Value));
 		}
 
 		public Position ToPosition(PointF point)
