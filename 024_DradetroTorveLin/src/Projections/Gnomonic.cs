@@ -113,11 +113,11 @@ namespace Dradetro.TorveLin.Projections
 
             double sinc = Math.Sin(c);
             double cosc = ProjectorMath.SafeSqrt(1.0 - sinc * sinc);
-            // At the center the result is (0,0). Returning here also keeps the divisions by rh
-            // below from dividing by zero.
+            // At the center the result is the center latitude with longitude 0. Returning here
+            // also keeps the divisions by rh below from dividing by zero.
             if (Math.Abs(rh) <= EPS10)
             {
-                lp.Phi = 0.0;
+                lp.Phi = phi0;
                 lp.Lam = 0.0;
                 return lp;
             }
