@@ -105,7 +105,7 @@ namespace Dradetro.TorveLin.Projections
 
         public Latitude EquitorialLatitudeOne
         {
-            get { return _obliqueLatitude2.IsEmpty ? Latitude.Empty : _obliqueLatitude2; }
+            get { return _obliqueLatitude2.IsEmpty ? Latitude.Empty : _obliqueLatitude1; }
         }
 
         public Latitude EquitorialLatitudeTwo
@@ -115,7 +115,7 @@ namespace Dradetro.TorveLin.Projections
 
         public Longitude EquitorialLongitudeOne
         {
-            get { return _obliqueLongitude2.IsEmpty ? Longitude.Empty : _obliqueLongitude2; }
+            get { return _obliqueLongitude2.IsEmpty ? Longitude.Empty : _obliqueLongitude1; }
         }
 
         public Longitude EquitorialLongitudeTwo
@@ -308,7 +308,7 @@ namespace Dradetro.TorveLin.Projections
         }
 
         /// <summary>
-        /// Same body as DeprojectOblique; it is installed when the absolute alpha is at most EPS10.
+        /// Inverse of ProjectTransverse; it is installed when the absolute alpha is at most EPS10.
         /// </summary>
         private PointD DeprojectTransverse(PointD xy)
         {
@@ -323,8 +323,8 @@ namespace Dradetro.TorveLin.Projections
                 sinphi = Math.Sin(lp.Phi);
                 cosphi = Math.Cos(lp.Phi);
 
-                lp.Phi = (double)ProjectorMath.SafeAsin(sphip * sinphi + cphip * cosphi * coslam);
-                lp.Lam = (double)ProjectorMath.SafeAtan2(cosphi * Math.Sin(lp.Lam), sphip * cosphi * coslam - cphip * sinphi);
+                lp.Phi = (double)ProjectorMath.SafeAsin(cosphi * coslam);
+                lp.Lam = (double)ProjectorMath.SafeAtan2(cosphi * Math.Sin(lp.Lam), -sinphi);
             }
 
             return lp;
