@@ -45,7 +45,7 @@ namespace Dradetro.TorveLin.Projections
             /* in fact, this is negative of cos(c) */
             if (Math.Abs(rh) <= EPS10)
             {
-                lp.Phi = 0.0;
+                lp.Phi = phi0;
                 lp.Lam = 0.0;
                 return lp;
             }
