@@ -54,6 +54,8 @@ namespace Dradetro.TorveLin.Projections
 
 		private static Projection _Default;
 
+		private static Projection _DefaultEquidistant;
+
 		private DistanceUnit _DrawingUnit;
 
 		private Ellipsoid _ellipsoid;
@@ -925,16 +927,16 @@ namespace Dradetro.TorveLin.Projections
 		{
 			get
 			{
-				// Shares _Default with Default, so whichever getter runs first fixes the type both
-				// return, and setting either replaces both.
-				if (_Default == null)
+				// Kept in its own field, apart from Default, so each property returns and replaces
+				// only its own instance.
+				if (_DefaultEquidistant == null)
 				{
-					_Default = new EquidistantCylindrical();
-					_Default.SetTitle("Plate Caree");
+					_DefaultEquidistant = new EquidistantCylindrical();
+					_DefaultEquidistant.SetTitle("Plate Caree");
 				}
-				return _Default;
+				return _DefaultEquidistant;
 			}
-			set { _Default = value; }
+			set { _DefaultEquidistant = value; }
 		}
 
 		private DistanceUnit DrawingUnit
@@ -1131,6 +1133,7 @@ namespace Dradetro.TorveLin.Projections
 				// Set after the base constructor, so DrawingScalar becomes the factor for one
 				// metre converted to metres.
 				DrawingUnit = DistanceUnit.Meters;
+				SetIsDefaultHandlingEnabled(false);
 				Project = ProjectAll;
 				Deproject = DeprojectAll;
 			}
