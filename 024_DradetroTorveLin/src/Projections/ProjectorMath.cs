@@ -521,7 +521,7 @@ namespace Dradetro.TorveLin.Projections
         public static double Ssmall(double phi, double sinphi, double e)
         {
             sinphi *= e;
-            return Math.Tan(0.5 * (HALFPI + phi)) / Math.Pow((1.0 - sinphi) / (1.0 + sinphi), 0.5 * e);
+            return Math.Tan(0.5 * (HALFPI + phi)) * Math.Pow((1.0 - sinphi) / (1.0 + sinphi), 0.5 * e);
         }
 
         public static PointD Translate(PointD lp, Trans en)
@@ -595,11 +595,11 @@ namespace Dradetro.TorveLin.Projections
             switch (en.Mode)
             {
                 case (int)TransTypes.NormalizerPlus:
-                    lp.Lam -= en.Beta;
+                    coslam = Math.Cos(lp.Lam -= en.Beta);
                     double tsin = Math.Sin(lp.Phi);
                     y = Math.Asin(en.Sinal * tsin + en.Cosal * cosphi * coslam);
-                    x = Math.Atan(cosphi * Math.Sin(lp.Lam) / (en.Sinal * cosphi *
-                       coslam - en.Cosal * tsin));
+                    x = Math.Atan2(cosphi * Math.Sin(lp.Lam), en.Sinal * cosphi *
+                       coslam - en.Cosal * tsin);
                     break;
 
                 case (int)TransTypes.CenterMeridian:
