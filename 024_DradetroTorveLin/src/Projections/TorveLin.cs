@@ -147,13 +147,16 @@ namespace Dradetro.TorveLin.Projections {
 			if (IsEllipse) {
 				t = ScaleAtOriginMercatorGeneric;
 				if (isRPSet) {
-					t = ProjectorMath.Msmall(Math.Sin(0.0), Math.Cos(0.0), Ellipsoid.EccentricitySquared);
+					t = ProjectorMath.Msmall(Math.Sin(ReferenceParallelMercatorGeneric.ToRadians().Value), Math.Cos(ReferenceParallelMercatorGeneric.ToRadians().Value), Ellipsoid.EccentricitySquared);
 				}
                 SetScaleAtOrigin(t);
 				Project = new Forward(ProjectEllipse);
 				Deproject = new Inverse(DeprojectEllipse);
 			}
 			else {
+				if (isRPSet) {
+					SetScaleAtOrigin(Math.Cos(ReferenceParallelMercatorGeneric.ToRadians().Value));
+				}
 				Project = new Forward(ProjectSphere);
 				Deproject = new Inverse(DeprojectSphere);
 			}
