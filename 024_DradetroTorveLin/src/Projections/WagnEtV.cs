@@ -106,6 +106,10 @@ namespace Dradetro.TorveLin.Projections
             var y = falseNorthing.Value;
             // Packs the offsets the way Initialize unpacks them: 270 and 360 give 270360.
             _gridNumber = (Int32) (x*1000.0 + y);
+
+            // This must follow the assignment of _gridNumber, since Initialize derives the false
+            // easting and northing from it.
+            Initialize();
         }
 
         private PointD DeprojectAll(PointD xy)
@@ -130,16 +134,17 @@ namespace Dradetro.TorveLin.Projections
 
         protected override void Initialize()
         {
-            base.Initialize();
-
             // For example, 270360 gives x = 270.36, fe = 270, and fn close to 360, since floating
             // point can leave it slightly off.
             var x = _gridNumber*0.001;
-            var fe = Math.Round(x);
+            var fe = (Double) (_gridNumber/1000);
             var fn = (x - fe)*1000;
 
             SetFalseEasting(Distance.FromKilometers(fe));
             SetFalseNorthing(Distance.FromKilometers(fn));
+
+            // The base derives the false offsets it applies from the values set above.
+            base.Initialize();
 
             Project = ProjectAll;
             Deproject = DeprojectAll;
