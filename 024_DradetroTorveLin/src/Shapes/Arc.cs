@@ -33,11 +33,12 @@ namespace Dradetro.TorveLin.Shapes
         protected override GraphicsPath CalculateGraphicsPath()
         {
             GraphicsPath graphics_path = new GraphicsPath();
-            // The values are passed to AddArc, which takes a start angle and a sweep. The second
-            // value is therefore used as a sweep length from the start, not as an end bearing. The
-            // angles follow GDI+ conventions: measured clockwise from the positive x-axis, not
-            // from north.
-            graphics_path.AddArc(ProjectedExtent, Convert.ToSingle((object)_Start), Convert.ToSingle((object)_End));
+            // AddArc takes a start angle and a sweep, measured clockwise from the positive x-axis.
+            // The azimuths are measured clockwise from north, so the start is shifted by -90 degrees
+            // and the sweep is the clockwise distance from the start azimuth to the end azimuth.
+            float start = (float)_Start.DecimalDegrees;
+            float sweep = (((float)_End.DecimalDegrees - start) % 360f + 360f) % 360f;
+            graphics_path.AddArc(ProjectedExtent, start - 90f, sweep);
             return graphics_path;
         }
 
