@@ -478,7 +478,7 @@ namespace Dradetro.TorveLin.Shapes
                             // convert to bitmap pixels and re-convert back to projected to
                             // ensure the extent has integer edges so that the existing image redraw
                             // within the new graphicsContext doesn't produce artifacts
-                            Rectangle r = Rectangle.Round(_CacheGraphicsContext.ToPixelUnrotated(newProjectedExtent));
+                            Rectangle r = Rectangle.Round(_CacheGraphicsContext.ToPixelUnrotated(_OverrunExtent));
                             // Snaps the reused area to whole cache pixels so the copied image
                             // lands on exact pixel boundaries.
                             _OverrunExtent = _CacheGraphicsContext.ToProjectedUnrotated(r);
@@ -523,6 +523,7 @@ namespace Dradetro.TorveLin.Shapes
                     newGraphicsContext.Graphics.ResetTransform();
                     newGraphicsContext.Graphics.DrawImage(drawGC.ProjectedImage, projected, drawGC.PixelExtent,
                                                           GraphicsUnit.Pixel);
+                    drawGC.Dispose();
                 }
 
                 // The old bitmap is released only after its pixels were copied into the new one.
