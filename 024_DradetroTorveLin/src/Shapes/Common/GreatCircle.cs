@@ -76,7 +76,7 @@ namespace Dradetro.TorveLin.Shapes.Common
             Add(_Start);
 
             // get the distance between points
-            Distance distance = _Start.DistanceTo(_End).Divide(_PointCount - 2);
+            Distance distance = _Start.DistanceTo(_End).Divide(_PointCount + 1);
 
             // capture the start position in temp variable
             Position temp = _Start;
