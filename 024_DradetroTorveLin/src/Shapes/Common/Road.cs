@@ -260,12 +260,14 @@ namespace Dradetro.TorveLin.Shapes.Common
                 {
                     _Shields.Clear();
                     _Shields = null;
+                    _ShieldCount = 0;
                 }
                 PaintMethod = PaintExistingPath;
                 return result;
             }
 
             var names = _Text.Split(',');
+            if (_Shields != null) _Shields.Clear();
             // This is the start vertex that centres the run of shields. For example, 11 points and
             // 3 names give 5.5 - 1.5 = 4, so the shields aim at vertices 4, 5 and 6.
             // Convert.ToInt32 rounds halves to even, so 10 points and 3 names give 3.5, which
