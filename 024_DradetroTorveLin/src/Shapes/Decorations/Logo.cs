@@ -133,7 +133,7 @@ namespace Dradetro.TorveLin.Shapes.Decorations
             // Scaling comes first and translations are appended, so the translation offsets are in
             // screen pixels and are not doubled.
             _Adjustment.Reset();
-            _Adjustment.Scale(2, 2, MatrixOrder.Append);
+            _Adjustment.Scale(1, 1, MatrixOrder.Append);
 
             // Edges keep a 10-pixel margin, and centred cases use half the difference of sizes.
             // For example, TopRight on an 800-pixel-wide view with a 100-pixel image translates by
