@@ -141,9 +141,9 @@ namespace Dradetro.TorveLin.Shapes.Decorations
             get { return _Value; }
             set
             {
-                if (_Value < _Minimum)
+                if (value < _Minimum)
                     throw new ArgumentOutOfRangeException("value", "The value of a ProgressBar decoration cannot be below the minimum.");
-                else if (_Value > _Maximum)
+                else if (value > _Maximum)
                     throw new ArgumentOutOfRangeException("value", "The value of a ProgressBar decoration cannot be above the maximum.");
 
                 if (!_Value.Equals(value))
@@ -207,7 +207,7 @@ namespace Dradetro.TorveLin.Shapes.Decorations
                 string txt; double percentage;
                 // Fraction of the bar to fill. Example: Minimum 0, Maximum 200, Value 50 gives
                 // 0.25.
-                percentage = Convert.ToDouble(_Value) / Convert.ToDouble(_Maximum - _Minimum);
+                percentage = Convert.ToDouble(_Value - _Minimum) / Convert.ToDouble(_Maximum - _Minimum);
 
                 if (_IsPercentageDisplayed)
                 {
