@@ -796,11 +796,12 @@ namespace Dradetro.TorveLin.Shapes.Decorations
                     case SelectionShape.Circle:
                         switch (Selection._Origin)
                         {
+                            case SelectionOrigin.UpperLeft:
                             case SelectionOrigin.Center:
                                 // Circle radius is the straight-line distance from the start point
                                 // to the pointer. For example, an offset of (3, 4) gives radius 5
-                                // and a 10 x 10 bounding box. Only Center origin draws a circle,
-                                // so with UpperLeft origin the editing path stays empty.
+                                // and a 10 x 10 bounding box. Both origins draw the circle around
+                                // the start point.
                                 float radius = (float)Math.Sqrt(Math.Pow(Convert.ToDouble(projectedCoordinate.X - this._CurrentSelectionStartPoint.X), 2) + Math.Pow(Convert.ToDouble(projectedCoordinate.Y - this._CurrentSelectionStartPoint.Y), 2));
                                 p1 = new PointF((this._CurrentSelectionStartPoint.X - radius), this._CurrentSelectionStartPoint.Y - radius);
                                 p2 = new PointF(this._CurrentSelectionStartPoint.X + radius, this._CurrentSelectionStartPoint.Y + radius);
