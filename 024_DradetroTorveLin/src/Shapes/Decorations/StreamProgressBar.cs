@@ -106,10 +106,14 @@ namespace Dradetro.TorveLin.Shapes.Decorations
         {
             try
             {
-                if (_Stream == null || !_Stream.CanRead || _Stream.Position >= this.Maximum)
+                Stream stream = _Stream;
+                // The position is read once, so a read moving it past Maximum between the check
+                // and the assignment cannot make the Value setter throw on the pool thread.
+                long position = (stream == null || !stream.CanRead) ? 0 : stream.Position;
+                if (stream == null || !stream.CanRead || position >= this.Maximum)
                     Stop();
-                else if (_Stream.Position >= 0)
-                    this.Value = _Stream.Position;
+                else if (position >= 0)
+                    this.Value = position;
             }
             catch (ObjectDisposedException) { Stop(); }
         }
