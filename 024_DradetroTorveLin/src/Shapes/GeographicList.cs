@@ -497,7 +497,7 @@ namespace Dradetro.TorveLin.Shapes
 				String coordinatesString = reader.ReadElementContentAsString();
 				// Coordinates are tuples separated by spaces. Each tuple is comma separated, with
 				// longitude first and latitude second.
-				String[] coordinates = coordinatesString.Split(new char[] { ' ' });
+				String[] coordinates = coordinatesString.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				Int32 count = coordinates.Length;
 				List<Position> results = new List<Position>(count);
 
@@ -540,7 +540,7 @@ namespace Dradetro.TorveLin.Shapes
 				}
 
 				String positionsString = reader.ReadElementContentAsString();
-				String[] positions = positionsString.Split(new Char[] { ' ' });
+				String[] positions = positionsString.Split(new Char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				Int32 count = positions.Length;
 				List<Position> results = new List<Position>(count / stride);
 
@@ -586,8 +586,12 @@ namespace Dradetro.TorveLin.Shapes
 		/// <param name="index"></param>
 		public void RemoveAt(Int32 index)
 		{
-			// Removes by value: the first item equal to this[index] is the one removed.
-			this.Remove(this[index]);
+			// Removes the item at the given index.
+			Position item = this._Items[index];
+			this._Items.RemoveAt(index);
+			this.IsProjectedExtentNeeded = true;
+			this.IsGraphicsPathNeeded = true;
+			this.OnItemRemoved(item);
 		}
 
 		/// <summary>
