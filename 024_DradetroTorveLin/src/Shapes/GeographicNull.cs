@@ -39,7 +39,7 @@ namespace Dradetro.TorveLin.Shapes
 
         public override void WriteXml(XmlWriter writer)
         {
-            writer.WriteStartElement(GmlXmlPrefix, "null", GmlXmlPrefix);
+            writer.WriteStartElement(GmlXmlPrefix, "null", GmlXmlNamespace);
             writer.WriteEndElement();
         }
 
