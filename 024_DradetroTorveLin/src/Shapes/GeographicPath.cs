@@ -184,10 +184,9 @@ namespace Dradetro.TorveLin.Shapes
 			{
 				var path = GraphicsPath;
 
-				// A path counts as closed only when the type byte of its last point is exactly the
-				// plain Line value. A byte carrying extra flag bits, such as Line combined with
-				// CloseSubpath (0x81), does not match.
-				return (path != null && path.PointCount != 0 && path.PathTypes[path.PointCount - 1] == (byte)PathPointType.Line);
+				// A path counts as closed only when the type byte of its last point carries the
+				// CloseSubpath flag, such as Line combined with CloseSubpath (0x81).
+				return (path != null && path.PointCount != 0 && (path.PathTypes[path.PointCount - 1] & (byte)PathPointType.CloseSubpath) != 0);
 			}
 		}
 
