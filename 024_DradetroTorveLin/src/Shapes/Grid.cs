@@ -464,6 +464,7 @@ namespace Dradetro.TorveLin.Shapes
                         "The style of grid lines cannot be a null value.  Use NullStyle.Empty instead.");
 
                 _Style = value;
+                OnGridLinesChanged();
                 OnStyleChanged();
             }
 
