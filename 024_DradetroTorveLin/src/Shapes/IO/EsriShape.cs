@@ -86,6 +86,12 @@ namespace Dradetro.TorveLin.Shapes.IO
         {
             this._indices.Clear();
             this._points.Clear();
+            this._zValues.Clear();
+            this._mValues.Clear();
+            this._zMin = double.MaxValue;
+            this._zMax = double.MinValue;
+            this._mMin = double.MaxValue;
+            this._mMax = double.MinValue;
         }
         public override byte[] GetBytes()
         {
@@ -185,8 +191,11 @@ namespace Dradetro.TorveLin.Shapes.IO
                 int contentLength = base.ContentLength;
                 contentLength += 0x10;
                 contentLength += 2;
-                contentLength += 2;
-                contentLength += this._indices.Count * 2;
+                if ((((this.ShapeType == ShapefileRecordType.Polygon) || (this.ShapeType == ShapefileRecordType.PolygonM)) || (this.ShapeType == ShapefileRecordType.PolygonZ)) || ((((this.ShapeType == ShapefileRecordType.PolyLine) || (this.ShapeType == ShapefileRecordType.PolyLineM)) || (this.ShapeType == ShapefileRecordType.PolyLineZ))))
+                {
+                    contentLength += 2;
+                    contentLength += this._indices.Count * 2;
+                }
                 contentLength += ((this._points.Count * 4) * 2);
                 if (((this.ShapeType == ShapefileRecordType.MultiPointZ) || (this.ShapeType == ShapefileRecordType.PolygonZ)) || (this.ShapeType == ShapefileRecordType.PolyLineZ))
                 {
