@@ -247,15 +247,31 @@ namespace Dradetro.TorveLin.Shapes.IO
 
        
         /// <summary>
-        /// Both responses are read as forward-only streams, so the size check in CheckRecordCounts
-        /// is skipped when they cannot seek.
+        /// Both responses are copied into memory first, so the readers can seek within them.
         /// </summary>
         public static EsriShapefile Open(Uri shapefileUri, Uri dbfUri, Type pointType, Type lineType, Type polygonType)
         {
             WebRequest shp = WebRequest.Create(shapefileUri);
             WebRequest dbf = WebRequest.Create(dbfUri);
 
-            return new EsriShapefile(shp.GetResponse().GetResponseStream(), dbf.GetResponse().GetResponseStream(), pointType, lineType, polygonType);
+            return new EsriShapefile(ReadResponse(shp), ReadResponse(dbf), pointType, lineType, polygonType);
+        }
+
+        internal static MemoryStream ReadResponse(WebRequest request)
+        {
+            MemoryStream memory = new MemoryStream();
+            using (WebResponse response = request.GetResponse())
+            using (Stream source = response.GetResponseStream())
+            {
+                byte[] block = new byte[0x4000];
+                int count;
+                while ((count = source.Read(block, 0, block.Length)) > 0)
+                {
+                    memory.Write(block, 0, count);
+                }
+            }
+            memory.Position = 0;
+            return memory;
         }
 
         private string ReadDbaseLabel()
@@ -373,15 +389,20 @@ namespace Dradetro.TorveLin.Shapes.IO
         }
 
         /// <summary>
-        /// Skips the rest of the 12-byte record header plus the 32-byte bounding box (0x2c = 44
-        /// bytes) and lands on the point count.
+        /// Reads the 12-byte record header, then skips the 32-byte bounding box (0x20 bytes) and
+        /// lands on the point count.
         /// </summary>
         private GeographicObject ReadMultiPoint()
         {
-            base.BaseStream.Seek(0x2cL, SeekOrigin.Current);
+            ShapefileRecordType recordType = this.ReadRecordType();
+            if (recordType == ShapefileRecordType.NullShape)
+            {
+                return GeographicObject.Empty;
+            }
+            base.BaseStream.Seek(0x20L, SeekOrigin.Current);
             this._CurrentRecordPointCount = this._Reader.ReadInt32();
             this.CheckRecordCounts(0, this._CurrentRecordPointCount);
-            // The shape type is not checked, so a null multipoint record is not told apart here.
+            // A null multipoint record has already been returned as empty above.
             List<GeographicObject> points = new List<GeographicObject>(this._CurrentRecordPointCount + 1);
             for (int index = 0; index < this._CurrentRecordPointCount; index++)
             {
@@ -402,7 +423,10 @@ namespace Dradetro.TorveLin.Shapes.IO
         private GeographicObject ReadMultiPointM()
         {
             GeographicObject returnValue = this.ReadMultiPoint();
-            base.BaseStream.Seek((long)(8 * (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
+            if (!(returnValue is GeographicNull))
+            {
+                base.BaseStream.Seek((long)(8 * (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
+            }
             return returnValue;
         }
 
@@ -411,7 +435,10 @@ namespace Dradetro.TorveLin.Shapes.IO
             GeographicObject returnValue = this.ReadMultiPoint();
             // Z-type records carry both a Z block and an M block, each 8 * (2 + n) bytes, so both
             // are skipped.
-            base.BaseStream.Seek((long)(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount))), SeekOrigin.Current);
+            if (!(returnValue is GeographicNull))
+            {
+                base.BaseStream.Seek((long)(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount))), SeekOrigin.Current);
+            }
             return returnValue;
         }
 

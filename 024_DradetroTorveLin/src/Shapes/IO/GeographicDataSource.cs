@@ -316,19 +316,18 @@ namespace Dradetro.TorveLin.Shapes.IO {
 		}
 		public static GeographicDataSource Open(Uri url, Type pointType, Type lineType, Type polygonType) {
 			// Only the URL path is tested, so a query string does not change which reader is
-			// chosen. The response stream is handed to the reader, which reads it from the
-			// network.
+			// chosen. The response is copied into memory first, so the reader can seek within it.
 			switch (Path.GetExtension(url.AbsolutePath).ToLower(CultureInfo.InvariantCulture)) {
 				case ".shp":
 				case ".dbf":
 				case ".idx":
 				case ".sbx":
 				case ".sbn":
-					return new EsriShapefile(WebRequest.Create(url).GetResponse().GetResponseStream(), pointType, lineType, polygonType);
+					return new EsriShapefile(EsriShapefile.ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
 				case ".gml":
 				case ".xml":
 				case ".kml":
-					return new GmlFile(WebRequest.Create(url).GetResponse().GetResponseStream(), pointType, lineType, polygonType);
+					return new GmlFile(EsriShapefile.ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
 				default: {
 						if (ResolveGeographicDataSource != null) {
 							GeographicDataSourceResolverEventArgs args = new GeographicDataSourceResolverEventArgs(url.AbsolutePath);
