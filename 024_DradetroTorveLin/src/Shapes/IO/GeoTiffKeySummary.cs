@@ -19,7 +19,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
         private AngularUnitCode _geographicAngularUnits;
         private double _geographicAngularUnitSize;
         private AngularUnitCode _geographicAzimuthUnits;
-        private string _geographicCitation;
+        private string _geographicCitation = String.Empty;
         private GeographicCoordinateSystemTypeCode _geographicCSTypeCode;
         private EllipsoidCode _geographicEllipsoid;
         private DatumCode _geographicGeodeticDatum;
@@ -42,7 +42,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
         private double _projectedCenterLat;
         private double _projectedCenterLong;
         private double _projectedCenterNorthing;
-        private string _projectedCitation;
+        private string _projectedCitation = String.Empty;
         private CoordinateTransformationCode _projectedCoordTrans;
         private ProjectedCoordinateSystemTypeCode _projectedCSTypeCode;
         private double _projectedFalseEasting;
@@ -535,31 +535,31 @@ namespace Dradetro.TorveLin.Shapes.IO {
                 // value, which keeps the index count and the number of appended values equal.
                 if (_geographicLinearUnitSize != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogLinearUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogLinearUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicLinearUnitSize);
                 }
                 if ((UInt16)_geographicAngularUnits != 0)
                     keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogAngularUnitsGeoKey, TiffTagLocation.Local, 1, (UInt16)_geographicAngularUnits));
                 if (_geographicAngularUnitSize != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogAngularUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogAngularUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicAngularUnitSize);
                 }
                 if ((UInt16)_geographicEllipsoid != 0)
                     keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogEllipsoidGeoKey, TiffTagLocation.Local, 1, (UInt16)_geographicEllipsoid));
                 if (_geographicSemiMajorAxis != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogSemiMajorAxisGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogSemiMajorAxisGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicSemiMajorAxis);
                 }
                 if (_geographicSemiMinorAxis != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogSemiMinorAxisGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogSemiMinorAxisGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicSemiMinorAxis);
                 }
                 if (_geographicInvFlattening != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogInvFlatteningGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogInvFlatteningGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicInvFlattening);
                 }
                 if ((UInt16)_geographicAzimuthUnits != 0)
@@ -568,7 +568,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                 // meridian longitude. All constructors start this field at NaN.
                 if (Double.IsNaN(_geographicPrimeMeridianLong) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogPrimeMeridianLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.GeogPrimeMeridianLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_geographicPrimeMeridianLong);
                 }
             }
@@ -588,7 +588,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                     keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjLinearUnitsGeoKey, TiffTagLocation.Local, 1, (UInt16)_projectedLinearUnits));
                 if (_projectedLinearUnitSize != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjLinearUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjLinearUnitSizeGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedLinearUnitSize);
                 }
                 // The projection parameters below use NaN as the unset marker for the same reason:
@@ -596,94 +596,94 @@ namespace Dradetro.TorveLin.Shapes.IO {
                 // because a zero scale is not meaningful.
                 if (Double.IsNaN(_projectedStdParallel1) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStdParallel1GeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStdParallel1GeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedStdParallel1);
                 }
                 if (Double.IsNaN(_projectedStdParallel2) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStdParallel2GeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStdParallel2GeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedStdParallel2);
                 }
                 if (Double.IsNaN(_projectedNatOriginLong) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjNatOriginLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjNatOriginLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedNatOriginLong);
                 }
                 if (Double.IsNaN(_projectedNatOriginLat) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjNatOriginLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjNatOriginLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedNatOriginLat);
                 }
                 if (Double.IsNaN(_projectedFalseEasting) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseEasting);
                 }
                 if (Double.IsNaN(_projectedFalseNorthing) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseNorthing);
                 }
                 if (Double.IsNaN(_projectedFalseOriginLong) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseOriginLong);
                 }
                 if (Double.IsNaN(_projectedFalseOriginLat) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseOriginLat);
                 }
                 if (Double.IsNaN(_projectedFalseOriginEasting) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseOriginEasting);
                 }
                 if (Double.IsNaN(_projectedFalseOriginNorthing) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjFalseOriginNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedFalseOriginNorthing);
                 }
                 if (Double.IsNaN(_projectedCenterLong) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedCenterLong);
                 }
                 if (Double.IsNaN(_projectedCenterLat) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterLatGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedCenterLat);
                 }
                 if (Double.IsNaN(_projectedCenterEasting) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterEastingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedCenterEasting);
                 }
                 if (Double.IsNaN(_projectedCenterNorthing) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjCenterNorthingGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedCenterNorthing);
                 }
                 // Scale factors treat zero as unset, matching the Scale property, which falls back
                 // to 1.0 when both scale factors are zero.
                 if (_projectedScaleAtNatOrigin != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjScaleAtNatOriginGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjScaleAtNatOriginGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedScaleAtNatOrigin);
                 }
                 if (_projectedScaleAtCenter != 0) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjScaleAtCenterGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjScaleAtCenterGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedScaleAtCenter);
                 }
                 if (Double.IsNaN(_projectedAzimuthAngle) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjAzimuthAngleGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjAzimuthAngleGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedAzimuthAngle);
                 }
                 if (Double.IsNaN(_projectedStraightVertPoleLong) == false) {
                     doubleIndex++;
-                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStraightVertPoleLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, doubleIndex));
+                    keys.Add(new GeoTiffKeyEntry(GeoTiffKeyType.ProjStraightVertPoleLongGeoKey, TiffTagLocation.GeoDoubleParmsTag, 1, (UInt16)(doubleIndex - 1)));
                     doubleValues.Add(_projectedStraightVertPoleLong);
                 }
             }
@@ -755,8 +755,8 @@ namespace Dradetro.TorveLin.Shapes.IO {
                     // needs converting to meters and scaling by .001.
                     _imageTransform = new Matrix(
                         (float)(this.LinearProjectedValue(_modelPixelTransform[0]) * .001),
-                        (float)(this.LinearProjectedValue(_modelPixelTransform[1]) * .001),
                         (float)(this.LinearProjectedValue(_modelPixelTransform[4]) * .001),
+                        (float)(this.LinearProjectedValue(_modelPixelTransform[1]) * .001),
                         (float)(this.LinearProjectedValue(_modelPixelTransform[5]) * .001),
                         (float)(this.LinearProjectedValue(_modelPixelTransform[3]) * .001),
                         (float)(this.LinearProjectedValue(_modelPixelTransform[7]) * .001));
@@ -1099,6 +1099,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                     // Equirectangular takes only the first standard parallel. The center, false
                     // offsets and ellipsoid are not passed.
                     return new EquidistantCylindrical(FirstStandardParallel);
+                case CoordinateTransformationCode.CT_TransverseMercator:
                 case CoordinateTransformationCode.CT_AlaskaConformal:
                 case CoordinateTransformationCode.CT_GaussBoaga:
                 case CoordinateTransformationCode.CT_SouthOrientedGaussConformal:
@@ -1164,7 +1165,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                     // trailing partial group is not printed.
                     if (j == 5) {
                         writer.WriteLine(name + "{{{0}}}", row.TrimEnd(new char[] { ',', ' ' }));
-                        j = 0;
+                        j = -1;
                         row = String.Empty;
                         name = "           ";
                     }
@@ -1188,7 +1189,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                     // Transform values are printed four to a line, one matrix row per line.
                     if (j == 3) {
                         writer.WriteLine(name + "{{{0}}}", row.TrimEnd(new Char[] { ',', ' ' }));
-                        j = 0;
+                        j = -1;
                         row = String.Empty;
                         name = "          ";
                     }
@@ -1493,7 +1494,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
                 else {
                     double majAxis = LinearUnitToMeters(_geographicLinearUnits, _geographicSemiMajorAxis, _geographicLinearUnitSize);
                     double minAxis = LinearUnitToMeters(_geographicLinearUnits, _geographicSemiMinorAxis, _geographicLinearUnitSize);
-                    double invFlat = LinearUnitToMeters(_geographicLinearUnits, _geographicInvFlattening, _geographicLinearUnitSize);
+                    double invFlat = _geographicInvFlattening;
                     if (majAxis == 0.0) {
                         // Setting this flag records that georeferencing lacks an ellipsoid.
                         // IsMissing exposes it to callers.
