@@ -25,7 +25,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
         }
 
         public GeoTiffWriter(string path, FileMode mode)
-            : this(new FileStream(path, mode, FileAccess.Write)) {
+            : this(new FileStream(path, mode, mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite)) {
         }
 
         private void Seek(uint offset) {
