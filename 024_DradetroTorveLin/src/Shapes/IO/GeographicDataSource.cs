@@ -218,6 +218,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				}
 			} finally {
 				StreamMonitor.Current.Remove(_Stream);
+				_IsLoading = false;
 				Close();
 				ReleaseLoadTypes();
 			}
