@@ -508,9 +508,9 @@ namespace Dradetro.TorveLin.Shapes.IO
                         }
                         break;
                     case XmlNodeType.EndElement:
-                        // Only the MultiPolygon end tag ends the loop; a MultiGeometry runs until
-                        // the end of the document.
-                        if (Object.ReferenceEquals(name, ElementMultiPolygon))
+                        // Only the MultiPolygon or MultiGeometry end tag ends the loop.
+                        if (Object.ReferenceEquals(name, ElementMultiPolygon) ||
+                            Object.ReferenceEquals(name, ElementMultiGeometry))
                         {
                             _Reader.Read();
                             if (layer.Count == 1)
@@ -554,11 +554,18 @@ namespace Dradetro.TorveLin.Shapes.IO
                 switch (_Reader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        // A name or description met right after entering the next feature belongs
+                        // to that feature, not to the object already read.
+                        bool isFeatureStart = Object.ReferenceEquals(_Reader.LocalName, ElementFeatureMember) ||
+                                              Object.ReferenceEquals(_Reader.LocalName, ElementPlacemark);
                         OnReadXml(_Reader);
                         // An object is returned only once the reader has reached the next element,
                         // so trailing title or description elements are read first and attached to
                         // it.
-                        if (_CurrentObject != null && _Reader.NodeType == XmlNodeType.Element)
+                        if (_CurrentObject != null && _Reader.NodeType == XmlNodeType.Element &&
+                            (isFeatureStart ||
+                             (!Object.ReferenceEquals(_Reader.LocalName, ElementName) &&
+                              !Object.ReferenceEquals(_Reader.LocalName, ElementDescription))))
                         {
                             return _CurrentObject;
                         }
