@@ -142,9 +142,9 @@ namespace Dradetro.TorveLin.Shapes.IO
         {
             get
             {
-                // More than one item is treated as not local, even when the items would fit in 4
-                // bytes, such as two UShorts.
-                if (FieldCount > 1)
+                // Items whose total length exceeds 4 bytes are treated as not local; smaller sets,
+                // such as two UShorts, fit in the value-offset field.
+                if (GetBytLength() > 4)
                     return false;
                 else
                     switch (FieldType)
