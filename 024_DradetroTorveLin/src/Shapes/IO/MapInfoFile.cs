@@ -424,7 +424,7 @@ namespace Dradetro.TorveLin.Shapes.IO
                 .Substring(_CurrentLine.IndexOf("(")).Replace("(", "").Replace(")", "")
                 .Split(',');
 
-            return DisposalManager.SolidBrush(Color.FromArgb(Convert.ToInt32(tokens[2])));
+            return DisposalManager.SolidBrush(Color.FromArgb(Convert.ToInt32(tokens[1])));
         }
 
         /// <summary>
