@@ -29,7 +29,7 @@ namespace Program.Tests
         /// </summary>
         private static void RemoveInstalled()
         {
-            foreach (string name in new[] { "RouteTools", "ReportTools" })
+            foreach (string name in new[] { "RouteTools", "ReportTools", "MapTools" })
             {
                 string installed = Path.Combine(AddinConfig.GetInstance().AddinFolder, name);
                 if (Directory.Exists(installed))
@@ -83,6 +83,25 @@ namespace Program.Tests
                 AddinManager.Initialize();
 
                 Assert.Equal(before + installedFolders, CountSamples());
+            }
+            finally
+            {
+                RemoveInstalled();
+                Directory.Delete(Path.GetDirectoryName(zip), true);
+            }
+        }
+
+        [Fact]
+        public void Loads_an_addin_once_when_it_matches_several_requested_types()
+        {
+            string zip = MakeAddinZip("MapTools");
+            try
+            {
+                int before = CountSamples();
+
+                AddinManager.Add(new List<Type> { typeof(IAddin), typeof(Addin) }, zip);
+
+                Assert.Equal(before + 1, CountSamples());
             }
             finally
             {
