@@ -183,5 +183,17 @@ namespace Program.Tests
             Assert.True(red > 0, "no marker was drawn");
             Assert.True(blue > 0, "no line was drawn");
         }
+
+        [Fact]
+        public void GnomonicCentreDeprojectsToTheCentreLatitude()
+        {
+            Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));
+
+            ProjectedCoordinate projected = gnomonic.ToProjectedCoordinate(At(45, 10));
+            Position back = gnomonic.ToPosition(projected.EastingValue, projected.NorthingValue);
+
+            Assert.Equal(45.0, back.Latitude.DecimalDegrees, 6);
+            Assert.Equal(10.0, back.Longitude.DecimalDegrees, 6);
+        }
     }
 }
