@@ -195,5 +195,18 @@ namespace Program.Tests
             Assert.Equal(45.0, back.Latitude.DecimalDegrees, 6);
             Assert.Equal(10.0, back.Longitude.DecimalDegrees, 6);
         }
+
+        [Fact]
+        public void UtmCoordinateInKilometresGivesThePositionOfItsMetres()
+        {
+            // UTM zone 31 north: 500 km east, 0 km north is the equator on the 3°E meridian.
+            Dradetro.TorveLin.Geodesy.UniversalTransverseMercatorCoordinate utm = new Dradetro.TorveLin.Geodesy.UniversalTransverseMercatorCoordinate(31, ZoneLetter.N, Distance.FromKilometers(500), Distance.FromKilometers(0));
+
+            Position position = utm.ToPosition();
+
+            Assert.Equal(500000.0, utm.NumericCoordinate.Easting.ToMeters().Value, 3);
+            Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
+            Assert.Equal(3.0, position.Longitude.DecimalDegrees, 6);
+        }
     }
 }
