@@ -208,5 +208,15 @@ namespace Program.Tests
             Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
             Assert.Equal(3.0, position.Longitude.DecimalDegrees, 6);
         }
+
+        [Fact]
+        public void MgrsWithAlLettersParsesToItsPosition()
+        {
+            // Zone 33 with the AL lettering: column G is the 500 km easting, on the 15°E meridian.
+            Position position = Dradetro.TorveLin.Geodesy.MilitaryGridReferenceSystemCoordinate.Parse("33NGA0000000000", MetricGridResolution.OneMeter, GridOrientation.AL).ToPosition();
+
+            Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
+            Assert.Equal(15.0, position.Longitude.DecimalDegrees, 6);
+        }
     }
 }
