@@ -8,6 +8,7 @@ using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Gis;
 using Dradetro.TorveLin.Projections;
 using Dradetro.TorveLin.Shapes;
+using Dradetro.TorveLin.Shapes.Common;
 using Dradetro.TorveLin.Shapes.IO;
 using Xunit;
 
@@ -123,6 +124,22 @@ namespace Program.Tests
             {
                 File.Delete(fileName);
             }
+        }
+
+        [Fact]
+        public void GreatCircleStepsEvenlyFromTheStartToTheEnd()
+        {
+            Position paris = At(48.8566, 2.3522);
+            Position newYork = At(40.7128, -74.0060);
+            GreatCircle circle = new GreatCircle(paris, newYork, 3);
+
+            // The points between the ends are worked out with the projected extent.
+            RectangleF extent = circle.ProjectedExtent;
+
+            // Start, three points between, end: four equal steps.
+            Assert.Equal(5, circle.Count);
+            double quarter = paris.DistanceTo(newYork).ToMeters().Value / 4;
+            Assert.InRange(circle[3].DistanceTo(newYork).ToMeters().Value, quarter * 0.99, quarter * 1.01);
         }
 
         [Fact]
