@@ -143,6 +143,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RemoveAtRemovesTheItemAtTheIndex()
+        {
+            Line line = new Line(At(1, 1), At(2, 2), At(1, 1));
+
+            line.RemoveAt(2);
+
+            Assert.Equal(2, line.Count);
+            Assert.Equal(1.0, line[0].Latitude.DecimalDegrees, 9);
+            Assert.Equal(2.0, line[1].Latitude.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void MapDrawsALayerOfMarkersAndLinesToABitmap()
         {
             Bitmap bitmap = null;
