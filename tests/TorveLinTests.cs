@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Dradetro.TorveLin;
@@ -152,6 +153,42 @@ namespace Program.Tests
             Assert.Equal(2, line.Count);
             Assert.Equal(1.0, line[0].Latitude.DecimalDegrees, 9);
             Assert.Equal(2.0, line[1].Latitude.DecimalDegrees, 9);
+        }
+
+        [Fact]
+        public void GmlFileReadsAMultiGeometryAndTheFeaturesAfterIt()
+        {
+            StringBuilder gml = new StringBuilder("<?xml version=\"1.0\"?>\n<gml:FeatureCollection xmlns:gml=\"http://www.opengis.net/gml\">\n");
+            // A multi-geometry named after its polygons, then a line named before its
+            // coordinates, which are written one tuple a line.
+            gml.Append("<gml:featureMember><gml:MultiGeometry>");
+            gml.Append("<gml:Polygon><gml:outerBoundaryIs><gml:LinearRing><gml:coordinates>0,0 0,1 1,1 0,0</gml:coordinates></gml:LinearRing></gml:outerBoundaryIs></gml:Polygon>");
+            gml.Append("<gml:Polygon><gml:outerBoundaryIs><gml:LinearRing><gml:coordinates>2,2 2,3 3,3 2,2</gml:coordinates></gml:LinearRing></gml:outerBoundaryIs></gml:Polygon>");
+            gml.Append("</gml:MultiGeometry><gml:name>Islands</gml:name></gml:featureMember>\n");
+            gml.Append("<gml:featureMember><gml:name>Road</gml:name><gml:LineString><gml:coordinates>\n  5,5\n  6,6\n</gml:coordinates></gml:LineString></gml:featureMember>\n");
+            for (int i = 0; i < 200; i++)
+            {
+                gml.Append("<gml:featureMember><gml:name>Path</gml:name><gml:LineString><gml:coordinates>7,7 8,8</gml:coordinates></gml:LineString></gml:featureMember>\n");
+            }
+            gml.Append("</gml:FeatureCollection>\n");
+
+            GmlFile file = new GmlFile(new MemoryStream(Encoding.UTF8.GetBytes(gml.ToString())));
+            file.Wait();
+
+            Layer islands = null;
+            LabeledLine road = null;
+            for (int i = 0; i < file.Count; i++)
+            {
+                LabeledLine line = file[i] as LabeledLine;
+                if (file[i] is Layer) islands = (Layer)file[i];
+                else if (line != null && line.Text == "Road") road = line;
+            }
+            Assert.NotNull(islands);
+            Assert.Equal(2, islands.Count);
+            Assert.Equal("Islands", ((LabeledPolygon)islands[1]).Text);
+            Assert.NotNull(road);
+            Assert.Equal(2, road.Count);
+            Assert.Equal(5.0, road[0].Longitude.DecimalDegrees, 9);
         }
 
         [Fact]
