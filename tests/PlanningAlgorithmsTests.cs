@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Xunit;
 using Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms;
 using Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms;
 using Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain;
+using Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms.Domain;
 
 namespace Program.Tests
 {
@@ -141,6 +143,22 @@ namespace Program.Tests
 
             Assert.False(Directory.Exists("TempGenT"));
             Assert.Null(Record.Exception(() => algorithm.Clean(htx)));
+        }
+
+        [Fact]
+        public void VehicleDutiesDomain_TripWithoutDutyReadsBackFromItsXml()
+        {
+            // The adapters hand the model over as DataContract XML; a trip in no duty yet is
+            // written with a nil VehicleDuty.
+            var serializer = new DataContractSerializer(typeof(List<VDATrip>));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new List<VDATrip> { new VDATrip { Name = "T1" } });
+            stream.Position = 0;
+
+            VDATrip trip = ((List<VDATrip>)serializer.ReadObject(stream)).Single();
+
+            Assert.Equal("T1", trip.Name);
+            Assert.Null(trip.VehicleDuty);
         }
     }
 }
