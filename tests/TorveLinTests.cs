@@ -284,5 +284,19 @@ namespace Program.Tests
             Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
             Assert.Equal(15.0, position.Longitude.DecimalDegrees, 6);
         }
+
+        [Fact]
+        public void TransverseObliqueTransformationRoundTripReturnsThePosition()
+        {
+            // A pole on the equator (oblique latitude 0) selects the transverse forms.
+            ObliqueTransformation transverse = new ObliqueTransformation(new EquidistantCylindrical(), new Latitude(0), new Longitude(20));
+            Position paris = At(48.8566, 2.3522);
+
+            ProjectedCoordinate projected = transverse.ToProjectedCoordinate(paris);
+            Position back = transverse.ToPosition(projected.EastingValue, projected.NorthingValue);
+
+            Assert.Equal(48.8566, back.Latitude.DecimalDegrees, 6);
+            Assert.Equal(2.3522, back.Longitude.DecimalDegrees, 6);
+        }
     }
 }
