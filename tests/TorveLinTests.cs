@@ -195,46 +195,25 @@ namespace Program.Tests
         public void MapDrawsALayerOfMarkersAndLinesToABitmap()
         {
             Bitmap bitmap = null;
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            OnShownMap(map =>
             {
-                try
-                {
-                    using (Form form = new Form { Width = 640, Height = 640 })
-                    {
-                        Map map = new Map { Dock = DockStyle.Fill };
-                        form.Controls.Add(map);
-                        form.Show();
-                        Application.DoEvents();
+                // As the GeoMap window does: nodes are markers with a radius in pixels
+                // (GeoNode), segments are lines with a width in pixels (SegmentLineStyle).
+                Layer segments = new Layer();
+                segments.Add(new Line(new OutlinedFilledStyle(Color.Blue, new Distance(25F, DistanceUnit.Pixels), Color.Blue),
+                    At(-23.5505, -46.6333), At(-23.5525, -46.6233)));
+                Layer nodes = new Layer();
+                nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6333), new Distance(70, DistanceUnit.Pixels)));
+                nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6233), new Distance(70, DistanceUnit.Pixels)));
+                map.Add(segments);
+                map.Add(nodes);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
 
-                        // As the GeoMap window does: nodes are markers with a radius in pixels
-                        // (GeoNode), segments are lines with a width in pixels (SegmentLineStyle).
-                        Layer segments = new Layer();
-                        segments.Add(new Line(new OutlinedFilledStyle(Color.Blue, new Distance(25F, DistanceUnit.Pixels), Color.Blue),
-                            At(-23.5505, -46.6333), At(-23.5525, -46.6233)));
-                        Layer nodes = new Layer();
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
-                            At(-23.5505, -46.6333), new Distance(70, DistanceUnit.Pixels)));
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
-                            At(-23.5505, -46.6233), new Distance(70, DistanceUnit.Pixels)));
-                        map.Add(segments);
-                        map.Add(nodes);
-                        map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
-
-                        bitmap = map.ToBitmap();
-                        form.Close();
-                    }
-                }
-                catch (Exception exception)
-                {
-                    failure = exception;
-                }
+                bitmap = map.ToBitmap();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
 
-            Assert.Null(failure);
             Assert.NotNull(bitmap);
             int red = 0, blue = 0;
             for (int x = 0; x < bitmap.Width; x += 2)
@@ -297,6 +276,55 @@ namespace Program.Tests
 
             Assert.Equal(48.8566, back.Latitude.DecimalDegrees, 6);
             Assert.Equal(2.3522, back.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void RotatedMapGivesThePositionOfAPixelBackAtThatPixel()
+        {
+            Point pixel = new Point(100, 50);
+            Point back = Point.Empty;
+            OnShownMap(map =>
+            {
+                map.Rotation = new Angle(90);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
+
+                back = map.PixelAt(map.PositionAt(pixel));
+            });
+
+            Assert.Equal(pixel, back);
+        }
+
+        /// <summary>
+        /// Runs the action on a Map filling a shown 640×640 form, on an STA thread, and fails with
+        /// any exception it throws.
+        /// </summary>
+        private static void OnShownMap(Action<Map> action)
+        {
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (Form form = new Form { Width = 640, Height = 640 })
+                    {
+                        Map map = new Map { Dock = DockStyle.Fill };
+                        form.Controls.Add(map);
+                        form.Show();
+                        Application.DoEvents();
+                        action(map);
+                        form.Close();
+                    }
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+
+            Assert.Null(failure);
         }
     }
 }
