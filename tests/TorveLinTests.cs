@@ -144,6 +144,36 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MultipointShapefileWithAnEmptyRecordKeepsTheRecordsAfterIt()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
+            try
+            {
+                // A multipoint file takes the points of each line; the empty layer is written as a
+                // null record between the two.
+                Layer layer = new Layer();
+                layer.Add(new Line(At(-23.5505, -46.6333), At(-22.9068, -43.1729)));
+                layer.Add(new Layer());
+                layer.Add(new Line(At(-15.7939, -47.8828), At(-12.9714, -38.5014)));
+
+                EsriShapefile.Save(layer, fileName, ShapefileRecordType.MultiPoint, false);
+
+                EsriShapefile file = new EsriShapefile(fileName);
+                file.Wait();
+
+                Assert.Equal(3, file.Count);
+                Position end = ((Marker)((Layer)file[2])[1]).Location;
+                Assert.Equal(-12.9714, end.Latitude.DecimalDegrees, 9);
+                Assert.Equal(-38.5014, end.Longitude.DecimalDegrees, 9);
+                file.Close();
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
         public void RemoveAtRemovesTheItemAtTheIndex()
         {
             Line line = new Line(At(1, 1), At(2, 2), At(1, 1));
