@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Dradetro.TorveLin;
@@ -8,6 +9,7 @@ using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Gis;
 using Dradetro.TorveLin.Projections;
 using Dradetro.TorveLin.Shapes;
+using Dradetro.TorveLin.Shapes.Common;
 using Dradetro.TorveLin.Shapes.IO;
 using Xunit;
 
@@ -126,49 +128,122 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GreatCircleStepsEvenlyFromTheStartToTheEnd()
+        {
+            Position paris = At(48.8566, 2.3522);
+            Position newYork = At(40.7128, -74.0060);
+            GreatCircle circle = new GreatCircle(paris, newYork, 3);
+
+            // The points between the ends are worked out with the projected extent.
+            RectangleF extent = circle.ProjectedExtent;
+
+            // Start, three points between, end: four equal steps.
+            Assert.Equal(5, circle.Count);
+            double quarter = paris.DistanceTo(newYork).ToMeters().Value / 4;
+            Assert.InRange(circle[3].DistanceTo(newYork).ToMeters().Value, quarter * 0.99, quarter * 1.01);
+        }
+
+        [Fact]
+        public void MultipointShapefileWithAnEmptyRecordKeepsTheRecordsAfterIt()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
+            try
+            {
+                // A multipoint file takes the points of each line; the empty layer is written as a
+                // null record between the two.
+                Layer layer = new Layer();
+                layer.Add(new Line(At(-23.5505, -46.6333), At(-22.9068, -43.1729)));
+                layer.Add(new Layer());
+                layer.Add(new Line(At(-15.7939, -47.8828), At(-12.9714, -38.5014)));
+
+                EsriShapefile.Save(layer, fileName, ShapefileRecordType.MultiPoint, false);
+
+                EsriShapefile file = new EsriShapefile(fileName);
+                file.Wait();
+
+                Assert.Equal(3, file.Count);
+                Position end = ((Marker)((Layer)file[2])[1]).Location;
+                Assert.Equal(-12.9714, end.Latitude.DecimalDegrees, 9);
+                Assert.Equal(-38.5014, end.Longitude.DecimalDegrees, 9);
+                file.Close();
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void RemoveAtRemovesTheItemAtTheIndex()
+        {
+            Line line = new Line(At(1, 1), At(2, 2), At(1, 1));
+
+            line.RemoveAt(2);
+
+            Assert.Equal(2, line.Count);
+            Assert.Equal(1.0, line[0].Latitude.DecimalDegrees, 9);
+            Assert.Equal(2.0, line[1].Latitude.DecimalDegrees, 9);
+        }
+
+        [Fact]
+        public void GmlFileReadsAMultiGeometryAndTheFeaturesAfterIt()
+        {
+            StringBuilder gml = new StringBuilder("<?xml version=\"1.0\"?>\n<gml:FeatureCollection xmlns:gml=\"http://www.opengis.net/gml\">\n");
+            // A multi-geometry named after its polygons, then a line named before its
+            // coordinates, which are written one tuple a line.
+            gml.Append("<gml:featureMember><gml:MultiGeometry>");
+            gml.Append("<gml:Polygon><gml:outerBoundaryIs><gml:LinearRing><gml:coordinates>0,0 0,1 1,1 0,0</gml:coordinates></gml:LinearRing></gml:outerBoundaryIs></gml:Polygon>");
+            gml.Append("<gml:Polygon><gml:outerBoundaryIs><gml:LinearRing><gml:coordinates>2,2 2,3 3,3 2,2</gml:coordinates></gml:LinearRing></gml:outerBoundaryIs></gml:Polygon>");
+            gml.Append("</gml:MultiGeometry><gml:name>Islands</gml:name></gml:featureMember>\n");
+            gml.Append("<gml:featureMember><gml:name>Road</gml:name><gml:LineString><gml:coordinates>\n  5,5\n  6,6\n</gml:coordinates></gml:LineString></gml:featureMember>\n");
+            for (int i = 0; i < 200; i++)
+            {
+                gml.Append("<gml:featureMember><gml:name>Path</gml:name><gml:LineString><gml:coordinates>7,7 8,8</gml:coordinates></gml:LineString></gml:featureMember>\n");
+            }
+            gml.Append("</gml:FeatureCollection>\n");
+
+            GmlFile file = new GmlFile(new MemoryStream(Encoding.UTF8.GetBytes(gml.ToString())));
+            file.Wait();
+
+            Layer islands = null;
+            LabeledLine road = null;
+            for (int i = 0; i < file.Count; i++)
+            {
+                LabeledLine line = file[i] as LabeledLine;
+                if (file[i] is Layer) islands = (Layer)file[i];
+                else if (line != null && line.Text == "Road") road = line;
+            }
+            Assert.NotNull(islands);
+            Assert.Equal(2, islands.Count);
+            Assert.Equal("Islands", ((LabeledPolygon)islands[1]).Text);
+            Assert.NotNull(road);
+            Assert.Equal(2, road.Count);
+            Assert.Equal(5.0, road[0].Longitude.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void MapDrawsALayerOfMarkersAndLinesToABitmap()
         {
             Bitmap bitmap = null;
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            OnShownMap(map =>
             {
-                try
-                {
-                    using (Form form = new Form { Width = 640, Height = 640 })
-                    {
-                        Map map = new Map { Dock = DockStyle.Fill };
-                        form.Controls.Add(map);
-                        form.Show();
-                        Application.DoEvents();
+                // As the GeoMap window does: nodes are markers with a radius in pixels
+                // (GeoNode), segments are lines with a width in pixels (SegmentLineStyle).
+                Layer segments = new Layer();
+                segments.Add(new Line(new OutlinedFilledStyle(Color.Blue, new Distance(25F, DistanceUnit.Pixels), Color.Blue),
+                    At(-23.5505, -46.6333), At(-23.5525, -46.6233)));
+                Layer nodes = new Layer();
+                nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6333), new Distance(70, DistanceUnit.Pixels)));
+                nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6233), new Distance(70, DistanceUnit.Pixels)));
+                map.Add(segments);
+                map.Add(nodes);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
 
-                        // As the GeoMap window does: nodes are markers with a radius in pixels
-                        // (GeoNode), segments are lines with a width in pixels (SegmentLineStyle).
-                        Layer segments = new Layer();
-                        segments.Add(new Line(new OutlinedFilledStyle(Color.Blue, new Distance(25F, DistanceUnit.Pixels), Color.Blue),
-                            At(-23.5505, -46.6333), At(-23.5525, -46.6233)));
-                        Layer nodes = new Layer();
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
-                            At(-23.5505, -46.6333), new Distance(70, DistanceUnit.Pixels)));
-                        nodes.Add(new Marker(new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
-                            At(-23.5505, -46.6233), new Distance(70, DistanceUnit.Pixels)));
-                        map.Add(segments);
-                        map.Add(nodes);
-                        map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
-
-                        bitmap = map.ToBitmap();
-                        form.Close();
-                    }
-                }
-                catch (Exception exception)
-                {
-                    failure = exception;
-                }
+                bitmap = map.ToBitmap();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
 
-            Assert.Null(failure);
             Assert.NotNull(bitmap);
             int red = 0, blue = 0;
             for (int x = 0; x < bitmap.Width; x += 2)
@@ -182,6 +257,104 @@ namespace Program.Tests
             }
             Assert.True(red > 0, "no marker was drawn");
             Assert.True(blue > 0, "no line was drawn");
+        }
+
+        [Fact]
+        public void GnomonicCentreDeprojectsToTheCentreLatitude()
+        {
+            Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));
+
+            ProjectedCoordinate projected = gnomonic.ToProjectedCoordinate(At(45, 10));
+            Position back = gnomonic.ToPosition(projected.EastingValue, projected.NorthingValue);
+
+            Assert.Equal(45.0, back.Latitude.DecimalDegrees, 6);
+            Assert.Equal(10.0, back.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void UtmCoordinateInKilometresGivesThePositionOfItsMetres()
+        {
+            // UTM zone 31 north: 500 km east, 0 km north is the equator on the 3°E meridian.
+            Dradetro.TorveLin.Geodesy.UniversalTransverseMercatorCoordinate utm = new Dradetro.TorveLin.Geodesy.UniversalTransverseMercatorCoordinate(31, ZoneLetter.N, Distance.FromKilometers(500), Distance.FromKilometers(0));
+
+            Position position = utm.ToPosition();
+
+            Assert.Equal(500000.0, utm.NumericCoordinate.Easting.ToMeters().Value, 3);
+            Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
+            Assert.Equal(3.0, position.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void MgrsWithAlLettersParsesToItsPosition()
+        {
+            // Zone 33 with the AL lettering: column G is the 500 km easting, on the 15°E meridian.
+            Position position = Dradetro.TorveLin.Geodesy.MilitaryGridReferenceSystemCoordinate.Parse("33NGA0000000000", MetricGridResolution.OneMeter, GridOrientation.AL).ToPosition();
+
+            Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
+            Assert.Equal(15.0, position.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void TransverseObliqueTransformationRoundTripReturnsThePosition()
+        {
+            // A pole on the equator (oblique latitude 0) selects the transverse forms.
+            ObliqueTransformation transverse = new ObliqueTransformation(new EquidistantCylindrical(), new Latitude(0), new Longitude(20));
+            Position paris = At(48.8566, 2.3522);
+
+            ProjectedCoordinate projected = transverse.ToProjectedCoordinate(paris);
+            Position back = transverse.ToPosition(projected.EastingValue, projected.NorthingValue);
+
+            Assert.Equal(48.8566, back.Latitude.DecimalDegrees, 6);
+            Assert.Equal(2.3522, back.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void RotatedMapGivesThePositionOfAPixelBackAtThatPixel()
+        {
+            Point pixel = new Point(100, 50);
+            Point back = Point.Empty;
+            OnShownMap(map =>
+            {
+                map.Rotation = new Angle(90);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
+
+                back = map.PixelAt(map.PositionAt(pixel));
+            });
+
+            Assert.Equal(pixel, back);
+        }
+
+        /// <summary>
+        /// Runs the action on a Map filling a shown 640×640 form, on an STA thread, and fails with
+        /// any exception it throws.
+        /// </summary>
+        private static void OnShownMap(Action<Map> action)
+        {
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (Form form = new Form { Width = 640, Height = 640 })
+                    {
+                        Map map = new Map { Dock = DockStyle.Fill };
+                        form.Controls.Add(map);
+                        form.Show();
+                        Application.DoEvents();
+                        action(map);
+                        form.Close();
+                    }
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+
+            Assert.Null(failure);
         }
     }
 }

@@ -49,8 +49,7 @@ namespace LanvoLor.BusinessLogic.Validation
         /// </param>
         public DynamicVisualValidation(ResourceDictionary resourceDictionary, GlDocument glDocument, bool isToLoadDriverDuties, DriverDuty driverDuty)
         {
-            // The resource dictionary may be null with the single-argument constructor. Messages
-            // are then unavailable to anything that reads them.
+            // The single-argument constructor passes the application resources.
             _resourceDictionary = resourceDictionary;
             _glDocument = glDocument;
             _numberHours = glDocument.Graphic.NumberHours.Value;
@@ -64,6 +63,7 @@ namespace LanvoLor.BusinessLogic.Validation
             {
                 // A single duty is loaded together with its report figures. Otherwise all duties
                 // of the schedule are loaded.
+                this.DriverDuty = driverDuty;
                 _driverDutiesParameters.Add(driverDuty.Id, this.LoadDriverDutyValidationStructure(driverDuty));
                 this.LoadDynamicParameterIntoParametersListForReportPurposes(driverDuty);
             }
@@ -111,7 +111,7 @@ namespace LanvoLor.BusinessLogic.Validation
         ///     The GL Document object.
         /// </param>
         public DynamicVisualValidation(GlDocument glDocument)
-            : this(null, glDocument, true)
+            : this(Application.Current.Resources, glDocument, true)
         {
         }
 
@@ -216,7 +216,8 @@ namespace LanvoLor.BusinessLogic.Validation
                         varStart = i;
                         if (character == '[')
                         {
-                            i = procedure.IndexOf(']', i);
+                            var closeIndex = procedure.IndexOf(']', i);
+                            i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                             varStart = i;
                         }
 
@@ -254,7 +255,8 @@ namespace LanvoLor.BusinessLogic.Validation
 
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                         varStart = i;
                     }
                 }
@@ -545,11 +547,11 @@ namespace LanvoLor.BusinessLogic.Validation
                                 }
                             }
 
-                            // Names that are functions are followed through OpenBranch. Configured
-                            // parameter names are not.
-                            if (IsFunction(variable))
+                            // Names that are not functions are followed through OpenBranch, each
+                            // branch with its own copy of the chain.
+                            if (!IsFunction(variable) && !variables.Contains(variable))
                             {
-                                valid &= this.OpenBranch(parameterName, variable, variables);
+                                valid &= this.OpenBranch(parameterName, variable, new List<string>(variables));
                             }
                         }
                     }
@@ -558,7 +560,8 @@ namespace LanvoLor.BusinessLogic.Validation
                     digitsOperatorIndex = -1;
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                         varStart = i;
                     }
                 }
@@ -748,6 +751,11 @@ namespace LanvoLor.BusinessLogic.Validation
                     // Duty entry without value and no type entry: the schedule entry is returned
                     // if present, even one with a null value.
                     return this.GetGlobalParameter(schedule, parameterName, index) ?? driverDutyParameter;
+                }
+
+                if (driverDutyTypeParameter.Value != null)
+                {
+                    return driverDutyTypeParameter;
                 }
 
                 if (driverDutyTypeParameter.Value == null)
@@ -1154,7 +1162,7 @@ namespace LanvoLor.BusinessLogic.Validation
                 {
                     var systemParameterValueList = (List<int>)systemParameterValue;
                     // An index beyond the list has no value; for example index 3 on a list of 3.
-                    if (systemParameterValueList.Count > index)
+                    if (index >= 0 && systemParameterValueList.Count > index)
                     {
                         var systemParameterValueItem = systemParameterValueList[index.Value];
                         AddVariableValue(
@@ -2268,7 +2276,8 @@ namespace LanvoLor.BusinessLogic.Validation
                     // "name[...]" text, so the brackets are not copied.
                     if (character == '[')
                     {
-                        i = procedure.IndexOf(']', i);
+                        var closeIndex = procedure.IndexOf(']', i);
+                        i = closeIndex != -1 ? closeIndex : procedure.Length - 1;
                     }
                     else
                     {
@@ -2894,6 +2903,10 @@ namespace LanvoLor.BusinessLogic.Validation
                     tmpNumberVehicleChangesInRun++;
                     numberStartVehicleDuties = vehicleDuties.Count;
                 }
+                else
+                {
+                    numberStartVehicleDuties -= degradedVehicleDuties.Count;
+                }
             }
         }
 
@@ -3450,11 +3463,15 @@ namespace LanvoLor.BusinessLogic.Validation
         {
             // Duties already loaded are skipped, so loading again does not add duplicate keys.
             var driverDuties = _glDocument.Schedule.DriverDuties;
+            var previousDriverDuty = this.DriverDuty;
             foreach (var driverDuty in driverDuties.Where(driverDuty => !_driverDutiesParameters.ContainsKey(driverDuty.Id)))
             {
+                this.DriverDuty = driverDuty;
                 _driverDutiesParameters.Add(driverDuty.Id, this.LoadDriverDutyValidationStructure(driverDuty));
                 this.LoadDynamicParameterIntoParametersListForReportPurposes(driverDuty);
             }
+
+            this.DriverDuty = previousDriverDuty;
         }
 
         /// <summary>

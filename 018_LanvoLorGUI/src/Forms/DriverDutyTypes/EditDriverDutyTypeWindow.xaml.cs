@@ -220,16 +220,16 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
             // Window definitions are saved even if the close is cancelled below.
             GLWindowDefinitions.UpdateGLWindowDefinitions("editDriverDutyType", this, this.dynamicParametersListControl.Parameters);
 
-            // btnOkClick focuses btnOk before closing, so a confirmed save skips the discard
+            // btnOkClick sets DialogResult before closing, so a confirmed save skips the discard
             // prompt. Moving focus to btnCancel commits a pending LostFocus edit before IsChanged
             // is checked.
-            if (!btnOk.IsFocused)
+            if (DialogResult != true)
             {
                 btnCancel.Focus();
 
                 Boolean parameterValueChanged = false;
 
-                if (_driverDutyType.ParametersValues.Count() != _driverDutyType.ParametersValues.Count)
+                if (_parametersValues.Count != _previousParametersValues.Count)
                 {
                     parameterValueChanged = true;
                 }
@@ -241,7 +241,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                         // makes the indexer return null, and that value is not flagged as changed.
                         Boolean parameterValueElemExists = _previousParametersValues.Contains(parameterValue.Id);
                         double? newValue = parameterValue.Value;
-                        double? oldValue = (double?)_previousParametersValues[parameterValue.Id];
+                        double? oldValue = (double?)_previousParametersValues[(object)parameterValue.Id];
 
                         if (newValue != oldValue)
                         {

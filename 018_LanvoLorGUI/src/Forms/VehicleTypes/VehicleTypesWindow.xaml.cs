@@ -93,7 +93,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes
 
             this.fvListView.ItemsSource = this._glDocument.Network.VehicleTypes;
             ICollectionView icv = CollectionViewSource.GetDefaultView(this.fvListView.ItemsSource);
-            if (sdc != null)
+            if (sdc != null && !ReferenceEquals(sdc, icv.SortDescriptions))
             {
                 foreach (SortDescription sortDescription in sdc)
                 {
@@ -128,7 +128,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes
                         Application.Current.Resources["vehicleType_editVehicleTypeWindowTitle"],
                         ((VehicleType)this.fvListView.SelectedItem).Name),
                     Owner = this,
-                    IsNew = true,
+                    IsNew = false,
                     IsFirstLevelWindow = true
                 };
                 // The type is reselected only when the dialog confirms. The list is reloaded

@@ -78,7 +78,13 @@ namespace Dradetro.TorveLin.Drawing.Styles
 		public ScaledTextStyle Clone()
 		{
 			// Font and brush are rebuilt so the copy does not share GDI+ objects with this style.
-			return new ScaledTextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision, _MinimumHeight, _MaximumHeight);
+			// Angle, BackColor, TextHeight and IsAngleAutomatic are copied over.
+			ScaledTextStyle clone = new ScaledTextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision, _MinimumHeight, _MaximumHeight);
+			clone.Angle = Angle;
+			clone.BackColor = BackColor;
+			clone.TextHeight = TextHeight;
+			clone.IsAngleAutomatic = IsAngleAutomatic;
+			return clone;
 		}
 
 		internal override RectangleF MatchCurrentExtent(RectangleF objectExtent, GraphicsPath text)
@@ -295,8 +301,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 					pixelSize.Height = _MinimumHeight;
 				else pixelSize.Height = _MaximumHeight;
 
-				// A path with zero height makes this a division by zero.
-				float scale = context.ToProjectedSize(pixelSize).Height / graphicsPathBoundingExtent.Height;
+				// A path of zero height has nothing to scale and keeps its size.
+				float scale = graphicsPathBoundingExtent.Height != 0.0f ? context.ToProjectedSize(pixelSize).Height / graphicsPathBoundingExtent.Height : 1.0f;
 				Matrix matrix = new Matrix();
 				matrix.Scale(scale, scale);
 
@@ -328,8 +334,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 					pixelSize.Height = _MinimumHeight;
 				else pixelSize.Height = _MaximumHeight;
 
-				// A rectangle of zero height makes this a division by zero.
-				float scale = context.ToProjectedSize(pixelSize).Height / rectangle.Height;
+				// A rectangle of zero height has nothing to scale and keeps its size.
+				float scale = rectangle.Height != 0.0f ? context.ToProjectedSize(pixelSize).Height / rectangle.Height : 1.0f;
 
 				PointF rectangleCenter = RectangleFHelper.Center(rectangle);
 				rectangle.Width *= scale;
