@@ -132,44 +132,36 @@ namespace LanvoLor.GUI.Help
 
         #region Utility Functions
 
-        /// <summary>
-        /// Walks the visual tree upward and returns the nearest non-empty file name, or null at the
-        /// root. Elements outside the visual tree stop the search.
-        /// </summary>
         private static string FindFilename(DependencyObject sender)
         {
-            if (sender != null)
-            {
-                string fileName =  GetFilename(sender);
-                if (!string.IsNullOrEmpty(fileName))
-                {
-                    return fileName;
-                }
-                if (!(sender is Visual || sender is System.Windows.Media.Media3D.Visual3D))
-                {
-                    return null;
-                }
-                return FindFilename(VisualTreeHelper.GetParent(sender));
-            }
-  
-            return null;
+            return FindUpward(sender, GetFilename);
         }
 
         private static string FindKeyword(DependencyObject sender)
         {
-            while (sender != null)
+            return FindUpward(sender, GetKeyword);
+        }
+
+        /// <summary>
+        /// Walks the visual tree upward and returns the nearest non-empty value, or null at the
+        /// root. Elements outside the visual tree stop the search.
+        /// </summary>
+        private static string FindUpward(DependencyObject sender, System.Func<DependencyObject, string> getValue)
+        {
+            if (sender != null)
             {
-                string keyword = GetKeyword(sender);
-                if (!string.IsNullOrEmpty(keyword))
+                string value = getValue(sender);
+                if (!string.IsNullOrEmpty(value))
                 {
-                    return keyword;
+                    return value;
                 }
                 if (!(sender is Visual || sender is System.Windows.Media.Media3D.Visual3D))
                 {
                     return null;
                 }
-                sender = VisualTreeHelper.GetParent(sender);
+                return FindUpward(VisualTreeHelper.GetParent(sender), getValue);
             }
+  
             return null;
         }
 
