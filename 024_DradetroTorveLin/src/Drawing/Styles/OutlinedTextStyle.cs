@@ -41,14 +41,8 @@ namespace Dradetro.TorveLin.Drawing.Styles
 
         #region ICloneable<OutlinedTextStyle> Members
         public new OutlinedTextStyle Clone() {
-            // Unlike the base Clone, this copies the brush and pen objects themselves. Angle,
-            // BackColor, TextHeight and IsAngleAutomatic are copied over.
-            OutlinedTextStyle clone = new OutlinedTextStyle((Font)Font.Clone(), (SolidBrush)Brush.Clone(), (Pen)_ExteriorPen.Clone(), Alignment, AlignmentPrecision);
-            clone.Angle = Angle;
-            clone.BackColor = BackColor;
-            clone.TextHeight = TextHeight;
-            clone.IsAngleAutomatic = IsAngleAutomatic;
-            return clone;
+            // Unlike the base Clone, this copies the brush and pen objects themselves.
+            return CopySettingsTo(new OutlinedTextStyle((Font)Font.Clone(), (SolidBrush)Brush.Clone(), (Pen)_ExteriorPen.Clone(), Alignment, AlignmentPrecision));
         }
         #endregion
 

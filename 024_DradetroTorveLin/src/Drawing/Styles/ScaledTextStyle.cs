@@ -78,13 +78,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
 		public ScaledTextStyle Clone()
 		{
 			// Font and brush are rebuilt so the copy does not share GDI+ objects with this style.
-			// Angle, BackColor, TextHeight and IsAngleAutomatic are copied over.
-			ScaledTextStyle clone = new ScaledTextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision, _MinimumHeight, _MaximumHeight);
-			clone.Angle = Angle;
-			clone.BackColor = BackColor;
-			clone.TextHeight = TextHeight;
-			clone.IsAngleAutomatic = IsAngleAutomatic;
-			return clone;
+			return CopySettingsTo(new ScaledTextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision, _MinimumHeight, _MaximumHeight));
 		}
 
 		internal override RectangleF MatchCurrentExtent(RectangleF objectExtent, GraphicsPath text)

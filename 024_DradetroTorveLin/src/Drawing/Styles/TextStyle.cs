@@ -58,9 +58,14 @@ namespace Dradetro.TorveLin.Drawing.Styles {
 
     #region ICloneable<TextStyle> Members
     public new TextStyle Clone() {
-      // The clone gets its own font and a new brush built only from the colour. Angle, BackColor,
-      // TextHeight and IsAngleAutomatic are copied over.
-      TextStyle clone = new TextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision);
+      // The clone gets its own font and a new brush built only from the colour.
+      return CopySettingsTo(new TextStyle((Font)Font.Clone(), new SolidBrush(Brush.Color), Alignment, AlignmentPrecision));
+    }
+
+    /// <summary>
+    /// Copies Angle, BackColor, TextHeight and IsAngleAutomatic to a clone and returns it.
+    /// </summary>
+    protected T CopySettingsTo<T>(T clone) where T : TextStyle {
       clone.Angle = Angle;
       clone.BackColor = BackColor;
       clone.TextHeight = TextHeight;

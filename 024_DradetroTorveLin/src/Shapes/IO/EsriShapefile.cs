@@ -257,23 +257,6 @@ namespace Dradetro.TorveLin.Shapes.IO
             return new EsriShapefile(ReadResponse(shp), ReadResponse(dbf), pointType, lineType, polygonType);
         }
 
-        internal static MemoryStream ReadResponse(WebRequest request)
-        {
-            MemoryStream memory = new MemoryStream();
-            using (WebResponse response = request.GetResponse())
-            using (Stream source = response.GetResponseStream())
-            {
-                byte[] block = new byte[0x4000];
-                int count;
-                while ((count = source.Read(block, 0, block.Length)) > 0)
-                {
-                    memory.Write(block, 0, count);
-                }
-            }
-            memory.Position = 0;
-            return memory;
-        }
-
         private string ReadDbaseLabel()
         {
             _DbaseReader.Read();

@@ -324,11 +324,11 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				case ".idx":
 				case ".sbx":
 				case ".sbn":
-					return new EsriShapefile(EsriShapefile.ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
+					return new EsriShapefile(ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
 				case ".gml":
 				case ".xml":
 				case ".kml":
-					return new GmlFile(EsriShapefile.ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
+					return new GmlFile(ReadResponse(WebRequest.Create(url)), pointType, lineType, polygonType);
 				default: {
 						if (ResolveGeographicDataSource != null) {
 							GeographicDataSourceResolverEventArgs args = new GeographicDataSourceResolverEventArgs(url.AbsolutePath);
@@ -339,6 +339,22 @@ namespace Dradetro.TorveLin.Shapes.IO {
 					}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Copies the whole response into memory, so a reader can seek within it.
+		/// </summary>
+		internal static MemoryStream ReadResponse(WebRequest request) {
+			MemoryStream memory = new MemoryStream();
+			using (WebResponse response = request.GetResponse())
+			using (Stream source = response.GetResponseStream()) {
+				byte[] block = new byte[0x4000];
+				int count;
+				while ((count = source.Read(block, 0, block.Length)) > 0)
+					memory.Write(block, 0, count);
+			}
+			memory.Position = 0;
+			return memory;
 		}
 
 		private void ReleaseLoadTypes() {
