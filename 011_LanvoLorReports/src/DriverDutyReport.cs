@@ -95,11 +95,8 @@ namespace LanvoLor.Reports
             // Parameters are set before the report source so the viewer has every field value when
             // it first renders.
             viewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
-            var reportDoc = (ReportDocument)GetReportLayout(reportLayoutPath);
-            viewer.CrystalReportViewer.ReportSource = reportDoc;
+            viewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
             viewer.ShowDialog();
-            reportDoc.Close();
-            reportDoc.Dispose();
         }
 
         #endregion

@@ -55,6 +55,22 @@ namespace LanvoLor.Reports
         }
 
         /// <summary>
+        /// Closes and disposes the report document shown, so its engine job and temporary files
+        /// are let go with the window.
+        /// </summary>
+        /// <param name="e">The event args.</param>
+        protected override void OnClosed(System.EventArgs e)
+        {
+            base.OnClosed(e);
+            var reportDocument = this.crystalReportViewer.ReportSource as CrystalDecisions.CrystalReports.Engine.ReportDocument;
+            if (reportDocument != null)
+            {
+                reportDocument.Close();
+                reportDocument.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Called when [content rendered].
         /// </summary>
         /// <param name="sender">The object sending the call.</param>

@@ -71,13 +71,10 @@ namespace LanvoLor.Reports
       viewer.Owner = owner;
       viewer.Title = title;
 
-      var reportDoc = GetReportLayout(reportLayoutPath);
-      viewer.CrystalReportViewer.ReportSource = reportDoc;
+      viewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
       viewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
 
       viewer.ShowDialog();
-      reportDoc.Close();
-      reportDoc.Dispose();
     }
 
     private ReportDocument GetReportLayout(string reportLayoutPath)

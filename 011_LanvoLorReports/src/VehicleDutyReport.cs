@@ -53,18 +53,9 @@ namespace LanvoLor.Reports
             var reportViewer = new ReportViewerWindow {Owner = owner, Title = title};
 
             reportViewer.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
-            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)GetReportLayout(reportLayoutPath);
-            reportViewer.CrystalReportViewer.ReportSource = reportDoc;
+            reportViewer.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
             // ShowDialog blocks until the viewer window is closed.
-            try
-            {
-                reportViewer.ShowDialog();
-            }
-            finally
-            {
-                reportDoc.Close();
-                reportDoc.Dispose();
-            }
+            reportViewer.ShowDialog();
         }
 
         object GetReportLayout(string reportLayoutPath)

@@ -87,13 +87,10 @@ namespace LanvoLor.Reports.DriverDuties
             // Parameter values are attached before the report source, so the viewer already has
             // them when it binds the document.
             viewer.CrystalReportViewer.ParameterFieldInfo = this.GetParameterFieldInfo();
-            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)this.GetReportLayout(reportLayoutPath);
-            viewer.CrystalReportViewer.ReportSource = reportDoc;
+            viewer.CrystalReportViewer.ReportSource = this.GetReportLayout(reportLayoutPath);
             // This call blocks until the viewer closes, and the owner stays disabled while it is
             // open.
             viewer.ShowDialog();
-            reportDoc.Close();
-            reportDoc.Dispose();
         }
         #endregion Public Methods
 

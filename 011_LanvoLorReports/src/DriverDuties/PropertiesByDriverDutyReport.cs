@@ -89,11 +89,8 @@ namespace LanvoLor.Reports.DriverDuties
             viewer.Owner = owner;
             viewer.Title = title;
             viewer.CrystalReportViewer.ParameterFieldInfo = this.GetParameterFieldInfo();
-            var reportDoc = (CrystalDecisions.CrystalReports.Engine.ReportDocument)this.GetReportLayout(reportLayoutPath);
-            viewer.CrystalReportViewer.ReportSource = reportDoc;
+            viewer.CrystalReportViewer.ReportSource = this.GetReportLayout(reportLayoutPath);
             viewer.ShowDialog();
-            reportDoc.Close();
-            reportDoc.Dispose();
         }
         #endregion Public Methods
 

@@ -77,11 +77,8 @@ namespace LanvoLor.Reports.DriverDuties
             reportViewerWindow.Title = title;
 
             reportViewerWindow.CrystalReportViewer.ParameterFieldInfo = GetParameterFieldInfo();
-            var reportDoc = (ReportDocument)GetReportLayout(reportLayoutPath);
-            reportViewerWindow.CrystalReportViewer.ReportSource = reportDoc;
+            reportViewerWindow.CrystalReportViewer.ReportSource = GetReportLayout(reportLayoutPath);
             reportViewerWindow.ShowDialog();
-            reportDoc.Close();
-            reportDoc.Dispose();
             // Runs only after the modal viewer closes, discarding any changes made to the world
             // while the report was built or shown.
             _glWorld.CancelChanges();

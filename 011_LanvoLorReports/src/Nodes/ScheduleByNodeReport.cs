@@ -58,11 +58,8 @@ namespace LanvoLor.Reports.Nodes
             // The input is kept in a field because the data table is filled later, while the
             // report layout is built.
             _elements = (IEnumerable)input;
-            var reportDoc = (ReportDocument)GetReportLayout(reportLayoutPath);
-            var reportViewer = new ReportViewerWindow { Owner = owner, Title = title, CrystalReportViewer = { ReportSource = reportDoc, ParameterFieldInfo = GetParameterFieldInfo() } };
+            var reportViewer = new ReportViewerWindow { Owner = owner, Title = title, CrystalReportViewer = { ReportSource = GetReportLayout(reportLayoutPath), ParameterFieldInfo = GetParameterFieldInfo() } };
             reportViewer.ShowDialog();
-            reportDoc.Close();
-            reportDoc.Dispose();
         }
 
         private object GetReportLayout(string reportLayoutPath)
