@@ -27,7 +27,7 @@ namespace Program.Tests
 
         public static TheoryData<string> MapProjections()
         {
-            return new TheoryData<string> { "MercatorGeneric", "UTM31", "Mollweide" };
+            return new TheoryData<string> { "MercatorGeneric", "UTM31", "Mollweide", "TransverseOblique" };
         }
 
         private static Projection Create(string name)
@@ -38,6 +38,9 @@ namespace Program.Tests
                     return MercatorGeneric.Default;
                 case "UTM31":
                     return Common.UTM(false, 31, Ellipsoid.Wgs1984);
+                case "TransverseOblique":
+                    // A pole on the equator (oblique latitude 0) selects the transverse forms.
+                    return new ObliqueTransformation(new EquidistantCylindrical(), new Latitude(0), new Longitude(20));
                 default:
                     return new Mollweide();
             }
@@ -101,8 +104,7 @@ namespace Program.Tests
         [Fact]
         public void ShapefileWrittenAndReadBackKeepsItsPoints()
         {
-            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
-            try
+            WithTempShapefile(fileName =>
             {
                 Layer layer = new Layer();
                 layer.Add(new Marker(At(-23.5505, -46.6333)));
@@ -120,6 +122,16 @@ namespace Program.Tests
                 Assert.Equal(-22.9068, second.Latitude.DecimalDegrees, 9);
                 Assert.Equal(-43.1729, second.Longitude.DecimalDegrees, 9);
                 file.Close();
+            });
+        }
+
+        /// <summary>Hands a new temporary .shp file name to the action and deletes the file after it.</summary>
+        private static void WithTempShapefile(Action<string> action)
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
+            try
+            {
+                action(fileName);
             }
             finally
             {
@@ -146,8 +158,7 @@ namespace Program.Tests
         [Fact]
         public void MultipointShapefileWithAnEmptyRecordKeepsTheRecordsAfterIt()
         {
-            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".shp");
-            try
+            WithTempShapefile(fileName =>
             {
                 // A multipoint file takes the points of each line; the empty layer is written as a
                 // null record between the two.
@@ -166,11 +177,7 @@ namespace Program.Tests
                 Assert.Equal(-12.9714, end.Latitude.DecimalDegrees, 9);
                 Assert.Equal(-38.5014, end.Longitude.DecimalDegrees, 9);
                 file.Close();
-            }
-            finally
-            {
-                File.Delete(fileName);
-            }
+            });
         }
 
         [Fact]
@@ -292,20 +299,6 @@ namespace Program.Tests
 
             Assert.Equal(0.0, position.Latitude.DecimalDegrees, 6);
             Assert.Equal(15.0, position.Longitude.DecimalDegrees, 6);
-        }
-
-        [Fact]
-        public void TransverseObliqueTransformationRoundTripReturnsThePosition()
-        {
-            // A pole on the equator (oblique latitude 0) selects the transverse forms.
-            ObliqueTransformation transverse = new ObliqueTransformation(new EquidistantCylindrical(), new Latitude(0), new Longitude(20));
-            Position paris = At(48.8566, 2.3522);
-
-            ProjectedCoordinate projected = transverse.ToProjectedCoordinate(paris);
-            Position back = transverse.ToPosition(projected.EastingValue, projected.NorthingValue);
-
-            Assert.Equal(48.8566, back.Latitude.DecimalDegrees, 6);
-            Assert.Equal(2.3522, back.Longitude.DecimalDegrees, 6);
         }
 
         [Fact]
