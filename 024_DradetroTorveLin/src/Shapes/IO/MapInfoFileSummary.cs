@@ -80,14 +80,20 @@ namespace Dradetro.TorveLin.Shapes.IO {
 
 			var foundHeader = false;
 			var foundData = false;
+			var pendingColumns = 0;
 			// Reading stops at the data keyword or at end of stream. At end of stream, lines still
 			// in the builder are never parsed, so a header with no data keyword loses its last
 			// record.
 			while ((_CurrentLine = reader.ReadLine()) != null) {
+				if (pendingColumns > 0) {
+					pendingColumns--;
+					b.Append(_CurrentLine);
+					continue;
+				}
 				foreach (var key in KeyWordsHeader) {
-					// This is a prefix match on the trimmed, uppercased line. Any line that starts
-					// with a keyword text begins a new record, even when it only continues the
-					// previous one.
+					// This is a prefix match on the trimmed, uppercased line. Outside the column
+					// list, any line that starts with a keyword text begins a new record, even
+					// when it only continues the previous one.
 					if (_CurrentLine.Trim().ToUpper(CultureInfo.InvariantCulture).StartsWith(key)) {
 						// The first keyword line only marks the start of the header. It is then
 						// appended below, so it becomes the head of the first record.
@@ -147,7 +153,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 									// ResolveProjection multiplies false easting and northing by
 									// _ToMeters.
 									if (parms.Length > 2 && parms[2].Length > 0) {
-										_ToMeters = ResolveUOM(parms[2].ToLower(CultureInfo.InvariantCulture));
+										_ToMeters = ResolveUOM(parms[2].Trim().Replace("\"", "").ToLower(CultureInfo.InvariantCulture));
 									}
 									// The datum must be resolved before the projection, because
 									// each projection is built with _Datum.Ellipsoid.
@@ -185,8 +191,8 @@ namespace Dradetro.TorveLin.Shapes.IO {
 								var ts = args[1].Split(new Char[] { ',' });
 								// These fill the matrix as m11, m12, m21, m22, dx, dy. The zeros
 								// mean no rotation or shear. Convert.ToSingle parses with the
-								// current culture.
-								_Transform = new System.Drawing.Drawing2D.Matrix(Convert.ToSingle(ts[0]), 0, 0, Convert.ToSingle(ts[1]), Convert.ToSingle(ts[2]), Convert.ToSingle(ts[3]));
+								// invariant culture.
+								_Transform = new System.Drawing.Drawing2D.Matrix(Convert.ToSingle(ts[0], CultureInfo.InvariantCulture), 0, 0, Convert.ToSingle(ts[1], CultureInfo.InvariantCulture), Convert.ToSingle(ts[2], CultureInfo.InvariantCulture), Convert.ToSingle(ts[3], CultureInfo.InvariantCulture));
 								break;
 							case KeyWordsEndHeader:
 								return;
@@ -203,6 +209,8 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				// Lines are joined with no separator. Tokens from consecutive lines stay apart
 				// only when a line begins or ends with whitespace.
 				b.Append(_CurrentLine);
+				var head = _CurrentLine.Trim().Split(new Char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (head.Length > 1 && head[0].ToUpper(CultureInfo.InvariantCulture) == KeyWordsHeaderColumns) Int32.TryParse(head[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out pendingColumns);
 			}
 		}
 
@@ -559,57 +567,57 @@ namespace Dradetro.TorveLin.Shapes.IO {
 			case MapInfoProjections.CylindricalEqualArea: {
 				// parameters[3] onward are projection-specific values. Slot 1 is the center
 				// longitude and slot 0 the center latitude.
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
 				// False easting and northing are converted to meters with the unit factor. For
 				// example, 500000 in "ft" becomes 152400 m.
-				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5]) * _ToMeters;
-				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6]) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
 				return new CylindricalEqualArea(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.LambertConformalConic:
 			case MapInfoProjections.LambertConformalConic_modifiedforBelgium1972: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6]);
-				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7]) * _ToMeters;
-				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6], CultureInfo.InvariantCulture);
+				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8], CultureInfo.InvariantCulture) * _ToMeters;
 				return new LambertConformalConic(CenterLatitude, CenterLongitude, FirstStandardParallel, SecondStandardParallel, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.LambertAzimuthalEqualArea_polaraspectonly:
 			case MapInfoProjections.LambertAzimuthalEqualArea: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5]) * _ToMeters;
-				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
 				return new LambertAzimuthalEqualArea(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.AzimuthalEquidistant_polaraspectonly:
 			case MapInfoProjections.AzimuthalEquidistant_alloriginlatitudes: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5]) * _ToMeters;
-				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
 				return new AzimuthalEquidistant(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.EquidistantConic: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6]);
-				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7]) * _ToMeters;
-				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6], CultureInfo.InvariantCulture);
+				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8], CultureInfo.InvariantCulture) * _ToMeters;
 				return new EquidistantConic(CenterLatitude, CenterLongitude, FirstStandardParallel, SecondStandardParallel, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.HotineObliqueMercator:
 			case MapInfoProjections.SwissObliqueMercator: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6]);
-				if (parameters.Length > 7) _Parameters[4] = Double.Parse(parameters[7]);
-				if (parameters.Length > 8) _Parameters[5] = Double.Parse(parameters[8]);
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[4] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[5] = Double.Parse(parameters[6], CultureInfo.InvariantCulture);
+				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8], CultureInfo.InvariantCulture) * _ToMeters;
 				return new ObliqueMercator(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, Azimuth, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.GaussKruger:
@@ -619,108 +627,108 @@ namespace Dradetro.TorveLin.Shapes.IO {
 			case MapInfoProjections.TransverseMercator_modifiedforFinnishKKJ: {
 				// Slot 5 receives the scale factor, which TransverseMercator reads through
 				// ScaleFactor.
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6]) * _ToMeters;
-				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
 				return new TransverseMercator(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.AlbersEqualAreaConic: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6]);
-				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7]) * _ToMeters;
-				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[3] = Double.Parse(parameters[6], CultureInfo.InvariantCulture);
+				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8], CultureInfo.InvariantCulture) * _ToMeters;
 				return new AlbersEqualArea(CenterLatitude, CenterLongitude, FirstStandardParallel, SecondStandardParallel, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.Mercator:
 			case MapInfoProjections.RegionalMercator: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
 				// For Mercator, the second value is stored in the first standard parallel slot.
 				// MercatorGeneric takes FirstStandardParallel in place of a center latitude.
-				if (parameters.Length > 4) _Parameters[2] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6]) * _ToMeters;
-				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7]) * _ToMeters;
+				if (parameters.Length > 4) _Parameters[2] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
 				return new MercatorGeneric(FirstStandardParallel, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.MillerCylindrical: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5]) * _ToMeters;
-				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
 				return new MillerCylindrical(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.Robinson: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Robinson(CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.Mollweide: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Mollweide(CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.EckertIV: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new EckertIV(CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.EckertVI: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new EckertVI(CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.Sinusoidal: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new SansonFlamsteed(CenterLongitude, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.Gall: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4]) * _ToMeters;
-				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[7] = Double.Parse(parameters[4], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[6] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Gall(CenterLongitude, FalseEasting, FalseNorthing);
 			}
 			case MapInfoProjections.Stereographic: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
 				// Stereographic passes slot 2 through FirstStandardParallel as its first argument
 				// and slot 5 as the scale factor.
-				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[5] = Double.Parse(parameters[6]);
-				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7]) * _ToMeters;
-				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8]) * _ToMeters;
+				if (parameters.Length > 5) _Parameters[2] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[5] = Double.Parse(parameters[6], CultureInfo.InvariantCulture);
+				if (parameters.Length > 7) _Parameters[7] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 8) _Parameters[6] = Double.Parse(parameters[8], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Stereographic(FirstStandardParallel, CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.Polyconic: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6]) * _ToMeters;
-				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Polyconic(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.CassiniSoldner: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5]) * _ToMeters;
-				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[7] = Double.Parse(parameters[5], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 6) _Parameters[6] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
 				return new Cassini(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, _Datum.Ellipsoid);
 			}
 			case MapInfoProjections.PrinceEdwardIslandDoubleStereographic: {
-				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3]);
-				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4]);
-				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5]);
-				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6]) * _ToMeters;
-				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7]) * _ToMeters;
+				if (parameters.Length > 3) _Parameters[1] = Double.Parse(parameters[3], CultureInfo.InvariantCulture);
+				if (parameters.Length > 4) _Parameters[0] = Double.Parse(parameters[4], CultureInfo.InvariantCulture);
+				if (parameters.Length > 5) _Parameters[5] = Double.Parse(parameters[5], CultureInfo.InvariantCulture);
+				if (parameters.Length > 6) _Parameters[7] = Double.Parse(parameters[6], CultureInfo.InvariantCulture) * _ToMeters;
+				if (parameters.Length > 7) _Parameters[6] = Double.Parse(parameters[7], CultureInfo.InvariantCulture) * _ToMeters;
 				return new DoubleStereographic(CenterLatitude, CenterLongitude, FalseEasting, FalseNorthing, ScaleFactor, _Datum.Ellipsoid);
 			}
 			// Ids without a case, for example NewZealandMapGrid, produce no projection.
