@@ -44,10 +44,9 @@ namespace Dradetro.TorveLin.Shapes.IO {
             Seek(offset);
 
             byte[] bytes = ReadBytes(8);
-            // The whole 8-byte block is reversed at once, so on big-endian files the field order
-            // inside the block is reversed as well; GeoKeyDirectory must read its fields with that
-            // in mind.
-            if (_fileHeader.IsBigEndian) Array.Reverse(bytes);
+            // On big-endian files each of the four 16-bit fields is swapped in place, so
+            // GeoKeyDirectory reads them at their own offsets.
+            if (_fileHeader.IsBigEndian) for (int i = 0; i < 8; i += 2) Array.Reverse(bytes, i, 2);
             var directory = new GeoKeyDirectory(bytes);
 
             // Entries follow the header one after another, so the header count decides how many
@@ -64,7 +63,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 
         private GeoTiffKeyEntry ReadGeoKeyDirectoryEntry() {
             byte[] bytes = ReadBytes(8);
-            if (_fileHeader.IsBigEndian) Array.Reverse(bytes);
+            if (_fileHeader.IsBigEndian) for (int i = 0; i < 8; i += 2) Array.Reverse(bytes, i, 2);
 
             return new GeoTiffKeyEntry(bytes);
         }
@@ -91,9 +90,9 @@ namespace Dradetro.TorveLin.Shapes.IO {
         private ImageFileDirectoryEntry ReadImageFileDirectoryEntry() {
             byte[] bytes = ReadBytes(12);
 
-            // The 12-byte entry is reversed as a whole, so its tag, type, count and value fields
-            // arrive in reversed order and ImageFileDirectoryEntry must decode them that way.
-            if (_fileHeader.IsBigEndian) Array.Reverse(bytes);
+            // On big-endian files the tag, type, count and value fields are each swapped in place,
+            // so ImageFileDirectoryEntry reads them at their own offsets.
+            if (_fileHeader.IsBigEndian) { Array.Reverse(bytes, 0, 2); Array.Reverse(bytes, 2, 2); Array.Reverse(bytes, 4, 4); Array.Reverse(bytes, 8, 4); }
 
             return new ImageFileDirectoryEntry(bytes);
         }

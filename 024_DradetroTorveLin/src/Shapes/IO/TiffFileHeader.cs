@@ -30,12 +30,15 @@ namespace Dradetro.TorveLin.Shapes.IO
             bool isBigEndian = BitConverter.ToInt16(bytes, 0) == BigEndian;
 
             _formatCode = BitConverter.ToUInt16(bytes, 0);
-            _tiffConstant = BitConverter.ToUInt16(bytes, 2);
-
+            byte[] data = (byte[])bytes.Clone();
             if (isBigEndian)
-                Array.Reverse(bytes);
+            {
+                Array.Reverse(data, 2, 2);
+                Array.Reverse(data, 4, 4);
+            }
 
-            _offsetIFD = BitConverter.ToUInt32(bytes, 4);
+            _tiffConstant = BitConverter.ToUInt16(data, 2);
+            _offsetIFD = BitConverter.ToUInt32(data, 4);
         }
 
         public byte[] Bytes()
