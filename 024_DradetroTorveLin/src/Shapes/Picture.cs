@@ -332,8 +332,8 @@ namespace Dradetro.TorveLin.Shapes
             }
 
             // The image stream must stay open because the bitmap is decoded from it.
-            return OpenWorldFileImage(new FileStream(imageFileName, FileMode.Open, FileAccess.Read, FileShare.Read),
-                                      new FileStream(wldString, FileMode.Open, FileAccess.Read, FileShare.Read),
+            return OpenWorldFileImage(GetImage(new FileStream(imageFileName, FileMode.Open, FileAccess.Read, FileShare.Read)),
+                                      new WorldFile(wldString),
                                       projection);
         }
 
@@ -405,8 +405,8 @@ namespace Dradetro.TorveLin.Shapes
             {
                 throw new FileNotFoundException("The world file for this image could not be found.");
             }
-            return OpenWorldFileImage(new FileStream(imageFileName, FileMode.Open, FileAccess.Read, FileShare.Read),
-                                      new FileStream(worldFileName, FileMode.Open, FileAccess.Read, FileShare.Read),
+            return OpenWorldFileImage(GetImage(new FileStream(imageFileName, FileMode.Open, FileAccess.Read, FileShare.Read)),
+                                      new WorldFile(worldFileName),
                                       projection);
         }
 

@@ -93,17 +93,17 @@ namespace Dradetro.TorveLin.Shapes.IO
         /// </param>
         public WorldFile(Stream worldFileStream)
         {
-            // The reader is not disposed, because disposing it would close the caller's stream. In
-            // the file-path constructor, though, the FileStream created there is never closed.
+            // The reader is not disposed, because disposing it would close the caller's stream. The
+            // file-path constructor closes the FileStream it creates itself.
             StreamReader reader = new StreamReader(worldFileStream);
             // The file must have six lines in this fixed order. A short file makes ReadLine return
             // null and throws; a non-numeric line throws FormatException.
-            this._scaleX = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
-            this._shearY = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
-            this._shearX = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
-            this._scaleY = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
-            this._offsetX = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
-            this._offsetY = (double)decimal.Parse(reader.ReadLine().Trim(), CultureInfo.InvariantCulture);
+            this._scaleX = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            this._shearY = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            this._shearX = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            this._scaleY = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            this._offsetX = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            this._offsetY = (double)decimal.Parse(reader.ReadLine().Trim(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -111,8 +111,17 @@ namespace Dradetro.TorveLin.Shapes.IO
         /// </summary>
         /// <param name="worldFileName">A file path to open a world file at.</param>
         public WorldFile(string worldFileName)
-            : this(new FileStream(worldFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
+            using (FileStream stream = new FileStream(worldFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                WorldFile worldFile = new WorldFile(stream);
+                this._scaleX = worldFile._scaleX;
+                this._shearY = worldFile._shearY;
+                this._shearX = worldFile._shearX;
+                this._scaleY = worldFile._scaleY;
+                this._offsetX = worldFile._offsetX;
+                this._offsetY = worldFile._offsetY;
+            }
         }
 
         #endregion
