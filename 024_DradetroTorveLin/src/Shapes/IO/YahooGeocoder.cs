@@ -40,6 +40,7 @@ namespace Dradetro.TorveLin.Shapes.IO
                 "&state=" + HttpUtility.UrlEncode(address.State);
 
             XmlReader reader = null;
+            WebResponse response = null;
             try
             {
                 // Set up HTTP Request and get response
@@ -50,7 +51,8 @@ namespace Dradetro.TorveLin.Shapes.IO
                 settings.IgnoreComments = true;
                 settings.IgnoreWhitespace = true;
                 settings.IgnoreProcessingInstructions = true;
-                reader = XmlReader.Create(WebRequest.Create(geocodingURL).GetResponse().GetResponseStream());
+                response = WebRequest.Create(geocodingURL).GetResponse();
+                reader = XmlReader.Create(response.GetResponseStream());
 
                 // Parse response as XML
                 Latitude resultLatitude = Latitude.Empty;
@@ -113,9 +115,7 @@ namespace Dradetro.TorveLin.Shapes.IO
                     }
                     else
                     {
-                        // A node that is not an element causes one extra Read, which skips the
-                        // node that follows it.
-                        reader.Read();
+                        // A node that is not an element is passed over by the loop's own Read.
                     }
                 }
 
@@ -138,6 +138,10 @@ namespace Dradetro.TorveLin.Shapes.IO
                 if (reader != null)
                 {
                     reader.Close();
+                }
+                if (response != null)
+                {
+                    response.Close();
                 }
             }
         }
