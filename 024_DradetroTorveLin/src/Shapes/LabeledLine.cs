@@ -831,7 +831,7 @@ namespace Dradetro.TorveLin.Shapes
             // its own wrapper element.
             String titleFormatted = GetType().ToString().ToLower(CultureInfo.InvariantCulture);
             titleFormatted = titleFormatted.Substring(titleFormatted.LastIndexOf(".") + 1);
-            if (!titleFormatted.Equals("LabeledLine"))
+            if (!titleFormatted.Equals("labeledline"))
                 writer.WriteStartElement(TorveLinXmlPrefix, titleFormatted, TorveLinXmlNamespace);
 
             // The label is written as the GML name, which OnReadXml reads back as the text.
@@ -854,7 +854,7 @@ namespace Dradetro.TorveLin.Shapes
             writer.WriteEndElement();
             writer.WriteEndElement();
 
-            if (!titleFormatted.Equals("LabeledLine"))
+            if (!titleFormatted.Equals("labeledline"))
                 writer.WriteEndElement();
         }
         #endregion
