@@ -770,10 +770,11 @@ namespace Dradetro.TorveLin.Shapes
                 StyleLine.InvokePaint(context, GraphicsPath);
                 var textStyle = _TextStyle as ScaledTextStyle;
                 // Each paint rescales a clone, so the cached text path keeps its calculated size
-                // and placement. The clone is not disposed here.
+                // and placement. The clone is disposed after the paint.
                 var path = _TextGraphicsPath.Clone() as GraphicsPath;
                 textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                 _TextStyle.InvokePaint(context, path);
+                path.Dispose();
             }
         }
 

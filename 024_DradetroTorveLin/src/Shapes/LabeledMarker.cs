@@ -262,9 +262,11 @@ namespace Dradetro.TorveLin.Shapes
 				var textStyle = _TextStyle as ScaledTextStyle;
 				// Works on a copy because MatchCurrentExtent changes the path, and the stored path
 				// must stay at its unscaled layout.
-				var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath;
-				textStyle.MatchCurrentExtent(context, Style.MatchCurrentExtent(context, _FixedTextAlignmentExtent), graphicsPath);
-				_TextStyle.InvokePaint(context, graphicsPath);
+				using (var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath)
+				{
+					textStyle.MatchCurrentExtent(context, Style.MatchCurrentExtent(context, _FixedTextAlignmentExtent), graphicsPath);
+					_TextStyle.InvokePaint(context, graphicsPath);
+				}
 			}
 		}
 
@@ -274,9 +276,11 @@ namespace Dradetro.TorveLin.Shapes
 			{
 				Style.InvokePaint(context, GraphicsPath);
 				var textStyle = _TextStyle as ScaledTextStyle;
-				var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath;
-				textStyle.MatchCurrentExtent(context, Style.MatchCurrentExtent(context, _FixedTextAlignmentExtent), graphicsPath);
-				_TextStyle.InvokePaint(context, graphicsPath);
+				using (var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath)
+				{
+					textStyle.MatchCurrentExtent(context, Style.MatchCurrentExtent(context, _FixedTextAlignmentExtent), graphicsPath);
+					_TextStyle.InvokePaint(context, graphicsPath);
+				}
 			}
 		}
 
@@ -286,9 +290,11 @@ namespace Dradetro.TorveLin.Shapes
 			{
 				Style.InvokePaint(context, _FixedTextAlignmentExtent);
 				var textStyle = _TextStyle as ScaledTextStyle;
-				var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath;
-				textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, graphicsPath);
-				_TextStyle.InvokePaint(context, graphicsPath);
+				using (var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath)
+				{
+					textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, graphicsPath);
+					_TextStyle.InvokePaint(context, graphicsPath);
+				}
 			}
 		}
 
@@ -307,9 +313,11 @@ namespace Dradetro.TorveLin.Shapes
 			{
 				Style.InvokePaint(context, GraphicsPath);
 				var textStyle = _TextStyle as ScaledTextStyle;
-				var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath;
-				textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, graphicsPath);
-				_TextStyle.InvokePaint(context, graphicsPath);
+				using (var graphicsPath = _TextGraphicsPath.Clone() as GraphicsPath)
+				{
+					textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, graphicsPath);
+					_TextStyle.InvokePaint(context, graphicsPath);
+				}
 			}
 		}
 

@@ -158,6 +158,7 @@ namespace Dradetro.TorveLin.Shapes
                     // the path was built.
                     text_style.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                     _TextStyle.InvokePaint(context, path);
+                    path.Dispose();
 
                     // Setup the clipping so that the previously selected color and
                     // background are not overrendered by adjacent rendering.
@@ -177,6 +178,7 @@ namespace Dradetro.TorveLin.Shapes
                     // operation using the adjusted path.
                     text_style.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                     _TextStyle.InvokePaint(context, path);
+                    path.Dispose();
                 }
             }
         }
