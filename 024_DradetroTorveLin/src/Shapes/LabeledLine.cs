@@ -128,6 +128,7 @@ namespace Dradetro.TorveLin.Shapes
         public LabeledLine(Projection projection)
             : base(projection)
         {
+            _TextStyle = _DefaultTextStyle;
         }
 
         /// <summary>

@@ -198,12 +198,13 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         /// <summary>
-        /// This overload and the parameterless one never assign _TextStyle, so it stays null until
+        /// This overload and the parameterless one start with the shared default text style until
         /// the TextStyle property is set.
         /// </summary>
         public LabeledPolygon(Projection projection)
             : base(projection)
         {
+            _TextStyle = _DefaultTextStyle;
         }
 
         public LabeledPolygon(IEnumerable<Position> locations)
@@ -571,10 +572,10 @@ namespace Dradetro.TorveLin.Shapes
                     if (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.Medium
                         || !graphics_path.IsVisible(top_left)
                         || (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.High
-                            && !graphics_path.IsVisible(top_left)
-                            && !graphics_path.IsVisible(top_right)
-                            && !graphics_path.IsVisible(bottom_left)
-                            && !graphics_path.IsVisible(bottom_right)))
+                            && (!graphics_path.IsVisible(top_left)
+                                || !graphics_path.IsVisible(top_right)
+                                || !graphics_path.IsVisible(bottom_left)
+                                || !graphics_path.IsVisible(bottom_right))))
                     {
                         //Declares how much the graphics path is sized by at each iteration
                         //as a percentage of the extent.
@@ -640,6 +641,7 @@ namespace Dradetro.TorveLin.Shapes
                                     // Medium shrinks the rectangle evenly on all four sides at
                                     // each step.
                                     text_graphics_path_extent.Inflate(horizontal_inflation, vertical_inflation);
+                                    scale_percentage = scale_percentage + 1.0f;
                                 }
                                 else if (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.High)
                                 {
