@@ -37,6 +37,7 @@ namespace Dradetro.TorveLin.Shapes
             set
             {
                 _Items = value;
+                ProcessItemsAddedDuringConstructor();
             }
         }
 
@@ -247,6 +248,7 @@ namespace Dradetro.TorveLin.Shapes
                 throw new ArgumentNullException("A null GeographicObject cannot exist in a layer.");
             }
 
+            collection = new List<GeographicObject>(collection);
             _Items.AddRange(collection);
             // The count is resynced from the list instead of being incremented, because the added
             // collection may have any size.
@@ -874,9 +876,9 @@ namespace Dradetro.TorveLin.Shapes
         {
             if (Visible && IsSearchableLayer)
             {
-                // The pre-check uses the layer extent without the tolerance, so a point just
-                // outside it but within tolerance of a child is not found.
-                if (ProjectedExtent.Contains(projectedPoint))
+                // The pre-check uses the layer extent grown by the tolerance, so a point just
+                // outside it but within tolerance of a child is still found.
+                if (RectangleF.Inflate(ProjectedExtent, tolerance, tolerance).Contains(projectedPoint))
                 {
                     for (int i = 0; i < _ItemCount; i++)
                     {
