@@ -855,13 +855,12 @@ namespace Dradetro.TorveLin.Shapes
         {
             // The type name of the object instance.
             string type_name = GetType().ToString().ToLower(System.Globalization.CultureInfo.InvariantCulture);
-            // The type name has been lower-cased, so this comparison with "LabeledPolygon" never
-            // matches. A wrapper element is therefore always written, for this type as well as for
-            // derived types.
+            // The type name has been lower-cased and is compared with "labeledpolygon", so a
+            // wrapper element is written for derived types only.
             type_name = type_name.Substring(type_name.LastIndexOf(".") + 1);
 
             // Write the type element if necessary.
-            if (!type_name.Equals("LabeledPolygon"))
+            if (!type_name.Equals("labeledpolygon"))
                 writer.WriteStartElement("Dradetro.TorveLin.", type_name, TorveLinXmlNamespace);
 
             // Write start feature.
@@ -923,7 +922,7 @@ namespace Dradetro.TorveLin.Shapes
             writer.WriteEndElement();
 
             // Write the end element for the type if necessary.
-            if (!type_name.Equals("LabeledPolygon"))
+            if (!type_name.Equals("labeledpolygon"))
             {
                 // Close the type element.
                 writer.WriteEndElement();

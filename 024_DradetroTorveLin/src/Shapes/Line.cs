@@ -531,13 +531,13 @@ namespace Dradetro.TorveLin.Shapes
         /// descriping this object.</param>
         public override void WriteXml(XmlWriter writer)
         {
-            // The full type name is lowercased, so "line" never equals the literal "Line" below.
-            // Every Line, including plain ones, is therefore wrapped in a TorveLin element.
+            // The full type name is lowercased and compared with "line" below, so only subclasses
+            // of Line are wrapped in a TorveLin element.
             string originalName = this.GetType().ToString().ToLower(CultureInfo.InvariantCulture);
             // Keeps the text after the last dot. For example "dradetro.torvelin.shapes.line" gives
             // "line".
             originalName = originalName.Substring(originalName.LastIndexOf(".") + 1);
-            if (!originalName.Equals("Line"))
+            if (!originalName.Equals("line"))
                 writer.WriteStartElement(TorveLinXmlPrefix, originalName, TorveLinXmlNamespace); //-- torveLin : terrain Element Wrapper --
 
             // The featureMember element is opened here and closed by the second end-element after
@@ -559,7 +559,7 @@ namespace Dradetro.TorveLin.Shapes
             writer.WriteEndElement();
 
             // Uses the same test as the opening wrapper, so start and end elements stay balanced.
-            if (!originalName.Equals("Line"))
+            if (!originalName.Equals("line"))
                 writer.WriteEndElement();
         }
 

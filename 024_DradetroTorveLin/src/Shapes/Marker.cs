@@ -347,12 +347,12 @@ namespace Dradetro.TorveLin.Shapes
 		/// <param name="writer">The stream to which the object is serialized.</param>
 		public override void WriteXml(XmlWriter writer)
 		{
-			// As in Polygon, the lowered name never equals "Marker", so a class wrapper element is
-			// always written.
+			// As in Polygon, the lowered name is compared with "marker", so only subclasses get a
+			// class wrapper element.
 			string className = GetType().ToString().ToLower(CultureInfo.InvariantCulture);
 			className = className.Substring(className.LastIndexOf(".") + 1);
 
-			if (!className.Equals("Marker"))
+			if (!className.Equals("marker"))
 				writer.WriteStartElement(TorveLinXmlPrefix, className,
 										 TorveLinXmlNamespace);
 
@@ -362,7 +362,7 @@ namespace Dradetro.TorveLin.Shapes
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 
-			if (!className.Equals("Marker"))
+			if (!className.Equals("marker"))
 				writer.WriteEndElement();
 		}
 

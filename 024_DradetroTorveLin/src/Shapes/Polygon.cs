@@ -693,12 +693,12 @@ namespace Dradetro.TorveLin.Shapes
 		/// <param name="writer">The stream to which the object is serialized.</param>
 		public override void WriteXml(XmlWriter writer)
 		{
-			// The lowered type name never equals "Polygon", so every class, this one included,
-			// gets its own wrapper element.
+			// The lowered type name is compared with "polygon", so only subclasses get their own
+			// wrapper element.
 			string className = GetType().ToString().ToLower(System.Globalization.CultureInfo.InvariantCulture);
 			className = className.Substring(className.LastIndexOf(".") + 1);
 
-			if (!className.Equals("Polygon"))
+			if (!className.Equals("polygon"))
 				writer.WriteStartElement(TorveLinXmlPrefix, className,
 										 TorveLinXmlNamespace);
 
@@ -733,7 +733,7 @@ namespace Dradetro.TorveLin.Shapes
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 
-			if (!className.Equals("Polygon"))
+			if (!className.Equals("polygon"))
 				writer.WriteEndElement();
 		}
 		#endregion
