@@ -18,18 +18,18 @@ namespace Dradetro.TorveLin.Shapes
         /// <summary>The style of this background.</summary>
         private Style _Style;
 
-        public MercatorWhiteBackground() : this(_DefaultStyle, new GeographicRectangle(new Latitude("90"), new Longitude("-180"), new Latitude("85"), new Longitude("180")))
+        public MercatorWhiteBackground() : this(_DefaultStyle, new GeographicRectangle(new Latitude("85"), new Longitude("-180"), new Latitude("-85"), new Longitude("180")))
         {
         }
 
-        public MercatorWhiteBackground(Style style) : this(style, new GeographicRectangle(new Latitude("90"), new Longitude("-180"), new Latitude("85"), new Longitude("180")))
+        public MercatorWhiteBackground(Style style) : this(style, new GeographicRectangle(new Latitude("85"), new Longitude("-180"), new Latitude("-85"), new Longitude("180")))
         {
         }
 
         /// <summary>
         /// Splits the coverage into polygons that all share this one style. The default coverage
-        /// spans 90 to 85 latitude and -180 to 180 longitude, which gives cells 10° wide and about
-        /// 0.278° tall.
+        /// spans 85 to -85 latitude and -180 to 180 longitude, which gives cells 10° wide and about
+        /// 9.44° tall.
         /// </summary>
         public MercatorWhiteBackground(Style style, GeographicRectangle coverage)
         {
