@@ -87,17 +87,12 @@ namespace Dradetro.TorveLin.Shapes
                     // to determine if the test point falls between the end points or
                     // is within a default tolerance
 
-                    // Convert the start and end points to unit vectors
-                    PointF unitStart = new PointF(startPoint.Y - testPoint.Y, -(startPoint.X - testPoint.X));
-
-                    PointF unitEnd = new PointF(endPoint.Y - testPoint.Y, -(endPoint.X - testPoint.X));
-
-                    // Both orientations are taken about the origin with vectors rotated relative
-                    // to the test point, and the edge counts when their signs differ or either is
+                    // Both values project the vectors from the test point to the end points onto
+                    // the edge direction, and the edge counts when their signs differ or either is
                     // zero.
-                    float startOrientation = Orientation(startPoint, unitStart, PointF.Empty);
+                    float startOrientation = Dot(new PointF(startPoint.X - testPoint.X, startPoint.Y - testPoint.Y), new PointF(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y));
 
-                    float endOrientation = Orientation(endPoint, unitEnd, PointF.Empty);
+                    float endOrientation = Dot(new PointF(endPoint.X - testPoint.X, endPoint.Y - testPoint.Y), new PointF(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y));
 
                     // Determine if there is an edge interesect
                     if (startOrientation >= 0 && endOrientation <= 0)
@@ -375,10 +370,10 @@ namespace Dradetro.TorveLin.Shapes
             if (!Coincident(left, right, point))
                 return false;
 
-            // Both distances are measured from the origin rather than along the segment, so this
-            // only checks that the point lies in the distance range between left and right.
-            return Length(PointF.Empty, point) >= Length(PointF.Empty, left) &&
-                Length(PointF.Empty, point) <= Length(PointF.Empty, right);
+            // A collinear point lies on the segment when it is no farther from either end than
+            // the segment is long.
+            return Length(left, point) <= Length(left, right) &&
+                Length(right, point) <= Length(left, right);
         }
 
         public static bool IsEnclosing(PointF[] left, bool closeLeft, PointF right)
@@ -476,6 +471,9 @@ namespace Dradetro.TorveLin.Shapes
             //
             float o1 = Orientation(s1, e1, s2);
             float o2 = Orientation(s1, e1, e2);
+
+            if (o1 == 0 && o2 == 0)
+                return IsEnclosing(s1, e1, s2) || IsEnclosing(s1, e1, e2) || IsEnclosing(s2, e2, s1);
 
             // Both endpoints strictly on the same side rule out a crossing; a zero product, where
             // an endpoint touches the line, still counts.
