@@ -414,10 +414,10 @@ namespace Dradetro.TorveLin.Shapes
 			int start = 1;
 
 
-			// If the path already starts at the origin, we don't
-			// have to do the first calculation
+			// If the path already ends at the origin, the closing triangle
+			// is degenerate, so we don't have to do the last calculation
 			if (Start.Equals(End))
-				start++;
+				pointCount--;
 
 
 			Position start0 = Start;
