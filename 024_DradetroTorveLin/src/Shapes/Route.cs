@@ -241,7 +241,7 @@ namespace Dradetro.TorveLin.Shapes
                 else
                     return _Trail.ZOrder;
             }
-            set { ZOrder = value; }
+            set { _Marker.ZOrder = value; _Trail.ZOrder = value; }
         }
 
         #endregion Properties
