@@ -201,8 +201,8 @@ namespace Dradetro.TorveLin.Shapes
                                 _mTile = new Tile(Projection, Tile.LoadingTileImage, CurrentZoomLevel, x, y);
                                 if (!TilesToLoad.Contains(_mTile))
                                     TilesToLoad.Add(_mTile); 
-                                // A successful download also makes Error non-empty. The check
-                                // after the inner loop then ends the outer loop after this column.
+                                // "None" tells Map that the repaint succeeded; the check after
+                                // the inner loop lets the outer loop go on.
                                 context.Error = "None";
                             }
                             else
@@ -230,7 +230,7 @@ namespace Dradetro.TorveLin.Shapes
                     }
                 }
 
-                if (context.Error != "")
+                if (context.Error != "" && context.Error != "None")
                     break;
             }
 

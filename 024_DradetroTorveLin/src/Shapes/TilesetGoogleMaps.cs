@@ -178,8 +178,8 @@ namespace Dradetro.TorveLin.Shapes
 
             // Apply performance to this drawing context
             GraphicsSettings.HighPerformance.Apply(context.Graphics);
-            // Cleared before the loop; any non-empty value stops the outer loop after the current
-            // column.
+            // Cleared before the loop; a failed download's error stops the outer loop after the
+            // current column.
             context.Error = "";
 
             for (int x = CurrentTileBox.Left; x < CurrentTileBox.Right; x++)
@@ -248,9 +248,8 @@ namespace Dradetro.TorveLin.Shapes
                                 {
                                     tile = new Tile(Projection, Tile.LoadingTileImage, CurrentZoomLevel, x, y);
                                     if (!TilesToLoad.Contains(tile)) TilesToLoad.Add(tile);
-                                    // Any non-empty error also breaks the outer loop, so one
-                                    // successful download ends this paint pass after the current
-                                    // column; the rest of the tiles are handled on later paints.
+                                    // "None" tells Map that the repaint succeeded; the check
+                                    // after the inner loop lets the outer loop go on.
                                     context.Error = "None";
                                 }
                                 else
@@ -291,7 +290,7 @@ namespace Dradetro.TorveLin.Shapes
 
                 }
                 //Key to escape loop
-                if (context.Error != "")
+                if (context.Error != "" && context.Error != "None")
                     break;
             }
 
