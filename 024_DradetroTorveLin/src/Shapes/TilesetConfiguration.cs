@@ -395,10 +395,14 @@ namespace Dradetro.TorveLin.Shapes {
                 writer.WriteEndElement();
                 writer.Close();
 
-                // Entries already listed on disk are appended to the in-memory list and sorted, so
-                // the rewrite is grouped by ascending zoom level, which the readers depend on for
-                // early exit.
-                _DefaultedTiles.AddRange(TilesetConfiguration.GetDefaultTileList(fullDirectory));
+                // Entries listed on disk that are not yet in memory are appended to the in-memory
+                // list and sorted, so the rewrite is grouped by ascending zoom level, which the
+                // readers depend on for early exit.
+                foreach (string defaultedTile in TilesetConfiguration.GetDefaultTileList(fullDirectory)) {
+                    if (!_DefaultedTiles.Contains(defaultedTile)) {
+                        _DefaultedTiles.Add(defaultedTile);
+                    }
+                }
                 _DefaultedTiles.Sort(DefaultTileSortComparer.Default);
 
                 count = this._DefaultedTiles.Count;
