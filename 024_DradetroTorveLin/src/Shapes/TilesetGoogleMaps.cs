@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
@@ -106,8 +107,8 @@ namespace Dradetro.TorveLin.Shapes
             // The request zoom is one more than the tileset zoom, matching the 2^(zoom+1) tiles
             // per axis used as the valid range in OnPaint.
             string requestStr = "http://maps.google.com/maps/api/staticmap?center="
-                + location.Latitude.DecimalDegrees
-                + "," + location.Longitude.DecimalDegrees + "&zoom="
+                + Convert.ToString(location.Latitude.DecimalDegrees, CultureInfo.InvariantCulture)
+                + "," + Convert.ToString(location.Longitude.DecimalDegrees, CultureInfo.InvariantCulture) + "&zoom="
                 + (zoom + 1)
                 + "&size=256x256&maptype=satellite&sensor=false";
 
