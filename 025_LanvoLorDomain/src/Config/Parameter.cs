@@ -85,7 +85,7 @@ namespace LanvoLor.Domain.Config
         {
             get
             {
-                // Validate iterates this value, so it must not be null when Validate runs.
+                // Validate iterates this value and treats null as an empty name.
                 return Get<string>(NameFieldIndex);
             }
             set
@@ -426,7 +426,7 @@ namespace LanvoLor.Domain.Config
             // Starts true so an empty name also counts as all digits and is reported.
             bool allDigits = true;
 
-            foreach(char c in this.Name) 
+            foreach(char c in this.Name ?? string.Empty) 
                 allDigits &= char.IsDigit(c);
 
             if (allDigits)
