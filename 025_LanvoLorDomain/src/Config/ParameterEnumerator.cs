@@ -98,12 +98,15 @@ namespace LanvoLor.Domain.Config
             }
             set
             {
-                // Setting either true or false writes this Value as the parent's default; the
-                // assigned flag itself is ignored, and without a parent only the change notice is
-                // raised.
+                // Setting true writes this Value as the parent's default; setting false clears the
+                // parent's default when it currently matches this Value, and without a parent only
+                // the change notice is raised.
                 if (Parent != null)
                 {
-                    ((Parameter)Parent).DefaultValue = Value == null ? null : (double?)Value;
+                    if (value)
+                        ((Parameter)Parent).DefaultValue = Value == null ? null : (double?)Value;
+                    else if (IsDefaultValue)
+                        ((Parameter)Parent).DefaultValue = null;
                 }
                 OnPropertyChanged("IsDefaultValue");
             }
