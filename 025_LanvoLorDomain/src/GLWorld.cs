@@ -203,11 +203,14 @@ namespace LanvoLor.Domain
                     List<int> usedWorkBlocksIdsList = usedWorkBlocksIds.ToList();
                     usedWorkBlocksIdsList.AddRange(schedule.DriverDuties.SelectMany(driverDuty => driverDuty.WorkBlocks, (driverDuty, workBlock) => workBlock.Id));
 
-                    // Unlike CheckAddWorkBlock, this path does not check for duplicates, so a
-                    // block can be queued twice when several duties of one schedule change.
+                    // Like CheckAddWorkBlock, this path skips blocks already queued, so a block is
+                    // queued once even when several duties of one schedule change.
                     foreach (WorkBlock workBlockToRemove in schedule.WorkBlocks.Where(workBlock => (!usedWorkBlocksIdsList.Contains(workBlock.Id))))
                     {
-                        workBlocksToRemove.Add(workBlockToRemove);
+                        if (!workBlocksToRemove.Contains(workBlockToRemove))
+                        {
+                            workBlocksToRemove.Add(workBlockToRemove);
+                        }
                     }
                 }
             }
