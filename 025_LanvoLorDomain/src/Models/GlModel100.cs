@@ -453,7 +453,7 @@ namespace LanvoLor.Domain.Models
             e.AddField(new Field("IsUsed", "IsUsed", FT.Bool(), "Used*", "PassingTime_IsUsed"));
             e.AddField(new Field(PassingTimeIsReliefPoint, "IsReliefPoint", FT.Bool(), "Relief Point*", "PassingTime_IsReliefPoint"));
             
-            visibleElementsList = new List<string> { "Time", "Node", "IsUsed", "IsReliefPoint" };
+            visibleElementsList = new List<string> { "Time", "Node", "IsUsed", PassingTimeIsReliefPoint };
             e.AddView("default", visibleElementsList);
 
             // This view shows only Time and Node, for the list used when breaking a work block.
@@ -465,7 +465,7 @@ namespace LanvoLor.Domain.Models
 
             visibleElementsViewName = new List<string>
                                           {
-                                              "Time", "IsUsed", "IsReliefPoint", "Trip"
+                                              "Time", "IsUsed", PassingTimeIsReliefPoint, "Trip"
                                           };
             // This view adds the owning Trip, because it lists passing times reached from a node
             // rather than from a trip.
