@@ -87,8 +87,9 @@ namespace LanvoLor.GUI
          }
 
          // Seconds are split into hour and minute, and the minute is rounded half up. Example:
-         // 3690 s gives hour 1, minute 1, and 30 s left over, so minute becomes 2.
-         int hour = time/3600;
+         // 3690 s gives hour 1, minute 1, and 30 s left over, so minute becomes 2; 3599 s gives
+         // hour 1, minute 0, as PassingTime does.
+         int hour = (time + 30)/3600;
          int min = time/60 - hour*60;
          if ( (time%60) >= 30 ) min++;
 

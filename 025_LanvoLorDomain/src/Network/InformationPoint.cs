@@ -63,6 +63,11 @@ namespace LanvoLor.Domain.Network
                     if (value % 60 >= 30)
                     {
                         Min += 1;
+                        if (Min == 60)
+                        {
+                            Hour += 1;
+                            Min = 0;
+                        }
                     }
                 }
 				Set(TimeFieldIndex, value);
@@ -119,8 +124,8 @@ namespace LanvoLor.Domain.Network
 
 		/// <summary>
 		/// Checks Time uniqueness across all information points of the parent Node. Each repeated
-		/// time adds one result, reported against this point. Every sibling must have a Time, since
-		/// Value throws on null. Points with no parent are not checked.
+		/// time adds one result, reported against this point. Siblings with no Time are skipped.
+		/// Points with no parent are not checked.
 		/// </summary>
 		[SelfValidation]
 		public void ValidateTimes(ValidationResults results)
@@ -132,6 +137,10 @@ namespace LanvoLor.Domain.Network
                 while (infoPointsEnumerator.MoveNext())
                 {
                     var infoPoint = infoPointsEnumerator.Current;
+                    if (!infoPoint.Time.HasValue)
+                    {
+                        continue;
+                    }
                     if (!validatedTimes.Contains(infoPoint.Time.Value))
                     {
                         validatedTimes.Add(infoPoint.Time.Value);

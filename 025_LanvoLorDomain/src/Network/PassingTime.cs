@@ -116,7 +116,7 @@ namespace LanvoLor.Domain.Network
                 // seconds gives hour 25.
                 return Time == null
                     ? (int?) null
-                    : Time/3600;
+                    : (Time + 30)/3600;
             }
         }
 
@@ -136,9 +136,8 @@ namespace LanvoLor.Domain.Network
                     result = Time/60 - Hour*60;
                     if (Time%60 >= 30)
                     {
-                        // Rounding up can give 60 when the seconds are in the last half minute of
-                        // an hour, for example 3599 seconds gives hour 0 and minute 60, and
-                        // callers get that value as it is.
+                        // In the last half minute of an hour Hour has already moved on, so the
+                        // minute comes to 0: 3599 seconds gives hour 1 and minute 0.
                         result = result + 1;
                     }
                 }
