@@ -439,11 +439,9 @@ namespace LanvoLor.Domain.Network
                 {
                     var pathNode = (PathNode)enumerator.Current;
                     // Nodes are compared by Name, not identity, so different nodes sharing a name
-                    // match. The end node may come any number of stops after the start, not only
-                    // right after it.
-                    if (!startNodeFound && pathNode.Node.Name == startNode.Name)
-                        startNodeFound = true;
-                    else if (startNodeFound && pathNode.Node.Name == endNode.Name) return path;
+                    // match. The end node must come right after the start node.
+                    if (startNodeFound && pathNode.Node.Name == endNode.Name) return path;
+                    startNodeFound = pathNode.Node.Name == startNode.Name;
                 }
             }
 
@@ -461,12 +459,13 @@ namespace LanvoLor.Domain.Network
             {
                 var count = 0;
                 var enumerator = path.PathNodes.GetEnumerator();
-                // Matches the given nodes as an in-order subsequence by Name; stops between them
-                // are allowed. For nodes A,C a path A,B,C matches.
+                // Matches the given nodes as consecutive stops by Name; no stop may come between
+                // them. For nodes A,C a path A,B,C does not match.
                 while (enumerator.MoveNext() && count < nodes.Count)
                 {
                     var pathNode = (PathNode)enumerator.Current;
                     if (pathNode.Node.Name == nodes[count].Name) count++;
+                    else count = pathNode.Node.Name == nodes[0].Name ? 1 : 0;
                 }
 
                 // An empty list gives count 0 >= 0, so the first path by id is returned; null only
