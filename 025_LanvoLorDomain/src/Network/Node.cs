@@ -318,14 +318,18 @@ namespace LanvoLor.Domain.Network
         public void ValidateTimes(Microsoft.Practices.EnterpriseLibrary.Validation.ValidationResults results)
         {
             // Adds one result for each information point whose Time repeats an earlier one. For
-            // times 5, 5, 5, two results are produced. A point with a null Time makes .Value
-            // throw.
+            // times 5, 5, 5, two results are produced. A point with a null Time is skipped.
             IEnumerator<InformationPoint> InfEnumerator = InformationPoints.GetEnumerator();
             List<int> times = new List<int>();
 
             while (InfEnumerator.MoveNext())
             {
                 InformationPoint inf = InfEnumerator.Current;
+
+                if (!inf.Time.HasValue)
+                {
+                    continue;
+                }
 
                 if (!times.Contains(inf.Time.Value))
                 {
@@ -455,12 +459,12 @@ namespace LanvoLor.Domain.Network
         public int GetCrewTravelTime(Node node)
         {
             // Returns the first entry whose Node is the same reference as the argument. A match
-            // with a null Duration throws on the cast.
+            // with a null Duration returns -1.
             foreach (CrewTravelTime travelTime in CrewTravelTimes)
             {
                 if (travelTime.Node == node)
                 {
-                    return (int)travelTime.Duration;
+                    return travelTime.Duration ?? -1;
                 }
             }
             // -1 means no travel time is defined for that node.
