@@ -38,10 +38,9 @@ namespace LanvoLor.Domain.Schedule
         /// </summary>
         static DriverDutyRun()
         {
-            // The field indexes are resolved against GL.Model.DriverDutyType, while the instances
-            // are created with DriverDutyRunType, so Number and WorkBlocks use the indexes of the
-            // DriverDutyType fields with those names.
-            EntityType = GL.Model.DriverDutyType;
+            // The field indexes are resolved against GL.Model.DriverDutyRunType, the type the
+            // instances are created with.
+            EntityType = GL.Model.DriverDutyRunType;
             NumberFieldIndex = EntityType.GetIndex("Number");
             WorkBlocksFieldIndex = EntityType.GetIndex("WorkBlocks");
         }
