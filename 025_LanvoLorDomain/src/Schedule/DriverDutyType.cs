@@ -206,7 +206,7 @@ namespace LanvoLor.Domain.Schedule
         }
 
         /// <summary>
-        /// Unlike the other getters, this does not check HasValue before parsing the value.
+        /// Returns -1 for an unset value and NotNecessary when the parameter is absent.
         /// </summary>
         public int Depots
         {
@@ -216,6 +216,8 @@ namespace LanvoLor.Domain.Schedule
                 {
                     if (parameter.Parameter.Name == "T_Depots")
                     {
+                        if (!parameter.Value.HasValue)
+                            return -1;
                         return int.Parse(parameter.Value.ToString());
                     }
                 }
