@@ -726,10 +726,10 @@ namespace LanvoLor.Domain.Schedule
             var tripWorkBlocks = new List<WorkBlock>();
             foreach (WorkBlock workBlock in WorkBlocks)
             {
-                // Uses strict bounds, unlike TripCovered. A trip lying strictly inside one block
-                // returns that block alone.
-                if (trip.StartTimeInt > workBlock.StartTime &&
-                    trip.EndTimeInt < workBlock.EndTime)
+                // Bounds are included, as in TripCovered. A trip lying inside one block returns
+                // that block alone.
+                if (trip.StartTimeInt >= workBlock.StartTime &&
+                    trip.EndTimeInt <= workBlock.EndTime)
                 {
                     return new List<WorkBlock> { workBlock };
                 }

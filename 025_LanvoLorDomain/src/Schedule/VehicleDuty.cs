@@ -791,7 +791,7 @@ namespace LanvoLor.Domain.Schedule
             foreach (WorkBlock workBlock in WorkBlocks)
             {
                 //Trip contained in Workblock
-                if (trip.StartTimeInt > workBlock.StartTime && trip.EndTimeInt < workBlock.EndTime)
+                if (trip.StartTimeInt >= workBlock.StartTime && trip.EndTimeInt <= workBlock.EndTime)
                 {
                     // A block fully holding the trip short-circuits and is returned alone,
                     // discarding any partial matches found earlier.
