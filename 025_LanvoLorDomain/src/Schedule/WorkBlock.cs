@@ -416,9 +416,11 @@ namespace LanvoLor.Domain.Schedule
         /// <returns>A boolean, true when trips was removed</returns>
         public bool RemoveTrip(Trip trip)
         {
-            OnPropertyChanged("Trips");
+            bool removed = RemoveElement(TripsFieldIndex, trip);
+            if (removed)
+                OnPropertyChanged("Trips");
 
-            return RemoveElement(TripsFieldIndex, trip);
+            return removed;
         }
         /// <summary>
         /// Remove a element from a "many" link according to index
