@@ -34,7 +34,7 @@ namespace LanvoLor.ReportSelector
             {
                 Elements = GetElements((GlWorld)input),
                 ElementTypeName = Utils.GetElementTypeResource("elementType_driverDuties"),
-                EntityType = VehicleDuty.EntityType,
+                EntityType = DriverDuty.EntityType,
                 Owner = owner,
                 ShowLabelForBreak = Visibility.Visible,
                 Icon = icon,                
