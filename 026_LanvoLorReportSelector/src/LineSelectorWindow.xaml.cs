@@ -24,7 +24,11 @@ namespace LanvoLor.ReportSelector
             InitializeComponent();
             ViewNames = string.Empty;
             Config = new ReportLayoutConfig();
+            // Any close other than Generate clears the selection so no report runs.
+            Closing += (s, args) => { if (!generateRequested) fvListView.SelectedItems.Clear(); };
         }
+
+        private bool generateRequested;
 
         #region Public properties
         public ReportLayoutConfig Config { get; set; }
@@ -135,6 +139,7 @@ namespace LanvoLor.ReportSelector
 
             Cursor = Cursors.Wait;
 
+            generateRequested = true;
             Close();
         }
 

@@ -26,7 +26,11 @@ namespace LanvoLor.ReportSelector
             // A fresh Config per window; BreakNewPage starts at its default and each check box
             // click flips it.
             Config = new ReportLayoutConfig();
+            // Any close other than Generate clears the selection so no report runs.
+            Closing += (s, args) => { if (!generateRequested) fvListView.SelectedItems.Clear(); };
         }
+
+        private bool generateRequested;
 
 
 
@@ -107,6 +111,7 @@ namespace LanvoLor.ReportSelector
 
             Cursor = Cursors.Wait;
 
+            generateRequested = true;
             Close();
         }
 
