@@ -30,12 +30,12 @@ namespace LanvoLor.ReportSelector
         /// <returns></returns>
         public override IList Select(object input, string title, Window owner, Style style, ImageSource icon)
         {
-            // Columns use VehicleDuty.EntityType while the rows are driver duties.
+            // Columns use DriverDuty.EntityType to match the driver duty rows.
             var wdwSelect = new SelectByEntityTypeWindow
             {
                 Elements = GetElements((GlWorld)input),
                 ElementTypeName = Utils.GetElementTypeResource("elementType_driverDuties"),                
-                EntityType = VehicleDuty.EntityType,
+                EntityType = DriverDuty.EntityType,
                 Owner = owner,
                 ShowLabelForBreak = Visibility.Hidden,
                 Icon = icon,
