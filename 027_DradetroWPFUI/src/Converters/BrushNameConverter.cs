@@ -33,8 +33,13 @@ namespace Dradetro.WPF.UI.Converters
             {
                 ColorConverter converter = new ColorConverter();
 
-                // This returns whatever ColorConverter.ConvertBack produces.
-                return converter.ConvertBack(value, typeof(System.Windows.Media.Color), null, null);
+                // A Color from ColorConverter.ConvertBack is wrapped in a SolidColorBrush; anything else is returned as produced.
+                object color = converter.ConvertBack(value, typeof(System.Windows.Media.Color), null, null);
+                if (color is System.Windows.Media.Color)
+                {
+                    return new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)color);
+                }
+                return color;
             }
 
             // Input that is not a string gives a new default SolidColorBrush rather than null.
