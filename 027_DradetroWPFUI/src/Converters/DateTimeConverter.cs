@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Windows;
 using System.Windows.Data;
 
 namespace Dradetro.WPF.UI.Converters
@@ -43,9 +44,10 @@ namespace Dradetro.WPF.UI.Converters
                 throw new Exception("Type is not valid.");
 
             DateTime dt;
-            // The parse result is ignored, so unparsable text yields DateTime.MinValue rather than
-            // an error.
-            DateTime.TryParse(((string)value), out dt);
+            // Unparsable text yields DependencyProperty.UnsetValue, so the binding reports a
+            // conversion error.
+            if (!DateTime.TryParse(((string)value), out dt))
+                return DependencyProperty.UnsetValue;
             return dt;
         }
     }
