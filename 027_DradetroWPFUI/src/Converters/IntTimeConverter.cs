@@ -227,12 +227,21 @@ namespace Dradetro.WPF.UI.Converters
             if ((string)value == String.Empty && (targetType == typeof(decimal?) || targetType == typeof(double?)))
                 return null;
 
-            // Non-nullable decimal and double targets get 0, which is boxed as an int. Other
-            // targets fall through and receive an int? from ConvertTimeToInt.
+            // Non-nullable decimal and double targets get 0, boxed as the target type. Other
+            // values fall through; decimal and double targets receive the seconds in their own
+            // type, other targets an int? from ConvertTimeToInt.
             if ((string)value == String.Empty && (targetType == typeof(decimal) || targetType == typeof(double)))
-                return 0;
+                return System.Convert.ChangeType(0, targetType);
 
-            return this.ConvertTimeToInt((string)value, this.ConvertParameter(parameter));
+            int? seconds = this.ConvertTimeToInt((string)value, this.ConvertParameter(parameter));
+            if (seconds.HasValue && targetType != null)
+            {
+                Type underlyingType = Nullable.GetUnderlyingType(targetType) ?? targetType;
+                if (underlyingType == typeof(decimal) || underlyingType == typeof(double))
+                    return System.Convert.ChangeType(seconds.Value, underlyingType);
+            }
+
+            return seconds;
         }
 
         #endregion IValueConverter Members
