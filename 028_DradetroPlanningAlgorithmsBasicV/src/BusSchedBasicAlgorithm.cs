@@ -79,6 +79,7 @@ namespace Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms.Domain
             // release.
             if (_this != System.IntPtr.Zero)
             {
+                DeleteBusSchedBasicAlgorithm(_this);
                 _this = System.IntPtr.Zero;
             }
 
