@@ -140,6 +140,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WorldFileWithATinyScaleReadsBackAndSavesOverItsFile()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".tfw");
+            try
+            {
+                // 0.00001 degrees a pixel is written as "1E-05".
+                WorldFile saved = new WorldFile { Scale = new PointD(0.00001, -0.00001), Offset = new PointD(10, 50) };
+                saved.Save(fileName);
+
+                WorldFile read = new WorldFile(fileName);
+                read.Save(fileName);
+
+                Assert.Equal(-0.00001, read.Scale.Y, 12);
+                Assert.Equal(50.0, read.Offset.Y, 9);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
         public void GreatCircleStepsEvenlyFromTheStartToTheEnd()
         {
             Position paris = At(48.8566, 2.3522);
