@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -158,6 +159,43 @@ namespace Program.Tests
             finally
             {
                 File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void YahooGeocoderReadsAnIndentedResponseAndClosesIt()
+        {
+            CannedWebRequest request = new CannedWebRequest("<?xml version=\"1.0\"?>\n<ResultSet>\n  <Result>\n    <Latitude>37.416384</Latitude>\n    <Longitude>-122.024853</Longitude>\n  </Result>\n</ResultSet>\n");
+            WebRequest.RegisterPrefix("http://local.yahooapis.com/", request);
+            StreetAddress address = new StreetAddress("701 First Ave", "Sunnyvale", "CA", "94089", "US");
+
+            Assert.True(new YahooGeocoder().Geocode(address, false));
+            Assert.Equal(37.416384, address.Location.Latitude.DecimalDegrees, 6);
+            Assert.Equal(-122.024853, address.Location.Longitude.DecimalDegrees, 6);
+            Assert.True(request.ResponseClosed);
+        }
+
+        /// <summary>Answers every request with the same XML and notes whether the response was closed.</summary>
+        private sealed class CannedWebRequest : WebRequest, IWebRequestCreate
+        {
+            private readonly string _xml;
+            public bool ResponseClosed;
+
+            public CannedWebRequest(string xml) { _xml = xml; }
+
+            public WebRequest Create(Uri uri) { return this; }
+
+            public override WebResponse GetResponse() { return new CannedWebResponse(this); }
+
+            private sealed class CannedWebResponse : WebResponse
+            {
+                private readonly CannedWebRequest _request;
+
+                public CannedWebResponse(CannedWebRequest request) { _request = request; }
+
+                public override Stream GetResponseStream() { return new MemoryStream(Encoding.UTF8.GetBytes(_request._xml)); }
+
+                public override void Close() { _request.ResponseClosed = true; }
             }
         }
 
