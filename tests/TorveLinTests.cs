@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Dradetro.TorveLin;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Gis;
@@ -286,6 +288,33 @@ namespace Program.Tests
             Assert.NotNull(road);
             Assert.Equal(2, road.Count);
             Assert.Equal(5.0, road[0].Longitude.DecimalDegrees, 9);
+        }
+
+        [Fact]
+        public void GmlWriterWrapsOnlySubclassesInATypeElement()
+        {
+            MemoryStream stream = new MemoryStream();
+            GmlWriter writer = new GmlWriter(stream);
+            writer.Add(new GeographicObject[]
+            {
+                new Line(At(0, 0), At(1, 1)),
+                new LabeledLine(At(0, 0), At(1, 1)) { Text = "Road" },
+                new Marker(At(0, 0)),
+                new Polygon(At(0, 0), At(0, 1), At(1, 1), At(0, 0)),
+                new Railroad(Projection.Default, new[] { At(0, 0), At(1, 1) }),
+            });
+            writer.BeginSave();
+
+            // Plain shapes are bare features; only a subclass, here a railroad, is wrapped in an
+            // element named after its type.
+            XmlDocument gml = new XmlDocument();
+            gml.Load(new MemoryStream(stream.ToArray()));
+            List<string> wrappers = new List<string>();
+            foreach (XmlElement element in gml.GetElementsByTagName("*"))
+            {
+                if (element.NamespaceURI == GeographicObject.TorveLinXmlNamespace) wrappers.Add(element.LocalName);
+            }
+            Assert.Equal(new[] { "railroad" }, wrappers);
         }
 
         [Fact]
