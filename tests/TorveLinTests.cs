@@ -318,6 +318,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LabeledShapesMadeWithoutATextStyleBuildTheirLabel()
+        {
+            // The parameterless constructors take the default text style; a search builds the
+            // shape's path and its label.
+            LabeledPolygon lake = new LabeledPolygon { Text = "Lake" };
+            LabeledLine road = new LabeledLine { Text = "Road" };
+            foreach (Position position in new[] { At(0, 0), At(0, 1), At(1, 1), At(0, 0) })
+            {
+                lake.Add(position);
+                road.Add(position);
+            }
+            List<GeographicObject> results = new List<GeographicObject>();
+
+            lake.Search(lake.Projection.ToPointF(At(0.2, 0.5)), results);
+            road.Search(road.Projection.ToPointF(At(0, 0.5)), results, 1f);
+
+            Assert.Equal(new GeographicObject[] { lake, road }, results);
+        }
+
+        [Fact]
         public void MapDrawsALayerOfMarkersAndLinesToABitmap()
         {
             Bitmap bitmap = null;
