@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -335,6 +336,25 @@ namespace Program.Tests
             road.Search(road.Projection.ToPointF(At(0, 0.5)), results, 1f);
 
             Assert.Equal(new GeographicObject[] { lake, road }, results);
+        }
+
+        [Fact]
+        public void LayerWiresASequenceOfItemsAndFindsThemWithinTheTolerance()
+        {
+            Mollweide projection = new Mollweide();
+            Layer layer = new Layer(projection, 4);
+            // A sequence that makes its lines as it is read.
+            layer.AddRange(new[] { 0.0 }.Select(latitude => (GeographicObject)new Line(At(latitude, 0), At(latitude + 0.01, 1))));
+            Line line = (Line)layer[0];
+            Assert.Same(projection, line.Projection);
+
+            // A point just off the thin line's extent, but within the tolerance of the line.
+            RectangleF extent = line.ProjectedExtent;
+            PointF nearby = new PointF(extent.X + extent.Width / 2, extent.Y + extent.Height * 1.5f);
+            List<GeographicObject> results = new List<GeographicObject>();
+            layer.Search(nearby, results, extent.Height * 2);
+
+            Assert.Equal(new GeographicObject[] { line }, results);
         }
 
         [Fact]
