@@ -446,6 +446,15 @@ namespace Program.Tests
             Assert.Equal(pixel, back);
         }
 
+        [Fact]
+        public void EdgeContainsOnlyPointsBetweenTheEndsOfAnEdge()
+        {
+            PointF[] edge = { new PointF(-10, 0), new PointF(10, 0) };
+
+            Assert.True(PolyMath.EdgeContains(edge, new PointF(5, 0), false, 1));
+            Assert.False(PolyMath.EdgeContains(edge, new PointF(20, 0), false, 1));
+        }
+
         /// <summary>
         /// Runs the action on a Map filling a shown 640×640 form, on an STA thread, and fails with
         /// any exception it throws.
