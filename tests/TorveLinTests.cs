@@ -455,6 +455,18 @@ namespace Program.Tests
             Assert.False(PolyMath.EdgeContains(edge, new PointF(20, 0), false, 1));
         }
 
+        [Fact]
+        public void CollinearSegmentsMeetOnlyWhereTheyOverlap()
+        {
+            PointF[] overlap = PolyMath.IntersectionOf(new PointF(10, 0), new PointF(0, 0), new PointF(15, 0), new PointF(5, 0));
+            // Two squares side by side whose bottom and top edges lie on the same lines.
+            PointF[] left = { new PointF(0, 0), new PointF(10, 0), new PointF(10, 10), new PointF(0, 10) };
+            PointF[] right = { new PointF(20, 0), new PointF(30, 0), new PointF(30, 10), new PointF(20, 10) };
+
+            Assert.Equal(new[] { new PointF(5, 0), new PointF(10, 0) }, overlap);
+            Assert.False(PolyMath.IsIntersecting(left, right));
+        }
+
         /// <summary>
         /// Runs the action on a Map filling a shown 640×640 form, on an STA thread, and fails with
         /// any exception it throws.
