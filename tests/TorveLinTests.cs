@@ -467,6 +467,16 @@ namespace Program.Tests
             Assert.False(PolyMath.IsIntersecting(left, right));
         }
 
+        [Fact]
+        public void PolygonClosedByItsFirstPointHasTheAreaOfTheOpenRing()
+        {
+            double open = new Polygon(At(0, 0), At(0, 1), At(1, 0)).ArcArea.ToUnitType(AreaUnit.SquareMeters).Value;
+            double closed = new Polygon(At(0, 0), At(0, 1), At(1, 0), At(0, 0)).ArcArea.ToUnitType(AreaUnit.SquareMeters).Value;
+
+            Assert.True(open > 0);
+            Assert.Equal(open, closed, 3);
+        }
+
         /// <summary>
         /// Runs the action on a Map filling a shown 640×640 form, on an STA thread, and fails with
         /// any exception it throws.
