@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Net;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Dradetro.TorveLin;
 using Dradetro.TorveLin.Drawing.Styles;
 using Dradetro.TorveLin.Gis;
@@ -140,6 +144,65 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WorldFileWithATinyScaleReadsBackAndSavesOverItsFile()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), "torvelin-" + Guid.NewGuid().ToString("N") + ".tfw");
+            try
+            {
+                // 0.00001 degrees a pixel is written as "1E-05".
+                WorldFile saved = new WorldFile { Scale = new PointD(0.00001, -0.00001), Offset = new PointD(10, 50) };
+                saved.Save(fileName);
+
+                WorldFile read = new WorldFile(fileName);
+                read.Save(fileName);
+
+                Assert.Equal(-0.00001, read.Scale.Y, 12);
+                Assert.Equal(50.0, read.Offset.Y, 9);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void YahooGeocoderReadsAnIndentedResponseAndClosesIt()
+        {
+            CannedWebRequest request = new CannedWebRequest("<?xml version=\"1.0\"?>\n<ResultSet>\n  <Result>\n    <Latitude>37.416384</Latitude>\n    <Longitude>-122.024853</Longitude>\n  </Result>\n</ResultSet>\n");
+            WebRequest.RegisterPrefix("http://local.yahooapis.com/", request);
+            StreetAddress address = new StreetAddress("701 First Ave", "Sunnyvale", "CA", "94089", "US");
+
+            Assert.True(new YahooGeocoder().Geocode(address, false));
+            Assert.Equal(37.416384, address.Location.Latitude.DecimalDegrees, 6);
+            Assert.Equal(-122.024853, address.Location.Longitude.DecimalDegrees, 6);
+            Assert.True(request.ResponseClosed);
+        }
+
+        /// <summary>Answers every request with the same XML and notes whether the response was closed.</summary>
+        private sealed class CannedWebRequest : WebRequest, IWebRequestCreate
+        {
+            private readonly string _xml;
+            public bool ResponseClosed;
+
+            public CannedWebRequest(string xml) { _xml = xml; }
+
+            public WebRequest Create(Uri uri) { return this; }
+
+            public override WebResponse GetResponse() { return new CannedWebResponse(this); }
+
+            private sealed class CannedWebResponse : WebResponse
+            {
+                private readonly CannedWebRequest _request;
+
+                public CannedWebResponse(CannedWebRequest request) { _request = request; }
+
+                public override Stream GetResponseStream() { return new MemoryStream(Encoding.UTF8.GetBytes(_request._xml)); }
+
+                public override void Close() { _request.ResponseClosed = true; }
+            }
+        }
+
+        [Fact]
         public void GreatCircleStepsEvenlyFromTheStartToTheEnd()
         {
             Position paris = At(48.8566, 2.3522);
@@ -229,6 +292,72 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GmlWriterWrapsOnlySubclassesInATypeElement()
+        {
+            MemoryStream stream = new MemoryStream();
+            GmlWriter writer = new GmlWriter(stream);
+            writer.Add(new GeographicObject[]
+            {
+                new Line(At(0, 0), At(1, 1)),
+                new LabeledLine(At(0, 0), At(1, 1)) { Text = "Road" },
+                new Marker(At(0, 0)),
+                new Polygon(At(0, 0), At(0, 1), At(1, 1), At(0, 0)),
+                new Railroad(Projection.Default, new[] { At(0, 0), At(1, 1) }),
+            });
+            writer.BeginSave();
+
+            // Plain shapes are bare features; only a subclass, here a railroad, is wrapped in an
+            // element named after its type.
+            XmlDocument gml = new XmlDocument();
+            gml.Load(new MemoryStream(stream.ToArray()));
+            List<string> wrappers = new List<string>();
+            foreach (XmlElement element in gml.GetElementsByTagName("*"))
+            {
+                if (element.NamespaceURI == GeographicObject.TorveLinXmlNamespace) wrappers.Add(element.LocalName);
+            }
+            Assert.Equal(new[] { "railroad" }, wrappers);
+        }
+
+        [Fact]
+        public void LabeledShapesMadeWithoutATextStyleBuildTheirLabel()
+        {
+            // The parameterless constructors take the default text style; a search builds the
+            // shape's path and its label.
+            LabeledPolygon lake = new LabeledPolygon { Text = "Lake" };
+            LabeledLine road = new LabeledLine { Text = "Road" };
+            foreach (Position position in new[] { At(0, 0), At(0, 1), At(1, 1), At(0, 0) })
+            {
+                lake.Add(position);
+                road.Add(position);
+            }
+            List<GeographicObject> results = new List<GeographicObject>();
+
+            lake.Search(lake.Projection.ToPointF(At(0.2, 0.5)), results);
+            road.Search(road.Projection.ToPointF(At(0, 0.5)), results, 1f);
+
+            Assert.Equal(new GeographicObject[] { lake, road }, results);
+        }
+
+        [Fact]
+        public void LayerWiresASequenceOfItemsAndFindsThemWithinTheTolerance()
+        {
+            Mollweide projection = new Mollweide();
+            Layer layer = new Layer(projection, 4);
+            // A sequence that makes its lines as it is read.
+            layer.AddRange(new[] { 0.0 }.Select(latitude => (GeographicObject)new Line(At(latitude, 0), At(latitude + 0.01, 1))));
+            Line line = (Line)layer[0];
+            Assert.Same(projection, line.Projection);
+
+            // A point just off the thin line's extent, but within the tolerance of the line.
+            RectangleF extent = line.ProjectedExtent;
+            PointF nearby = new PointF(extent.X + extent.Width / 2, extent.Y + extent.Height * 1.5f);
+            List<GeographicObject> results = new List<GeographicObject>();
+            layer.Search(nearby, results, extent.Height * 2);
+
+            Assert.Equal(new GeographicObject[] { line }, results);
+        }
+
+        [Fact]
         public void MapDrawsALayerOfMarkersAndLinesToABitmap()
         {
             Bitmap bitmap = null;
@@ -315,6 +444,37 @@ namespace Program.Tests
             });
 
             Assert.Equal(pixel, back);
+        }
+
+        [Fact]
+        public void EdgeContainsOnlyPointsBetweenTheEndsOfAnEdge()
+        {
+            PointF[] edge = { new PointF(-10, 0), new PointF(10, 0) };
+
+            Assert.True(PolyMath.EdgeContains(edge, new PointF(5, 0), false, 1));
+            Assert.False(PolyMath.EdgeContains(edge, new PointF(20, 0), false, 1));
+        }
+
+        [Fact]
+        public void CollinearSegmentsMeetOnlyWhereTheyOverlap()
+        {
+            PointF[] overlap = PolyMath.IntersectionOf(new PointF(10, 0), new PointF(0, 0), new PointF(15, 0), new PointF(5, 0));
+            // Two squares side by side whose bottom and top edges lie on the same lines.
+            PointF[] left = { new PointF(0, 0), new PointF(10, 0), new PointF(10, 10), new PointF(0, 10) };
+            PointF[] right = { new PointF(20, 0), new PointF(30, 0), new PointF(30, 10), new PointF(20, 10) };
+
+            Assert.Equal(new[] { new PointF(5, 0), new PointF(10, 0) }, overlap);
+            Assert.False(PolyMath.IsIntersecting(left, right));
+        }
+
+        [Fact]
+        public void PolygonClosedByItsFirstPointHasTheAreaOfTheOpenRing()
+        {
+            double open = new Polygon(At(0, 0), At(0, 1), At(1, 0)).ArcArea.ToUnitType(AreaUnit.SquareMeters).Value;
+            double closed = new Polygon(At(0, 0), At(0, 1), At(1, 0), At(0, 0)).ArcArea.ToUnitType(AreaUnit.SquareMeters).Value;
+
+            Assert.True(open > 0);
+            Assert.Equal(open, closed, 3);
         }
 
         /// <summary>

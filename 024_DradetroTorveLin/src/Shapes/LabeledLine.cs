@@ -128,6 +128,7 @@ namespace Dradetro.TorveLin.Shapes
         public LabeledLine(Projection projection)
             : base(projection)
         {
+            _TextStyle = _DefaultTextStyle;
         }
 
         /// <summary>
@@ -770,10 +771,11 @@ namespace Dradetro.TorveLin.Shapes
                 StyleLine.InvokePaint(context, GraphicsPath);
                 var textStyle = _TextStyle as ScaledTextStyle;
                 // Each paint rescales a clone, so the cached text path keeps its calculated size
-                // and placement. The clone is not disposed here.
+                // and placement. The clone is disposed after the paint.
                 var path = _TextGraphicsPath.Clone() as GraphicsPath;
                 textStyle.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                 _TextStyle.InvokePaint(context, path);
+                path.Dispose();
             }
         }
 
@@ -831,7 +833,7 @@ namespace Dradetro.TorveLin.Shapes
             // its own wrapper element.
             String titleFormatted = GetType().ToString().ToLower(CultureInfo.InvariantCulture);
             titleFormatted = titleFormatted.Substring(titleFormatted.LastIndexOf(".") + 1);
-            if (!titleFormatted.Equals("LabeledLine"))
+            if (!titleFormatted.Equals("labeledline"))
                 writer.WriteStartElement(TorveLinXmlPrefix, titleFormatted, TorveLinXmlNamespace);
 
             // The label is written as the GML name, which OnReadXml reads back as the text.
@@ -854,7 +856,7 @@ namespace Dradetro.TorveLin.Shapes
             writer.WriteEndElement();
             writer.WriteEndElement();
 
-            if (!titleFormatted.Equals("LabeledLine"))
+            if (!titleFormatted.Equals("labeledline"))
                 writer.WriteEndElement();
         }
         #endregion

@@ -158,6 +158,7 @@ namespace Dradetro.TorveLin.Shapes
                     // the path was built.
                     text_style.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                     _TextStyle.InvokePaint(context, path);
+                    path.Dispose();
 
                     // Setup the clipping so that the previously selected color and
                     // background are not overrendered by adjacent rendering.
@@ -177,6 +178,7 @@ namespace Dradetro.TorveLin.Shapes
                     // operation using the adjusted path.
                     text_style.MatchCurrentExtent(context, _FixedTextAlignmentExtent, path);
                     _TextStyle.InvokePaint(context, path);
+                    path.Dispose();
                 }
             }
         }
@@ -196,12 +198,13 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         /// <summary>
-        /// This overload and the parameterless one never assign _TextStyle, so it stays null until
+        /// This overload and the parameterless one start with the shared default text style until
         /// the TextStyle property is set.
         /// </summary>
         public LabeledPolygon(Projection projection)
             : base(projection)
         {
+            _TextStyle = _DefaultTextStyle;
         }
 
         public LabeledPolygon(IEnumerable<Position> locations)
@@ -569,10 +572,10 @@ namespace Dradetro.TorveLin.Shapes
                     if (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.Medium
                         || !graphics_path.IsVisible(top_left)
                         || (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.High
-                            && !graphics_path.IsVisible(top_left)
-                            && !graphics_path.IsVisible(top_right)
-                            && !graphics_path.IsVisible(bottom_left)
-                            && !graphics_path.IsVisible(bottom_right)))
+                            && (!graphics_path.IsVisible(top_left)
+                                || !graphics_path.IsVisible(top_right)
+                                || !graphics_path.IsVisible(bottom_left)
+                                || !graphics_path.IsVisible(bottom_right))))
                     {
                         //Declares how much the graphics path is sized by at each iteration
                         //as a percentage of the extent.
@@ -638,6 +641,7 @@ namespace Dradetro.TorveLin.Shapes
                                     // Medium shrinks the rectangle evenly on all four sides at
                                     // each step.
                                     text_graphics_path_extent.Inflate(horizontal_inflation, vertical_inflation);
+                                    scale_percentage = scale_percentage + 1.0f;
                                 }
                                 else if (_TextStyle.AlignmentPrecision == LabelAlignmentPrecision.High)
                                 {
@@ -851,13 +855,12 @@ namespace Dradetro.TorveLin.Shapes
         {
             // The type name of the object instance.
             string type_name = GetType().ToString().ToLower(System.Globalization.CultureInfo.InvariantCulture);
-            // The type name has been lower-cased, so this comparison with "LabeledPolygon" never
-            // matches. A wrapper element is therefore always written, for this type as well as for
-            // derived types.
+            // The type name has been lower-cased and is compared with "labeledpolygon", so a
+            // wrapper element is written for derived types only.
             type_name = type_name.Substring(type_name.LastIndexOf(".") + 1);
 
             // Write the type element if necessary.
-            if (!type_name.Equals("LabeledPolygon"))
+            if (!type_name.Equals("labeledpolygon"))
                 writer.WriteStartElement("Dradetro.TorveLin.", type_name, TorveLinXmlNamespace);
 
             // Write start feature.
@@ -919,7 +922,7 @@ namespace Dradetro.TorveLin.Shapes
             writer.WriteEndElement();
 
             // Write the end element for the type if necessary.
-            if (!type_name.Equals("LabeledPolygon"))
+            if (!type_name.Equals("labeledpolygon"))
             {
                 // Close the type element.
                 writer.WriteEndElement();

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
@@ -106,8 +107,8 @@ namespace Dradetro.TorveLin.Shapes
             // The request zoom is one more than the tileset zoom, matching the 2^(zoom+1) tiles
             // per axis used as the valid range in OnPaint.
             string requestStr = "http://maps.google.com/maps/api/staticmap?center="
-                + location.Latitude.DecimalDegrees
-                + "," + location.Longitude.DecimalDegrees + "&zoom="
+                + Convert.ToString(location.Latitude.DecimalDegrees, CultureInfo.InvariantCulture)
+                + "," + Convert.ToString(location.Longitude.DecimalDegrees, CultureInfo.InvariantCulture) + "&zoom="
                 + (zoom + 1)
                 + "&size=256x256&maptype=satellite&sensor=false";
 
@@ -178,8 +179,8 @@ namespace Dradetro.TorveLin.Shapes
 
             // Apply performance to this drawing context
             GraphicsSettings.HighPerformance.Apply(context.Graphics);
-            // Cleared before the loop; any non-empty value stops the outer loop after the current
-            // column.
+            // Cleared before the loop; a failed download's error stops the outer loop after the
+            // current column.
             context.Error = "";
 
             for (int x = CurrentTileBox.Left; x < CurrentTileBox.Right; x++)
@@ -248,9 +249,8 @@ namespace Dradetro.TorveLin.Shapes
                                 {
                                     tile = new Tile(Projection, Tile.LoadingTileImage, CurrentZoomLevel, x, y);
                                     if (!TilesToLoad.Contains(tile)) TilesToLoad.Add(tile);
-                                    // Any non-empty error also breaks the outer loop, so one
-                                    // successful download ends this paint pass after the current
-                                    // column; the rest of the tiles are handled on later paints.
+                                    // "None" tells Map that the repaint succeeded; the check
+                                    // after the inner loop lets the outer loop go on.
                                     context.Error = "None";
                                 }
                                 else
@@ -291,7 +291,7 @@ namespace Dradetro.TorveLin.Shapes
 
                 }
                 //Key to escape loop
-                if (context.Error != "")
+                if (context.Error != "" && context.Error != "None")
                     break;
             }
 
