@@ -14,12 +14,12 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The registration wizard (part 021) shown in the licensing form as the licensing library
-    /// does, and the program's licence helper (018). Run under Xvfb.
+    /// The registration wizard (LicensingFramework.Registration) shown in the licensing form as the licensing library
+    /// does, and the program's licence helper (LanvoLor.GUI). Run under Xvfb.
     /// </summary>
     public class LicensingTests
     {
-        // The licence server address of part 021's settings (this machine).
+        // The licence server address of LicensingFramework.Registration's settings (this machine).
         private const string LicenseServerPrefix = "http://127.0.0.1:18631/";
 
         /// <summary>Licensing form that keeps the messages it is asked to show instead of opening a modal box.</summary>

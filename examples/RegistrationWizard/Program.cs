@@ -1,6 +1,6 @@
 // Example: creates the program's registration limit, asks it for its panel and shows that
 // panel in the licensing form, as the licensing library does when no licence is found.
-// The licence server address (a setting of part 021) points at this machine, so a trial
+// The licence server address (a setting of LicensingFramework.Registration) points at this machine, so a trial
 // request ends on the wizard's error page.
 using System;
 using System.Windows.Forms;

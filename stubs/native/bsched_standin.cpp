@@ -1,6 +1,6 @@
 // Stand-in for Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms.BSched.dll, the native
 // basic vehicle-duties engine (not available). It exports the entry points that
-// BusSchedBasicAlgorithm (part 028) imports. Like the engine, it reads the input files the program
+// BusSchedBasicAlgorithm (Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms.Domain) imports. Like the engine, it reads the input files the program
 // writes in the working directory (Trips.dat) and writes Solution.dat in the layout that
 // BasicVehicleDutiesAlgorithmConvertForGL reads back. It does no optimisation: every trip gets a
 // vehicle duty of its own. A missing or unreadable Trips.dat is reported in error_EN.dat and

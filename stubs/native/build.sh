@@ -3,8 +3,8 @@
 #   libbsched_standin.so   for Dradetro.PlanningAlgorithms.BasicVehicleDutiesAlgorithms.BSched.dll
 #   libgent_standin.so     for Dradetro.PlanningAlgorithms.GenT.dll
 #   libkernel32_standin.so for kernel32 LoadLibrary
-# The <assembly>.dll.config files that map the DLL names onto them ship with parts 006, 023 and
-# 028 and are copied next to their assemblies by the build.
+# The <assembly>.dll.config files that map the DLL names onto them ship with the assemblies that import
+# them and are copied next to their assemblies by the build.
 set -e
 out="${1:?usage: build.sh <output dir>}"
 here="$(cd "$(dirname "$0")" && pwd)"

@@ -1,6 +1,7 @@
 // Stand-in for Dradetro.PlanningAlgorithms.GenT.dll, the native GenT driver-duties engine (not
-// available). It exports the entry points that HtxSchedule (part 006) and CSBridgeIN (part 023)
-// import. It keeps the schedule it is given (lines, nodes, travel times, vehicle duties with their
+// available). It exports the entry points that HtxSchedule
+// (Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain) and CSBridgeIN
+// (Dradetro.PlanningAlgorithms.MBridge) import. It keeps the schedule it is given (lines, nodes, travel times, vehicle duties with their
 // relief points and work blocks, driver duty types and parameters, fixed driver duties) and, on
 // generation, makes one driver duty for each work block it was given, typed
 // with the first active duty type. It reports progress, runs, problem and solution figures through
