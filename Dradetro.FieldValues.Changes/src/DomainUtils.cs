@@ -858,7 +858,7 @@ namespace Dradetro.FieldValues.Changes
                     }
                 }
 
-                ((IChangeableHistory)toWorld).ConfirmChanges(false);
+                toWorld.ConfirmChanges(false);
             }
             catch (FVException)
 		    {

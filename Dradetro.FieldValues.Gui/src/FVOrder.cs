@@ -24,7 +24,7 @@ namespace Dradetro.FieldValues.Gui
 		/// </summary>
 		public string BindingValue
 		{
-			get { return (string)Element.Get<string>(BindingName); }
+			get { return Element.Get<string>(BindingName); }
 			set { Element.Set<string>(BindingName, value); }
 		}
 		public IFieldValues Element { get; set; }

@@ -245,7 +245,7 @@ namespace Dradetro.FieldValues.Gui
 
                 // LeftMargin sets the label column width, not the outer column; HorizontalDistance
                 // controls the outer columns.
-                labelColumn.Width = new GridLength((double)_leftMargin);
+                labelColumn.Width = new GridLength(_leftMargin);
             }
         }
 
@@ -260,8 +260,8 @@ namespace Dradetro.FieldValues.Gui
                 _verticalDistance = value;
                 // Applied to both top and bottom rows, so the total height grows by twice the
                 // value.
-                topRow.Height = new GridLength((double)_verticalDistance);
-                bottomRow.Height = new GridLength((double)_verticalDistance);
+                topRow.Height = new GridLength(_verticalDistance);
+                bottomRow.Height = new GridLength(_verticalDistance);
             }
         }
 
@@ -275,8 +275,8 @@ namespace Dradetro.FieldValues.Gui
             {
                 _horizontalDistance = value;
                 // Applied to both outer columns, so the total width grows by twice the value.
-                leftColumn.Width = new GridLength((double)_horizontalDistance);
-                rightColumn.Width = new GridLength((double)_horizontalDistance);                
+                leftColumn.Width = new GridLength(_horizontalDistance);
+                rightColumn.Width = new GridLength(_horizontalDistance);                
             }
         }
 
@@ -319,7 +319,7 @@ namespace Dradetro.FieldValues.Gui
                     // width set through LeftMargin is kept.
                     if (labelColumn.Width == new GridLength(0))
                     {
-                        labelColumn.Width = new GridLength((double)_labelDefaultWidth);
+                        labelColumn.Width = new GridLength(_labelDefaultWidth);
                     }
                 }
                
@@ -438,7 +438,7 @@ namespace Dradetro.FieldValues.Gui
 
         public object GetValue()
         {
-            return (object)ftControl.GetControlValue();
+            return ftControl.GetControlValue();
         }
 
         public void UpdateExplicitElement()

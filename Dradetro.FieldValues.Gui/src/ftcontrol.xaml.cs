@@ -220,7 +220,7 @@ namespace Dradetro.FieldValues.Gui
                     var b = (SolidColorBrush)System.Windows.Application.Current.Resources["LabelForegroundBrush"];
                     if (b != null)
                     {
-                        lbl.Foreground = (SolidColorBrush)b;
+                        lbl.Foreground = b;
                     }
 
                     this.gridMain.Children.Add(lbl);
@@ -238,7 +238,7 @@ namespace Dradetro.FieldValues.Gui
                     var b = (SolidColorBrush)System.Windows.Application.Current.Resources["LabelForegroundBrush"];
                     if (b != null)
                     {
-                        lbl.Foreground = (SolidColorBrush)b;
+                        lbl.Foreground = b;
                     }
 
                     this.gridMain.Children.Add(lbl);
@@ -1611,7 +1611,7 @@ namespace Dradetro.FieldValues.Gui
             var b = (SolidColorBrush)System.Windows.Application.Current.Resources["LabelForegroundBrush"];
             if (b != null)
             {
-                chb.Foreground = (SolidColorBrush)b;
+                chb.Foreground = b;
             }
 
             // BindingValue, when set, replaces the field's own binding path.

@@ -70,11 +70,11 @@ namespace Dradetro.FieldValues.Gui
             {
                 if (ViewNames.Equals(string.Empty))
                 {
-                    listViewUsedBy.CreateColumns((EntityType)EntityType);
+                    listViewUsedBy.CreateColumns(EntityType);
                 }
                 else
                 {
-                    listViewUsedBy.CreateColumns((EntityType)EntityType, ViewNames);
+                    listViewUsedBy.CreateColumns(EntityType, ViewNames);
                 }
                 listViewUsedBy.ItemsSource = _elements;
             }
