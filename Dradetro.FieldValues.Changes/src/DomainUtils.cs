@@ -162,8 +162,7 @@ namespace Dradetro.FieldValues.Changes
 
             // Convert.ToInt32 throws on a non-numeric part, and Color.FromArgb throws when a part
             // lies outside 0 to 255.
-            var c = Color.FromArgb(Convert.ToInt32(r), Convert.ToInt32(g), Convert.ToInt32(b));
-            return c;
+            return Color.FromArgb(Convert.ToInt32(r), Convert.ToInt32(g), Convert.ToInt32(b));
         }
 
         private static SolidColorBrush ConvertToSolidColorBrush(IEnumerable<char> color)
@@ -172,9 +171,7 @@ namespace Dradetro.FieldValues.Changes
             // alpha.
             Color c = ConvertToColor(color);
 
-            var cm = System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B);
-            
-            return new SolidColorBrush(cm);
+            return new SolidColorBrush(System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B));
         }
 
 		/// <summary>
@@ -868,8 +865,7 @@ namespace Dradetro.FieldValues.Changes
 		    }
 		    catch (Exception)
 		    {
-                var textException = "Cannot read the file.";
-                throw new Exception( textException);
+                throw new Exception("Cannot read the file.");
 		    }
 		    finally
 		    {

@@ -163,8 +163,7 @@ namespace Dradetro.FieldValues.Changes {
         public int GetKeyIdType(string key, out IElementType elementType) {
             int i = key.LastIndexOf(':');
             elementType = Model.GetElementType(key.Substring(0, i));
-            int id = int.Parse(key.Substring(i + 1));
-            return id;
+            return int.Parse(key.Substring(i + 1));
         }
 
         public int GetNewId(string typeName) {

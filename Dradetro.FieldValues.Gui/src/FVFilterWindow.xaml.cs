@@ -127,8 +127,7 @@ namespace Dradetro.FieldValues.Gui
         {
             // Looks up the default view over the assigned view; this may not be the same object as
             // _collectionView, so its filter may not be the one View set.
-            System.ComponentModel.ICollectionView cv = CollectionViewSource.GetDefaultView(_collectionView);
-            cv.Filter=null;
+            CollectionViewSource.GetDefaultView(_collectionView).Filter = null;
             fvFilter.ClearFilter();            
         }
 
