@@ -884,7 +884,7 @@ namespace Dradetro.TorveLin.Gis
 
         public void Load(string filePath)
         {
-            Add((GeographicObject)GeographicDataSource.Open(filePath));
+            Add(GeographicDataSource.Open(filePath));
             Repaint();
         }
 

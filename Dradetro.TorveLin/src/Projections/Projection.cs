@@ -169,7 +169,7 @@ namespace Dradetro.TorveLin.Projections
 			{
 				return false;
 			}
-			return (_name == other.Name) && (_referenceParallel == other._referenceParallel) && (_firstStandardParallel == other._firstStandardParallel) && (_secondStandardParallel == other._secondStandardParallel) && (_centerLatitude.Equals(other._centerLatitude)) && (_centerLongitude.Equals(other._centerLongitude)) && (_falseEasting == other._falseEasting) && (_falseNorthing == other._falseNorthing) && (_scale == other._scale) && (_azimuth == other._azimuth) && (_ellipsoid == (object)other._ellipsoid);
+			return (_name == other.Name) && (_referenceParallel == other._referenceParallel) && (_firstStandardParallel == other._firstStandardParallel) && (_secondStandardParallel == other._secondStandardParallel) && (_centerLatitude.Equals(other._centerLatitude)) && (_centerLongitude.Equals(other._centerLongitude)) && (_falseEasting == other._falseEasting) && (_falseNorthing == other._falseNorthing) && (_scale == other._scale) && (_azimuth == other._azimuth) && (_ellipsoid == other._ellipsoid);
 		}
 
 		internal ProjectedCoordinate ForwardPointD(PointD lp)

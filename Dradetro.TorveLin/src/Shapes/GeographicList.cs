@@ -235,7 +235,7 @@ namespace Dradetro.TorveLin.Shapes
 
 			// Computing the extent also trims the list's spare capacity as a side effect.
 			this._Items.TrimExcess();
-			return this.Projection.ToRectangleF((IList<Position>)this);
+			return this.Projection.ToRectangleF(this);
 		}
 
 		/// <summary>
@@ -482,7 +482,7 @@ namespace Dradetro.TorveLin.Shapes
 
 		protected System.Drawing.PointF[] ProjectedPoints()
 		{
-			return this.Projection.ToPointF((IList<Position>)this._Items);
+			return this.Projection.ToPointF(this._Items);
 		}
 
 		protected List<Position> ReadXmlPositionList(XmlReader reader)

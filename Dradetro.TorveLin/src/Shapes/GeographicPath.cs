@@ -43,7 +43,7 @@ namespace Dradetro.TorveLin.Shapes
 
 			// List shapes cannot take a scaled style. Every constructor and the Style setter
 			// repeat this check, so a new entry point must repeat it too.
-			if ((object)this is GeographicList && style is IScaledStyle)
+			if (this is GeographicList && style is IScaledStyle)
 			{
 				throw new ArgumentNullException("value", string.Format("A " + this.GetType().Name + " object is not scalable and cannot use a scaled style."));
 			}
@@ -59,7 +59,7 @@ namespace Dradetro.TorveLin.Shapes
 		{
 			this.GraphicsPathSyncRoot = new object();
 
-			if ((object)this is GeographicList && style is IScaledStyle)
+			if (this is GeographicList && style is IScaledStyle)
 			{
 				throw new ArgumentNullException("value", string.Format("A " + this.GetType().Name + " object is not scalable and cannot use a scaled style."));
 			}
@@ -89,7 +89,7 @@ namespace Dradetro.TorveLin.Shapes
 		{
 			this.GraphicsPathSyncRoot = new object();
 
-			if ((object)this is GeographicList && style is IScaledStyle)
+			if (this is GeographicList && style is IScaledStyle)
 			{
 				throw new ArgumentNullException("value", string.Format("A " + this.GetType().Name + " object is not scalable and cannot use a scaled style."));
 			}
@@ -259,7 +259,7 @@ namespace Dradetro.TorveLin.Shapes
 				// refresh happens.
 				if (!ReferenceEquals(this._Style, value))
 				{
-					if ((object)this is GeographicList && value is Dradetro.TorveLin.Drawing.Styles.IScaledStyle)
+					if (this is GeographicList && value is Dradetro.TorveLin.Drawing.Styles.IScaledStyle)
 					{
 						throw new ArgumentNullException("value", string.Format("A " + this.GetType().Name + " object is not scalable and cannot use a scaled style."));
 					}

@@ -193,7 +193,7 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         public LabeledPolygon(params Position[] locations)
-            : this((string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
+            : this(null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
@@ -208,12 +208,12 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         public LabeledPolygon(IEnumerable<Position> locations)
-            : this((string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
+            : this(null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(List<Position> locations)
-            : this((string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, (IEnumerable<Position>)locations)
+            : this(null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
@@ -227,42 +227,42 @@ namespace Dradetro.TorveLin.Shapes
         }
 
         public LabeledPolygon(Style style, params Position[] locations)
-            : this((string)null, _DefaultTextStyle, style, DefaultSmoothing, locations)
+            : this(null, _DefaultTextStyle, style, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(Style style, IEnumerable<Position> locations)
-            : this((string)null, _DefaultTextStyle, style, DefaultSmoothing, locations)
+            : this(null, _DefaultTextStyle, style, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(Projection projection, IEnumerable<Position> locations)
-            : this(projection, (string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
+            : this(projection, null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(Projection projection, List<Position> locations)
-            : this(projection, (string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
+            : this(projection, null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(Projection projection, XmlReader reader)
-            : this(projection, (string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, reader)
+            : this(projection, null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, reader)
         {
         }
 
         public LabeledPolygon(Projection projection, params Position[] locations)
-            : this(projection, (string)null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
+            : this(projection, null, _DefaultTextStyle, DefaultStyle, DefaultSmoothing, locations)
         {
         }
 
         public LabeledPolygon(Style style, Percent smoothing, params Position[] locations)
-            : this((string)null, _DefaultTextStyle, style, smoothing, locations)
+            : this(null, _DefaultTextStyle, style, smoothing, locations)
         {
         }
 
         public LabeledPolygon(Style style, Percent smoothing, IEnumerable<Position> locations)
-            : this((string)null, _DefaultTextStyle, style, smoothing, locations)
+            : this(null, _DefaultTextStyle, style, smoothing, locations)
         {
         }
 

@@ -312,14 +312,14 @@ namespace Dradetro.TorveLin.Shapes
                 {
                     // Labels are batched in the same way, grouped by their own text style so that
                     // text is painted after all shapes and lies above them.
-                    int textIndex = this._TextStyles.IndexOf((Style)label.TextStyle);
+                    int textIndex = this._TextStyles.IndexOf(label.TextStyle);
                     if (textIndex != -1)
                     {
                         this._TextPaths[textIndex].AddPath(label.TextGraphicsPath, false);
                     }
                     else
                     {
-                        this._TextStyles.Add((Style)label.TextStyle);
+                        this._TextStyles.Add(label.TextStyle);
                         this._TextPaths.Add(
                             label.TextGraphicsPath.Clone() as GraphicsPath);
                         this._TextPathCount++;

@@ -236,7 +236,7 @@ namespace Dradetro.TorveLin.Shapes
 
             // The off-screen image is scaled from its pixel extent onto the projected extent of
             // the whole tile box.
-            context.Graphics.DrawImage((Image)gfx_context.ProjectedImage, projEnv, (RectangleF)gfx_context.PixelExtent, GraphicsUnit.Pixel);
+            context.Graphics.DrawImage(gfx_context.ProjectedImage, projEnv, (RectangleF)gfx_context.PixelExtent, GraphicsUnit.Pixel);
             gfx_context.Dispose();
             // Wakes the loader only when there is queued or default work.
             if (TilesToLoad.Count > 0 || DefaultTiles.Count > 0)

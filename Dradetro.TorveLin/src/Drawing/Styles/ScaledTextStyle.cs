@@ -124,7 +124,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
 			// The text size is estimated, not measured: half the font size per character wide and
 			// half the font height tall. For example, 8 characters with a HalfFontSize of 5 give a
 			// width of 40.
-			SizeF matchingExtent = new SizeF(HalfFontSize * (float)text.Length, HalfFontHeight);
+			SizeF matchingExtent = new SizeF(HalfFontSize * text.Length, HalfFontHeight);
 			PointF matchingLocation = PointF.Empty;
 			switch(Alignment)
 			{
@@ -222,7 +222,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
 			if(String.IsNullOrEmpty(text))
 				return objectExtent;
 
-			SizeF matchingExtent = new SizeF(HalfFontSize * (float)text.Length, HalfFontHeight);
+			SizeF matchingExtent = new SizeF(HalfFontSize * text.Length, HalfFontHeight);
 			PointF matchingLocation = PointF.Empty;
 			float scale = 0.0f;
 			SizeF currentPixelSize = context.ToPixelSize(matchingExtent);

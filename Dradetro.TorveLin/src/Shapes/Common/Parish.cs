@@ -12,7 +12,7 @@ namespace Dradetro.TorveLin.Shapes.Common
     public sealed class Parish : LabeledPolygon
     {
         public Parish(List<Position> positions)
-            : base(String.Empty, Styles.CountyText, Styles.County, Percent.Zero, (IEnumerable<Position>)positions)
+            : base(String.Empty, Styles.CountyText, Styles.County, Percent.Zero, positions)
         {
         }
 

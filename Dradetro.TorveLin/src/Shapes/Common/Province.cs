@@ -15,7 +15,7 @@ namespace Dradetro.TorveLin.Shapes.Common
 		/// Initializes a new instance of the <see cref="Province"/> class.
 		/// </summary>
 		public Province(List<Position> positions)
-			: base( String.Empty, Drawing.Styles.Styles.StateText, Drawing.Styles.Styles.State, Percent.Zero, (IEnumerable<Position>)positions)
+			: base( String.Empty, Drawing.Styles.Styles.StateText, Drawing.Styles.Styles.State, Percent.Zero, positions)
 		{		
 		}
 

@@ -408,7 +408,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             GeographicObject returnValue = this.ReadMultiPoint();
             if (!(returnValue is GeographicNull))
             {
-                base.BaseStream.Seek((long)(8 * (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * (2 + this._CurrentRecordPointCount), SeekOrigin.Current);
             }
             return returnValue;
         }
@@ -420,7 +420,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             // are skipped.
             if (!(returnValue is GeographicNull))
             {
-                base.BaseStream.Seek((long)(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount))), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
             }
             return returnValue;
         }
@@ -440,7 +440,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             if (stream.CanSeek)
             {
                 long remaining = stream.Length - stream.Position;
-                if ((long)partCount * 4L + (long)pointCount * 16L > remaining)
+                if (partCount * 4L + pointCount * 16L > remaining)
                 {
                     throw new InvalidDataException("The ESRI shapefile contains a record whose part or point count exceeds the size of the file.");
                 }
@@ -595,7 +595,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             {
                 // Skips the M block, 8 * (2 + n) bytes, using the point count saved by
                 // ReadPolygon.
-                base.BaseStream.Seek((long)(8 * (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * (2 + this._CurrentRecordPointCount), SeekOrigin.Current);
             }
             return returnValue;
         }
@@ -606,7 +606,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             if (!(returnValue is GeographicNull))
             {
                 // Skips both the Z block and the M block, each 8 * (2 + n) bytes.
-                base.BaseStream.Seek((long)(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount))), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
             }
             return returnValue;          
         }
@@ -663,7 +663,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             GeographicObject returnValue = this.ReadPolyLine();
             if (!(returnValue is GeographicNull))
             {
-                base.BaseStream.Seek((long)(8 * (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * (2 + this._CurrentRecordPointCount), SeekOrigin.Current);
             }
             return returnValue;
         }
@@ -673,7 +673,7 @@ namespace Dradetro.TorveLin.Shapes.IO
             GeographicObject returnValue = this.ReadPolyLine();
             if (!(returnValue is GeographicNull))
             {
-                base.BaseStream.Seek((long)(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount))), SeekOrigin.Current);
+                base.BaseStream.Seek(8 * ((2 + this._CurrentRecordPointCount) + (2 + this._CurrentRecordPointCount)), SeekOrigin.Current);
             }
             return returnValue;
         }
