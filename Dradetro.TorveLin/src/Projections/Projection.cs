@@ -217,8 +217,8 @@ namespace Dradetro.TorveLin.Projections
 
 			// With default handling off, the input is passed through without clamping or
 			// recentering, and the output is read as radians and turned into degrees.
-			PointD orfan = Project(lp);
-			return new ProjectedCoordinate(orfan.X.ToDegrees(), orfan.Y.ToDegrees());
+			PointD xy = Project(lp);
+			return new ProjectedCoordinate(xy.X.ToDegrees(), xy.Y.ToDegrees());
 		}
 
 		/// <summary>

@@ -77,24 +77,24 @@ namespace Dradetro.TorveLin.Shapes
             // The service zoom is one higher than CurrentZoomLevel, so internal level 0 requests
             // service level 1. The 2^(zoom+1) bounds checks in OnPaint follow the same offset.
             String URL = "http://tile.openstreetmap.org/" + (zoom+1) + "/" + x + "/" + y + ".png";
-            DownloadImage _object = new DownloadImage(WebClient, URL);
+            DownloadImage download = new DownloadImage(WebClient, URL);
             // Download returns an empty string on success and error text otherwise. The text is
             // kept so OnPaint can copy it into context.Error.
-            IsDownloadSuccess = _object.Download();
+            IsDownloadSuccess = download.Download();
             if (IsDownloadSuccess == "")
             {
                 // Only tiles at or beyond DeepZoomLevel are converted to grayscale, and only when
                 // IsGrayScale is set. Shallower tiles are always saved in colour.
                 if (zoom >= DeepZoomLevel && IsGrayScale)
                 {
-                    _object.Bitmap = DownloadImage.MakeGrayscale(_object.Bitmap);
+                    download.Bitmap = DownloadImage.MakeGrayscale(download.Bitmap);
                     // The "ba" suffix keeps a grayscale copy under a different file name from the
                     // colour copy of the same tile.
-                    _object.SaveImage(Path + @"\" + zoom + "-" + x + "-" + y + @"ba.png", ImageFormat.Png);
+                    download.SaveImage(Path + @"\" + zoom + "-" + x + "-" + y + @"ba.png", ImageFormat.Png);
                 }
                 else
                 {
-                    _object.SaveImage(Path + @"\" + zoom + "-" + x + "-" + y + @".png", ImageFormat.Png);
+                    download.SaveImage(Path + @"\" + zoom + "-" + x + "-" + y + @".png", ImageFormat.Png);
                 }
                 return true;
             }
