@@ -770,8 +770,7 @@ namespace Dradetro.TorveLin.Projections
 				}
 			}
 
-			var rectangle = RectangleF.FromLTRB(left, bottom, right, top);
-			return rectangle;
+			return RectangleF.FromLTRB(left, bottom, right, top);
 		}
 
 		public RectangleF ToRectangleF(GeographicRectangle rectangle)
@@ -818,8 +817,7 @@ namespace Dradetro.TorveLin.Projections
 					top = temp.Y;
 				}
 			}
-			RectangleF rectangle = RectangleF.FromLTRB(left, bottom, right, top);
-			return rectangle;
+			return RectangleF.FromLTRB(left, bottom, right, top);
 		}
 
 		public override string ToString()

@@ -112,8 +112,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
 		{
 			WebRequest request = WebRequest.Create(uri);
 			Stream stream = request.GetResponse().GetResponseStream();
-			ImageStyle result = new ImageStyle(stream);
-			return result;
+			return new ImageStyle(stream);
 		}
 
 		protected override void OnPaint(GraphicsContext context, System.Drawing.Drawing2D.GraphicsPath path)

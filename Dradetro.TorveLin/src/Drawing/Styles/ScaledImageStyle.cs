@@ -69,8 +69,7 @@ namespace Dradetro.TorveLin.Drawing.Styles
 		{
 			WebRequest request = WebRequest.Create(uri);
 			Stream stream = request.GetResponse().GetResponseStream();
-			ScaledImageStyle result = new ScaledImageStyle(stream);
-			return result;
+			return new ScaledImageStyle(stream);
 		}
 
 		internal override RectangleF MatchCurrentExtent(GraphicsContext context, RectangleF objectExtent)
