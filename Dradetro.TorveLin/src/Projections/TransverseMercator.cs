@@ -67,7 +67,7 @@ namespace Dradetro.TorveLin.Projections
             PointD xy = PointD.Empty;
             double sinphi = Math.Sin(lp.Phi);
             double cosphi = Math.Cos(lp.Phi);
-            double t = Math.Abs(cosphi) > 1e-10 ? sinphi / cosphi : 0.0;
+            double t = Math.Abs(cosphi) > EPS10 ? sinphi / cosphi : 0.0;
             t *= t;
             double al = cosphi * lp.Lam;
             double als = al * al;
@@ -93,7 +93,7 @@ namespace Dradetro.TorveLin.Projections
             }
             double sinphi = Math.Sin(lp.Phi);
             double cosphi = Math.Cos(lp.Phi);
-            double t = Math.Abs(cosphi) > 1e-10 ? sinphi / cosphi : 0.0;
+            double t = Math.Abs(cosphi) > EPS10 ? sinphi / cosphi : 0.0;
             double n = _esp * cosphi * cosphi;
             double con = 1.0 - es * sinphi * sinphi;
             double d = xy.X * Math.Sqrt(con) / k0;
