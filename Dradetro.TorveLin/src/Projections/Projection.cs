@@ -169,7 +169,7 @@ namespace Dradetro.TorveLin.Projections
 			{
 				return false;
 			}
-			return (_name == other.Name) && (_referenceParallel == other._referenceParallel) && (_firstStandardParallel == other._firstStandardParallel) && (_secondStandardParallel == other._secondStandardParallel) && (_centerLatitude.Equals(other._centerLatitude)) && (_centerLongitude.Equals(other._centerLongitude)) && (_falseEasting == other._falseEasting) && (_falseNorthing == other._falseNorthing) && (_scale == other._scale) && (_azimuth == other._azimuth) && (_ellipsoid == (object)other._ellipsoid);
+			return (_name == other.Name) && (_referenceParallel == other._referenceParallel) && (_firstStandardParallel == other._firstStandardParallel) && (_secondStandardParallel == other._secondStandardParallel) && (_centerLatitude.Equals(other._centerLatitude)) && (_centerLongitude.Equals(other._centerLongitude)) && (_falseEasting == other._falseEasting) && (_falseNorthing == other._falseNorthing) && (_scale == other._scale) && (_azimuth == other._azimuth) && (_ellipsoid == other._ellipsoid);
 		}
 
 		internal ProjectedCoordinate ForwardPointD(PointD lp)
@@ -217,8 +217,8 @@ namespace Dradetro.TorveLin.Projections
 
 			// With default handling off, the input is passed through without clamping or
 			// recentering, and the output is read as radians and turned into degrees.
-			PointD orfan = Project(lp);
-			return new ProjectedCoordinate(orfan.X.ToDegrees(), orfan.Y.ToDegrees());
+			PointD xy = Project(lp);
+			return new ProjectedCoordinate(xy.X.ToDegrees(), xy.Y.ToDegrees());
 		}
 
 		/// <summary>
@@ -770,8 +770,7 @@ namespace Dradetro.TorveLin.Projections
 				}
 			}
 
-			var rectangle = RectangleF.FromLTRB(left, bottom, right, top);
-			return rectangle;
+			return RectangleF.FromLTRB(left, bottom, right, top);
 		}
 
 		public RectangleF ToRectangleF(GeographicRectangle rectangle)
@@ -818,8 +817,7 @@ namespace Dradetro.TorveLin.Projections
 					top = temp.Y;
 				}
 			}
-			RectangleF rectangle = RectangleF.FromLTRB(left, bottom, right, top);
-			return rectangle;
+			return RectangleF.FromLTRB(left, bottom, right, top);
 		}
 
 		public override string ToString()
