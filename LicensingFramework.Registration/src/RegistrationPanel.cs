@@ -109,7 +109,7 @@ namespace LicensingFramework.Registration {
             Step step = stepManager.CurrentStep;
             string errorMsg = step.validatePanel();
             if (errorMsg != null) {
-                ShowMessageBox(errorMsg, (string)null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                ShowMessageBox(errorMsg, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
             return step.savePanel();

@@ -371,7 +371,7 @@ namespace LicensingFramework.Registration.Steps
             this._registerTitle.AutoSize = true;
             this._registerTitle.BackColor = System.Drawing.Color.Transparent;
             this._registerTitle.Cursor = System.Windows.Forms.Cursors.Default;
-            this._registerTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._registerTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this._registerTitle.ForeColor = System.Drawing.Color.WhiteSmoke;
             this._registerTitle.Location = new System.Drawing.Point(16, 16);
             this._registerTitle.Name = "_registerTitle";
@@ -385,7 +385,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._registrationNotice.BackColor = System.Drawing.Color.Transparent;
             this._registrationNotice.Cursor = System.Windows.Forms.Cursors.Default;
-            this._registrationNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._registrationNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._registrationNotice.ForeColor = System.Drawing.Color.White;
             this._registrationNotice.Location = new System.Drawing.Point(16, 44);
             this._registrationNotice.Name = "_registrationNotice";
@@ -400,7 +400,7 @@ namespace LicensingFramework.Registration.Steps
             this._optionsInfo.AutoSize = true;
             this._optionsInfo.BackColor = System.Drawing.Color.Transparent;
             this._optionsInfo.Cursor = System.Windows.Forms.Cursors.Default;
-            this._optionsInfo.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._optionsInfo.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._optionsInfo.ForeColor = System.Drawing.Color.White;
             this._optionsInfo.Location = new System.Drawing.Point(16, 373);
             this._optionsInfo.MaximumSize = new System.Drawing.Size(491, 0);

@@ -68,7 +68,7 @@ namespace LicensingFramework.Registration.Steps
             this.titleLabel.AutoSize = true;
             this.titleLabel.BackColor = System.Drawing.Color.Transparent;
             this.titleLabel.Cursor = System.Windows.Forms.Cursors.Default;
-            this.titleLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.titleLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.titleLabel.ForeColor = System.Drawing.Color.WhiteSmoke;
             this.titleLabel.Location = new System.Drawing.Point(4, 15);
             this.titleLabel.Name = "titleLabel";
@@ -93,7 +93,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this.textLabel.AutoSize = true;
             this.textLabel.Cursor = System.Windows.Forms.Cursors.Default;
-            this.textLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.textLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.textLabel.ForeColor = System.Drawing.Color.White;
             this.textLabel.Location = new System.Drawing.Point(7, 55);
             this.textLabel.MaximumSize = new System.Drawing.Size(300, 0);

@@ -88,7 +88,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._serialNumberTitle.AutoSize = true;
             this._serialNumberTitle.BackColor = System.Drawing.Color.Transparent;
-            this._serialNumberTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._serialNumberTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this._serialNumberTitle.ForeColor = System.Drawing.Color.WhiteSmoke;
             this._serialNumberTitle.Location = new System.Drawing.Point(16, 16);
             this._serialNumberTitle.Name = "_serialNumberTitle";
@@ -98,7 +98,7 @@ namespace LicensingFramework.Registration.Steps
             // _serialNumberNotice
             // 
             this._serialNumberNotice.BackColor = System.Drawing.Color.Transparent;
-            this._serialNumberNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._serialNumberNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._serialNumberNotice.ForeColor = System.Drawing.Color.White;
             this._serialNumberNotice.Location = new System.Drawing.Point(16, 44);
             this._serialNumberNotice.Name = "_serialNumberNotice";
@@ -121,7 +121,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._serialNumberLabel.AutoSize = true;
             this._serialNumberLabel.BackColor = System.Drawing.Color.Transparent;
-            this._serialNumberLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._serialNumberLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._serialNumberLabel.Location = new System.Drawing.Point(12, 10);
             this._serialNumberLabel.Name = "_serialNumberLabel";
             this._serialNumberLabel.TabIndex = 0;

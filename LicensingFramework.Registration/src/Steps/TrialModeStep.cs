@@ -95,7 +95,7 @@ namespace LicensingFramework.Registration.Steps
             this._title.AutoSize = true;
             this._title.BackColor = System.Drawing.Color.Transparent;
             this._title.Cursor = System.Windows.Forms.Cursors.Default;
-            this._title.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._title.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this._title.ForeColor = System.Drawing.Color.WhiteSmoke;
             this._title.Location = new System.Drawing.Point(16, 16);
             this._title.Name = "_title";
@@ -109,7 +109,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._description.BackColor = System.Drawing.Color.Transparent;
             this._description.Cursor = System.Windows.Forms.Cursors.Default;
-            this._description.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._description.Font = new System.Drawing.Font("Microsoft Sans Serif", 10.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._description.ForeColor = System.Drawing.Color.White;
             this._description.Location = new System.Drawing.Point(17, 76);
             this._description.Name = "_description";
@@ -123,7 +123,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._trialModeDuration.BackColor = System.Drawing.Color.Transparent;
             this._trialModeDuration.Cursor = System.Windows.Forms.Cursors.Default;
-            this._trialModeDuration.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._trialModeDuration.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._trialModeDuration.ForeColor = System.Drawing.Color.White;
             this._trialModeDuration.Location = new System.Drawing.Point(17, 311);
             this._trialModeDuration.Name = "_trialModeDuration";
@@ -135,7 +135,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             // _internetButton
             // 
-            this._internetButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._internetButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this._internetButton.Location = new System.Drawing.Point(16, 169);
             this._internetButton.Name = "_internetButton";
             this._internetButton.Size = new System.Drawing.Size(482, 36);
@@ -146,7 +146,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             // _phoneButton
             // 
-            this._phoneButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this._phoneButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this._phoneButton.Location = new System.Drawing.Point(16, 221);
             this._phoneButton.Name = "_phoneButton";
             this._phoneButton.Size = new System.Drawing.Size(482, 36);

@@ -216,7 +216,7 @@ namespace LicensingFramework.Registration.Steps
             this._trialPhoneTitle.AutoSize = true;
             this._trialPhoneTitle.BackColor = System.Drawing.Color.Transparent;
             this._trialPhoneTitle.Cursor = System.Windows.Forms.Cursors.Default;
-            this._trialPhoneTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._trialPhoneTitle.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this._trialPhoneTitle.ForeColor = System.Drawing.Color.WhiteSmoke;
             this._trialPhoneTitle.Location = new System.Drawing.Point(16, 16);
             this._trialPhoneTitle.Name = "_trialPhoneTitle";
@@ -230,7 +230,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             this._trialPhoneNotice.BackColor = System.Drawing.Color.Transparent;
             this._trialPhoneNotice.Cursor = System.Windows.Forms.Cursors.Default;
-            this._trialPhoneNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._trialPhoneNotice.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._trialPhoneNotice.ForeColor = System.Drawing.Color.White;
             this._trialPhoneNotice.Location = new System.Drawing.Point(16, 44);
             this._trialPhoneNotice.Name = "_trialPhoneNotice";
@@ -242,7 +242,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             // _trialPhonePanel
             // 
-            this._trialPhonePanel.Anchor = ((AnchorStyles)(((AnchorStyles.Bottom | AnchorStyles.Left))));
+            this._trialPhonePanel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this._trialPhonePanel.BackColor = System.Drawing.Color.Transparent;
             this._trialPhonePanel.BackgroundImageLayout = ImageLayout.None;
             this._trialPhonePanel.Controls.Add(this._regControlsPanel);
@@ -254,7 +254,7 @@ namespace LicensingFramework.Registration.Steps
             // 
             // _regControlsPanel
             // 
-            this._regControlsPanel.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left | AnchorStyles.Right)));
+            this._regControlsPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this._regControlsPanel.BackgroundImageLayout = ImageLayout.None;
             this._regControlsPanel.Location = new System.Drawing.Point(13, 13);
             this._regControlsPanel.Name = "_regControlsPanel";
