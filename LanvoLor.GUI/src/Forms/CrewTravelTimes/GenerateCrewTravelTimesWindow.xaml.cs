@@ -164,8 +164,8 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         workBlock.IsCrewTravelTime = true;
                         workBlock.StartNode = prevDutyRun.EndNode;
                         workBlock.EndNode = dutyRun.StartNode;
-                        workBlock.StartTime = ((int)dutyRun.StartTime - timeValue);
-                        workBlock.EndTime = (int)dutyRun.StartTime;
+                        workBlock.StartTime = (dutyRun.StartTime - timeValue);
+                        workBlock.EndTime = dutyRun.StartTime;
 
                         var errors = DutiesValidationEngine.GetDriverDutyValidation(driverDuty, workBlock);
                         if (errors.Count == 0)
@@ -197,10 +197,10 @@ namespace LanvoLor.GUI.Forms.CrewTravelTimes
                         WorkBlock workBlock = schedule.CreateWorkBlock();
                         workBlock.IsCrewTravelTime = true;
                         workBlock.StartNode = prevDutyRun.EndNode;
-                        workBlock.StartTime = (int)prevDutyRun.EndTime;
+                        workBlock.StartTime = prevDutyRun.EndTime;
                         workBlock.EndNode = dutyRun.StartNode;
                         workBlock.StartNode = prevDutyRun.EndNode;
-                        workBlock.EndTime = ((int)prevDutyRun.EndTime + timeValue);
+                        workBlock.EndTime = (prevDutyRun.EndTime + timeValue);
 
                         var errors = DutiesValidationEngine.GetDriverDutyValidation(driverDuty, workBlock);
                         if (errors.Count == 0)

@@ -789,7 +789,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                     // receives the parameter values.
                     if (!IsFirstLevelWindow)
                     {
-                        ((IAction<DriverDuty>)_driverDutyAction).Edit(_driverDuty);
+                        _driverDutyAction.Edit(_driverDuty);
                         _driverDuty = _glDocument.Schedule.GetLastDriverDuty();
                     }
 
@@ -838,7 +838,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
                 // the window that owns it.
                 if (IsFirstLevelWindow)
                 {
-                    ((IChangeable)_glDocument.World).ConfirmChanges();
+                    _glDocument.World.ConfirmChanges();
                 }
 
                 DialogResult = true;
@@ -1070,7 +1070,7 @@ namespace LanvoLor.GUI.Forms.DriverDuties
 
                 // The block is edited as a copy. Its values are written back to the original only
                 // on OK, so cancelling leaves the original block unchanged.
-                WorkBlock newWorkBlock = ((IAction<WorkBlock>)workBlockAction).Copy(oldWorkBlock);
+                WorkBlock newWorkBlock = workBlockAction.Copy(oldWorkBlock);
 
                 var editWorkBlockWindow = new EditWorkBlockWindow(_glElements, newWorkBlock, _driverDuty)
                 {

@@ -105,7 +105,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
         private bool FilterDriverDutyTypesToRemove(object param)
         {
             var driverDutyTypeAction = new DriverDutyTypeAction(_glDocument);
-            return !((IAction<DriverDutyType>)driverDutyTypeAction).IsUsed((DriverDutyType)param);
+            return !driverDutyTypeAction.IsUsed((DriverDutyType)param);
         }
 
         private void WinSelectItem(IFieldValues element)

@@ -335,7 +335,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                 // the schedule, and screen values are copied onto it as fresh parameter values.
                 if (IsNew)
                 {
-                    ((IAction<DriverDutyType>)_driverDutyTypeAction).Edit(_driverDutyType);
+                    _driverDutyTypeAction.Edit(_driverDutyType);
                     _driverDutyType = _glDocument.Schedule.GetLastDriverDutyType();
 
                     foreach (ParameterValue parameterValue in _parametersValues)
@@ -406,7 +406,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                 // that to the window that opened it.
                 if (IsFirstLevelWindow)
                 {
-                    ((IChangeable)_glDocument.World).ConfirmChanges();
+                    _glDocument.World.ConfirmChanges();
                 }
 
                 this.DialogResult = true;

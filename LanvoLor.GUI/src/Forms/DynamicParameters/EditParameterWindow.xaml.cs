@@ -650,7 +650,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                         {
                             cbSizeFromParameter.IsChecked = false;
                             cbVector.IsChecked = cbFixedSize.IsChecked = true;
-                            nudDimension.Value = (int)_parameter.Dimension.Value;
+                            nudDimension.Value = _parameter.Dimension.Value;
                         }
 
                         // The click handlers are called directly so that panel enablement and
@@ -1235,9 +1235,9 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
                                 // Values typed in hh:mm are stored as integers converted to
                                 // double, so Min, Max and the default all share one numeric
                                 // representation.
-                                _parameter.DefaultValue = ((double?)itConverter.ConvertTimeToInt(maskedTextBoxTimeDefaultValue.Text, "hh:mm"));
-                                _parameter.Min = ((double?)itConverter.ConvertTimeToInt(maskedTextBoxTimeMin.Text, "hh:mm"));
-                                _parameter.Max = ((double?)itConverter.ConvertTimeToInt(maskedTextBoxTimeMax.Text, "hh:mm"));
+                                _parameter.DefaultValue = itConverter.ConvertTimeToInt(maskedTextBoxTimeDefaultValue.Text, "hh:mm");
+                                _parameter.Min = itConverter.ConvertTimeToInt(maskedTextBoxTimeMin.Text, "hh:mm");
+                                _parameter.Max = itConverter.ConvertTimeToInt(maskedTextBoxTimeMax.Text, "hh:mm");
 
                                 _parameter.IsTime = true;
                             }

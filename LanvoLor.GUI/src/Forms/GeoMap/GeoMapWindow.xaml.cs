@@ -508,7 +508,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // node.
                 node.Latitude = _geoNetwork.DecimalLatitude(mousePosition.Latitude);
                 node.Longitude = _geoNetwork.DecimalLongitude(mousePosition.Longitude);
-                ((IChangeable)_glDocument.World).ConfirmChanges();
+                _glDocument.World.ConfirmChanges();
                 _geoNetwork.DeselectAll();
                 _geoNetwork.RefreshAll();
             }

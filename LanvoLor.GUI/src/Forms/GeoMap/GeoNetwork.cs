@@ -730,9 +730,9 @@ namespace LanvoLor.GUI.Forms.GeoMap
             MapViewer.Selection.Clear();
 
             for (int i = 0; i < this._selectedNodes.Count; i++)
-                ((GeographicObject)this._selectedNodes[i]).Deselect();
+                this._selectedNodes[i].Deselect();
             for (int i = 0; i < this._selectedSegments.Count; i++)
-                ((GeographicObject)this._selectedSegments[i]).Deselect();
+                this._selectedSegments[i].Deselect();
             this._selectedNodes.Clear();
             this._selectedSegments.Clear();
         }

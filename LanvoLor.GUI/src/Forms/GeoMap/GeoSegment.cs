@@ -183,13 +183,13 @@ namespace LanvoLor.GUI.Forms.GeoMap
             base.OnMouseEnter(e);
             // Kept in step with the removal in OnMouseLeave so the list holds just the objects
             // under the cursor.
-            this._geoNetwork.MouseOverObjectList.Add((GeographicObject)this);
+            this._geoNetwork.MouseOverObjectList.Add(this);
         }
 
         protected override void OnMouseLeave(PositionEventArgs e)
         {
             base.OnMouseLeave(e);
-            this._geoNetwork.MouseOverObjectList.Remove((GeographicObject)this);
+            this._geoNetwork.MouseOverObjectList.Remove(this);
         }
 
         /// <summary>

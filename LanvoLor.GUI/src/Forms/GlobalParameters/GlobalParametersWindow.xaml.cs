@@ -230,7 +230,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
                 // to its caller.
                 if (IsFirstLevelWindow)
                 {
-                    ((IChangeable)_glDocument.World).ConfirmChanges();
+                    _glDocument.World.ConfirmChanges();
                 }
 
                 DialogResult = true;

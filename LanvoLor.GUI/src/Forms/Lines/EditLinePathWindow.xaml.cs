@@ -176,7 +176,7 @@ namespace LanvoLor.GUI.Forms.Lines
                 // gathered.
                 btnOk.Focus();
                 _fieldsWithErrors.Clear();
-                string messageErrors = MessageErrors.GetMessageErrors((ResourceDictionary)Application.Current.Resources, errorProvider, ref _fieldsWithErrors);
+                string messageErrors = MessageErrors.GetMessageErrors(Application.Current.Resources, errorProvider, ref _fieldsWithErrors);
 
                 if (!messageErrors.Equals(String.Empty))
                 {

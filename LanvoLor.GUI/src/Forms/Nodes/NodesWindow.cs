@@ -78,7 +78,7 @@ namespace LanvoLor.GUI.Forms.Nodes
         private bool FilterNodesToRemove(object param)
         {
             var action = new NodeAction(_glDocument);
-            return !((IAction<Node>) action).IsUsed((Node) param);
+            return !action.IsUsed((Node) param);
         }
 
         private void RefreshTripSchedule()

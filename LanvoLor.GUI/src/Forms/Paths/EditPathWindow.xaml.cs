@@ -309,7 +309,7 @@ namespace LanvoLor.GUI.Forms.Paths
 
                 // A path already in use elsewhere keeps its stop list: every button that edits the
                 // list is disabled.
-                if (((IAction<Path>)_pathAction).IsUsed(_path))
+                if (_pathAction.IsUsed(_path))
                 {
                     cbxNodes.IsEnabled = false;
                     btnAdd.IsEnabled = false;
@@ -445,7 +445,7 @@ namespace LanvoLor.GUI.Forms.Paths
 
                 if (IsNew )
                 {
-                    ((IAction<Path>)_pathAction).Edit(_path); 
+                    _pathAction.Edit(_path); 
                 } 
 
                 // Only a top-level dialog commits the world; a nested one leaves that to its

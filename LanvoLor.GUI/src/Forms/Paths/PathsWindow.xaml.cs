@@ -93,7 +93,7 @@ namespace LanvoLor.GUI.Forms.Paths
         private bool FilterCanRemovePaths(object param)
         {
             var canRemove = new PathAction(_glDocument);
-            return !((IAction<Path>)canRemove).IsUsed((Path)param);
+            return !canRemove.IsUsed((Path)param);
         }
 
         private void WinSelectItem(IFieldValues element)
@@ -131,7 +131,7 @@ namespace LanvoLor.GUI.Forms.Paths
 
                 // A path used by lines or trips can still be edited, but only after the user
                 // confirms.
-                if (((IAction<Path>)pathAction).IsUsed(path))
+                if (pathAction.IsUsed(path))
                 {
                     result =
                         Messages.ShowYesNo(
@@ -583,7 +583,7 @@ namespace LanvoLor.GUI.Forms.Paths
                         // from the source path.
                         var newItem = _glDocument.Network.CreatePath();
 
-                        ((IAction<Path>)lineAction).Copy(path, newItem);
+                        lineAction.Copy(path, newItem);
                     }
                     _glDocument.World.ConfirmChanges();
                     LoadListViewItemsSource();

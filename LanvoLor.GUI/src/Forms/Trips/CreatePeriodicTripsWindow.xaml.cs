@@ -163,7 +163,7 @@ namespace LanvoLor.GUI.Forms.Trips
 						}
 
 						var newTrip = schedule.CreateTrip();
-						((IAction<Trip>)tripAction).Copy(sourceTrip, newTrip);
+						tripAction.Copy(sourceTrip, newTrip);
 						var passingTimes = newTrip.AllOrderedPassingTimes;
 
 						// The first used passing time that has a value is taken as the copy's

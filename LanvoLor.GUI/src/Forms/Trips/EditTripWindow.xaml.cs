@@ -653,8 +653,8 @@ namespace LanvoLor.GUI.Forms.Trips
                 // A snapshot of the line, path, times and vehicle type ids is taken for
                 // Window_Closing to compare against. It is taken after setup, so changes made by
                 // the graphic-control preselection count as the starting state.
-                _startUpLineId = _trip.Line != null ? _trip.Line.Id : (int?)null;
-                _startUpPathId = _trip.Path != null ? _trip.Path.Id : (int?)null;
+                _startUpLineId = _trip.Line != null ? _trip.Line.Id : null;
+                _startUpPathId = _trip.Path != null ? _trip.Path.Id : null;
 
                 _startUpPassingTimes = new List<int?>();
 
@@ -964,7 +964,7 @@ namespace LanvoLor.GUI.Forms.Trips
                         {
                             if (newPTime.Id == pTime.Id)
                             {
-                                pTime.Time = newPTime.Time != null ? (int)Math.Round(Convert.ToDouble(newPTime.Time.Value)/60)*60 : (int?)null;
+                                pTime.Time = newPTime.Time != null ? (int)Math.Round(Convert.ToDouble(newPTime.Time.Value)/60)*60 : null;
                                 pTime.IsUsed = newPTime.IsUsed;
                                 pTime.IsReliefPoint = newPTime.IsReliefPoint;
                                 found = true;

@@ -78,7 +78,7 @@ namespace LanvoLor.GUI.Forms.Trips
         bool FilterCanRemoveTrips(object param)
         {
             TripAction tripAction = new TripAction(_glDocument);
-            return !((IAction<Trip>)tripAction).IsUsed((Trip)param);
+            return !tripAction.IsUsed((Trip)param);
         }
 
         bool FilterAutomaticTrips(object param)

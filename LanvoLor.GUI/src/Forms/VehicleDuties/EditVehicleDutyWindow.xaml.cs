@@ -181,7 +181,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
         private void SetFieldsEditor()
         {
             fieldsEditor.EntityType = VehicleDuty.EntityType;
-            fieldsEditor.Element = (IFieldValues)_vehicleDuty;
+            fieldsEditor.Element = _vehicleDuty;
             fieldsEditor.AllowBinding = true;
             fieldsEditor.AllowNull = false;
             fieldsEditor.UpdateSourceTrigger = UpdateSourceTrigger.LostFocus;
@@ -715,7 +715,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
                     if (!IsFirstLevelWindow)
                     {
                         // To add the created element to the list of elements.
-                        ((IAction<VehicleDuty>)_vehicleDutyAction).Edit(_vehicleDuty);
+                        _vehicleDutyAction.Edit(_vehicleDuty);
                         _vehicleDuty = _glDocument.Schedule.GetLastVehicleDuty();
                     }
                     // For a new duty the edited parameter values are not attached to the duty yet,
@@ -762,7 +762,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
                 // that to its owner.
                 if(IsFirstLevelWindow)
                 {
-                    ((IChangeable)_glDocument.World).ConfirmChanges();
+                    _glDocument.World.ConfirmChanges();
                 }
 
                 DialogResult = true;
@@ -1007,7 +1007,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 
                 // The window edits a copy; the changes are copied back to the real work block only
                 // on OK, so Cancel leaves it untouched.
-                WorkBlock baseWorkBlockName = ((IAction<WorkBlock>)workBlockAction).Copy(workBlock);
+                WorkBlock baseWorkBlockName = workBlockAction.Copy(workBlock);
 
                 EditWorkBlockWindow editWorkBlock = new EditWorkBlockWindow(_glElements, baseWorkBlockName, _vehicleDuty)
                 {

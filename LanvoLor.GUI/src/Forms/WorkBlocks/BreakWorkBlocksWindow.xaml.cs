@@ -83,7 +83,7 @@ namespace LanvoLor.GUI.Forms.WorkBlocks
                 // without it the last edit would not be checked.
                 btnOk.Focus();
                 List<string> fieldsWithErrors = new List<string>();
-                string messageErrors = MessageErrors.GetMessageErrors((ResourceDictionary)Application.Current.Resources, ErrorProvider, ref fieldsWithErrors);
+                string messageErrors = MessageErrors.GetMessageErrors(Application.Current.Resources, ErrorProvider, ref fieldsWithErrors);
 
                 if (!messageErrors.Equals(String.Empty))
                 {

@@ -250,10 +250,10 @@ namespace LanvoLor.GUI.Forms.WorkBlocks {
         _previousIsActive = _workBlock.IsActive;
         _previousNotes = _workBlock.Notes;
         if(WorkBlock.EndNode != null) {
-          _previousEndNodeId = ((DomainElement)WorkBlock.EndNode).Id;
+          _previousEndNodeId = WorkBlock.EndNode.Id;
         }
         if(WorkBlock.StartNode != null) {
-          _previousStartNodeId = ((DomainElement)WorkBlock.StartNode).Id;
+          _previousStartNodeId = WorkBlock.StartNode.Id;
         }
       }
     }
@@ -414,10 +414,10 @@ namespace LanvoLor.GUI.Forms.WorkBlocks {
         isChanged = isChanged || (_previousIsActive != _workBlock.IsActive);
         isChanged = isChanged || (_previousNotes != _workBlock.Notes);
         if(_workBlock.StartNode != null) {
-          isChanged = isChanged || (_previousStartNodeId != ((DomainElement)_workBlock.StartNode).Id);
+          isChanged = isChanged || (_previousStartNodeId != _workBlock.StartNode.Id);
         }
         if(_workBlock.EndNode != null) {
-          isChanged = isChanged || (_previousEndNodeId != ((DomainElement)_workBlock.EndNode).Id);
+          isChanged = isChanged || (_previousEndNodeId != _workBlock.EndNode.Id);
         }
 
         if(isChanged) {
