@@ -13,9 +13,9 @@ using System.Windows.Controls;
 namespace LanvoLor.GUI.Forms.GlobalParameters
 {
     /// <summary>
-    /// Interaction logic for GlobalParametersWindow1.xaml
+    /// Interaction logic for GlobalTimeParametersWindow.xaml
     /// </summary>
-    public partial class GlobalParametersWindow1 : Window
+    public partial class GlobalTimeParametersWindow : Window
     {
         /// <summary>
         /// Edits never touch this instance directly; it receives the copy's values only when OK
@@ -33,7 +33,7 @@ namespace LanvoLor.GUI.Forms.GlobalParameters
         /// </summary>
         private bool _isCreated = false;
 
-        public GlobalParametersWindow1(GlGlobalParameters globalParameters)
+        public GlobalTimeParametersWindow(GlGlobalParameters globalParameters)
         {
             InitializeComponent();
             GLHelp.SetGLHelp(this, GLHelp.PageType.GlobalParameters);
