@@ -20,8 +20,7 @@ namespace LanvoLor.GUI.Forms
         /// </summary>
         public static ResourceDictionary GetResourceDictionaryByColorScheme()
         {
-            var resourceDictionary = new ResourceDictionary {Source = GetSource(Properties.Settings.Default.ColorScheme)};
-            return resourceDictionary;
+            return new ResourceDictionary {Source = GetSource(Properties.Settings.Default.ColorScheme)};
         }
         /// <summary>
         /// Unknown or empty scheme names fall back to the Blue ribbon theme.

@@ -67,8 +67,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
 
         private Image GetImage(string resourceName)
         {
-            Image image = new Image {Source = (ImageSource) Application.Current.Resources[resourceName]};
-            return image;
+            return new Image {Source = (ImageSource) Application.Current.Resources[resourceName]};
         }
 
         private void PathNodesVisibity(bool visible)

@@ -246,8 +246,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
     /// </summary>
     protected bool SetVisibility()
     {
-      bool visible = true;
-      return visible;
+      return true;
     }
 
     /// <summary>
@@ -302,8 +301,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
     /// </summary>
     private static double yCor(double len, double dir)
     {
-      var yCor = len * Math.Cos(dir);
-      return yCor;
+      return len * Math.Cos(dir);
     }
 
     /// <summary>
@@ -311,8 +309,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
     /// </summary>
     private static double xCor(double len, double dir)
     {
-      var xCor = len * Math.Sin(dir);
-      return xCor;
+      return len * Math.Sin(dir);
     }
   }
 }

@@ -187,14 +187,12 @@ namespace LanvoLor.GUI.Forms.Trips
         {
             // Moves the label 19 units left of the marker's left edge. ConvertBack adds the same
             // 19, so a round trip returns the original value.
-            var result = (double)value - 19;
-            return result;
+            return (double)value - 19;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var result = (double)value + 19;
-            return result;
+            return (double)value + 19;
         }
     }
 }
