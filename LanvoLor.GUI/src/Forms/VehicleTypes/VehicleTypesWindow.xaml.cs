@@ -330,7 +330,7 @@ namespace LanvoLor.GUI.Forms.VehicleTypes
 
         private void fvListView_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (!this.fvListView.IsHeaderClick)//Fiks for å unngå uønska opning av redigeringsvindauger ved trykking på listHeader (#5950)
+            if (!this.fvListView.IsHeaderClick)//Fiks for å unngå uønska opning av redigeringsvindauger ved trykking på listHeader
             {
                 EditVehicleType(false);
             }
