@@ -372,9 +372,9 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                 else
                 {
                     var driverDutyTypeAction = new DriverDutyTypeAction(_glDocument);
-                    IList schedules = driverDutyTypeAction.UsedBy((DriverDutyType)fvListView.SelectedItem);
+                    IList driverDuties = driverDutyTypeAction.UsedBy((DriverDutyType)fvListView.SelectedItem);
                     // An empty result shows a message instead of an empty Used-by window.
-                    if (schedules.Count == 0)
+                    if (driverDuties.Count == 0)
                         Messages.ShowInfo(GetWindow(this), Title,
                             Application.Current.Resources["driverDutyType_NotUsed"].ToString());
                     else
@@ -389,7 +389,7 @@ namespace LanvoLor.GUI.Forms.DriverDutyTypes
                                                            Application.Current.Resources["elementTypeName_DriverDuty"]),
                                                    DisplayMemberPath = "Name",
                                                    Owner = this,
-                                                   Elements = schedules,
+                                                   Elements = driverDuties,
                                                    Style = Style,
                                                    Icon = Icon
                                                };

@@ -471,11 +471,11 @@ namespace LanvoLor.GUI.Forms.Lines
             foreach (var element in selectedElements)
             {
                 PathAction action = new PathAction(_glDocument);
-                IList linesUsed = action.UsedByTrips(element.Path);
-                if (linesUsed.Count > 0)
+                IList usedTrips = action.UsedByTrips(element.Path);
+                if (usedTrips.Count > 0)
                 {
                     var canRemove = false;
-                    foreach (Trip trip in linesUsed)
+                    foreach (Trip trip in usedTrips)
                     {
                         if (trip.Line == null || trip.Line.Id != _line.Id)
                         {
@@ -505,11 +505,11 @@ namespace LanvoLor.GUI.Forms.Lines
             foreach (var element in selectedElements)
             {
                 PathAction action = new PathAction(_glDocument);
-                IList linesUsed = action.UsedByTrips(element.Path);
-                if (linesUsed.Count > 0)
+                IList usedTrips = action.UsedByTrips(element.Path);
+                if (usedTrips.Count > 0)
                 {
                     var canRemove = false;
-                    foreach (Trip trip in linesUsed)
+                    foreach (Trip trip in usedTrips)
                     {
                         if (trip.Line == null || trip.Line.Id != _line.Id)
                         {
@@ -545,15 +545,15 @@ namespace LanvoLor.GUI.Forms.Lines
             {
                 var canRemove = false;
                 PathAction action;
-                IList linesUsed;
+                IList usedTrips;
 
                 foreach (LinePath element in this.dataGridSelectedElements.Items.Cast<LinePath>().ToList())
                 {
                     action = new PathAction(_glDocument);
-                    linesUsed = action.UsedByTrips(element.Path);
-                    if (linesUsed.Count > 0)
+                    usedTrips = action.UsedByTrips(element.Path);
+                    if (usedTrips.Count > 0)
                     {
-                        foreach (Trip trip in linesUsed)
+                        foreach (Trip trip in usedTrips)
                         {
                             if (trip.Line != null && trip.Line.Id != _line.Id)
                             {

@@ -92,8 +92,8 @@ namespace LanvoLor.GUI.Forms.Paths
         /// </summary>
         private bool FilterCanRemovePaths(object param)
         {
-            var canRemove = new PathAction(_glDocument);
-            return !canRemove.IsUsed((Path)param);
+            var pathAction = new PathAction(_glDocument);
+            return !pathAction.IsUsed((Path)param);
         }
 
         private void WinSelectItem(IFieldValues element)
@@ -575,7 +575,7 @@ namespace LanvoLor.GUI.Forms.Paths
                         Application.Current.Resources[message].ToString())
                     )
                 {
-                    var lineAction = new PathAction(_glDocument);
+                    var pathAction = new PathAction(_glDocument);
 
                     foreach (Path path in selectedItems)
                     {
@@ -583,7 +583,7 @@ namespace LanvoLor.GUI.Forms.Paths
                         // from the source path.
                         var newItem = _glDocument.Network.CreatePath();
 
-                        lineAction.Copy(path, newItem);
+                        pathAction.Copy(path, newItem);
                     }
                     _glDocument.World.ConfirmChanges();
                     LoadListViewItemsSource();

@@ -1007,9 +1007,9 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 
                 // The window edits a copy; the changes are copied back to the real work block only
                 // on OK, so Cancel leaves it untouched.
-                WorkBlock baseWorkBlockName = workBlockAction.Copy(workBlock);
+                WorkBlock workBlockCopy = workBlockAction.Copy(workBlock);
 
-                EditWorkBlockWindow editWorkBlock = new EditWorkBlockWindow(_glElements, baseWorkBlockName, _vehicleDuty)
+                EditWorkBlockWindow editWorkBlock = new EditWorkBlockWindow(_glElements, workBlockCopy, _vehicleDuty)
                 {
                     Title = string.Format("{0} - {1}", Application.Current.Resources["workBlock_editWorkBlockWindowTitle"],
                                                        workBlock.Name),
@@ -1022,7 +1022,7 @@ namespace LanvoLor.GUI.Forms.VehicleDuties
 
                 if (result == true)
                 {
-                    workBlockAction.CopyWithoutReferences(baseWorkBlockName, workBlock);
+                    workBlockAction.CopyWithoutReferences(workBlockCopy, workBlock);
                     SelectWorkBlock(workBlock);
                 }
             }
