@@ -38,9 +38,9 @@ namespace LanvoLor.GUI.Forms.DriverDuties
             LanvoLor.Domain.Schedule.Schedule schedule = _glElements.GlWorld.GlDocument.Schedule;
             
             // Options : driver duties
-            ComboBoxItem cbi1 = new ComboBoxItem();
-            cbi1.Content = Application.Current.Resources["driverDuty_CreateNewDriverDuty"].ToString();
-            cbDuties.Items.Add(cbi1);
+            ComboBoxItem cbiCreateNew = new ComboBoxItem();
+            cbiCreateNew.Content = Application.Current.Resources["driverDuty_CreateNewDriverDuty"].ToString();
+            cbDuties.Items.Add(cbiCreateNew);
             foreach ( DriverDuty driverDuty in schedule.DriverDuties )
             {
                 ComboBoxItem cbi = new ComboBoxItem();

@@ -55,7 +55,7 @@ namespace LanvoLor.GUI.Forms.Trips {
 		/// Adds the break-point picker for one trip and its OverlappingTrip at the given grid row,
 		/// in column 1. If the trip has no overlapping trip, nothing is added.
 		/// </summary>
-		private void AddOverlappingTripControl(Grid grid1, Trip trip1, int row) {
+		private void AddOverlappingTripControl(Grid grid, Trip trip1, int row) {
 			Trip trip2 = trip1.OverlappingTrip;
 			if(trip2 == null) {
 				return;
@@ -79,7 +79,7 @@ namespace LanvoLor.GUI.Forms.Trips {
 			OverlappingTripControl overlappingTripControl = new OverlappingTripControl(trip1.Name, trip2.Name, trip1.DriverDutyList[0].Name, minTime, maxTime, trip1ComesFirst);
 			overlappingTripControl.SetValue(Grid.RowProperty, row);
 			overlappingTripControl.SetValue(Grid.ColumnProperty, 1);
-			grid1.Children.Add(overlappingTripControl);
+			grid.Children.Add(overlappingTripControl);
 		}
 
 		private void btnOk_Click(object sender, RoutedEventArgs e) {
