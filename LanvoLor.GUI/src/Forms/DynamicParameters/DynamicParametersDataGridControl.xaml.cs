@@ -2,6 +2,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
 {
     using System.ComponentModel;
     using System.Linq;
+    using LanvoLor.Domain;
     using LanvoLor.Domain.Config;
     using LanvoLor.Domain.Schedule;
     using Dradetro.WPF.UI;
@@ -67,7 +68,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             {
                 // Only parameters with UseType 4 raise OnParameterValueChanged. Value lists
                 // created later in DynamicVectorSizeParameterChanged are never hooked.
-                if (parameterValue.Parameter.UseType == 4)
+                if (parameterValue.Parameter.UseType == (int)ParameterUseType.VectorSize)
                     parameterValue.PropertyChanged += ParamaterValue_PropertyChanged;
             }
 
@@ -321,7 +322,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
             {
                 if (parameter.Scope == scope)
                 {
-                    if (parameter.UseType == 1 && parameter.DimensionParameter == dynamicVectorSizeParameter)
+                    if (parameter.UseType == (int)ParameterUseType.Value && parameter.DimensionParameter == dynamicVectorSizeParameter)
                     {
                         var deltaOccurred = false;
                         double? newSize;

@@ -90,7 +90,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
             foreach (ParameterValue pv in parametersValues) {
                 // Only parameters with UseType 4 are watched for value changes and have their
                 // starting size recorded; the first value seen for a parameter is the one kept.
-                if (pv.Parameter.UseType == 4) {
+                if (pv.Parameter.UseType == (int)ParameterUseType.VectorSize) {
                     pv.PropertyChanged += ParamaterValue_PropertyChanged;
 
                     if (pv.Value != null)
@@ -306,7 +306,7 @@ namespace LanvoLor.GUI.Forms.DynamicParameters {
 
             //List ordered by paramater's id to allways keep the same parameters order 
             foreach (var parameter in inputParameters.OrderBy(p => p.Id)) {
-                if (parameter.Scope == scope && parameter.UseType == 1 
+                if (parameter.Scope == scope && parameter.UseType == (int)ParameterUseType.Value 
                     && parameter.DimensionParameter == currentParameter) {
                     var containsKeyParameter = false;
                     var value = parameterValue.Value;
