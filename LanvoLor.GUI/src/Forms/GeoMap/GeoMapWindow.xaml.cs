@@ -67,8 +67,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
 
         private Image GetImage(string resourceName)
         {
-            Image image = new Image {Source = (ImageSource) Application.Current.Resources[resourceName]};
-            return image;
+            return new Image {Source = (ImageSource) Application.Current.Resources[resourceName]};
         }
 
         private void PathNodesVisibity(bool visible)
@@ -508,7 +507,7 @@ namespace LanvoLor.GUI.Forms.GeoMap
                 // node.
                 node.Latitude = _geoNetwork.DecimalLatitude(mousePosition.Latitude);
                 node.Longitude = _geoNetwork.DecimalLongitude(mousePosition.Longitude);
-                ((IChangeable)_glDocument.World).ConfirmChanges();
+                _glDocument.World.ConfirmChanges();
                 _geoNetwork.DeselectAll();
                 _geoNetwork.RefreshAll();
             }
