@@ -39,7 +39,7 @@ namespace LanvoLor.Domain
 
             stringBuilder.AppendLine(this.GetKey());            
 
-            foreach (Field field in ((IEntityType)this.ElementType).Fields)
+            foreach (Field field in this.ElementType.Fields)
             {   
 
                 // Plain value fields print their value; reference fields print either the listed

@@ -158,7 +158,7 @@ namespace LanvoLor.Reports
 
         if (pt.Time != null)
         {
-          row["Time"] = (converter.ConvertIntToTime((int?)pt.Time, "hh:mm"));
+          row["Time"] = (converter.ConvertIntToTime(pt.Time, "hh:mm"));
         }
         else
         {

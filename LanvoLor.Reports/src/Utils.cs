@@ -176,7 +176,7 @@ namespace LanvoLor.Reports
       }
       catch (System.Exception)
       {
-        ((IChangeable)selectedLine.World).CancelChanges();
+        selectedLine.World.CancelChanges();
         return null;
       }
     }

@@ -1625,7 +1625,7 @@ namespace LanvoLor.BusinessLogic.Validation
                 // Shortened window for the trailing partial day. It opens at the usual start and
                 // closes at the horizon end, decDaysInSeconds past the last whole day.
                 var currentMealInferiorLimit = mealInferiorLimit + (86400 * days);
-                var currentMealSuperiorLimit = (int?)(decDaysInSeconds + (86400 * days));
+                var currentMealSuperiorLimit = decDaysInSeconds + (86400 * days);
                 var meal = this.GetMealTime(
                     driverDuty,
                     currentMealInferiorLimit,

@@ -104,7 +104,7 @@ namespace LanvoLor.Domain.Config
                 if (Parent != null)
                 {
                     if (value)
-                        ((Parameter)Parent).DefaultValue = Value == null ? null : (double?)Value;
+                        ((Parameter)Parent).DefaultValue = Value == null ? null : Value;
                     else if (IsDefaultValue)
                         ((Parameter)Parent).DefaultValue = null;
                 }

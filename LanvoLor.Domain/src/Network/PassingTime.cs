@@ -115,7 +115,7 @@ namespace LanvoLor.Domain.Network
                 // of 86400*4 + 4*3600 - 60, so Hour is not wrapped at 24. For example, 90000
                 // seconds gives hour 25.
                 return Time == null
-                    ? (int?) null
+                    ? null
                     : (Time + 30)/3600;
             }
         }

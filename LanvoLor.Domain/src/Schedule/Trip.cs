@@ -360,7 +360,7 @@ namespace LanvoLor.Domain.Schedule
 				int startTime = this.StartTimeInt;
 				// -1 is the "no used passing time" marker from StartTimeInt and becomes an empty
 				// string.
-				return startTime != -1 ? new IntTimeConverter().ConvertIntToTime((int?) startTime, "hh:mm") : string.Empty;
+				return startTime != -1 ? new IntTimeConverter().ConvertIntToTime(startTime, "hh:mm") : string.Empty;
 			}
 		}
 
@@ -427,7 +427,7 @@ namespace LanvoLor.Domain.Schedule
 			get
 			{
 				int endTime = this.EndTimeInt;
-                return endTime != -1 ? new IntTimeConverter().ConvertIntToTime((int?)endTime, "hh:mm") : string.Empty;
+                return endTime != -1 ? new IntTimeConverter().ConvertIntToTime(endTime, "hh:mm") : string.Empty;
 			}
 			
 		}
@@ -864,7 +864,7 @@ namespace LanvoLor.Domain.Schedule
 				{
 					IEnumerator<DriverDuty> driverDutyEnum = wb.DriverDuties.GetEnumerator();
 					driverDutyEnum.MoveNext();
-					DriverDuty driverDuty = (DriverDuty)driverDutyEnum.Current;
+					DriverDuty driverDuty = driverDutyEnum.Current;
 					driverDutyWorkBlock = new DriverDutyWorkBlock() { DriverDuty = driverDuty, WorkBlock = wb };
 					break;
 				}
@@ -959,7 +959,7 @@ namespace LanvoLor.Domain.Schedule
 				{
 					IEnumerator<VehicleDuty> vehicleDutyEnum = wb.VehicleDuties.GetEnumerator();
 					vehicleDutyEnum.MoveNext();
-					VehicleDuty vehicleDuty = (VehicleDuty)vehicleDutyEnum.Current;
+					VehicleDuty vehicleDuty = vehicleDutyEnum.Current;
 					vehicleDutyWorkBlock = new VehicleDutyWorkBlock() { VehicleDuty = vehicleDuty, WorkBlock = wb };
 					break;
 				}
