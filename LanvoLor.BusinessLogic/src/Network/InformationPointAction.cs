@@ -134,8 +134,7 @@ namespace LanvoLor.BusinessLogic.Network
 
         public override bool IsUsed(InformationPoint informationPoint)
         {
-            bool isUsed = false;
-            return isUsed;
+            return false;
         }
 
         #endregion

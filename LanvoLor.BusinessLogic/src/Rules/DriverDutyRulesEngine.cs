@@ -137,8 +137,7 @@ namespace LanvoLor.BusinessLogic.Rules {
                     return ret2;
                 }
                 if(previousTripExists) {
-                    bool previousAddedToVehicleDuty = previousTrip.IsAddedToAnyVehicleDuty;
-                    if(previousAddedToVehicleDuty) {
+                    if(previousTrip.IsAddedToAnyVehicleDuty) {
                         var lastWorkBlockForTrip = driverDuty.GetTripLastWorkBlock(previousTrip);
                         var coversPreviousTrip = lastWorkBlockForTrip.CoversTrip(tripToAdd, false);
                         switch (coversPreviousTrip) {
@@ -154,8 +153,7 @@ namespace LanvoLor.BusinessLogic.Rules {
                     }
                     return ShortTimeSameNodesOfPreviousTrip(tripToAdd, previousTrip);
                 }
-                bool nextAddedToVehicleDuty2 = nextTrip.IsAddedToAnyVehicleDuty;
-                if(nextAddedToVehicleDuty2) {
+                if(nextTrip.IsAddedToAnyVehicleDuty) {
                     return GetNextTripExistingWorkBlockCover(driverDuty, tripToAdd, nextTrip);
                 }
                 return ShortTimeSameNodesOfNextTrip(tripToAdd, nextTrip);

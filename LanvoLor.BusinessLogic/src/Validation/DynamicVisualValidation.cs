@@ -1995,8 +1995,7 @@ namespace LanvoLor.BusinessLogic.Validation
             // Integers are widened to double, so callers only need to handle double and List<int>.
             if (systemParameterValue is int)
             {
-                var internalDouble = Convert.ToDouble(systemParameterValue.ToString());
-                return internalDouble;
+                return Convert.ToDouble(systemParameterValue.ToString());
             }
 
             if (systemParameterValue is List<int>)

@@ -401,8 +401,7 @@ namespace LanvoLor.Domain.Config
         /// </summary>
         public ParameterEnumerator CreateParameterEnumerator()
         {
-            var toReturn = (ParameterEnumerator)CreateElement("Enumerators");
-            return toReturn;
+            return (ParameterEnumerator)CreateElement("Enumerators");
         }
 
         public void AddParameterEnumerator(ParameterEnumerator parameterEnumerator)

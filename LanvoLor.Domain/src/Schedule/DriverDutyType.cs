@@ -287,8 +287,7 @@ namespace LanvoLor.Domain.Schedule
         /// </summary>
         public ParameterValue CreateParameterValue()
         {
-            ParameterValue toReturn = (ParameterValue)CreateElement("ParametersValues");
-            return toReturn;
+            return (ParameterValue)CreateElement("ParametersValues");
         }
 
         public void AddParameterValue(ParameterValue parameterValue)

@@ -407,8 +407,7 @@ namespace LanvoLor.Domain.Schedule
         /// <returns></returns>
         public WorkBlock CreateWorkBlock()
         {
-            WorkBlock element = (WorkBlock)CreateElement("WorkBlocks");
-            return element;
+            return (WorkBlock)CreateElement("WorkBlocks");
         }
 
         /// <summary>
