@@ -307,7 +307,7 @@ namespace LanvoLor.BusinessLogic.Validation
             }
 
             // pokud je jizda je z depa, musi byt koncova a pocatecni jizda z depa
-            if (vehicleDuty.Depots == 0)
+            if (vehicleDuty.Depots == (int)VehicleDutyDepots.StartEnd)
             {
                 // OrderedTrips je ukazatel, takze pokud si ho uzivatel zmeni, ovlivni to cely objekt
                 List<Trip> orderedTrips = vehicleDuty.OrderedTrips;

@@ -166,7 +166,7 @@ namespace LanvoLor.Reports.DriverDuties
                         label = converter.ConvertIntToTime(
                             (int)pv.Value.Value, "hh:mm");
                     }
-                    else if (pv.Parameter.UseType == 5
+                    else if (pv.Parameter.UseType == (int)LanvoLor.Domain.ParameterUseType.Enumerator
                         && pv.Value != null)
                     {
                         foreach (ParameterEnumerator e in pv.Parameter.Enumerators)
