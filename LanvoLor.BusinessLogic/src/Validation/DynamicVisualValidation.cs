@@ -1625,7 +1625,7 @@ namespace LanvoLor.BusinessLogic.Validation
                 // Shortened window for the trailing partial day. It opens at the usual start and
                 // closes at the horizon end, decDaysInSeconds past the last whole day.
                 var currentMealInferiorLimit = mealInferiorLimit + (86400 * days);
-                var currentMealSuperiorLimit = (int?)(decDaysInSeconds + (86400 * days));
+                var currentMealSuperiorLimit = decDaysInSeconds + (86400 * days);
                 var meal = this.GetMealTime(
                     driverDuty,
                     currentMealInferiorLimit,
@@ -1995,8 +1995,7 @@ namespace LanvoLor.BusinessLogic.Validation
             // Integers are widened to double, so callers only need to handle double and List<int>.
             if (systemParameterValue is int)
             {
-                var internalDouble = Convert.ToDouble(systemParameterValue.ToString());
-                return internalDouble;
+                return Convert.ToDouble(systemParameterValue.ToString());
             }
 
             if (systemParameterValue is List<int>)
