@@ -55,7 +55,7 @@ namespace Dradetro.Collections
 		{
 			foreach (V item in _source)
 			{
-				array[arrayIndex++] = (T)item;
+				array[arrayIndex++] = item;
 			}
 		}
 

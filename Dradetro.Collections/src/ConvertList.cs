@@ -50,7 +50,7 @@ namespace Dradetro.Collections
 		{
 			get
 			{
-				return (T)_source[index];
+				return _source[index];
 			}
 			set
 			{

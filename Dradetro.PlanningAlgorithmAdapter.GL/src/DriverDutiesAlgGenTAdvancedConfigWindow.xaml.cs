@@ -260,10 +260,10 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void GetInitGenericParamsUI()
         {
-            _parameters.DDAAggregatedModelIsActive = (bool)rbDDAGeneralModelAggregated.IsChecked.Value;
-            _parameters.DDANonDominatedSolutionsModelIsActive = (bool)rbDDAGeneralModelNonDominated.IsChecked.Value;
+            _parameters.DDAAggregatedModelIsActive = rbDDAGeneralModelAggregated.IsChecked.Value;
+            _parameters.DDANonDominatedSolutionsModelIsActive = rbDDAGeneralModelNonDominated.IsChecked.Value;
 
-            _parameters.DDAallowOvercoversIsActive = (bool)cbDDAGeneralOvercoverAllow.IsChecked.Value;
+            _parameters.DDAallowOvercoversIsActive = cbDDAGeneralOvercoverAllow.IsChecked.Value;
             _parameters.DDAallowOvercoversIsActive = fieldEditorDDAOvProbability.IsEnabled;
             _parameters.DDAallowOvercoversIsActive = fieldEditorDDAOvMaxIndDur.IsEnabled;
             _parameters.DDAallowOvercoversIsActive = fieldEditorDDAOvMaxTotalDur.IsEnabled;
@@ -593,7 +593,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         public void GetInitRestrictionsUncoveredWBParamsUI()
         {
             //$-----------------------------------------
-            _parameters.DDAMinMaxDurationsIsActive = (bool)rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
+            _parameters.DDAMinMaxDurationsIsActive = rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
 
             _parameters.DDAMinDurationPenaltyLevel = (int)sliderDDAWbRestrictionsDurMinPen.Value;
             _parameters.DDAMaxDurationPenaltyLevel = (int)sliderDDAWbRestrictionsDurMaxPen.Value;
@@ -601,7 +601,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             _parameters.DDAMinMaxDurationsIsActive = fieldEditorDDAMinDuration.IsEnabled;
 
             //$-----------------------------------------
-            _parameters.DDAAvgDurationIsActive = (bool)rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
+            _parameters.DDAAvgDurationIsActive = rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
 
             _parameters.DDAAvgDurationIsActive = lblDDAUncoveredWorkBlocksDeviationByFault.IsEnabled;
 
@@ -800,7 +800,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         private void cbDDAGeneralOvercoverAllow_CheckUncheck(object sender, RoutedEventArgs e)
         {
             // The flag is written at once, so the model changes as soon as the box is toggled.
-            _parameters.DDAallowOvercoversIsActive = (bool)cbDDAGeneralOvercoverAllow.IsChecked.Value;
+            _parameters.DDAallowOvercoversIsActive = cbDDAGeneralOvercoverAllow.IsChecked.Value;
             fieldEditorDDAOvProbability.IsEnabled = Parameters.DDAallowOvercoversIsActive;
             fieldEditorDDAOvMaxIndDur.IsEnabled = Parameters.DDAallowOvercoversIsActive;
             fieldEditorDDAOvMaxTotalDur.IsEnabled = Parameters.DDAallowOvercoversIsActive;
@@ -819,7 +819,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             // methods also run this handler, and unchecking a criterion always resets its weight
             // to the default and moves the slider to match. Checking it again keeps that default
             // instead of the earlier value.
-            _parameters.DDALeftoversNoIsActive = (bool)cbDDAEvalCriteriaLeftoversNo.IsChecked.Value;
+            _parameters.DDALeftoversNoIsActive = cbDDAEvalCriteriaLeftoversNo.IsChecked.Value;
             if (_parameters.DDALeftoversNoIsActive == false)
             {
                 _parameters.ResetDDALeftoversNoVal();
@@ -833,7 +833,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaDutiesNo_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDADutiesNoIsActive = (bool)cbDDAEvalCriteriaDutiesNo.IsChecked.Value;
+            _parameters.DDADutiesNoIsActive = cbDDAEvalCriteriaDutiesNo.IsChecked.Value;
             if (_parameters.DDADutiesNoIsActive == false)
             {
                 _parameters.ResetDDADutiesNoVal();
@@ -847,7 +847,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaUncoveredOvrallDur_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDAUncoveredScheduleDurIsActive = (bool)cbDDAEvalCriteriaUncoveredOvrallDur.IsChecked.Value;
+            _parameters.DDAUncoveredScheduleDurIsActive = cbDDAEvalCriteriaUncoveredOvrallDur.IsChecked.Value;
             if (_parameters.DDAUncoveredScheduleDurIsActive == false)
             {
                 _parameters.ResetDDAUncoveredScheduleDurVal();
@@ -861,7 +861,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaGapAvgDuration_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDAAvgWantedDurationDeviationPercIsActive = (bool)cbDDAEvalCriteriaGapAvgDuration.IsChecked.Value;
+            _parameters.DDAAvgWantedDurationDeviationPercIsActive = cbDDAEvalCriteriaGapAvgDuration.IsChecked.Value;
             if (_parameters.DDAAvgWantedDurationDeviationPercIsActive == false)
             {
                 _parameters.ResetDDAAvgWantedDurationDeviationPercVal();
@@ -875,7 +875,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaDutiesCost_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDADutyCostIsActive = (bool)cbDDAEvalCriteriaDutiesCost.IsChecked.Value;
+            _parameters.DDADutyCostIsActive = cbDDAEvalCriteriaDutiesCost.IsChecked.Value;
             if (_parameters.DDADutyCostIsActive == false)
             {
                 _parameters.ResetDDADutyCostVal();
@@ -889,7 +889,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaRunNo_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDARunsNoIsActive = (bool)cbDDAEvalCriteriaRunNo.IsChecked.Value;
+            _parameters.DDARunsNoIsActive = cbDDAEvalCriteriaRunNo.IsChecked.Value;
             if (_parameters.DDARunsNoIsActive == false)
             {
                 _parameters.ResetDDARunsNoVal();
@@ -903,7 +903,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaDutyTypeDur_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDADutyTypeDurationIsActive = (bool)cbDDAEvalCriteriaDutyTypeDur.IsChecked.Value;
+            _parameters.DDADutyTypeDurationIsActive = cbDDAEvalCriteriaDutyTypeDur.IsChecked.Value;
             if (_parameters.DDADutyTypeDurationIsActive == false)
             {
                 _parameters.ResetDDADutyTypeDurationVal();
@@ -917,7 +917,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaDutyTypePenalty_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDADutyTypePenaltyIsActive = (bool)cbDDAEvalCriteriaDutyTypePenalty.IsChecked.Value;
+            _parameters.DDADutyTypePenaltyIsActive = cbDDAEvalCriteriaDutyTypePenalty.IsChecked.Value;
             if (_parameters.DDADutyTypePenaltyIsActive == false)
             {
                 _parameters.ResetDDADutyTypePenaltyVal();
@@ -931,7 +931,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public void cbDDAEvalCriteriaLeftoversDur_CheckUncheck(object sender, RoutedEventArgs e)
         {
-            _parameters.DDALeftoversDurationIsActive = (bool)cbDDAEvalCriteriaLeftoversDur.IsChecked.Value;
+            _parameters.DDALeftoversDurationIsActive = cbDDAEvalCriteriaLeftoversDur.IsChecked.Value;
             if (_parameters.DDALeftoversDurationIsActive == false)
             {
                 _parameters.ResetDDALeftoversDurationVal();
@@ -956,7 +956,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             // The two radio buttons share a group, and both handlers set both flags. This keeps
             // DDAAvgDurationIsActive and DDAMinMaxDurationsIsActive opposite to each other, and
             // the controls of only one group box enabled.
-            _parameters.DDAAvgDurationIsActive = (bool)rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
+            _parameters.DDAAvgDurationIsActive = rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
 
             fieldEditorDDAUncoveredWorkBlocksAvgDurVal.IsEnabled = _parameters.DDAAvgDurationIsActive;
             lblDDAUncoveredWorkBlocksDeviationByExcess.IsEnabled = _parameters.DDAAvgDurationIsActive;
@@ -969,7 +969,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
             // Setting IsChecked to true on a button that is already checked raises no new Checked
             // event, so this handler does not call itself again.
-            _parameters.DDAMinMaxDurationsIsActive = (bool)rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
+            _parameters.DDAMinMaxDurationsIsActive = rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
 
             fieldEditorDDAMinDuration.IsEnabled = _parameters.DDAMinMaxDurationsIsActive;
             fieldEditorDDAMaxDuration.IsEnabled = _parameters.DDAMinMaxDurationsIsActive;
@@ -988,7 +988,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
             // This mirrors the min/max handler with the roles swapped. Average duration becomes
             // active and min/max becomes inactive.
-            _parameters.DDAAvgDurationIsActive = (bool)rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
+            _parameters.DDAAvgDurationIsActive = rbDDAUncoveredWorkBlocksAvgDur.IsChecked.Value;
 
             fieldEditorDDAUncoveredWorkBlocksAvgDurVal.IsEnabled = _parameters.DDAAvgDurationIsActive;
             lblDDAUncoveredWorkBlocksDeviationByExcess.IsEnabled = _parameters.DDAAvgDurationIsActive;
@@ -1000,7 +1000,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             //$------------
             rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked = false;
 
-            _parameters.DDAMinMaxDurationsIsActive = (bool)rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
+            _parameters.DDAMinMaxDurationsIsActive = rbDDAUncoveredWorkBlocksMinMaxDur.IsChecked.Value;
 
             fieldEditorDDAMinDuration.IsEnabled = _parameters.DDAMinMaxDurationsIsActive;
             fieldEditorDDAMaxDuration.IsEnabled = _parameters.DDAMinMaxDurationsIsActive;

@@ -267,14 +267,14 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
     {
         //No. of generations
         fieldEditorDDAGenerations.Field = DriverDutiesGenTAlgorithmParameters.EntityType.GetField(DriverDutiesGenTAlgorithmParameters.DDAGenerationsFieldIndex);
-        fieldEditorDDAGenerations.Element = (IFieldValues)_parameters;
+        fieldEditorDDAGenerations.Element = _parameters;
         fieldEditorDDAGenerations.IsReadOnly = false;
         fieldEditorDDAGenerations.LeftMargin = _leftMargin;
         _fieldEditorList.Add(fieldEditorDDAGenerations);
 
         //Seed
         fieldEditorDDASeed.Field = DriverDutiesGenTAlgorithmParameters.EntityType.GetField(DriverDutiesGenTAlgorithmParameters.DDASeedFieldIndex);
-        fieldEditorDDASeed.Element = (IFieldValues)_parameters;
+        fieldEditorDDASeed.Element = _parameters;
         fieldEditorDDASeed.IsReadOnly = false;
         fieldEditorDDASeed.LeftMargin = _leftMargin;
         _fieldEditorList.Add(fieldEditorDDASeed);

@@ -676,7 +676,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     string duracMaximaTotalFolgas;
                     if (driverDutyTypeWorkRulesAlgoParams.TotalBreakMaximumDuration != 0)
                     {
-                        duracMaximaTotalFolgas = ((int)driverDutyTypeWorkRulesAlgoParams.TotalBreakMaximumDuration / 60).ToString();
+                        duracMaximaTotalFolgas = (driverDutyTypeWorkRulesAlgoParams.TotalBreakMaximumDuration / 60).ToString();
                     }
                     else
                     {
@@ -688,7 +688,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                             primeiraSumAux += driverDutyTypeWorkRulesAlgoParams.MaxBreakDuration(i);
                         }
 
-                        duracMaximaTotalFolgas = ((int)(primeiraSumAux / 60)).ToString();
+                        duracMaximaTotalFolgas = (primeiraSumAux / 60).ToString();
                     }
                     _htxSchedule.CreateParamToDriverDutyType(ddaParDriverDuty.Id, "DurMaxTotFolgas", duracMaximaTotalFolgas, 0);
 
@@ -734,7 +734,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     // A null depot flag is sent as "-". Otherwise it is "S" for true and "N" for
                     // false.
                     var endInDepot = "-";
-                    var endInDepotB = (bool?)driverDutyType.EndInDepot;
+                    var endInDepotB = driverDutyType.EndInDepot;
                     if (endInDepotB.HasValue)
                     {
                         endInDepot = (bool)endInDepotB ? "S" : "N";
@@ -742,7 +742,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     _htxSchedule.CreateParamToDriverDutyType(ddaParDriverDuty.Id, "TerminarRecolha", endInDepot, 0);
 
                     string startInDepot = "-";
-                    var startInDepotB = (bool?)driverDutyType.StartInDepot;
+                    var startInDepotB = driverDutyType.StartInDepot;
                     if (startInDepotB.HasValue)
                     {
                         startInDepot = (bool)startInDepotB ? "S" : "N";
@@ -757,11 +757,11 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     string durDesej = "0";
                     if (driverDutyTypeWorkRulesAlgoParams.NormalWorkTimeDesiredDuration != 0)
                     {
-                        durDesej = ((int)driverDutyTypeWorkRulesAlgoParams.NormalWorkTimeDesiredDuration / 60).ToString();
+                        durDesej = (driverDutyTypeWorkRulesAlgoParams.NormalWorkTimeDesiredDuration / 60).ToString();
                     }
                     else if (driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime != 0)
                     {
-                        durDesej = ((int)driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime / 60).ToString();
+                        durDesej = (driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime / 60).ToString();
                     }
                     _htxSchedule.CreateParamToDriverDutyType(ddaParDriverDuty.Id, "DurDesej", durDesej, 0);
 
@@ -769,12 +769,12 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                     string durDesejComExtra = "0";
                     if (driverDutyTypeWorkRulesAlgoParams.TotalWorkTimeDesiredDuration != 0)
                     {
-                        durDesejComExtra = ((int)(driverDutyTypeWorkRulesAlgoParams.TotalWorkTimeDesiredDuration) / 60).ToString();
+                        durDesejComExtra = (driverDutyTypeWorkRulesAlgoParams.TotalWorkTimeDesiredDuration / 60).ToString();
                     }
                     else if (driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime != 0)
                     {
-                        durDesejComExtra = ((int)((driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime +
-                            driverDutyTypeWorkRulesAlgoParams.MaxOvertimeWorkTime) / 60)).ToString();
+                        durDesejComExtra = ((driverDutyTypeWorkRulesAlgoParams.MaxNormalWorkTime +
+                            driverDutyTypeWorkRulesAlgoParams.MaxOvertimeWorkTime) / 60).ToString();
                     }
                     _htxSchedule.CreateParamToDriverDutyType(ddaParDriverDuty.Id, "DurDesejComExtra", durDesejComExtra, 0);
 

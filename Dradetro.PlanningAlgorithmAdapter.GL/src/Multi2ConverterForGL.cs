@@ -55,12 +55,12 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             if (parValue.Count != 0)
             {
                 // Only the first value is used when the parameter has several.
-                maxStopTime = (double)parValue[0].Value.Value;
+                maxStopTime = parValue[0].Value.Value;
             }
             parValue = _world.GlDocument.Schedule.GetParametersValues(_world.GlDocument.Config.GetParameterByName("G_MinDepotStopTime"));
             if (parValue.Count != 0)
             {
-                minDepotStopTime = (double)parValue[0].Value.Value;
+                minDepotStopTime = parValue[0].Value.Value;
             }
             this._data.MinDepotStopTime = minDepotStopTime;
             CreateNodes();

@@ -104,7 +104,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
         public override void StringToConfiguration(string configuration)
         {
-            this.Parameters = (IAlgorithmParameters)ObjectXMLSerializer<VehicleDutiesBasicAlgorithmParameters>.LoadFromString(configuration);
+            this.Parameters = ObjectXMLSerializer<VehicleDutiesBasicAlgorithmParameters>.LoadFromString(configuration);
         }
 
         // -----------------------------------------------

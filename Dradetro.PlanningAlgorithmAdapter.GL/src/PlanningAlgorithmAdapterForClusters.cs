@@ -115,7 +115,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
         public override void StringToConfiguration(string configuration)
         {
-            this.Parameters = (IAlgorithmParameters)ObjectXMLSerializer<VehicleDutiesMultiAlgorithmParameters>.LoadFromString(configuration);
+            this.Parameters = ObjectXMLSerializer<VehicleDutiesMultiAlgorithmParameters>.LoadFromString(configuration);
         }
 
         // -----------------------------------------------

@@ -532,7 +532,7 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             int dotPos = fieldPath.IndexOf('.');
             if (dotPos > 0)
             {
-                IFieldValues subElement = (IFieldValues)element.Get<IFieldValues>(fieldPath.Substring(0, dotPos));
+                IFieldValues subElement = element.Get<IFieldValues>(fieldPath.Substring(0, dotPos));
                 return GetPath(subElement, fieldPath.Substring(dotPos + 1), out fieldName);
             }
             else

@@ -48,11 +48,11 @@ namespace Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain
             int hur;
             if (intTime == null || intTime < 0) return "-";
 
-            sec = (int?)(intTime % 60) ?? 0;
-            hur = (int?)(intTime / 3600) ?? 0;
+            sec = (intTime % 60) ?? 0;
+            hur = (intTime / 3600) ?? 0;
             // Minutes are the whole minutes left after removing full hours, which keeps them in
             // the range 0 to 59.
-            min = (int?)((intTime / 60) - (hur * 60)) ?? 0;
+            min = ((intTime / 60) - (hur * 60)) ?? 0;
             return string.Format("{0}:{1}:{2}", hur.ToString("d2"), min.ToString("d2"), sec.ToString("d2"));
         }
 

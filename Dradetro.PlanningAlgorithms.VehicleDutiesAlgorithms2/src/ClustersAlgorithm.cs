@@ -483,8 +483,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 if (cost[assignedRow[i] - 1, assignedColumn[i] - 1] < Double.MaxValue)
                 {
 
-                    VDATrip trip1 = (VDATrip)clusterList[assignedRow[i] - 1];
-                    VDATrip trip2 = (VDATrip)clusterList[assignedColumn[i] - 1];
+                    VDATrip trip1 = clusterList[assignedRow[i] - 1];
+                    VDATrip trip2 = clusterList[assignedColumn[i] - 1];
 
                     if (_vehiclesDutiesConstructor.CountCommonFeasibleVehicleTypes(trip1, trip2) > 0)
                     {
