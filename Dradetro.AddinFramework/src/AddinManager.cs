@@ -115,13 +115,13 @@ namespace Dradetro.AddinFramework
 
         private static void LoadAddin(string addinLocation)
         {
-            IList<System.Type> _dummyAddinTypes = new List<System.Type>();
+            IList<System.Type> _baseAddinTypes = new List<System.Type>();
 
-            _dummyAddinTypes.Add(typeof(IAddin));
+            _baseAddinTypes.Add(typeof(IAddin));
 
             DirectoryInfo _info = new DirectoryInfo(addinLocation);
 
-            AddinManager.LoadAddin(GetAddinTypes(_dummyAddinTypes, addinLocation), _info.Name);
+            AddinManager.LoadAddin(GetAddinTypes(_baseAddinTypes, addinLocation), _info.Name);
         }
 
         private static void UdpateAddins()
@@ -186,7 +186,7 @@ namespace Dradetro.AddinFramework
 
         private static IList<System.Type> GetAddinTypes(IList<System.Type> addinTypes, string addinLocation)
         {
-            IList<System.Type> _dummyAddins = new List<System.Type>();
+            IList<System.Type> _foundAddinTypes = new List<System.Type>();
            
             StreamReader _reader = new StreamReader(Path.Combine(addinLocation, AddinConfig.GetInstance().ConfigFileName));
 
@@ -212,11 +212,11 @@ namespace Dradetro.AddinFramework
                     {
                         foreach (System.Type _addinType in addinTypes)
                         {                                                                            
-                            Type _dummyTypeFound= _type.GetInterface(_addinType.FullName);
+                            Type _interfaceFound= _type.GetInterface(_addinType.FullName);
                             
-                            if (_dummyTypeFound != null || _type.IsSubclassOf(_addinType))
+                            if (_interfaceFound != null || _type.IsSubclassOf(_addinType))
                             {                                                                                                                                                
-                                _dummyAddins.Add(_type);
+                                _foundAddinTypes.Add(_type);
                                 break;
                             }
                                 
@@ -228,7 +228,7 @@ namespace Dradetro.AddinFramework
 
             _reader.Close();
 
-            return _dummyAddins;
+            return _foundAddinTypes;
         }
 
         private static bool IsInsideFolder(string folder, string path)
@@ -246,9 +246,9 @@ namespace Dradetro.AddinFramework
         private static string CopyToFinalLocation(string tempFolder)
         {
             string _finalLocation;            
-            DirectoryInfo _dummyInfo= new DirectoryInfo(tempFolder);
+            DirectoryInfo _tempFolderInfo= new DirectoryInfo(tempFolder);
 
-            _finalLocation = Path.Combine(AddinConfig.GetInstance().AddinFolder,_dummyInfo.Name);
+            _finalLocation = Path.Combine(AddinConfig.GetInstance().AddinFolder,_tempFolderInfo.Name);
 
             AddinManager.CopyAddin(tempFolder,_finalLocation);
             
