@@ -222,8 +222,8 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
                 //recupera-se o driverDutyType
                 //e guarda-se no objecto
-                IntPtr PDDruType = _htxSchedule.GetDriverDutyType(pointerOut);
-                driverDutyTypeId = _htxSchedule.GetDriverDutyTypeId(PDDruType);
+                IntPtr pointerDriverDutyType = _htxSchedule.GetDriverDutyType(pointerOut);
+                driverDutyTypeId = _htxSchedule.GetDriverDutyTypeId(pointerDriverDutyType);
                 if (driverDutyTypeId >= 0)
                 {
                     driverDuty.DriverDutyType = _schedule.GetDriverDutyType(driverDutyTypeId);
