@@ -64,7 +64,7 @@ namespace Dradetro.AddinFramework
 
         public static bool Update(IList<System.Type> addinTypes, string addinLocation)
         {
-            string _dummyVar = AddinManager.Unzip(addinLocation, AddinConfig.GetInstance().UpdateFolder);            
+            AddinManager.Unzip(addinLocation, AddinConfig.GetInstance().UpdateFolder);            
 
             return true;
         }

@@ -82,14 +82,12 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// </summary>
         public override string SerializeToString(object input)
         {
-            string returnObject = (input == null) ? null : ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input);
-            return returnObject;
+            return (input == null) ? null : ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input);
         }
 
         public override object DeserializeFromString(string input)
         {
-            VDAData returnObject = ObjectXMLSerializer<VDAData>.LoadFromString(input);
-            return returnObject;
+            return ObjectXMLSerializer<VDAData>.LoadFromString(input);
         }
 
         public override object InputToAlgorithm(object input)

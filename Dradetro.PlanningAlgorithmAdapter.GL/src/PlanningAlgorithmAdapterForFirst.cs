@@ -109,15 +109,13 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
         public override object DeserializeFromString(string input)
         {
-            VDAData data = ObjectXMLSerializer<VDAData>.LoadFromString(input);
-            return data;
+            return ObjectXMLSerializer<VDAData>.LoadFromString(input);
         }
 
         public override string SerializeToString(object input)
         {
             // A null input gives a null string instead of serialized empty data.
-            string data = input != null?ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input):null;
-            return data;
+            return input != null?ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input):null;
         }
 
         public override event ProgressChangedEventHandler ProgressChanged;

@@ -574,32 +574,27 @@ namespace Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain
         /// </summary>
         public IntPtr GetFirstDriverDutyOut()
         {
-            var newDriverDutyPtr = GetScheduleFirstDriverDutyOut(_this);
-            return newDriverDutyPtr;
+            return GetScheduleFirstDriverDutyOut(_this);
         }
 
         public IntPtr GetNextDriverDuty(IntPtr _driverDutyPtr)
         {
-            var newDriverDutyPtr = GetScheduleNextDriverDuty(_this, _driverDutyPtr);
-            return newDriverDutyPtr;
+            return GetScheduleNextDriverDuty(_this, _driverDutyPtr);
         }
 
         public int GetDriverDutyId(IntPtr _driverDutyPtr)
         {
-            var driverDutyId = GetScheduleDriverDutyId(_this, _driverDutyPtr);
-            return driverDutyId;
+            return GetScheduleDriverDutyId(_this, _driverDutyPtr);
         }
 
         public IntPtr GetDriverDutyType(IntPtr _driverDutyPtr)
         {
-            var _driverDutyTypePtr = GetScheduleDriverDutyType(_this, _driverDutyPtr);
-            return _driverDutyTypePtr;
+            return GetScheduleDriverDutyType(_this, _driverDutyPtr);
         }
 
         public int GetDriverDutyTypeId(IntPtr _driverDutyTypePtr)
         {
-            var driverDutyTypeId = GetScheduleDriverDutyTypeId(_this, _driverDutyTypePtr);
-            return driverDutyTypeId;
+            return GetScheduleDriverDutyTypeId(_this, _driverDutyTypePtr);
         }
 
         /// <summary>
@@ -608,32 +603,27 @@ namespace Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain
         /// </summary>
         public IntPtr GetFirstSrvTramo(IntPtr _driverDutyPtr)
         {
-            var _srvTramoPtr = GetScheduleFirstSrvTramo(_this, _driverDutyPtr);
-            return _srvTramoPtr;
+            return GetScheduleFirstSrvTramo(_this, _driverDutyPtr);
         }
 
         public IntPtr GetNextSrvTramo(IntPtr _srvTramoPtr)
         {
-            var _newSrvTramoPtr = GetScheduleNextSrvTramo(_this, _srvTramoPtr);
-            return _newSrvTramoPtr;
+            return GetScheduleNextSrvTramo(_this, _srvTramoPtr);
         }
 
         public IntPtr GetSrvTramoVehicleDuty(IntPtr _srvTramoPtr)
         {
-            var _vehicleDutyPtr = GetScheduleSrvTramoVehicleDuty(_this, _srvTramoPtr);
-            return _vehicleDutyPtr;
+            return GetScheduleSrvTramoVehicleDuty(_this, _srvTramoPtr);
         }
 
         public int GetSrvTramoVehicleDutyId(IntPtr _srvTramoPtr)
         {
-            var vehicleDutyPtr = GetScheduleSrvTramoVehicleDutyId(_this, _srvTramoPtr);
-            return vehicleDutyPtr;
+            return GetScheduleSrvTramoVehicleDutyId(_this, _srvTramoPtr);
         }
 
         public IntPtr GetSrvTramoWorkBlock(IntPtr _srvTramoPtr)
         {
-            var _workBlockPtr = GetScheduleSrvTramoWorkBlock(_this, _srvTramoPtr);
-            return _workBlockPtr;
+            return GetScheduleSrvTramoWorkBlock(_this, _srvTramoPtr);
         }
 
         /// <summary>
@@ -642,14 +632,12 @@ namespace Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain
         /// </summary>
         public int GetSrvTramoWorkBlockStartTime(IntPtr _srvTramoPtr)
         {
-            var workBlockStartTime = GetScheduleSrvTramoWorkBlockStartTime(_this, _srvTramoPtr);
-            return workBlockStartTime;
+            return GetScheduleSrvTramoWorkBlockStartTime(_this, _srvTramoPtr);
         }
 
         public int GetSrvTramoWorkBlockEndTime(IntPtr _srvTramoPtr)
         {
-            var workBlockEndTime = GetScheduleSrvTramoWorkBlockEndTime(_this, _srvTramoPtr);
-            return workBlockEndTime;
+            return GetScheduleSrvTramoWorkBlockEndTime(_this, _srvTramoPtr);
         }
 
         public int SolutionIndex { get; set; }

@@ -290,8 +290,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 ants.Add(ant);
             }
 
-            ACSAnt best = ComputeBest(ants);
-            return best;
+            return ComputeBest(ants);
         }
 
         private ACSAnt InitializeAnts()

@@ -1016,9 +1016,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> newCost = Matrix<double>.Build.DenseOfRowArrays(cost);
-
-            return newCost;
+            return Matrix<double>.Build.DenseOfRowArrays(cost);
         }
 
         /// <summary>

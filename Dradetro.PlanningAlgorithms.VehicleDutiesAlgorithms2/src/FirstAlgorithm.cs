@@ -163,9 +163,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> Cost = Matrix<double>.Build.DenseOfRowArrays(data);
-
-            return Cost;
+            return Matrix<double>.Build.DenseOfRowArrays(data);
         }
 
         private void CalculateCostMatrixForTheFirstAssignment(List<VDATrip> T1, List<VDATrip> T2, int n1, int n2, double[][] data)

@@ -1801,9 +1801,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(costM);
-
-            return cost;
+            return Matrix<double>.Build.DenseOfRowArrays(costM);
         }
 
         internal void SetVehicleDutiesCost()
@@ -2355,8 +2353,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(matrix);
-            return cost;
+            return Matrix<double>.Build.DenseOfRowArrays(matrix);
 
         }
 

@@ -129,13 +129,11 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.Adapters {
         public override string SerializeToString(object input) {
             // A null input serializes to null rather than to an empty document. A non-VDAData
             // input throws on the cast.
-            string output = (input != null) ? ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input) : null;
-            return output;
+            return (input != null) ? ObjectXMLSerializer<VDAData>.SaveToString((VDAData)input) : null;
         }
 
         public override object DeserializeFromString(string input) {
-            VDAData output = ObjectXMLSerializer<VDAData>.LoadFromString(input);
-            return output;
+            return ObjectXMLSerializer<VDAData>.LoadFromString(input);
         }
 
         #endregion

@@ -115,8 +115,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.Adapters
         /// <returns></returns>
         public override object DeserializeFromString(string input)
         {
-            HtxSchedule returnValue = ObjectXMLSerializer<HtxSchedule>.LoadFromString(input);
-            return returnValue;
+            return ObjectXMLSerializer<HtxSchedule>.LoadFromString(input);
         }
 
         /// <summary>

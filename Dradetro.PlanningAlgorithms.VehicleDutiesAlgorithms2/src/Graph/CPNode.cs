@@ -353,8 +353,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
 
         internal CPLink GetLinkTo(CPNode tempNode)
         {
-            CPLink link = Links.Find(m => m.Direction == tempNode);
-            return link;
+            return Links.Find(m => m.Direction == tempNode);
         }
 
         /// <summary>
