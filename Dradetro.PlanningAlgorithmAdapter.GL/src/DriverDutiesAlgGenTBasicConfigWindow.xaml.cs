@@ -497,19 +497,19 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         {
             // For code 1, a negative percentage means no figure is known yet. Values from 0 to 99
             // are shown as a percentage. 100 or more shows the finalizing message.
-            case 1:
+            case (int)Utils.GenTMsgCodes.GenerateAllSolutions:
                 if (percentage < 0) return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateAllSolutions"];
                 if (percentage < 100) return "I_" + String.Format(Application.Current.Resources["GenT_Msg_GenerateAllSolutionsPercentage"].ToString(), percentage);
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateAllSolutionsFinalizing"];
-            case 2:
+            case (int)Utils.GenTMsgCodes.GenerateInitialPopulation:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateInitialPopulation"];
-            case 3:
+            case (int)Utils.GenTMsgCodes.Iterate:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_Iterate"]; 
-            case 4:
+            case (int)Utils.GenTMsgCodes.FinalPopulationDetermined:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_FinalPopulationDetermined"];
-            case 5:
+            case (int)Utils.GenTMsgCodes.NoSolutionsPossible:
                 return "E_" + (String)Application.Current.Resources["GenT_Msg_NoSolutionsPossible"];
-            case 6:
+            case (int)Utils.GenTMsgCodes.GettingProblemData:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_DeterminingProblemData"];
             default:
                 // An unknown code gives an empty string. UpdateProgressBar then blanks the label.
