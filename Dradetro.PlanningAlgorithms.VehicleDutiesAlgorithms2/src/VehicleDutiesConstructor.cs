@@ -2383,8 +2383,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             bool finished = false;
             while (!finished)
             {
-                int stemp = step;
-                switch (stemp)
+                switch (step)
                 {
                     case 1:
                         step = DoStep1(cost, step);
