@@ -233,34 +233,34 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         public static void OrderTrips(List<VDATrip> tripList)
         {
             // An int array is used here as the range stack, sized to the trip count.
-            int[] IndexLength = new int[tripList.Count];
-            int[] m_ValidUntil = new int[tripList.Count];
+            int[] stackLeft = new int[tripList.Count];
+            int[] stackRight = new int[tripList.Count];
 
-            int iSortStackN = 1;
-            IndexLength[iSortStackN] = 0;
-            m_ValidUntil[1] = tripList.Count - 1;
+            int stackPointer = 1;
+            stackLeft[stackPointer] = 0;
+            stackRight[1] = tripList.Count - 1;
 
-            bool iSortContinue = true;
+            bool sortContinue = true;
 
-            while (iSortContinue)
+            while (sortContinue)
             {
-                int l = IndexLength[iSortStackN];
+                int l = stackLeft[stackPointer];
                 int j = l;
-                int r = m_ValidUntil[iSortStackN--];
+                int r = stackRight[stackPointer--];
                 int i = r;
                
                 // The pivot is the start time of the middle element, and equal keys may end up on
                 // either side.
-                double iSortKey = tripList[((l + r) / 2)].StartTime;
+                double pivot = tripList[((l + r) / 2)].StartTime;
 
                 do
                 {
-                    while (tripList[j].StartTime < iSortKey)
+                    while (tripList[j].StartTime < pivot)
                     {
                         j++;
                     }
 
-                    while (tripList[i].StartTime > iSortKey)
+                    while (tripList[i].StartTime > pivot)
                     {
                         i--;
                     }
@@ -276,23 +276,23 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
 
                 if (l < i)
                 {
-                    IndexLength[++iSortStackN] = l;
-                    m_ValidUntil[iSortStackN] = i;
+                    stackLeft[++stackPointer] = l;
+                    stackRight[stackPointer] = i;
                 }
 
                 if (r > j)
                 {
-                    IndexLength[++iSortStackN] = j;
-                    m_ValidUntil[iSortStackN] = r;
+                    stackLeft[++stackPointer] = j;
+                    stackRight[stackPointer] = r;
                 }
 
-                if (iSortStackN == 0)
+                if (stackPointer == 0)
                 {
-                    iSortContinue = false;
+                    sortContinue = false;
                 }
                 else
                 {
-                    iSortContinue = true;
+                    sortContinue = true;
                 }
             }
         }

@@ -169,9 +169,9 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         /// <param name="tripList">The trip list.</param>
         private static void SwapTripInList(int i, int j, List<VDATrip> tripList)
         {
-            VDATrip intTmp = tripList[i];
+            VDATrip tmp = tripList[i];
             tripList[i] = tripList[j];
-            tripList[j] = intTmp;
+            tripList[j] = tmp;
         }
 
         /// <summary>
