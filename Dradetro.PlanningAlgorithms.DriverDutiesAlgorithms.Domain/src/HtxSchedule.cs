@@ -649,22 +649,22 @@ namespace Dradetro.PlanningAlgorithms.DriverDutiesAlgorithms.Domain
             // Fresh delegate instances are marshalled as function pointers for this call. The
             // native side calls back through them while the generation runs, on whatever thread it
             // uses.
-            var pd1 = new ProgressTextUpdateDelegate(GenTProgressTextDelegateFunctionCall);
-            var pd2 = new CurrentRunUpdateDelegate(GenTCurrentRunUpdateDelegateFunctionCall);
-            var pd3 = new SolutionDataUpdateDelegate(GenTSolutionDataUpdateDelegateFunctionCall);
-            var pd4 = new ProblemDataUpdateDelegate(GenTProblemDataUpdateDelegateFunctionCall);
+            var progressTextCallback = new ProgressTextUpdateDelegate(GenTProgressTextDelegateFunctionCall);
+            var currentRunCallback = new CurrentRunUpdateDelegate(GenTCurrentRunUpdateDelegateFunctionCall);
+            var solutionDataCallback = new SolutionDataUpdateDelegate(GenTSolutionDataUpdateDelegateFunctionCall);
+            var problemDataCallback = new ProblemDataUpdateDelegate(GenTProblemDataUpdateDelegateFunctionCall);
 
             // With false, generation starts anew. With true, it continues from the state left in
             // the native object by an earlier run on this same instance.
             if (!keepRunning)
             {
-                ScheduleGenerateSolution(_this, pd1, pd2, pd3, pd4);
+                ScheduleGenerateSolution(_this, progressTextCallback, currentRunCallback, solutionDataCallback, problemDataCallback);
             }
             else
             {
                 // Resuming relies on the earlier run's state still being in the native object, so
                 // Clean or Dispose must not be called in between.
-                ScheduleContinueGeneration(_this, pd1, pd2, pd3, pd4);
+                ScheduleContinueGeneration(_this, progressTextCallback, currentRunCallback, solutionDataCallback, problemDataCallback);
             }
         }
 

@@ -271,13 +271,13 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
             CBNNode parent = link.Parent;
             CBNNode direction = link.Direction;
 
-            Stopwatch x = new Stopwatch();
-            x.Start();
+            Stopwatch stopwatch = new Stopwatch();
+            stopwatch.Start();
             var linksToDelete = inputLinks;
             linksToDelete.Remove(link);
-            _removeLinksTime += x.Elapsed;
-            x.Reset();
-            x.Start();
+            _removeLinksTime += stopwatch.Elapsed;
+            stopwatch.Reset();
+            stopwatch.Start();
             // When the parent has no outgoing link left for this depot and is neither a start, a
             // depot, nor already assigned, it can no longer continue a duty of that depot. Its
             // whole chain for that depot is then pruned. This reads AvailableBackLinks[0], so the
@@ -292,15 +292,15 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
                     RemoveUselessDepotLinks(parent.AvailableBackLinks[0].Parent, parent, link.Depot);
                 }
             }
-            _removeOtherLinksTime += x.Elapsed;
-            x.Reset();
+            _removeOtherLinksTime += stopwatch.Elapsed;
+            stopwatch.Reset();
 
-            x.Start();
+            stopwatch.Start();
             linksToDelete = inputBackLinks;
             linksToDelete.Remove(link);
-            _removeLinksTime += x.Elapsed;
-            x.Reset();
-            x.Start();
+            _removeLinksTime += stopwatch.Elapsed;
+            stopwatch.Reset();
+            stopwatch.Start();
             // Same pruning on the incoming side: the direction node has lost its last incoming
             // link for this depot and is not yet in the solution.
             if (linksToDelete.Count == 0 && !parent.IsStart && !parent.IsDepot && _inSolution[direction] == null)
@@ -318,8 +318,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
                     }
                 }
             }
-            _removeOtherLinksTime += x.Elapsed;
-            x.Stop();
+            _removeOtherLinksTime += stopwatch.Elapsed;
+            stopwatch.Stop();
         }
 
         private void RemoveFromActualAuxiliar(CBNLink link)
@@ -348,8 +348,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
 
         internal void AssignNext()
         {
-            Stopwatch x = new Stopwatch();
-            x.Start();
+            Stopwatch stopwatch = new Stopwatch();
+            stopwatch.Start();
 
             if (!_actualNode.IsDepot)
             {
@@ -375,18 +375,18 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
                 }
             }
 
-            x.Stop();
-            x = new Stopwatch();
-            x.Start();
+            stopwatch.Stop();
+            stopwatch = new Stopwatch();
+            stopwatch.Start();
             // No outgoing link means the current partial duty cannot be extended.
             if (_actualNode.AvailableLinks.Count == 0)
             {
                 throw new Exception();
             }
 
-            List<CBNLink> links1 = GetAllowedLinks();
+            List<CBNLink> allowedLinks = GetAllowedLinks();
 
-            CBNLink selectedLink = _selector(links1);
+            CBNLink selectedLink = _selector(allowedLinks);
 
             // Leaving a start depot is where the depot of the duty gets chosen.
             if (_actualNode.IsDepot && _actualNode.IsStart)
@@ -399,8 +399,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.AntColony
             _inSolution[_actualNode] = selectedLink.Depot;
             _solution.Add(selectedLink);
 
-            _assigningTime += x.Elapsed;
-            x.Stop();
+            _assigningTime += stopwatch.Elapsed;
+            stopwatch.Stop();
         }
 
         private void RemoveLinksToActual()

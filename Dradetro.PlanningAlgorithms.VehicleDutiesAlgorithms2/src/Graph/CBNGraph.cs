@@ -319,12 +319,12 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2.Graph
         private void ThrowGenerationException(CBNNode node)
         {
             ResourceDictionary resources = Utils.GetResources(Thread.CurrentThread.CurrentUICulture.Name);
-            object localString = resources["Algorithm_GenerationTripError"];
-            string localString1 = node.Trip.StartNode.Name;
+            object message = resources["Algorithm_GenerationTripError"];
+            string startNodeName = node.Trip.StartNode.Name;
             string start = string.Format("{0:##}:{1:00}", (int)node.Trip.StartTime/3600, (node.Trip.StartTime % 3600) /60);
-            string localString3 = node.Trip.EndNode.Name;
+            string endNodeName = node.Trip.EndNode.Name;
             string end = string.Format("{0:##}:{1:00}", (int)node.Trip.EndTime/3600, (node.Trip.EndTime % 3600)/60);
-            throw new GenerationException(string.Format("{0}\n {1} {2} -> {3} {4}", localString, localString1, start, localString3, end));
+            throw new GenerationException(string.Format("{0}\n {1} {2} -> {3} {4}", message, startNodeName, start, endNodeName, end));
         }
 
         /// <summary>
