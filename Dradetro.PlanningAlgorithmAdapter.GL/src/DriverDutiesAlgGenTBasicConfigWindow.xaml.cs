@@ -542,8 +542,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 EnableControls(true);
                 PlanningAlgorithmAdapter_btnExecuteStop.IsEnabled = true;
 
-                String statusUpdMsg1 = e.UserState.ToString();
-                UpdateProgressBar(percentage, statusUpdMsg1);
+                UpdateProgressBar(percentage, e.UserState.ToString());
 
                 PlanningAlgorithmAdapter_btnExecuteStop.Content = Application.Current.Resources["PlanningAlgorithmAdapter_btnExecute"];
                 PlanningAlgorithmAdapter_btnExecuteStop.IsEnabled = true;
@@ -562,8 +561,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 Messages.ShowError(this.Owner, Application.Current.Resources["PlanningAlgorithmAdapter_ErrorWhileExecuting_WindowTitle"].ToString(), Application.Current.Resources["PlanningAlgorithmAdapter_ErrorWhileExecuting_WindowMessage"].ToString());
                 return;
             case UNLOCK_STOP_BUTTON_PERCENTAGE:
-                String statusUpdMsg2 = e.UserState.ToString();
-                UpdateProgressBar(5, statusUpdMsg2);
+                UpdateProgressBar(5, e.UserState.ToString());
                 return;
             default:
                 String statusUpdMsg = String.Empty;

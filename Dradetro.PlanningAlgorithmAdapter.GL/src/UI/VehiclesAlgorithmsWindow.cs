@@ -305,8 +305,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
             if (!e.Cancelled)
             {
                 btnCancel.IsEnabled = false;
-                string userState = Application.Current.Resources["algorithmGenerateReport_CreatingOuput"].ToString();
-                UpdateProgressBar(10, userState);
+                UpdateProgressBar(10, Application.Current.Resources["algorithmGenerateReport_CreatingOuput"].ToString());
                 object deserializedResult;
                 if (e.Result != null)
                 {
@@ -324,12 +323,8 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.UI
                 // The adapter's progress is now routed straight to the UI, because this handler
                 // already runs on the UI thread.
                 _world = (GlWorld)_planningAlgorithmAdapter.AlgorithmToOutput(deserializedResult, _world);
-                string userState2;
-                userState2 = Application.Current.Resources["algorithmGenerateReport_OutputCreated"].ToString();
-                UpdateProgressBar(10, userState2);
-                string userState3;
-                userState3 = Application.Current.Resources["algorithmGenerateReport_FinishedTheOperation"].ToString();
-                UpdateProgressBar(10, userState3);
+                UpdateProgressBar(10, Application.Current.Resources["algorithmGenerateReport_OutputCreated"].ToString());
+                UpdateProgressBar(10, Application.Current.Resources["algorithmGenerateReport_FinishedTheOperation"].ToString());
                 // Green is only set if no error or warning colour has been applied during the run.
                 if (!_isErrorReported && !_isWarningReported)
                     lblProgress.Foreground = new SolidColorBrush(Colors.Green);
