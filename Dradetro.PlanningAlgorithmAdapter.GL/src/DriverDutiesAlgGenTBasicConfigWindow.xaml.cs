@@ -267,14 +267,14 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
     {
         //No. of generations
         fieldEditorDDAGenerations.Field = DriverDutiesGenTAlgorithmParameters.EntityType.GetField(DriverDutiesGenTAlgorithmParameters.DDAGenerationsFieldIndex);
-        fieldEditorDDAGenerations.Element = (IFieldValues)_parameters;
+        fieldEditorDDAGenerations.Element = _parameters;
         fieldEditorDDAGenerations.IsReadOnly = false;
         fieldEditorDDAGenerations.LeftMargin = _leftMargin;
         _fieldEditorList.Add(fieldEditorDDAGenerations);
 
         //Seed
         fieldEditorDDASeed.Field = DriverDutiesGenTAlgorithmParameters.EntityType.GetField(DriverDutiesGenTAlgorithmParameters.DDASeedFieldIndex);
-        fieldEditorDDASeed.Element = (IFieldValues)_parameters;
+        fieldEditorDDASeed.Element = _parameters;
         fieldEditorDDASeed.IsReadOnly = false;
         fieldEditorDDASeed.LeftMargin = _leftMargin;
         _fieldEditorList.Add(fieldEditorDDASeed);
@@ -497,19 +497,19 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
         {
             // For code 1, a negative percentage means no figure is known yet. Values from 0 to 99
             // are shown as a percentage. 100 or more shows the finalizing message.
-            case 1:
+            case (int)Utils.GenTMsgCodes.GenerateAllSolutions:
                 if (percentage < 0) return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateAllSolutions"];
                 if (percentage < 100) return "I_" + String.Format(Application.Current.Resources["GenT_Msg_GenerateAllSolutionsPercentage"].ToString(), percentage);
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateAllSolutionsFinalizing"];
-            case 2:
+            case (int)Utils.GenTMsgCodes.GenerateInitialPopulation:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_GenerateInitialPopulation"];
-            case 3:
+            case (int)Utils.GenTMsgCodes.Iterate:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_Iterate"]; 
-            case 4:
+            case (int)Utils.GenTMsgCodes.FinalPopulationDetermined:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_FinalPopulationDetermined"];
-            case 5:
+            case (int)Utils.GenTMsgCodes.NoSolutionsPossible:
                 return "E_" + (String)Application.Current.Resources["GenT_Msg_NoSolutionsPossible"];
-            case 6:
+            case (int)Utils.GenTMsgCodes.GettingProblemData:
                 return "I_" + (String)Application.Current.Resources["GenT_Msg_DeterminingProblemData"];
             default:
                 // An unknown code gives an empty string. UpdateProgressBar then blanks the label.
@@ -542,8 +542,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 EnableControls(true);
                 PlanningAlgorithmAdapter_btnExecuteStop.IsEnabled = true;
 
-                String statusUpdMsg1 = e.UserState.ToString();
-                UpdateProgressBar(percentage, statusUpdMsg1);
+                UpdateProgressBar(percentage, e.UserState.ToString());
 
                 PlanningAlgorithmAdapter_btnExecuteStop.Content = Application.Current.Resources["PlanningAlgorithmAdapter_btnExecute"];
                 PlanningAlgorithmAdapter_btnExecuteStop.IsEnabled = true;
@@ -562,8 +561,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
                 Messages.ShowError(this.Owner, Application.Current.Resources["PlanningAlgorithmAdapter_ErrorWhileExecuting_WindowTitle"].ToString(), Application.Current.Resources["PlanningAlgorithmAdapter_ErrorWhileExecuting_WindowMessage"].ToString());
                 return;
             case UNLOCK_STOP_BUTTON_PERCENTAGE:
-                String statusUpdMsg2 = e.UserState.ToString();
-                UpdateProgressBar(5, statusUpdMsg2);
+                UpdateProgressBar(5, e.UserState.ToString());
                 return;
             default:
                 String statusUpdMsg = String.Empty;

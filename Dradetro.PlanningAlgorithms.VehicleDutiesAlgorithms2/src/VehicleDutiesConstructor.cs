@@ -1801,9 +1801,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(costM);
-
-            return cost;
+            return Matrix<double>.Build.DenseOfRowArrays(costM);
         }
 
         internal void SetVehicleDutiesCost()
@@ -2355,8 +2353,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 }
             }
 
-            Matrix<double> cost = Matrix<double>.Build.DenseOfRowArrays(matrix);
-            return cost;
+            return Matrix<double>.Build.DenseOfRowArrays(matrix);
 
         }
 
@@ -2386,8 +2383,7 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
             bool finished = false;
             while (!finished)
             {
-                int stemp = step;
-                switch (stemp)
+                switch (step)
                 {
                     case 1:
                         step = DoStep1(cost, step);
