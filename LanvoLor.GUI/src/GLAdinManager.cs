@@ -637,7 +637,7 @@ namespace LanvoLor.GUI
                         currentReportItem.Report.GenerateReport(selectedItems, currentReportItem.ReportLayout, reportTitleStr, _mainWindow);
                         if (currentReportItem.Report.Config.Parameters != null)
                         {
-                            UpdateReportParameters(currentReportItem.Report.Name, (Dictionary<string, object>) currentReportItem.Report.Config.Parameters);
+                            UpdateReportParameters(currentReportItem.Report.Name, currentReportItem.Report.Config.Parameters);
                         }
                         // Any changes made while preparing the report are rolled back, both after
                         // success and in the catch block.

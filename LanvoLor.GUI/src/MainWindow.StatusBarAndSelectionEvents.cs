@@ -174,7 +174,7 @@ namespace LanvoLor.GUI {
                 };
                 _glAddinManager.InitializePlugins();
             } catch (Exception exc) {
-                GistErrors.GenericError((Window)null, exc);
+                GistErrors.GenericError(null, exc);
             }
         }
 

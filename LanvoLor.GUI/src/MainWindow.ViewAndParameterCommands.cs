@@ -34,8 +34,7 @@ namespace LanvoLor.GUI
     {
         private void ViewTab_Trips_CbxShowHideTripsInformationPointsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            // The cast from bool? throws InvalidOperationException when IsChecked is null.
-            scheduleContainer.TripsScheduleControl.ShowHideInformationPoints((bool)cbxShowHideTripsInformationPoints.IsChecked);
+            scheduleContainer.TripsScheduleControl.ShowHideInformationPoints(cbxShowHideTripsInformationPoints.IsChecked);
         }
 
         /// <summary>

@@ -619,7 +619,7 @@ namespace LanvoLor.GUI
                 bool foundFirstNode = false;
                 foreach (PathNode iPathNode in path.PathNodes)
                 {
-                    PathNode pathNode = (PathNode)iPathNode;
+                    PathNode pathNode = iPathNode;
                     if (!foundFirstNode)
                     {
                         if (pathNode.Node == startNode)
