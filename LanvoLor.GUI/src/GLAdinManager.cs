@@ -447,8 +447,7 @@ namespace LanvoLor.GUI
         {
             string locationOfNaviGis = Assembly.GetAssembly(typeof(MainWindow)).Location;
             string startup = System.IO.Path.GetDirectoryName(locationOfNaviGis);
-            string reportsFolder = startup + "\\" + "Reports";
-            return reportsFolder;
+            return startup + "\\" + "Reports";
         }
 
         private string GetReportsResources()
@@ -473,8 +472,7 @@ namespace LanvoLor.GUI
                 string cultureOfSubdir = subdir.Substring(resourceFolder.Length);
                 if (uiCulture.Name == cultureOfSubdir)
                 {
-                    string result = subdir + "\\Resources.xaml";
-                    return result;
+                    return subdir + "\\Resources.xaml";
                 }
             }
             return string.Empty;

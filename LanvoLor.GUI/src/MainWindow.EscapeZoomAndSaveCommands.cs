@@ -329,8 +329,7 @@ namespace LanvoLor.GUI {
 
             glDocumentInfo.GlWorld.GlDocument.Graphic.VehicleDutyControlHeight = scheduleContainer.VehicleDutyControlHeight;
             glDocumentInfo.GlWorld.GlDocument.Graphic.IsVehicleDutyControlExpanded = scheduleContainer.IsVehicleDutyControlExpanded;
-            var graphic = glDocumentInfo.GlWorld.GlDocument.Graphic;
-            graphic.IsVehicleDutyWorkBlockEdgesVisible = cbxShowHideVehicleDutiesWorkBlockEdges.IsChecked == true;
+            glDocumentInfo.GlWorld.GlDocument.Graphic.IsVehicleDutyWorkBlockEdgesVisible = cbxShowHideVehicleDutiesWorkBlockEdges.IsChecked == true;
             StoreVehicleDutiesLevelsHeightsInformation(world);
             glDocumentInfo.GlGraphicDocument.VehicleDutiesHourLinesVisible = cbxShowHideVehicleDutiesHoursLines.IsChecked.Value;
             glDocumentInfo.GlGraphicDocument.VehicleDutiesWorkBlockEdgesVisible = cbxShowHideVehicleDutiesWorkBlockEdges.IsChecked.Value;
@@ -341,8 +340,7 @@ namespace LanvoLor.GUI {
             glDocumentInfo.GlGraphicDocument.DriverDutiesHourLinesVisible = cbxShowHideDriverDutiesHoursLines.IsChecked.Value;
             glDocumentInfo.GlGraphicDocument.DriverDutiesWorkBlockEdgesVisible = cbxShowHideDriverDutiesWorkBlockEdges.IsChecked.Value;
 
-            var graphic1 = glDocumentInfo.GlWorld.GlDocument.Graphic;
-            graphic1.IsDriverDutyWorkBlockEdgesVisible = cbxShowHideDriverDutiesWorkBlockEdges.IsChecked == true;
+            glDocumentInfo.GlWorld.GlDocument.Graphic.IsDriverDutyWorkBlockEdgesVisible = cbxShowHideDriverDutiesWorkBlockEdges.IsChecked == true;
 
             // Setting _isSaving before ConfirmChanges lets change handlers raised by confirming
             // tell a save apart from an edit.

@@ -322,9 +322,7 @@ namespace LanvoLor.GUI.IO
                 {
                     CrewTravelTime modelCTT = (CrewTravelTime)currentWorld.NewElement(ctt.GetKey());
 
-                    Node node1 = modelNetwork.GetNode(ctt.Get<DomainElement>("Node").GetKey());
-
-                    modelCTT.Node = node1;
+                    modelCTT.Node = modelNetwork.GetNode(ctt.Get<DomainElement>("Node").GetKey());
                     modelCTT.Duration = ctt.Get<int?>("Duration");
 
                     modelNode.AddCrewTravelTime(modelCTT);
