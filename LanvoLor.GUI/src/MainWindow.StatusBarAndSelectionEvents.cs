@@ -303,7 +303,6 @@ namespace LanvoLor.GUI {
                 };
                 gridDetailsStatusBar.Children.Add(label);
                 Grid.SetColumn(label, gridDetailsStatusBar.ColumnDefinitions.Count - 1);
-                //Task 13951
                 ColumnDefinition columnFixed = new ColumnDefinition { Width = new GridLength(2, GridUnitType.Auto) };
                 gridDetailsStatusBar.ColumnDefinitions.Add(columnFixed);
                 // Separators are only added when there are several labels. Each separator is
@@ -387,11 +386,9 @@ namespace LanvoLor.GUI {
                             driverDuty.Name,
                             string.Format("{0}-{1}", intTimeConv.ConvertIntToTime(workBlock.StartTime, "hh:mm"), intTimeConv.ConvertIntToTime(workBlock.EndTime, "hh:mm")),
                             intTimeConv.ConvertIntToTime(workBlock.EndTime - workBlock.StartTime, "hh:mm"),
-                            //Task 13951
                             (workBlock.StartNode != null) ? workBlock.StartNode.Name : "-",
                             (workBlock.EndNode != null) ? workBlock.EndNode.Name : "-"
                         };
-                        //Task 8712
                         if(workBlock.VehicleDuties != null && workBlock.VehicleDuties.Count > 0) {
                             StringBuilder vehicleDutiesNames = new StringBuilder();
 
@@ -411,7 +408,6 @@ namespace LanvoLor.GUI {
                                                 MyResources["elementTypeName_DriverDuty"].ToString(),
                                                 string.Format("{0} - {1}",MyResources["WorkBlock_StartTime"], MyResources["WorkBlock_EndTime"]),
                                                 MyResources["WorkBlock_Duration"].ToString(),
-                                                //Task 13951
                                                 MyResources["WorkBlock_StartNode"].ToString(),
                                                 MyResources["WorkBlock_EndNode"].ToString(),
                                                 MyResources["elementTypeName_VehicleDuties"].ToString()
@@ -469,12 +465,10 @@ namespace LanvoLor.GUI {
                                             vehicleDuty.Name,
                                             string.Format("{0}-{1}", converter.ConvertIntToTime(workBlock.StartTime, "hh:mm"), converter.ConvertIntToTime(workBlock.EndTime, "hh:mm")),
                                             converter.ConvertIntToTime(workBlock.EndTime - workBlock.StartTime,"hh:mm"),
-                                            //Task 13951
                                             (workBlock.StartNode != null) ? workBlock.StartNode.Name : "-",
                                             (workBlock.EndNode != null) ? workBlock.EndNode.Name : "-"
                                         };
 
-                        //Task 8712
                         if (workBlock.DriverDuties != null && workBlock.DriverDuties.Count > 0) {
                             StringBuilder driverDutiesNames = new StringBuilder();
 
@@ -492,7 +486,6 @@ namespace LanvoLor.GUI {
                                                 MyResources["elementTypeName_VehicleDuty"].ToString(),
                                                 string.Format("{0} - {1}",MyResources["WorkBlock_StartTime"], MyResources["WorkBlock_EndTime"]),
                                                 MyResources["WorkBlock_Duration"].ToString(),
-                                                //Task 13951
                                                 MyResources["WorkBlock_StartNode"].ToString(),
                                                 MyResources["WorkBlock_EndNode"].ToString(),
                                                 MyResources["elementTypeName_DriverDuties"].ToString()
