@@ -334,11 +334,11 @@ namespace LanvoLor.GUI
             menuItemGenerate.CommandBindings.Add(cmdBinding);
             contetxMenu.Items.Add(menuItemGenerate);
 
-            CommandBinding cmdBinding2 = new CommandBinding()
+            CommandBinding configCommandBinding = new CommandBinding()
             {
                 Command = GLCommands.AlgorithmConfigCommand
             };
-            cmdBinding2.Executed += new ExecutedRoutedEventHandler(MenuItemConfigCommandExecuted);
+            configCommandBinding.Executed += new ExecutedRoutedEventHandler(MenuItemConfigCommandExecuted);
 
             RibbonMenuItem menuItemConfig = new RibbonMenuItem
             {
@@ -350,14 +350,14 @@ namespace LanvoLor.GUI
                 IsEnabled = true,
                 Tag = algorithmName
             };
-            menuItemConfig.CommandBindings.Add(cmdBinding2);
+            menuItemConfig.CommandBindings.Add(configCommandBinding);
             contetxMenu.Items.Add(menuItemConfig);
 
-            CommandBinding cmdBinding3 = new CommandBinding()
+            CommandBinding removeCommandBinding = new CommandBinding()
             {
                 Command = GLCommands.AlgorithmRemoveCommand
             };
-            cmdBinding3.Executed += new ExecutedRoutedEventHandler(MenuItemRemoveCommand_Executed);
+            removeCommandBinding.Executed += new ExecutedRoutedEventHandler(MenuItemRemoveCommand_Executed);
 
             RibbonMenuItem menuItemRemove = new RibbonMenuItem
             {
@@ -369,7 +369,7 @@ namespace LanvoLor.GUI
                 IsEnabled = false,
                 Tag = algorithmName
             };
-            menuItemRemove.CommandBindings.Add(cmdBinding3);
+            menuItemRemove.CommandBindings.Add(removeCommandBinding);
             contetxMenu.Items.Add(menuItemRemove);
             return contetxMenu;
         }
@@ -514,7 +514,7 @@ namespace LanvoLor.GUI
                     controlSizeDefinition.ImageSize = RibbonImageSize.Small;
                     controlSizeDefinition.IsLabelVisible = true;
                     defaultRibbonGroupSizeDefinition.ControlSizeDefinitions.Add(controlSizeDefinition);
-                    var button2 = new RibbonButton
+                    var reportButton = new RibbonButton
                     {
                         Tag = report,
                         SmallImageSource = (ImageSource)Resources["Image_Report"],
@@ -524,8 +524,8 @@ namespace LanvoLor.GUI
                         ToolTipDescription = report.ReportToolTipDescription,
                         ToolTipImageSource = (ImageSource)Resources["Image_Report"]
                     };
-                    button2.Click += new RoutedEventHandler(report_Click);
-                    existingRibbonGroup.Items.Add(button2);
+                    reportButton.Click += new RoutedEventHandler(report_Click);
+                    existingRibbonGroup.Items.Add(reportButton);
                 }
             }
             

@@ -552,19 +552,19 @@ namespace LanvoLor.GUI
             DutiesConverter dutiesConverter;
             for (int i = 0; i < dutiesControls.Count; i++)
             {
-                var dutyControl1 = dutiesControls[i];
-                if (dutyControl1.Id == dutyId)
+                var graphicDuty = dutiesControls[i];
+                if (graphicDuty.Id == dutyId)
                 {
                     // The state and its content are only overwritten when given, so passing null
                     // keeps what is drawn.
                     if (dutyState != null)
                     {
-                        dutyControl1.State = DutiesConverter.ConvertDutyState(dutyState.Value);
+                        graphicDuty.State = DutiesConverter.ConvertDutyState(dutyState.Value);
                     }
 
                     if (dutyStateContent != null)
                     {
-                        dutyControl1.StateContent = DutiesConverter.ConvertDutyStateContent(dutyStateContent);
+                        graphicDuty.StateContent = DutiesConverter.ConvertDutyStateContent(dutyStateContent);
 
                     }
 
@@ -574,7 +574,7 @@ namespace LanvoLor.GUI
                         // from WorkBlocks while enumerating it would throw.
                         var workBlocksToRemoveFromList = new List<WorkBlockGraphic>();
 
-                        foreach (var workBlock in dutyControl1.WorkBlocks)
+                        foreach (var workBlock in graphicDuty.WorkBlocks)
                         {
                             foreach (var workBlockDomain in workBlockToRemove)
                             {
@@ -599,9 +599,9 @@ namespace LanvoLor.GUI
                         {
                             var workBlockToUpdateFound = false;
                             var workBlockDomain = workBlocksToUpdate[j];
-                            for (int k = 0; k < dutyControl1.WorkBlocks.Count; k++)
+                            for (int k = 0; k < graphicDuty.WorkBlocks.Count; k++)
                             {
-                                var workBlockGraphic = dutyControl1.WorkBlocks[k];
+                                var workBlockGraphic = graphicDuty.WorkBlocks[k];
                                 if (workBlockGraphic.Id == workBlockDomain.Id)
                                 {
                                     // Nedeed for updating trips in dutyControl
@@ -671,7 +671,7 @@ namespace LanvoLor.GUI
                     // the values gives the sign the sort needs, for example 480 - 540 = -60 puts
                     // the earlier block first.
                     dutyControl.Duties[i].WorkBlocks.Sort((wb1, wb2) => wb1.StartTime.Value - wb2.StartTime.Value);
-                    updatedDuty = dutyControl1;
+                    updatedDuty = graphicDuty;
                     break;
                 }
             }

@@ -50,17 +50,17 @@ namespace LanvoLor.GUI {
 
             Focus();
 
-            var isTripInsertingButtonChecked = btnInsertNewEmptyTrip.IsChecked;
+            var isEmptyTripInsertingButtonChecked = btnInsertNewEmptyTrip.IsChecked;
             // IsChecked is a nullable bool; comparing with true already excludes null, so only the
             // checked state runs the reset.
-            if (isTripInsertingButtonChecked == true && isTripInsertingButtonChecked != null) {
+            if (isEmptyTripInsertingButtonChecked == true && isEmptyTripInsertingButtonChecked != null) {
                 btnInsertNewEmptyTrip.IsChecked = false;
                 DisableOtherButtonsInsertingEmptyTrip();
             }
             // Unchecking the trip insert buttons must come before their Disable* helpers, which
             // act on the reset state.
-            var isEmptyTripInsertingButtonChecked = btnInsertNewTrip.IsChecked;
-            if (isEmptyTripInsertingButtonChecked == true && isEmptyTripInsertingButtonChecked != null) {
+            var isTripInsertingButtonChecked = btnInsertNewTrip.IsChecked;
+            if (isTripInsertingButtonChecked == true && isTripInsertingButtonChecked != null) {
                 btnInsertNewTrip.IsChecked = false;
                 DisableOtherButtonsInsertingTrip();
             }
@@ -477,22 +477,22 @@ namespace LanvoLor.GUI {
 
             glDocumentInfo.GlWorld.GlDocument.Graphic.VehicleDutyControlHeight = scheduleContainer.VehicleDutyControlHeight;
             glDocumentInfo.GlWorld.GlDocument.Graphic.IsVehicleDutyControlExpanded = scheduleContainer.IsVehicleDutyControlExpanded;
-            var orderedDictionary1 = scheduleContainer.VehicleDutyScheduleControl.GetLevelsHeight();
-            foreach (var key in orderedDictionary1.Keys) {
+            var vehicleDutyLevelsHeights = scheduleContainer.VehicleDutyScheduleControl.GetLevelsHeight();
+            foreach (var key in vehicleDutyLevelsHeights.Keys) {
                 var vehicleDutyLevelHeight = world.GlDocument.Graphic.CreateVehicleDutyLevelHeight();
                 vehicleDutyLevelHeight.LevelId = (int)key;
-                vehicleDutyLevelHeight.Value = (double)orderedDictionary1[key];
+                vehicleDutyLevelHeight.Value = (double)vehicleDutyLevelsHeights[key];
             }
             glDocumentInfo.GlGraphicDocument.VehicleDutiesHourLinesVisible = cbxShowHideVehicleDutiesHoursLines.IsChecked.Value;
             glDocumentInfo.GlGraphicDocument.VehicleDutiesWorkBlockEdgesVisible = cbxShowHideVehicleDutiesWorkBlockEdges.IsChecked.Value;
 
             glDocumentInfo.GlWorld.GlDocument.Graphic.DriverDutyControlHeight = scheduleContainer.DriverDutyControlHeight;
             glDocumentInfo.GlWorld.GlDocument.Graphic.IsDriverDutyControlExpanded = scheduleContainer.IsDriverDutyControlExpanded;
-            var orderedDictionary2 = scheduleContainer.DriverDutyScheduleControl.GetLevelsHeight();
-            foreach (var key in orderedDictionary2.Keys) {
+            var driverDutyLevelsHeights = scheduleContainer.DriverDutyScheduleControl.GetLevelsHeight();
+            foreach (var key in driverDutyLevelsHeights.Keys) {
                 var driverDutyLevelHeight = world.GlDocument.Graphic.CreateDriverDutyLevelHeight();
                 driverDutyLevelHeight.LevelId = (int)key;
-                driverDutyLevelHeight.Value = (double)orderedDictionary2[key];
+                driverDutyLevelHeight.Value = (double)driverDutyLevelsHeights[key];
             }
             glDocumentInfo.GlGraphicDocument.DriverDutiesHourLinesVisible = cbxShowHideDriverDutiesHoursLines.IsChecked.Value;
             glDocumentInfo.GlGraphicDocument.DriverDutiesWorkBlockEdgesVisible = cbxShowHideDriverDutiesWorkBlockEdges.IsChecked.Value;

@@ -429,7 +429,7 @@ namespace LanvoLor.GUI
         {
             try
             {
-                var loJoWin = new EditDriverDutyWindow(this._glElements,
+                var editDriverDutyWindow = new EditDriverDutyWindow(this._glElements,
                                                                     toggleButtonAutoAdjustVehicleDuties.IsChecked.GetValueOrDefault() && toggleButtonAutoAdjustVehicleDuties.IsChecked.HasValue,
                                                                     toggleButtonAutoAdjustDriverDuties.IsChecked.GetValueOrDefault() && toggleButtonAutoAdjustDriverDuties.IsChecked.HasValue)
                 {
@@ -438,7 +438,7 @@ namespace LanvoLor.GUI
                     IsNew = true,
                     IsFirstLevelWindow = true
                 };
-                var result = loJoWin.ShowDialog();
+                var result = editDriverDutyWindow.ShowDialog();
                 if (result.GetValueOrDefault() && result.HasValue)
                 {
                     Mouse.OverrideCursor = this.Cursor = Cursors.Wait;

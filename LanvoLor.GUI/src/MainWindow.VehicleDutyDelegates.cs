@@ -307,22 +307,22 @@ namespace LanvoLor.GUI
                 {
                     if (vehicleDuty.Id == dutyId)
                     {
-                        var vd = document.Schedule.CreateWorkBlock();
-                        vd.StartTime = startTime;
-                        vd.EndTime = endTime;
+                        var workBlock = document.Schedule.CreateWorkBlock();
+                        workBlock.StartTime = startTime;
+                        workBlock.EndTime = endTime;
 
-                        var evdw = new EditWorkBlockWindow(_glElements, vd, vehicleDuty)
+                        var editWorkBlockWindow = new EditWorkBlockWindow(_glElements, workBlock, vehicleDuty)
                         {
                             Title = MyResources["workBlock_createWorkBlockWindowTitle"].ToString(),
                             Owner = this,
                             IsFirstLevelWindow = true,
                             IsNew = true
                         };
-                        var result = evdw.ShowDialog();
+                        var result = editWorkBlockWindow.ShowDialog();
                         if (result == true)
                         {
                             Mouse.OverrideCursor = Cursor = Cursors.Wait;
-                            _glElements.InsertVehicleDutyWorkBlock(vehicleDuty, vd);
+                            _glElements.InsertVehicleDutyWorkBlock(vehicleDuty, workBlock);
                             Cursor = null;
                             Mouse.OverrideCursor = null;
                             // Both branches leave the loop after the first matching duty, so at
@@ -485,8 +485,8 @@ namespace LanvoLor.GUI
                 }
                 if (dropVehicleDuty != null)
                 {
-                    var gsids = string.Empty;
-                    var InvalidWorkBlocksgsids = new List<string>();
+                    var errors = string.Empty;
+                    var fieldsWithErrors = new List<string>();
                     var movedWorkBlocks = new List<WorkBlock>();
                     var allWorkBlocks = document.Schedule.WorkBlocks;
                     var scheduleSelectedWorkBlocks = _glElements.ScheduleContainer.GetVehicleDutiesSelectedWorkBlocks();
@@ -582,15 +582,15 @@ namespace LanvoLor.GUI
 
                         if (vehicleDutyErrors.Count > 0)
                         {
-                            Forms.MessageErrors.GetMessageErrors(MyResources, vehicleDutyErrors, ref InvalidWorkBlocksgsids,
-                                                       ref gsids);
+                            Forms.MessageErrors.GetMessageErrors(MyResources, vehicleDutyErrors, ref fieldsWithErrors,
+                                                       ref errors);
                         }
 
-                        // An empty gsids means no message text was produced, and only then are the
+                        // Empty errors mean no message text was produced, and only then are the
                         // changes confirmed and the view updated.
-                        if (!gsids.Equals(string.Empty))
+                        if (!errors.Equals(string.Empty))
                         {
-                            ShowWorkBlockHasErrors(gsids, InvalidWorkBlocksgsids);
+                            ShowWorkBlockHasErrors(errors, fieldsWithErrors);
                         }
                         else
                         {

@@ -507,9 +507,9 @@ namespace LanvoLor.GUI
             {
                 // The first item of the line-filter menu is its "All" RibbonMenuItem. It is
                 // recoloured here because it does not pick up the new dictionary on its own.
-                RibbonMenuItem scrollViewer = (RibbonMenuItem)sbFilterTripsByLine.Items[0];
-                scrollViewer.Background = (System.Windows.Media.Brush)MyResources["RibbonMenuItemBackground"];
-                scrollViewer.Foreground = (System.Windows.Media.Brush)MyResources["RibbonMenuItemForeground"];
+                RibbonMenuItem allLinesItem = (RibbonMenuItem)sbFilterTripsByLine.Items[0];
+                allLinesItem.Background = (System.Windows.Media.Brush)MyResources["RibbonMenuItemBackground"];
+                allLinesItem.Foreground = (System.Windows.Media.Brush)MyResources["RibbonMenuItemForeground"];
             }
             UpdateLayout();
         }

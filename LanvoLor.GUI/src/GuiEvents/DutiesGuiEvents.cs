@@ -2513,9 +2513,9 @@ namespace LanvoLor.GUI.GuiEvents
                 // start throws InvalidOperationException. The subtraction gives earliest-first
                 // order, e.g. 3600 and 7200 give -3600, so the 3600 block comes first.
                 listWorkBlocks.Sort ((wb1, wb2) => wb1.StartTime.Value - wb2.StartTime.Value);
-                var dutKey = document.Schedule.GetDriverDuty (item.Key);
+                var driverDuty = document.Schedule.GetDriverDuty (item.Key);
 
-                newDic.Add (dutKey, listWorkBlocks);
+                newDic.Add (driverDuty, listWorkBlocks);
             }
 
             allWorkBlocks.Sort ((wb1, wb2) => wb1.StartTime.Value - wb2.StartTime.Value);
