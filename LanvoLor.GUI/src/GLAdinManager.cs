@@ -334,11 +334,11 @@ namespace LanvoLor.GUI
             menuItemGenerate.CommandBindings.Add(cmdBinding);
             contetxMenu.Items.Add(menuItemGenerate);
 
-            CommandBinding cmdBinding2 = new CommandBinding()
+            CommandBinding configCommandBinding = new CommandBinding()
             {
                 Command = GLCommands.AlgorithmConfigCommand
             };
-            cmdBinding2.Executed += new ExecutedRoutedEventHandler(MenuItemConfigCommandExecuted);
+            configCommandBinding.Executed += new ExecutedRoutedEventHandler(MenuItemConfigCommandExecuted);
 
             RibbonMenuItem menuItemConfig = new RibbonMenuItem
             {
@@ -350,14 +350,14 @@ namespace LanvoLor.GUI
                 IsEnabled = true,
                 Tag = algorithmName
             };
-            menuItemConfig.CommandBindings.Add(cmdBinding2);
+            menuItemConfig.CommandBindings.Add(configCommandBinding);
             contetxMenu.Items.Add(menuItemConfig);
 
-            CommandBinding cmdBinding3 = new CommandBinding()
+            CommandBinding removeCommandBinding = new CommandBinding()
             {
                 Command = GLCommands.AlgorithmRemoveCommand
             };
-            cmdBinding3.Executed += new ExecutedRoutedEventHandler(MenuItemRemoveCommand_Executed);
+            removeCommandBinding.Executed += new ExecutedRoutedEventHandler(MenuItemRemoveCommand_Executed);
 
             RibbonMenuItem menuItemRemove = new RibbonMenuItem
             {
@@ -369,7 +369,7 @@ namespace LanvoLor.GUI
                 IsEnabled = false,
                 Tag = algorithmName
             };
-            menuItemRemove.CommandBindings.Add(cmdBinding3);
+            menuItemRemove.CommandBindings.Add(removeCommandBinding);
             contetxMenu.Items.Add(menuItemRemove);
             return contetxMenu;
         }
@@ -447,8 +447,7 @@ namespace LanvoLor.GUI
         {
             string locationOfNaviGis = Assembly.GetAssembly(typeof(MainWindow)).Location;
             string startup = System.IO.Path.GetDirectoryName(locationOfNaviGis);
-            string reportsFolder = startup + "\\" + "Reports";
-            return reportsFolder;
+            return startup + "\\" + "Reports";
         }
 
         private string GetReportsResources()
@@ -473,8 +472,7 @@ namespace LanvoLor.GUI
                 string cultureOfSubdir = subdir.Substring(resourceFolder.Length);
                 if (uiCulture.Name == cultureOfSubdir)
                 {
-                    string result = subdir + "\\Resources.xaml";
-                    return result;
+                    return subdir + "\\Resources.xaml";
                 }
             }
             return string.Empty;
@@ -516,7 +514,7 @@ namespace LanvoLor.GUI
                     controlSizeDefinition.ImageSize = RibbonImageSize.Small;
                     controlSizeDefinition.IsLabelVisible = true;
                     defaultRibbonGroupSizeDefinition.ControlSizeDefinitions.Add(controlSizeDefinition);
-                    var button2 = new RibbonButton
+                    var reportButton = new RibbonButton
                     {
                         Tag = report,
                         SmallImageSource = (ImageSource)Resources["Image_Report"],
@@ -526,8 +524,8 @@ namespace LanvoLor.GUI
                         ToolTipDescription = report.ReportToolTipDescription,
                         ToolTipImageSource = (ImageSource)Resources["Image_Report"]
                     };
-                    button2.Click += new RoutedEventHandler(report_Click);
-                    existingRibbonGroup.Items.Add(button2);
+                    reportButton.Click += new RoutedEventHandler(report_Click);
+                    existingRibbonGroup.Items.Add(reportButton);
                 }
             }
             
@@ -637,7 +635,7 @@ namespace LanvoLor.GUI
                         currentReportItem.Report.GenerateReport(selectedItems, currentReportItem.ReportLayout, reportTitleStr, _mainWindow);
                         if (currentReportItem.Report.Config.Parameters != null)
                         {
-                            UpdateReportParameters(currentReportItem.Report.Name, (Dictionary<string, object>) currentReportItem.Report.Config.Parameters);
+                            UpdateReportParameters(currentReportItem.Report.Name, currentReportItem.Report.Config.Parameters);
                         }
                         // Any changes made while preparing the report are rolled back, both after
                         // success and in the catch block.
