@@ -1068,10 +1068,8 @@ namespace Dradetro.GraphicElements.Controls
                     // Dragging downward marks the one below it, at index row + 1. A row past the
                     // splitter list throws.
                     gridSplitterLevelDragLastOver = startIndex > levelLastOverRow
-                                                        ? levelsGridSplitters[levelLastOverRow] as
-                                                          GridSplitter
-                                                        : levelsGridSplitters[levelLastOverRow + 1] as
-                                                          GridSplitter;
+                                                        ? levelsGridSplitters[levelLastOverRow]
+                                                        : levelsGridSplitters[levelLastOverRow + 1];
                 }
 
                 if (gridSplitterLevelDragLastOver != null)

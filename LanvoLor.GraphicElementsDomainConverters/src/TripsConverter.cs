@@ -174,7 +174,7 @@ namespace LanvoLor.GraphicElementsDomainConverters
           // Time is rounded to the nearest multiple of 60, e.g. 3629 gives 3600 and 3630 gives
           // 3660 (Math.Round rounds halves to even, so 90 gives 120 and 150 gives 120). A missing
           // time becomes -1.
-          var time = (!t.HasValue ? -1 : ((int)(Math.Round((double)passingTime.Time.Value / 60d) * 60d)));
+          var time = (!t.HasValue ? -1 : ((int)(Math.Round(passingTime.Time.Value / 60d) * 60d)));
 
           passingTimes.Add(new PassingTime
           {

@@ -277,7 +277,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
         {
             foreach (object visual in scheduleControl.CanvasArea.GetAllVisualsInPoint(point))
             {
-                DesignerElementVisualLayer trip = scheduleControl.TripsDesignerElements.Find(o => (object)o.UiElement == visual);
+                DesignerElementVisualLayer trip = scheduleControl.TripsDesignerElements.Find(o => o.UiElement == visual);
                 if (trip != null && trip.DomainData is Trip)
                 {
                     return ((Trip)trip.DomainData).Id;

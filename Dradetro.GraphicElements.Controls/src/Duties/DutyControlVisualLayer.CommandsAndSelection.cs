@@ -656,7 +656,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                     DrawingVisual visualHitElement = (DrawingVisual)childVisual;
                     DesignerElementVisualLayer designerElement =
                         scheduleControl.DesignerElements.Find(
-                            o => (object)o.UiElement == (object)visualHitElement);
+                            o => o.UiElement == visualHitElement);
 
                     if (designerElement != null &&
                         designerElement.DesignerElementType == DesignerElementType.WorkBlock &&
@@ -708,7 +708,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                         DrawingVisual childVisual = (DrawingVisual)child;
                         DesignerElementVisualLayer designerElement =
                             scheduleControl.DesignerElements.Find(
-                                o => (object)o.UiElement == (object)childVisual);
+                                o => o.UiElement == childVisual);
 
                         if (designerElement != null &&
                             designerElement.DesignerElementType == DesignerElementType.WorkBlock)

@@ -525,7 +525,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
             // before the addition.
             duty.GridRowIndex = this.scheduleControl.gridLevelsPanel.RowDefinitions.Count - 1;
             // Adding an id that is already present throws.
-            LevelsHeights.Add((int)duty.Id, this.scheduleControl.RowDefaultHeight.Value);
+            LevelsHeights.Add(duty.Id, this.scheduleControl.RowDefaultHeight.Value);
             this.scheduleControl.AddLevel();
 
             Grid levelsGrid = this.scheduleControl.gridLevelsPanel;

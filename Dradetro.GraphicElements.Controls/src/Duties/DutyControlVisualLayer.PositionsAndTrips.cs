@@ -250,7 +250,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
         {
             var v = designerElementVisualLayer.UiElement;
             if (v != null)
-                scheduleControl.CanvasArea.RemoveVisual((Visual)v);
+                scheduleControl.CanvasArea.RemoveVisual(v);
         }
 
         private double GetDutyFontSize(double lastLevelHeight)

@@ -549,7 +549,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                         // The block is drawn again only when the caller asks for it, when its old
                         // visual is a DrawingVisual, and when the block still belongs to the duty.
                         // The old designer element is reused, so its tag and group stay the same.
-                        if ((isToInsertOldAgain && (Visual)designerElement.UiElement is DrawingVisual) && workBlock != null)
+                        if ((isToInsertOldAgain && designerElement.UiElement is DrawingVisual) && workBlock != null)
                         {
                             GetLastLevelHeight(duty.Id, out lastLevelHeight, out y);
                             UpdateWorkBlock(designerElement, workBlock, y, lastLevelHeight);
@@ -620,7 +620,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
                         if (workBlock.Id == workBlockId)
                         {
-                            DrawingVisual workBlockPolygon = (DrawingVisual)GetWorkBlock(workBlock, y, lastLevelHeight, fontSize);
+                            DrawingVisual workBlockPolygon = GetWorkBlock(workBlock, y, lastLevelHeight, fontSize);
                             String tag = String.Format("{0}_{1}_WorkBlockControl_{2}", duty.Id, workBlock.Id, Guid.NewGuid());
                             workBlockPolygon.SetValue(TagProperty, tag);
                             AddWorkBlockControl(workBlock, workBlockPolygon, tag, groupName);
@@ -652,7 +652,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                                         }
                                     }
 
-                                    DrawingVisual fullTrip = (DrawingVisual)GetFullTrip(
+                                    DrawingVisual fullTrip = GetFullTrip(
                                         trip,
                                         y,
                                         lastLevelHeight);
