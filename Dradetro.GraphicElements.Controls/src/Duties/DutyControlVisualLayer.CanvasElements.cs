@@ -57,9 +57,9 @@ namespace Dradetro.GraphicElements.Controls.Duties
         /// </summary>
         void DutyControl_FillColorChanged(int dutyId, SolidColorBrush newColor)
         {
-            if (db != null)
+            if (_fillColorChanged != null)
             {
-                db(dutyId, newColor);
+                _fillColorChanged(dutyId, newColor);
 
                 UpdateColorPopups();
             }

@@ -634,9 +634,9 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
             _selectionVisuals.Clear();
 
-            if (da != null)
+            if (_deselectAllWorkBlocks != null)
             {
-                da();
+                _deselectAllWorkBlocks();
             }
 
             Cursor = Cursors.Arrow;

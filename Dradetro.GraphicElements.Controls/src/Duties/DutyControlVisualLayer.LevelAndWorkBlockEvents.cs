@@ -26,91 +26,91 @@ namespace Dradetro.GraphicElements.Controls.Duties
 	public partial class DutyControlVisualLayer : UserControl
 	{
 		// Backing delegates of the level and colour events below.
-		private LevelControlGenerateNewColorDelegate cr;
-		private LevelControlBreakDutyWorkblocksDelegate cs;
-		private LevelControlJoinDutyWorkblocksDelegate ct;
-		private LevelControlGenerateCrewTravelTimesDelegate cu;
-		private LevelEditDelegate cv;
-		private LevelDeleteDelegate cw;
-		private LevelActivateDutyWorkBlocksDelegate cx;
-		private LevelDeactivateDutyWorkBlocksDelegate cy;
-		private LevelJoinWorkBlocksDelegate cz;
-		private OnDeselectAllWorkBlocksDelegate da;
-		private FillColorChangedDelegate db;
+		private LevelControlGenerateNewColorDelegate _levelControlGenerateNewColor;
+		private LevelControlBreakDutyWorkblocksDelegate _levelControlBreakDutyWorkblocks;
+		private LevelControlJoinDutyWorkblocksDelegate _levelControlJoinDutyWorkblocks;
+		private LevelControlGenerateCrewTravelTimesDelegate _levelControlGenerateCrewTravelTimes;
+		private LevelEditDelegate _levelEdit;
+		private LevelDeleteDelegate _levelDelete;
+		private LevelActivateDutyWorkBlocksDelegate _levelActivateDutyWorkBlocks;
+		private LevelDeactivateDutyWorkBlocksDelegate _levelDeactivateDutyWorkBlocks;
+		private LevelJoinWorkBlocksDelegate _levelJoinWorkBlocks;
+		private OnDeselectAllWorkBlocksDelegate _deselectAllWorkBlocks;
+		private FillColorChangedDelegate _fillColorChanged;
 
 		// OnLevelControlGenerateNewColor
 		public event LevelControlGenerateNewColorDelegate OnLevelControlGenerateNewColor
 		{
-			add { cr += value; }
-			remove { cr -= value; }
+			add { _levelControlGenerateNewColor += value; }
+			remove { _levelControlGenerateNewColor -= value; }
 		}
 
 		// OnLevelControlBreakDutyWorkblocksDelegate
 		public event LevelControlBreakDutyWorkblocksDelegate OnLevelControlBreakDutyWorkblocksDelegate
 		{
-			add { cs += value; }
-			remove { cs -= value; }
+			add { _levelControlBreakDutyWorkblocks += value; }
+			remove { _levelControlBreakDutyWorkblocks -= value; }
 		}
 
 		// OnLevelControlJoinDutyWorkblocksDelegate
 		public event LevelControlJoinDutyWorkblocksDelegate OnLevelControlJoinDutyWorkblocksDelegate
 		{
-			add { ct += value; }
-			remove { ct -= value; }
+			add { _levelControlJoinDutyWorkblocks += value; }
+			remove { _levelControlJoinDutyWorkblocks -= value; }
 		}
 
 		// OnLevelControlGenerateCrewTravelTimesDelegate
 		public event LevelControlGenerateCrewTravelTimesDelegate OnLevelControlGenerateCrewTravelTimesDelegate
 		{
-			add { cu += value; }
-			remove { cu -= value; }
+			add { _levelControlGenerateCrewTravelTimes += value; }
+			remove { _levelControlGenerateCrewTravelTimes -= value; }
 		}
 
 		// OnLevelEditDelegate
 		public event LevelEditDelegate OnLevelEditDelegate
 		{
-			add { cv += value; }
-			remove { cv -= value; }
+			add { _levelEdit += value; }
+			remove { _levelEdit -= value; }
 		}
 
 		// OnLevelDeleteDelegate
 		public event LevelDeleteDelegate OnLevelDeleteDelegate
 		{
-			add { cw += value; }
-			remove { cw -= value; }
+			add { _levelDelete += value; }
+			remove { _levelDelete -= value; }
 		}
 
 		// LevelActivateDutyWorkBlocks
 		public event LevelActivateDutyWorkBlocksDelegate OnLevelActivateDutyWorkBlocks
 		{
-			add { cx += value; }
-			remove { cx -= value; }
+			add { _levelActivateDutyWorkBlocks += value; }
+			remove { _levelActivateDutyWorkBlocks -= value; }
 		}
 
 		// LevelDeactivateDutyWorkBlocks
 		public event LevelDeactivateDutyWorkBlocksDelegate OnLevelDeactivateDutyWorkBlocks
 		{
-			add { cy += value; }
-			remove { cy -= value; }
+			add { _levelDeactivateDutyWorkBlocks += value; }
+			remove { _levelDeactivateDutyWorkBlocks -= value; }
 		}
 
 		// OnLevelJoinWorkBlocksDelegate
 		public event LevelJoinWorkBlocksDelegate OnLevelJoinWorkBlocksDelegate
 		{
-			add { cz += value; }
-			remove { cz -= value; }
+			add { _levelJoinWorkBlocks += value; }
+			remove { _levelJoinWorkBlocks -= value; }
 		}
 
 		public event OnDeselectAllWorkBlocksDelegate OnDeselectAllWorkBlocks
 		{
-			add { da += value; }
-			remove { da -= value; }
+			add { _deselectAllWorkBlocks += value; }
+			remove { _deselectAllWorkBlocks -= value; }
 		}
 
 		public event FillColorChangedDelegate FillColorChanged
 		{
-			add { db += value; }
-			remove { db -= value; }
+			add { _fillColorChanged += value; }
+			remove { _fillColorChanged -= value; }
 		}
 
 		/// <summary>
@@ -269,22 +269,22 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void LevelControlGenerateNewColor(int dutyId)
 		{
-			cr?.Invoke(dutyId);
+			_levelControlGenerateNewColor?.Invoke(dutyId);
 		}
 
 		private void LevelControlBreakDutyWorkblocks(int dutyId)
 		{
-			cs?.Invoke(dutyId);
+			_levelControlBreakDutyWorkblocks?.Invoke(dutyId);
 		}
 
 		private void LevelControlJoinDutyWorkblocks(int dutyId)
 		{
-			ct?.Invoke(dutyId);
+			_levelControlJoinDutyWorkblocks?.Invoke(dutyId);
 		}
 
 		private void LevelControlGenerateCrewTravelTimes(int dutyId)
 		{
-			cu?.Invoke(dutyId);
+			_levelControlGenerateCrewTravelTimes?.Invoke(dutyId);
 		}
 
 		private void LevelControlEditDuty(object sender, int dutyId)
@@ -294,12 +294,12 @@ namespace Dradetro.GraphicElements.Controls.Duties
 			var levelControl = (DutyLevelControl)((Popup)((ContextMenu)((MenuItem)sender).Parent).Parent).PlacementTarget;
 			levelControl.RectangleStyle = (Style)Resources["LevelsSelectedStyle"];
 
-			if (cv != null)
+			if (_levelEdit != null)
 			{
 				// The flag is set before the handler runs, so the menu closing during the edit
 				// does not reset the style again.
 				IsEditingLevel = true;
-				cv(dutyId);
+				_levelEdit(dutyId);
 			}
 			// reset normal style
 			levelControl.RectangleStyle = (Style)Resources["LevelsNormalStyle"];
@@ -307,17 +307,17 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
 		private void LevelControlDeleteDuty(object sender, int dutyId)
 		{
-			cw?.Invoke(dutyId);
+			_levelDelete?.Invoke(dutyId);
 		}
 
 		private void LevelControlActivateDutyWorkBlocks(object sender, int dutyId)
 		{
-			cx?.Invoke(dutyId);
+			_levelActivateDutyWorkBlocks?.Invoke(dutyId);
 		}
 
 		private void LevelControlDeactivateDutyWorkBlocks(object sender, int dutyId)
 		{
-			cy?.Invoke(dutyId);
+			_levelDeactivateDutyWorkBlocks?.Invoke(dutyId);
 		}
 
 		private void LevelGridSplitterMouseDoubleClick(object sender)
