@@ -20,8 +20,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
     {
         #region Public Methods
         /// <summary>
-        /// Highlights the first work block that matches both its id and its parent duty. The bo
-        /// callback runs only when such a block was found.
+        /// Highlights the first work block that matches both its id and its parent duty. The
+        /// OnWorkBlockSelectedDelegate callback runs only when such a block was found.
         /// </summary>
         public void SelectWorkBlock(int workBlockId, int graphicParentDutyId)
         {
@@ -47,7 +47,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         /// <summary>
         /// A null graphicParentDutyId matches blocks in any duty. The scan stops once every id is
-        /// found. bo gets the full list passed in, not only the ids that were found.
+        /// found. OnWorkBlockSelectedDelegate gets the full list passed in, not only the ids that were found.
         /// </summary>
         public void SelectWorkBlocks(List<int> workBlockIds, int? graphicParentDutyId)
         {
@@ -77,7 +77,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 }
             }
 
-            // Visuals and the callback are both skipped when bo is null, even if matches were
+            // Visuals and the callback are both skipped when OnWorkBlockSelectedDelegate is null, even if matches were
             // found.
             if (workBlocksElements.Count > 0 && this.OnWorkBlockSelectedDelegate != null)
             {
