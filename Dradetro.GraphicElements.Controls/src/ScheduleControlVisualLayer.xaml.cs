@@ -387,9 +387,7 @@ namespace Dradetro.GraphicElements.Controls
             get
             {
                 // The query is lazy, so each enumeration reads the current IsSelected values.
-                IEnumerable<DesignerElementVisualLayer> selected = this.DesignerElements.Where(item => item.IsSelected);
-
-                return selected;
+                return this.DesignerElements.Where(item => item.IsSelected);
             }
         }
 
@@ -414,10 +412,7 @@ namespace Dradetro.GraphicElements.Controls
         {
             get
             {
-                IEnumerable<DesignerElementVisualLayer> selected =
-                    this.DesignerElements.Where(item => item.DesignerElementType == DesignerElementType.WorkBlock);
-
-                return selected;
+                return this.DesignerElements.Where(item => item.DesignerElementType == DesignerElementType.WorkBlock);
             }
         }
 
@@ -448,9 +443,7 @@ namespace Dradetro.GraphicElements.Controls
             get
             {
                 // Each read enumerates DesignerElements again.
-                int nSelected = Enumerable.Count(SelectedTrips);
-
-                return nSelected;
+                return Enumerable.Count(SelectedTrips);
             }
         }
 
@@ -2512,9 +2505,7 @@ namespace Dradetro.GraphicElements.Controls
 
             int endTime = (endHour * 3600) + (endMin * 60);
 
-            int timeDislocated = endTime - startTime;
-
-            return timeDislocated;
+            return endTime - startTime;
         }
 
         /// <summary>

@@ -47,8 +47,7 @@ namespace Dradetro.WPF.UI.Controls
             {
                 // The pick is random among the remaining entries, so the order of the palette has
                 // no effect on which colour is chosen.
-                Color myColor = myMatrixColorList[_randonGen.Next(myMatrixColorList.Count)];
-                return myColor;
+                return myMatrixColorList[_randonGen.Next(myMatrixColorList.Count)];
             }
             // Each attempt is checked against every used colour, so the cost is up to _tries times
             // the length of colorList.

@@ -545,9 +545,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
         {
             var dutyFontSize = GetDutyFontSize(lastLevelHeight);
 
-            var temp = GetWorkBlock(workBlock, y, lastLevelHeight, dutyFontSize);
-
-            return temp;
+            return GetWorkBlock(workBlock, y, lastLevelHeight, dutyFontSize);
         }
 
         #endregion
