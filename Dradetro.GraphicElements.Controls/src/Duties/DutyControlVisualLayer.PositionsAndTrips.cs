@@ -260,11 +260,11 @@ namespace Dradetro.GraphicElements.Controls.Duties
             // The font is 7 below WorkBlockContentMinSize2, 5 from there up to 14, and 10 at 14 or
             // more.
             if (lastLevelHeight < WorkBlockContentMinSize2)
-                dutyFontSize = 7;
+                dutyFontSize = DutySmallFontSize;
             else if (lastLevelHeight < 14)
-                dutyFontSize = 5;
+                dutyFontSize = DutySmallerFontSize;
             else
-                dutyFontSize = 10;
+                dutyFontSize = DutyBigFontSize;
 
             return dutyFontSize;
         }

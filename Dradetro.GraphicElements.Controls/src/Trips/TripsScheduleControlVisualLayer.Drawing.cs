@@ -534,7 +534,7 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 Stroke = trip0.VehicleDutyColor,
                 Name = string.Format("Polyline_trip{0}_connector", trip0.Id),
                 StrokeDashArray = new DoubleCollection {1, 0.75},
-                StrokeThickness = 2
+                StrokeThickness = ConnectorStrokeTickness
             };
 
             polyline.SetValue(FrameworkElement.TagProperty, trip0.Id);

@@ -169,8 +169,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                 Visibility = Visibility.Collapsed,
                 IsHitTestVisible = false
             };
-            targetControl.SetValue(Canvas.TopProperty, y - 5);
-            targetControl.SetValue(Canvas.LeftProperty, x + 5);
+            targetControl.SetValue(Canvas.TopProperty, y - TxtBlockOffset);
+            targetControl.SetValue(Canvas.LeftProperty, x + TxtBlockOffset);
             return targetControl;
         }
 
@@ -474,8 +474,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
                     else
                     {
                         TextBlock txtBlock = (TextBlock)uiElement;
-                        txtBlock.SetValue(Canvas.LeftProperty, x + 5);
-                        txtBlock.SetValue(Canvas.TopProperty, y - 5);
+                        txtBlock.SetValue(Canvas.LeftProperty, x + TxtBlockOffset);
+                        txtBlock.SetValue(Canvas.TopProperty, y - TxtBlockOffset);
                         txtBlock.Text = pt.TimeText;
                     }
 

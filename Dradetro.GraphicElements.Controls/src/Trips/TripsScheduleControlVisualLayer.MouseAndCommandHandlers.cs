@@ -624,8 +624,8 @@ namespace Dradetro.GraphicElements.Controls.Trips
             var hourLabel = (TextBlock)element.UiElement;
 
             // The hour label follows the thumb, 5 pixels above it and just to its right.
-            hourLabel.SetValue(Canvas.TopProperty, y - 5);
-            hourLabel.SetValue(Canvas.LeftProperty, x + 5 + 3.5);
+            hourLabel.SetValue(Canvas.TopProperty, y - TxtBlockOffset);
+            hourLabel.SetValue(Canvas.LeftProperty, x + TxtBlockOffset + 3.5);
 
             int hour;
             int minutes;
