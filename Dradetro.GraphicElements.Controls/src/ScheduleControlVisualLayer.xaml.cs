@@ -387,9 +387,7 @@ namespace Dradetro.GraphicElements.Controls
             get
             {
                 // The query is lazy, so each enumeration reads the current IsSelected values.
-                IEnumerable<DesignerElementVisualLayer> selected = this.DesignerElements.Where(item => item.IsSelected);
-
-                return selected;
+                return this.DesignerElements.Where(item => item.IsSelected);
             }
         }
 
@@ -414,10 +412,7 @@ namespace Dradetro.GraphicElements.Controls
         {
             get
             {
-                IEnumerable<DesignerElementVisualLayer> selected =
-                    this.DesignerElements.Where(item => item.DesignerElementType == DesignerElementType.WorkBlock);
-
-                return selected;
+                return this.DesignerElements.Where(item => item.DesignerElementType == DesignerElementType.WorkBlock);
             }
         }
 
@@ -448,9 +443,7 @@ namespace Dradetro.GraphicElements.Controls
             get
             {
                 // Each read enumerates DesignerElements again.
-                int nSelected = Enumerable.Count(SelectedTrips);
-
-                return nSelected;
+                return Enumerable.Count(SelectedTrips);
             }
         }
 
@@ -1068,10 +1061,8 @@ namespace Dradetro.GraphicElements.Controls
                     // Dragging downward marks the one below it, at index row + 1. A row past the
                     // splitter list throws.
                     gridSplitterLevelDragLastOver = startIndex > levelLastOverRow
-                                                        ? levelsGridSplitters[levelLastOverRow] as
-                                                          GridSplitter
-                                                        : levelsGridSplitters[levelLastOverRow + 1] as
-                                                          GridSplitter;
+                                                        ? levelsGridSplitters[levelLastOverRow]
+                                                        : levelsGridSplitters[levelLastOverRow + 1];
                 }
 
                 if (gridSplitterLevelDragLastOver != null)
@@ -2514,9 +2505,7 @@ namespace Dradetro.GraphicElements.Controls
 
             int endTime = (endHour * 3600) + (endMin * 60);
 
-            int timeDislocated = endTime - startTime;
-
-            return timeDislocated;
+            return endTime - startTime;
         }
 
         /// <summary>

@@ -250,7 +250,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
         {
             var v = designerElementVisualLayer.UiElement;
             if (v != null)
-                scheduleControl.CanvasArea.RemoveVisual((Visual)v);
+                scheduleControl.CanvasArea.RemoveVisual(v);
         }
 
         private double GetDutyFontSize(double lastLevelHeight)
@@ -260,11 +260,11 @@ namespace Dradetro.GraphicElements.Controls.Duties
             // The font is 7 below WorkBlockContentMinSize2, 5 from there up to 14, and 10 at 14 or
             // more.
             if (lastLevelHeight < WorkBlockContentMinSize2)
-                dutyFontSize = 7;
+                dutyFontSize = DutySmallFontSize;
             else if (lastLevelHeight < 14)
-                dutyFontSize = 5;
+                dutyFontSize = DutySmallerFontSize;
             else
-                dutyFontSize = 10;
+                dutyFontSize = DutyBigFontSize;
 
             return dutyFontSize;
         }

@@ -20,8 +20,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
     {
         #region Public Methods
         /// <summary>
-        /// Highlights the first work block that matches both its id and its parent duty. The bo
-        /// callback runs only when such a block was found.
+        /// Highlights the first work block that matches both its id and its parent duty. The
+        /// OnWorkBlockSelectedDelegate callback runs only when such a block was found.
         /// </summary>
         public void SelectWorkBlock(int workBlockId, int graphicParentDutyId)
         {
@@ -47,7 +47,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         /// <summary>
         /// A null graphicParentDutyId matches blocks in any duty. The scan stops once every id is
-        /// found. bo gets the full list passed in, not only the ids that were found.
+        /// found. OnWorkBlockSelectedDelegate gets the full list passed in, not only the ids that were found.
         /// </summary>
         public void SelectWorkBlocks(List<int> workBlockIds, int? graphicParentDutyId)
         {
@@ -77,7 +77,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 }
             }
 
-            // Visuals and the callback are both skipped when bo is null, even if matches were
+            // Visuals and the callback are both skipped when OnWorkBlockSelectedDelegate is null, even if matches were
             // found.
             if (workBlocksElements.Count > 0 && this.OnWorkBlockSelectedDelegate != null)
             {
@@ -549,7 +549,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                         // The block is drawn again only when the caller asks for it, when its old
                         // visual is a DrawingVisual, and when the block still belongs to the duty.
                         // The old designer element is reused, so its tag and group stay the same.
-                        if ((isToInsertOldAgain && (Visual)designerElement.UiElement is DrawingVisual) && workBlock != null)
+                        if ((isToInsertOldAgain && designerElement.UiElement is DrawingVisual) && workBlock != null)
                         {
                             GetLastLevelHeight(duty.Id, out lastLevelHeight, out y);
                             UpdateWorkBlock(designerElement, workBlock, y, lastLevelHeight);
@@ -620,7 +620,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
                         if (workBlock.Id == workBlockId)
                         {
-                            DrawingVisual workBlockPolygon = (DrawingVisual)GetWorkBlock(workBlock, y, lastLevelHeight, fontSize);
+                            DrawingVisual workBlockPolygon = GetWorkBlock(workBlock, y, lastLevelHeight, fontSize);
                             String tag = String.Format("{0}_{1}_WorkBlockControl_{2}", duty.Id, workBlock.Id, Guid.NewGuid());
                             workBlockPolygon.SetValue(TagProperty, tag);
                             AddWorkBlockControl(workBlock, workBlockPolygon, tag, groupName);
@@ -652,7 +652,7 @@ namespace Dradetro.GraphicElements.Controls.Duties
                                         }
                                     }
 
-                                    DrawingVisual fullTrip = (DrawingVisual)GetFullTrip(
+                                    DrawingVisual fullTrip = GetFullTrip(
                                         trip,
                                         y,
                                         lastLevelHeight);
