@@ -27,7 +27,7 @@ namespace LanvoLor.GUI
 
                     // Checked before IsTime, so a parameter with UseType 5 gets the enumerator
                     // template even when IsTime is also set.
-                    if (parameterValue.Parameter.UseType == 5 && parameterValue.Parameter.UseType != null)
+                    if (parameterValue.Parameter.UseType == (int)LanvoLor.Domain.ParameterUseType.Enumerator && parameterValue.Parameter.UseType != null)
                     {
                         return element.FindResource("editEnumeratorParameterTemplate") as DataTemplate;
                     }

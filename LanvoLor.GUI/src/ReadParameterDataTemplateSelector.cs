@@ -27,7 +27,7 @@ namespace LanvoLor.GUI
                     ParameterValue parameterValue = item as ParameterValue;
 
                     // Same order as the edit selector: the enumerator check comes before IsTime.
-                    if (parameterValue.Parameter.UseType == 5 && parameterValue.Parameter.UseType != null)
+                    if (parameterValue.Parameter.UseType == (int)LanvoLor.Domain.ParameterUseType.Enumerator && parameterValue.Parameter.UseType != null)
                     {
                         // The shared converter resource is pointed at this item's parameter before
                         // the template is returned, so the template's bindings convert against
