@@ -144,20 +144,20 @@ namespace Dradetro.Reports.Base
                         string reportSelector = line.Substring(0, line.IndexOf(';'));
                         line = line.Substring(line.IndexOf(';') + 1);
 
-                        string text1 = line.Substring(0, line.IndexOf(';'));
+                        string reportItemName = line.Substring(0, line.IndexOf(';'));
                         line = line.Substring(line.IndexOf(';') + 1);
                         // Labels may be resource keys: a key found in the dictionary is replaced
                         // by its value. Any other text, including a key missing from the
                         // dictionary, is used literally.
-                        if (resources != null && resources[text1] != null)
-                            text1 = resources[text1].ToString();
+                        if (resources != null && resources[reportItemName] != null)
+                            reportItemName = resources[reportItemName].ToString();
 
                         string layout = line.Substring(0, line.IndexOf(';'));
                         line = line.Substring(line.IndexOf(';') + 1);
 
-                        string text6 = line.Substring(0, line.IndexOf(';'));
-                        if (resources != null && resources[text6] != null)
-                            text6 = resources[text6].ToString();
+                        string reportGroupName = line.Substring(0, line.IndexOf(';'));
+                        if (resources != null && resources[reportGroupName] != null)
+                            reportGroupName = resources[reportGroupName].ToString();
                         line = line.Substring(line.IndexOf(';') + 1);
 
                         string toolTipTitle = string.Empty;
@@ -194,10 +194,10 @@ namespace Dradetro.Reports.Base
                         // results.
                         if (report != null && rptSelector != null && File.Exists(lay))
                         {
-                            ReportItem item = new ReportItem(report, rptSelector, text1, lay);
+                            ReportItem item = new ReportItem(report, rptSelector, reportItemName, lay);
                             item.ReportToolTipDescription = toolTipDescription;
                             item.ReportToolTipTitle = toolTipTitle;
-                            item.ReportGroupNameLabel = text6;
+                            item.ReportGroupNameLabel = reportGroupName;
                             _reportItems.Add(item);
                         }
                     }
