@@ -47,7 +47,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
 
         /// <summary>
         /// A null graphicParentDutyId matches blocks in any duty. The scan stops once every id is
-        /// found. OnWorkBlockSelectedDelegate gets the full list passed in, not only the ids that were found.
+        /// found. OnWorkBlockSelectedDelegate gets the full list passed in, not only the ids that were
+        /// found.
         /// </summary>
         public void SelectWorkBlocks(List<int> workBlockIds, int? graphicParentDutyId)
         {
@@ -77,8 +78,8 @@ namespace Dradetro.GraphicElements.Controls.Duties
                 }
             }
 
-            // Visuals and the callback are both skipped when OnWorkBlockSelectedDelegate is null, even if matches were
-            // found.
+            // Visuals and the callback are both skipped when OnWorkBlockSelectedDelegate is null, even if
+            // matches were found.
             if (workBlocksElements.Count > 0 && this.OnWorkBlockSelectedDelegate != null)
             {
                 this.UpdateElementsSelectionVisuals(workBlocksElements);

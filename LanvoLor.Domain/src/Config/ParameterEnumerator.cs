@@ -104,7 +104,7 @@ namespace LanvoLor.Domain.Config
                 if (Parent != null)
                 {
                     if (value)
-                        ((Parameter)Parent).DefaultValue = Value == null ? null : Value;
+                        ((Parameter)Parent).DefaultValue = Value;
                     else if (IsDefaultValue)
                         ((Parameter)Parent).DefaultValue = null;
                 }

@@ -62,7 +62,7 @@ namespace LanvoLor.GUI.Managers
                 {
                     // The expression's grouping and its integer subterm decide the value, so check
                     // both before changing the step or sub-step arguments.
-                    double value = ((_mainWindow._progressBarCurrentStep) - 1.0 / (double)_mainWindow._progressBar.Maximum) + ((currentSubStep - 1) / totalSubSteps / _mainWindow._progressBar.Maximum);
+                    double value = (_mainWindow._progressBarCurrentStep - 1.0 / (double)_mainWindow._progressBar.Maximum) + ((currentSubStep - 1) / totalSubSteps / _mainWindow._progressBar.Maximum);
                     // Dispatcher.CurrentDispatcher belongs to the calling thread, so this only
                     // reaches the bar when the caller runs on the thread that owns it. The value
                     // is set at Background priority, and any exception lands in the catch below,
