@@ -48,6 +48,12 @@ namespace Program.Tests
             Assert.ThrowsAny<Exception>(() => converted.Add("b"));
             Assert.ThrowsAny<Exception>(() => converted.Clear());
             Assert.Equal(new[] { "a" }, source);
+
+            var list = new ConvertList<object, string>(source, true);
+            Assert.ThrowsAny<Exception>(() => list.Insert(0, "b"));
+            Assert.ThrowsAny<Exception>(() => list.RemoveAt(0));
+            Assert.ThrowsAny<Exception>(() => list[0] = "b");
+            Assert.Equal(new[] { "a" }, source);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Dradetro.Collections
 		where V : T
 	{
 		private ICollection<V> _source;
-		private bool _isReadOnly;
+		protected bool _isReadOnly;
 
 		public ConvertCollection(ICollection<V> source) : this(source, false)
 		{

@@ -38,11 +38,13 @@ namespace Dradetro.Collections
 
 		public void Insert(int index, T item)
 		{
+			if (_isReadOnly) throw new Exception();
 			_source.Insert(index, (V)item);
 		}
 
 		public void RemoveAt(int index)
 		{
+			if (_isReadOnly) throw new Exception();
 			_source.RemoveAt(index);
 		}
 
@@ -54,6 +56,7 @@ namespace Dradetro.Collections
 			}
 			set
 			{
+				if (_isReadOnly) throw new Exception();
 				// Setting a value that is not a V throws InvalidCastException.
 				_source[index] = (V)value;
 			}
