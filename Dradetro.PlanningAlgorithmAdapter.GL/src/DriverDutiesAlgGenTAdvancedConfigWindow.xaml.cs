@@ -321,7 +321,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             sldSwap.Value = _parameters.DDASwapCrossingProb;
 
             sldImprove.Value = _parameters.DDAImproveMutationProb;
-            sldDestroy.Value = _parameters.DDADestRateMutationProb;
+            sldDestroy.Value = _parameters.DDADestroyMutationProb;
             sldDestRate.Value = _parameters.DDADestRateMutationProb;
             sldEmpty.Value = _parameters.DDAEmptyMutationProb;
             sldVehicleDuties.Value = _parameters.DDAShiftsMutationProb;
@@ -353,7 +353,7 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL
             _parameters.DDASwapCrossingProb = sldSwap.Value;
 
             _parameters.DDAImproveMutationProb = sldImprove.Value;
-            _parameters.DDADestRateMutationProb = sldDestroy.Value;
+            _parameters.DDADestroyMutationProb = sldDestroy.Value;
             _parameters.DDADestRateMutationProb = sldDestRate.Value;
             _parameters.DDAEmptyMutationProb = sldEmpty.Value;
             _parameters.DDAShiftsMutationProb = sldVehicleDuties.Value;
