@@ -116,6 +116,11 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.Converters {
                 // stay true.
                 Thread.ResetAbort();
             }
+            finally
+            {
+                // The handler has returned: this pool thread is no longer the user's to abort.
+                workerThread = null;
+            }
         }
 
         protected virtual void OnProgressChanged(ProgressChangedEventArgs e)
@@ -163,10 +168,11 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.Converters {
         }
 
         public void Abort() {
-            if (workerThread != null) {
+            Thread thread = workerThread;
+            if (thread != null) {
                 // Ends the DoWork handler abruptly. OnDoWork turns the abort into a cancelled
                 // result. Calling Abort again after this does nothing.
-                workerThread.Abort();               
+                thread.Abort();               
                 workerThread = null;
             } 
         }
@@ -210,6 +216,13 @@ namespace Dradetro.PlanningAlgorithmAdapter.GL.Converters {
                 {
                     result = doWorkEventArgs.Result;
                 }
+            }
+            catch (ThreadAbortException)
+            {
+                // An abort that arrives as the handler returns lands here: report it as cancelled
+                // and end it, so completion is still posted.
+                cancelled = true;
+                Thread.ResetAbort();
             }
             catch (Exception ex)
             {
