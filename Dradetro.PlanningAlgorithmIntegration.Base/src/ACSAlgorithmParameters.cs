@@ -293,7 +293,9 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             string fieldName;
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
 
-            // Throws if the path resolves to a null element.
+            // As in Get, a path ending in a null element is skipped.
+            if (element == null)
+                return;
             element.Set<T>(((ACSAlgorithmParameter)element).GetEntityType().GetIndex(fieldName), value);
         }
 

@@ -147,9 +147,11 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             string fieldName;
 
             Dradetro.FieldValues.IFieldValues selectedElement = GetPath(this, fieldPath, out fieldName);
-            // Unlike Get, the index comes from this object's entity type, and a null element from
-            // the path is not checked before use.
-            selectedElement.Set<T>(GetEntityType().GetIndex(fieldName), value);
+            // As in Get, the index comes from the entity type of the element the path resolved to,
+            // and a null element is skipped.
+            if (selectedElement == null)
+                return;
+            selectedElement.Set<T>(((DriverDutiesBasicAlgorithmParameters)(object)selectedElement).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion Implement IFieldValues

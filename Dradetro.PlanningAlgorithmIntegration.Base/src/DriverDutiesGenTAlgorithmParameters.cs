@@ -1618,10 +1618,10 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             string fieldName;
             var rv = GetPath(this, fieldPath, out fieldName);
 
-            // Unlike Get, the index comes from this object's entity type, not from the entity type
-            // of the element reached by the path. Unlike Get, there is no null check on the
-            // element before the call.
-            rv.Set<T>(GetEntityType().GetIndex(fieldName), value);
+            // As in Get, the index comes from the entity type of the element reached by the path,
+            // and a null element is skipped.
+            if (rv == null) return;
+            rv.Set<T>(((DriverDutiesGenTAlgorithmParameters)rv).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion

@@ -557,9 +557,10 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
         {
             string fieldName;
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
-            // The index is taken from this instance's entity type, whatever element the path
-            // resolved to.
-            element.Set<T>(GetEntityType().GetIndex(fieldName), value);
+            // As in Get, the index is taken from the entity type of the element the path resolved
+            // to, and a null element is skipped.
+            if (element == null) return;
+            element.Set<T>(((DriverDutiesGenTDDTypesParameters)element).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion

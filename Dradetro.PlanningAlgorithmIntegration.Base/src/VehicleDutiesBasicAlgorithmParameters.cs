@@ -369,7 +369,9 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
             string fieldName;
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
 
-            // Unlike Get, there is no null check here, so a path ending in a null element throws.
+            // As in Get, a path ending in a null element is skipped.
+            if (element == null)
+                return;
             element.Set<T>(((VehicleDutiesBasicAlgorithmParameters)element).GetEntityType().GetIndex(fieldName), value);
         }
 

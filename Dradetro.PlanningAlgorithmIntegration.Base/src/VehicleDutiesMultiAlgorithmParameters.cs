@@ -206,9 +206,10 @@ namespace Dradetro.PlanningAlgorithmIntegration.Base
         {
             string fieldName;
             IFieldValues element = GetPath(this, fieldPath, out fieldName);
-            // The index comes from this instance's entity type, even when the path resolved to a
-            // nested element.
-            element.Set<T>(GetEntityType().GetIndex(fieldName), value);
+            // As in Get, the index comes from the entity type of the element the path resolved to,
+            // and a null element is skipped.
+            if (element == null) return;
+            element.Set<T>(((VehicleDutiesMultiAlgorithmParameters)element).GetEntityType().GetIndex(fieldName), value);
         }
 
         #endregion
