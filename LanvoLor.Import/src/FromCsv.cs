@@ -535,7 +535,7 @@ namespace LanvoLor.Import
                             // Move to the next line
                             rowPathNumber++;
                         }
-                        else
+                        else if (fileLine != String.Empty)
                         {
                             String[] parsedLine = fileLine.Split(separator);
                             parsedData.Add(parsedLine);
