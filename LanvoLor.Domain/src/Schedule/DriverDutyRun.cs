@@ -68,11 +68,11 @@ namespace LanvoLor.Domain.Schedule
         /// </summary>
         [NotNullValidator(MessageTemplate = "0$Domain_DriverDutyRun_Number_Empty")]
         [RangeValidator(1, RangeBoundaryType.Inclusive, int.MaxValue, RangeBoundaryType.Inclusive, MessageTemplate = "1$Domain_DriverDutyRun_Number_Negative")]
-        public string Number
+        public int Number
         {
-            // Number is stored as a string, while the range validator checks it against 1 to
-            // int.MaxValue.
-            get { return Get<string>(NumberFieldIndex); }
+            // Number is stored as an int (the model's field type), which the range validator
+            // checks against 1 to int.MaxValue.
+            get { return Get<int>(NumberFieldIndex); }
             set
             {
                 Set(NumberFieldIndex, value);
