@@ -781,7 +781,7 @@ namespace LanvoLor.BusinessLogic.Schedule
                         // snapshot and leaves its duties as they are. The second block's trips have
                         // already been cleared by this point.
                         this.CopyWithoutDuties(newFirstWorkBlock, firstWorkBlock);
-                        
+                        return "workBlock_CannotDeleteWorkBlock";
                     }
                 }
                 else if (driverDuty != null)
@@ -794,6 +794,7 @@ namespace LanvoLor.BusinessLogic.Schedule
                     if (!result)
                     {
                         this.CopyWithoutDuties(newFirstWorkBlock, firstWorkBlock); 
+                        return "workBlock_CannotDeleteWorkBlock";
                     }
                 }
                     
