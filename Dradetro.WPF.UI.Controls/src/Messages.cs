@@ -140,9 +140,11 @@ namespace Dradetro.WPF.UI.Controls
             CreateMessageWindow(MessageType.Sucess, owner, title, message, string.Empty, isShowAgainVisible, showAgainContent, out doNotShowAgain);
         }
 
-        public static void ShowSucessWithYesNo(Window owner, string title, string message)
+        public static bool ShowSucessWithYesNo(Window owner, string title, string message)
         {
-            CreateMessageWindow(MessageType.SucessWithYesNo, owner, title, message, string.Empty);
+            bool? ret = CreateMessageWindow(MessageType.SucessWithYesNo, owner, title, message, string.Empty);
+
+            return ret.HasValue && ret.Value;
         }
 
         public static void ShowWarning(Window owner, string title, string message, ref bool doNotShowAgain)
