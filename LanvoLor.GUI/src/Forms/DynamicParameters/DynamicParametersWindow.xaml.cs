@@ -430,6 +430,42 @@ namespace LanvoLor.GUI.Forms.DynamicParameters
 
                 // Add Parameters by default
                 MainWindowClass.SetBaseParameters(_glElements.GlWorld);
+
+                // Give the base parameters back the values recorded above; values of the other
+                // parameters are dropped with their definitions.
+                foreach (var parameterNameValueIndex in parameterNameValueIndexList)
+                {
+                    var parameter = _glDocument.Config.Parameters.FirstOrDefault(parameter2 => parameter2.Name == parameterNameValueIndex.ParameterName);
+                    if (parameter == null)
+                        continue;
+
+                    LanvoLor.Domain.Schedule.ParameterValue parameterValue;
+                    switch (parameterNameValueIndex.Scope)
+                    {
+                        case ParameterScope.DriverDuty:
+                            parameterValue = _glDocument.Schedule.DriverDuties.First(driverDuty => driverDuty.Id == parameterNameValueIndex.Id).CreateParameterValue();
+                            break;
+                        case ParameterScope.DutyType:
+                            parameterValue = _glDocument.Schedule.DriverDutyTypes.First(driverDutyType => driverDutyType.Id == parameterNameValueIndex.Id).CreateParameterValue();
+                            break;
+                        case ParameterScope.VehicleDuty:
+                            parameterValue = _glDocument.Schedule.VehicleDuties.First(vehicleDuty => vehicleDuty.Id == parameterNameValueIndex.Id).CreateParameterValue();
+                            break;
+                        case ParameterScope.VehicleType:
+                            parameterValue = _glDocument.Network.VehicleTypes.First(vehicleType => vehicleType.Id == parameterNameValueIndex.Id).CreateParameterValue();
+                            break;
+                        default:
+                            // The global values were seeded again with their defaults; overwrite
+                            // the seeded value of the same index instead of adding a second one.
+                            parameterValue = _glDocument.Schedule.ParametersValues.FirstOrDefault(parameterValue2 => parameterValue2.Parameter == parameter && parameterValue2.Index == parameterNameValueIndex.Index)
+                                             ?? _glDocument.Schedule.CreateParameterValue();
+                            break;
+                    }
+
+                    parameterValue.Parameter = parameter;
+                    parameterValue.Index = parameterNameValueIndex.Index;
+                    parameterValue.Value = parameterNameValueIndex.Value;
+                }
                 // Commits the clear and the re-seed as one set of changes.
                 _glElements.GlWorld.ConfirmChanges();
                 LoadListViewItemSource();
