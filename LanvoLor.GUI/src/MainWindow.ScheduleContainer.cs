@@ -253,7 +253,7 @@ namespace LanvoLor.GUI
                bool executeTripsPropagation = true;
                foreach ( Trip tripInBlock in tripToPropagate )
                {
-                  executeTripsPropagation &= TripsGuiEvents.ValidateDragTripChanges( this , _glElements , trip , false , false );
+                  executeTripsPropagation &= TripsGuiEvents.ValidateDragTripChanges( this , _glElements , tripInBlock , false , false );
                   if ( executeTripsPropagation ) // if ret is true, then it is no error.
                   {
                      if ( dynamicVisualValidationTrip == null )
@@ -265,6 +265,7 @@ namespace LanvoLor.GUI
                   else
                   {
                      _glElements.GlWorld.CancelChanges();
+                     Mouse.OverrideCursor = Cursor = null;
                      return;
                   }
                }
@@ -514,9 +515,6 @@ namespace LanvoLor.GUI
          }
          if ( nodeTodelete != null )
          {
-            TripsNodesHeights.Remove( nodeTodelete.Id );
-            scheduleContainer.TripsNodesHeights = TripsNodesHeights;
-
             NodeAction nodeAction = new NodeAction( _glElements.GlWorld.GlDocument );
 
             // A node still used by the schedule is refused with an error before any question is
@@ -530,6 +528,8 @@ namespace LanvoLor.GUI
             if ( Messages.ShowYesNo( GetWindow( this ) , MyResources[ "node_deleteNodeWindowTitle" ].ToString() , String.Format( MyResources[ "node_QuestionDeleteNodeFromGraphic" ].ToString() , nodeTodelete.Name ) ) )
             {
                Mouse.OverrideCursor = Cursor = Cursors.Wait;
+               TripsNodesHeights.Remove( nodeTodelete.Id );
+               scheduleContainer.TripsNodesHeights = TripsNodesHeights;
                nodeAction.Delete( new Collection<Node> () { nodeTodelete } );
                _glElements.RefreshTripsControl( true , gridDetailsStatusBar );
                Mouse.OverrideCursor = Cursor = null;
