@@ -129,6 +129,32 @@ namespace Program.Tests
             });
         }
 
+        [Fact]
+        public void ShapefileWrittenFromALayerOfSeveralMarkersKeepsEachMarker()
+        {
+            WithTempShapefile(fileName =>
+            {
+                // The markers arrive as one layer, each written as its own point record.
+                Layer group = new Layer();
+                group.Add(new Marker(At(-23.5505, -46.6333)));
+                group.Add(new Marker(At(-22.9068, -43.1729)));
+                group.Add(new Marker(At(-15.7939, -47.8828)));
+                Layer layer = new Layer();
+                layer.Add(group);
+
+                EsriShapefile.Save(layer, fileName);
+
+                EsriShapefile file = new EsriShapefile(fileName);
+                file.Wait();
+
+                Assert.Equal(3, file.Count);
+                Position last = ((Marker)file[2]).Location;
+                Assert.Equal(-15.7939, last.Latitude.DecimalDegrees, 9);
+                Assert.Equal(-47.8828, last.Longitude.DecimalDegrees, 9);
+                file.Close();
+            });
+        }
+
         /// <summary>Hands a new temporary .shp file name to the action and deletes the file after it.</summary>
         private static void WithTempShapefile(Action<string> action)
         {

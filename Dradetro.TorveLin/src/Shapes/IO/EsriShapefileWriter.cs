@@ -211,17 +211,16 @@ namespace Dradetro.TorveLin.Shapes.IO
 
                 if (marker != null)
                 {
-                    // Returns a standalone point record when a Point file holds exactly one
-                    // marker, and for every marker in PointM and PointZ files.
-                    if ((((count == 1) && (index == count - 1)) && (_recordType == ShapefileRecordType.Point)) ||
-                        (_recordType == ShapefileRecordType.PointM) || (_recordType == ShapefileRecordType.PointZ))
+                    // Returns the last marker of a point-family file as the point record the
+                    // caller adds.
+                    if ((index == count - 1) && ((_recordType == ShapefileRecordType.Point) ||
+                        (_recordType == ShapefileRecordType.PointM) || (_recordType == ShapefileRecordType.PointZ)))
                     {
                         return GetPoint(marker.Location, z.Length == 0 ? 0 : z[0], m.Length == 0 ? 0 : m[0]);
                     }
 
-                    // This branch is only reached for the Point type with several markers. Each
-                    // marker becomes its own record, added straight to the list, and the shape
-                    // built here is still returned at the end.
+                    // Every marker before the last becomes its own record, added straight to the
+                    // list and numbered in order before the last one.
                     if (((_recordType == ShapefileRecordType.Point) || (_recordType == ShapefileRecordType.PointM)) ||
                         (_recordType == ShapefileRecordType.PointZ))
                     {
