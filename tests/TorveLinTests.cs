@@ -434,6 +434,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GnomonicRejectsAPointMoreThanNinetyDegreesFromTheCentre()
+        {
+            Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));
+
+            // 105 degrees south of the centre along its meridian: the far hemisphere has no image,
+            // and a point that fails to project lands on the false origin.
+            ProjectedCoordinate far = gnomonic.ToProjectedCoordinate(At(-60, 10));
+
+            Assert.Equal(0.0, far.EastingValue, 6);
+            Assert.Equal(0.0, far.NorthingValue, 6);
+        }
+
+        [Fact]
         public void UtmCoordinateInKilometresGivesThePositionOfItsMetres()
         {
             // UTM zone 31 north: 500 km east, 0 km north is the equator on the 3°E meridian.

@@ -181,10 +181,15 @@ namespace Dradetro.TorveLin.Projections
                     break;
             }
 
-            // A point 90 degrees from the center gives a Y near zero. It is replaced by ±1e-7 with
-            // its sign kept, so the reciprocal stays finite (about 1e7).
+            // A point more than 90 degrees from the center lies in the far hemisphere, which has
+            // no image on the plane, so it is returned as a failed point.
+            if (xy.Y < -EPS10)
+                return new PointD(double.NaN, double.NaN);
+
+            // A point 90 degrees from the center gives a Y near zero. It is replaced by 1e-7, so
+            // the reciprocal stays finite (about 1e7).
             if (Math.Abs(xy.Y) <= EPS10)
-                xy.Y = (xy.Y < 0) ? -0.0000001 : 0.0000001;
+                xy.Y = 0.0000001;
 
             // Y now holds 1/cos c, the radial scale at this point.
             xy.Y = 1.0 / xy.Y;
