@@ -180,18 +180,21 @@ namespace Dradetro.TorveLin.Shapes.IO {
         }
 
         /// <summary>
-        /// Reads from the current position, not from the entry's offset; seek first.
+        /// Reads the entry's values from the file position its value offset gives.
         /// </summary>
         public byte[] ReadValues(ImageFileDirectoryEntry entry) {
+            Seek(entry.ValueOffset);
+
             return ReadBytes(entry.GetBytLength());
         }
 
         /// <summary>
-        /// The offset argument is not used, so reading starts at the current position. Each type is
-        /// sized by its width, e.g. 3 Long values read 12 bytes; unknown types are read as 2 bytes
-        /// each.
+        /// Reading starts at the given offset. Each type is sized by its width, e.g. 3 Long values
+        /// read 12 bytes; unknown types are read as 2 bytes each.
         /// </summary>
         public byte[] ReadValues(uint offset, TiffFieldType type, int count) {
+            Seek(offset);
+
             switch(type) {
                 case TiffFieldType.Byte:
                 case TiffFieldType.ASCII:
