@@ -422,6 +422,37 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LabelWithABackColorIsDrawnOnItsBackground()
+        {
+            Bitmap bitmap = null;
+            OnShownMap(map =>
+            {
+                TextStyle text = new TextStyle(new Font(FontFamily.GenericSansSerif, 20), new SolidBrush(Color.Black),
+                    LabelAlignment.BottomCenter, LabelAlignmentPrecision.Low) { BackColor = Color.Yellow };
+                Layer stations = new Layer();
+                stations.Add(new LabeledMarker("Station", text, new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6333), new Distance(10, DistanceUnit.Pixels)));
+                map.Add(stations);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
+
+                bitmap = map.ToBitmap();
+            });
+
+            int yellow = 0, black = 0;
+            for (int x = 0; x < bitmap.Width; x += 2)
+            {
+                for (int y = 0; y < bitmap.Height; y += 2)
+                {
+                    Color pixel = bitmap.GetPixel(x, y);
+                    if (pixel.R > 200 && pixel.G > 200 && pixel.B < 60) yellow++;
+                    if (pixel.R < 60 && pixel.G < 60 && pixel.B < 60) black++;
+                }
+            }
+            Assert.True(black > 0, "no label was drawn");
+            Assert.True(yellow > 0, "no background was drawn");
+        }
+
+        [Fact]
         public void GnomonicCentreDeprojectsToTheCentreLatitude()
         {
             Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));

@@ -206,11 +206,11 @@ namespace Dradetro.TorveLin.Drawing.Styles {
     }
 
     protected override void OnPaint(GraphicsContext context, GraphicsPath path) {
-      // The background fills the same glyph path before the text. The shared brush is switched to
-      // the back colour and then restored, so the text fill after it uses TextColor.
+      // The background fills the bounds of the glyph path before the text. The shared brush is
+      // switched to the back colour and then restored, so the text fill after it uses TextColor.
       if (!_BackColor.IsEmpty) {
         _Brush.Color = _BackColor;
-        context.Graphics.FillPath(_Brush, path);
+        context.Graphics.FillRectangle(_Brush, path.GetBounds());
         _Brush.Color = _TextColor;
       }
       context.Graphics.FillPath(_Brush, path);
