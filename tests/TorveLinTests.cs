@@ -155,6 +155,36 @@ namespace Program.Tests
             });
         }
 
+        [Fact]
+        public void WaitOnAShapefileLoadedOnThePoolReturnsOnceEveryRecordIsRead()
+        {
+            PerformanceBias bias = GeographicObject.PerformanceBias;
+            WithTempShapefile(fileName =>
+            {
+                Layer layer = new Layer();
+                for (int index = 0; index < 2000; index++)
+                {
+                    layer.Add(new Marker(At(index * 0.01, index * 0.01)));
+                }
+                EsriShapefile.Save(layer, fileName);
+
+                try
+                {
+                    GeographicObject.PerformanceBias = PerformanceBias.FastestLoading;
+                    EsriShapefile file = new EsriShapefile(fileName);
+                    file.Wait();
+
+                    Assert.Equal(2000, file.Count);
+                    Assert.False(file.IsLoading);
+                    file.Close();
+                }
+                finally
+                {
+                    GeographicObject.PerformanceBias = bias;
+                }
+            });
+        }
+
         /// <summary>Hands a new temporary .shp file name to the action and deletes the file after it.</summary>
         private static void WithTempShapefile(Action<string> action)
         {

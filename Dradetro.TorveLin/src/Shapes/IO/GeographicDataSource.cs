@@ -101,7 +101,9 @@ namespace Dradetro.TorveLin.Shapes.IO {
 		protected void BeginLoad() {
 			// FastestLoading runs on a pool thread with no handle kept, so CancelLoad cannot join
 			// it and only the cancel flag stops it. Any other bias gets a dedicated background
-			// thread, which does not keep the process alive.
+			// thread, which does not keep the process alive. Either way Wait waits on the handle
+			// that Load sets when it ends.
+			_LoadingWaitHandle.Reset();
 			if (GeographicObject.PerformanceBias == PerformanceBias.FastestLoading) {
 				ThreadPool.QueueUserWorkItem(Load);
 			} else {
@@ -221,6 +223,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 				_IsLoading = false;
 				Close();
 				ReleaseLoadTypes();
+				_LoadingWaitHandle.Set();
 			}
 		}
 		/// <summary>
@@ -551,7 +554,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 		protected void SkipDouble() { _Stream.Seek(8, SeekOrigin.Current); }
 		public void Wait() {
 			try {
-				_LoadingThread.Join();
+				_LoadingWaitHandle.WaitOne();
 			} catch {
 			}
 		}
@@ -611,6 +614,7 @@ namespace Dradetro.TorveLin.Shapes.IO {
 		private Type _LineType;
 		private bool _LoadCanceled;
 		private Thread _LoadingThread;
+		private ManualResetEvent _LoadingWaitHandle = new ManualResetEvent(true);
 		private Type _MarkerType;
 		private Type _PolygonType;
 		private Stream _Stream;
