@@ -129,6 +129,62 @@ namespace Program.Tests
             });
         }
 
+        [Fact]
+        public void ShapefileWrittenFromALayerOfSeveralMarkersKeepsEachMarker()
+        {
+            WithTempShapefile(fileName =>
+            {
+                // The markers arrive as one layer, each written as its own point record.
+                Layer group = new Layer();
+                group.Add(new Marker(At(-23.5505, -46.6333)));
+                group.Add(new Marker(At(-22.9068, -43.1729)));
+                group.Add(new Marker(At(-15.7939, -47.8828)));
+                Layer layer = new Layer();
+                layer.Add(group);
+
+                EsriShapefile.Save(layer, fileName);
+
+                EsriShapefile file = new EsriShapefile(fileName);
+                file.Wait();
+
+                Assert.Equal(3, file.Count);
+                Position last = ((Marker)file[2]).Location;
+                Assert.Equal(-15.7939, last.Latitude.DecimalDegrees, 9);
+                Assert.Equal(-47.8828, last.Longitude.DecimalDegrees, 9);
+                file.Close();
+            });
+        }
+
+        [Fact]
+        public void WaitOnAShapefileLoadedOnThePoolReturnsOnceEveryRecordIsRead()
+        {
+            PerformanceBias bias = GeographicObject.PerformanceBias;
+            WithTempShapefile(fileName =>
+            {
+                Layer layer = new Layer();
+                for (int index = 0; index < 2000; index++)
+                {
+                    layer.Add(new Marker(At(index * 0.01, index * 0.01)));
+                }
+                EsriShapefile.Save(layer, fileName);
+
+                try
+                {
+                    GeographicObject.PerformanceBias = PerformanceBias.FastestLoading;
+                    EsriShapefile file = new EsriShapefile(fileName);
+                    file.Wait();
+
+                    Assert.Equal(2000, file.Count);
+                    Assert.False(file.IsLoading);
+                    file.Close();
+                }
+                finally
+                {
+                    GeographicObject.PerformanceBias = bias;
+                }
+            });
+        }
+
         /// <summary>Hands a new temporary .shp file name to the action and deletes the file after it.</summary>
         private static void WithTempShapefile(Action<string> action)
         {
@@ -396,6 +452,37 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LabelWithABackColorIsDrawnOnItsBackground()
+        {
+            Bitmap bitmap = null;
+            OnShownMap(map =>
+            {
+                TextStyle text = new TextStyle(new Font(FontFamily.GenericSansSerif, 20), new SolidBrush(Color.Black),
+                    LabelAlignment.BottomCenter, LabelAlignmentPrecision.Low) { BackColor = Color.Yellow };
+                Layer stations = new Layer();
+                stations.Add(new LabeledMarker("Station", text, new OutlinedFilledStyle(Color.Red, Distance.FromMeters(1), Color.Red),
+                    At(-23.5505, -46.6333), new Distance(10, DistanceUnit.Pixels)));
+                map.Add(stations);
+                map.ZoomToRectangle(new GeographicRectangle(new Latitude(-23.54), new Longitude(-46.64), new Latitude(-23.56), new Longitude(-46.615)));
+
+                bitmap = map.ToBitmap();
+            });
+
+            int yellow = 0, black = 0;
+            for (int x = 0; x < bitmap.Width; x += 2)
+            {
+                for (int y = 0; y < bitmap.Height; y += 2)
+                {
+                    Color pixel = bitmap.GetPixel(x, y);
+                    if (pixel.R > 200 && pixel.G > 200 && pixel.B < 60) yellow++;
+                    if (pixel.R < 60 && pixel.G < 60 && pixel.B < 60) black++;
+                }
+            }
+            Assert.True(black > 0, "no label was drawn");
+            Assert.True(yellow > 0, "no background was drawn");
+        }
+
+        [Fact]
         public void GnomonicCentreDeprojectsToTheCentreLatitude()
         {
             Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));
@@ -405,6 +492,19 @@ namespace Program.Tests
 
             Assert.Equal(45.0, back.Latitude.DecimalDegrees, 6);
             Assert.Equal(10.0, back.Longitude.DecimalDegrees, 6);
+        }
+
+        [Fact]
+        public void GnomonicRejectsAPointMoreThanNinetyDegreesFromTheCentre()
+        {
+            Gnomonic gnomonic = new Gnomonic(new Latitude(45), new Longitude(10));
+
+            // 105 degrees south of the centre along its meridian: the far hemisphere has no image,
+            // and a point that fails to project lands on the false origin.
+            ProjectedCoordinate far = gnomonic.ToProjectedCoordinate(At(-60, 10));
+
+            Assert.Equal(0.0, far.EastingValue, 6);
+            Assert.Equal(0.0, far.NorthingValue, 6);
         }
 
         [Fact]
