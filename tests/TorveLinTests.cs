@@ -152,6 +152,31 @@ namespace Program.Tests
                 Assert.Equal(-15.7939, last.Latitude.DecimalDegrees, 9);
                 Assert.Equal(-47.8828, last.Longitude.DecimalDegrees, 9);
                 file.Close();
+
+                // The header's file length, in 16-bit words at byte 24 (big-endian), counts every record.
+                byte[] bytes = File.ReadAllBytes(fileName);
+                Assert.Equal(bytes.Length / 2, (bytes[24] << 24) | (bytes[25] << 16) | (bytes[26] << 8) | bytes[27]);
+            });
+        }
+
+        [Fact]
+        public void ShapefileWrittenFromALayerWithAHoledPolygonLeavesTheLayerAsItWas()
+        {
+            WithTempShapefile(fileName =>
+            {
+                Polygon polygon = new Polygon(At(0, 0), At(0, 10), At(10, 10), At(10, 0));
+                polygon.AddHole(new Polygon(At(2, 2), At(4, 2), At(4, 4), At(2, 4)));
+                Layer group = new Layer();
+                group.Add(polygon);
+                Layer layer = new Layer();
+                layer.Add(group);
+
+                EsriShapefile.Save(layer, fileName);
+                long length = new FileInfo(fileName).Length;
+                EsriShapefile.Save(layer, fileName);
+
+                Assert.Equal(1, group.Count);
+                Assert.Equal(length, new FileInfo(fileName).Length);
             });
         }
 
@@ -279,22 +304,25 @@ namespace Program.Tests
         {
             WithTempShapefile(fileName =>
             {
-                // A multipoint file takes the points of each line; the empty layer is written as a
-                // null record between the two.
+                // A multipoint file takes the points of each line and each marker; the empty layer
+                // is written as a null record between the lines.
                 Layer layer = new Layer();
                 layer.Add(new Line(At(-23.5505, -46.6333), At(-22.9068, -43.1729)));
                 layer.Add(new Layer());
                 layer.Add(new Line(At(-15.7939, -47.8828), At(-12.9714, -38.5014)));
+                layer.Add(new Marker(At(-3.7319, -38.5267)));
 
                 EsriShapefile.Save(layer, fileName, ShapefileRecordType.MultiPoint, false);
 
                 EsriShapefile file = new EsriShapefile(fileName);
                 file.Wait();
 
-                Assert.Equal(3, file.Count);
+                Assert.Equal(4, file.Count);
                 Position end = ((Marker)((Layer)file[2])[1]).Location;
                 Assert.Equal(-12.9714, end.Latitude.DecimalDegrees, 9);
                 Assert.Equal(-38.5014, end.Longitude.DecimalDegrees, 9);
+                Position marker = ((Marker)file[3]).Location;
+                Assert.Equal(-3.7319, marker.Latitude.DecimalDegrees, 9);
                 file.Close();
             });
         }

@@ -1147,8 +1147,8 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
 
         /// <summary>
         /// Gives each duty the cheapest vehicle type that all its trips can use. It throws if any
-        /// pair of trips has no type in common, and it fails on an empty duty or on a trip with no
-        /// feasible types.
+        /// pair of trips, or the duty's trips all together, have no type in common, and it fails on
+        /// an empty duty or on a trip with no feasible types.
         /// </summary>
         internal void SetVehicleTypes(List<VDAVehicleDuty> bdList)
         {
@@ -1194,6 +1194,11 @@ namespace Dradetro.PlanningAlgorithms.VehicleDutiesAlgorithms2
                 for (int k = 2; k < dv.Trips.Count; k++)
                 {
                     common = SetCommonVehicleTypesList(common, dv.Trips[k]);
+                }
+
+                if (common.Count == 0)
+                {
+                    throw new Exception();
                 }
 
                 List<VDAVehicleType> commonTyeps2 = common;

@@ -336,8 +336,8 @@ namespace LanvoLor.GUI
       }
 
       /// <summary>
-      /// Creates an information point on the node at the given time. If no node has this id, or if
-      /// creation failed and was reported, the loop ends and an exception is thrown.
+      /// Creates an information point on the node at the given time. A failed creation is reported
+      /// and ends the call; if no node has this id, the loop ends and an exception is thrown.
       /// </summary>
       private void InformationPointCreate( int nodeId , int time )
       {
@@ -374,6 +374,7 @@ namespace LanvoLor.GUI
                catch ( Exception e )
                {
                   GistErrors.GenericError( this , e );
+                  return;
                }
             }
          }

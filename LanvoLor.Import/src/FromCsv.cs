@@ -65,10 +65,9 @@ namespace LanvoLor.Import
                         }
                     }
 
-                    // The loop runs once per column header, reading data row i and pairing it with
-                    // header node i as start and row node j-1 as end. More headers than data rows
-                    // makes parsedData[i] throw.
-                    int numLinesNodes = columnNodes.Count;;
+                    // The loop runs once per data row, pairing row node i as start with the node of
+                    // column header j-1 as end.
+                    int numLinesNodes = lineNodes.Count;
                     for (int i = 0; i < numLinesNodes; i++)
                     {
                         String[] startAndEndTimes = parsedData[i];
@@ -79,7 +78,7 @@ namespace LanvoLor.Import
                             // text is skipped silently.
                             if (!String.IsNullOrEmpty(time) && time.Contains(":"))
                             {
-                                CreateEmptyPath(glDocument, columnNodes[i], lineNodes[j-1], time);
+                                CreateEmptyPath(glDocument, lineNodes[i], columnNodes[j-1], time);
                             }
                         }
                     }
@@ -119,8 +118,9 @@ namespace LanvoLor.Import
                     {
                         String[] parsedLine = line.Split(separator);
 
-                        // Create the node described in the row
-                        Node node = CreateNode(glDocument, parsedLine[0]);
+                        // Create the node described in the row; an existing node is only changed
+                        // when overwrite is set.
+                        Node node = CreateNode(glDocument, parsedLine[0], overwrite);
                         if (node != null)
                         {
                             importedNodes.Add(node);
@@ -309,8 +309,12 @@ namespace LanvoLor.Import
                     String fileLine;
                     while ((fileLine = sr.ReadLine()) != null)
                     {
-                        // A "[Y]" marker begins an empty (deadhead) block. Its counter value is
-                        // recorded before incrementing, so it refers to the block that follows.
+                        // The index the block after this line gets: the block still being read,
+                        // if any, is stored first.
+                        rowPathNumber = parsedDataSeparatedByPath.Count + ((parsedData.Count > 0 && nodes.Count > 0) ? 1 : 0);
+
+                        // A "[Y]" marker begins an empty (deadhead) block and is recorded under the
+                        // index of the block that follows.
                         if (fileLine.Contains("[Y]"))
                         {
                             emptyPathLines.Add(rowPathNumber);
@@ -324,9 +328,6 @@ namespace LanvoLor.Import
                                 nodesSeparatedByPath.Add(nodes);
                                 nodes = new List<Node>();
                             }
-
-                            // Move to the next line
-                            rowPathNumber++;
                         }
                         else if (fileLine.Contains("[") || fileLine == String.Empty)
                         {
@@ -339,9 +340,6 @@ namespace LanvoLor.Import
                                 nodesSeparatedByPath.Add(nodes);
                                 nodes = new List<Node>();
                             }
-
-                            // Move to the next line
-                            rowPathNumber++;
                         }
                         else
                         {
@@ -377,9 +375,7 @@ namespace LanvoLor.Import
                     // Empty path is for connection between lines that the user might add
                     if (pathData.Count > 0 && pathNodes.Count > 0)
                     {
-                        // The same index caveat applies here as in the schedule import: the block
-                        // index matches a marker only while no header is followed by an empty
-                        // block.
+                        // The markers are recorded under the index of the block they precede.
                         Boolean isEmpty = emptyPathLines.Contains(i);
 
                         // We determine how many columns represents a trip and how many trips we have
@@ -475,6 +471,10 @@ namespace LanvoLor.Import
 
                     while ((fileLine = sr.ReadLine()) != null)
                     {
+                        // The index the block after this line gets: the block still being read,
+                        // if any, is stored first.
+                        rowPathNumber = parsedDataSeparatedByPath.Count + ((parsedData.Count > 0 && nodes.Count > 0) ? 1 : 0);
+
                         if (fileLine.Contains("[G]"))
                         {
                             goingPathLines.Add(rowPathNumber);
@@ -504,24 +504,19 @@ namespace LanvoLor.Import
                                 nodesSeparatedByPath.Add(nodes);
                                 nodes = new List<Node>();
                             }
-
-                            // Move to the next line
-                            rowPathNumber++;
                         }
                         else if (fileLine.Contains("["))
                         {
                             // This is the line in the schedule
                             var start = fileLine.IndexOf("[") + 1;
-                            // end is the index of the first "]" minus one. Substring takes it as a
-                            // length, not an end index, so the name is only exact when "[" is the
-                            // first character. Example: "[L1]" gives start 1, end 2, name "L1".
-                            var end = fileLine.IndexOf("]")-1;
-                            string name = fileLine.Substring(start, end);
+                            // The name lies between the first "[" and the first "]". Example:
+                            // "Line [L1]" gives start 6, end 8, name "L1".
+                            var end = fileLine.IndexOf("]");
+                            string name = fileLine.Substring(start, end - start);
 
-                            // Dictionary.Add throws on a duplicate key. The key is the block
-                            // counter at the header, and each header increments that counter, so
-                            // the keys stay unique.
-                            lineDictionary.Add(rowPathNumber, CreateLineByName(glDocument, name));
+                            // The key is the index of the block that follows; a second name header
+                            // before that block's rows replaces the first.
+                            lineDictionary[rowPathNumber] = CreateLineByName(glDocument, name);
                             // Save the parsed data from the previous line
                             if (parsedData.Count > 0 && nodes.Count > 0)
                             {
@@ -531,9 +526,6 @@ namespace LanvoLor.Import
                                 nodesSeparatedByPath.Add(nodes);
                                 nodes = new List<Node>();
                             }
-
-                            // Move to the next line
-                            rowPathNumber++;
                         }
                         else if (fileLine != String.Empty)
                         {
@@ -567,9 +559,7 @@ namespace LanvoLor.Import
                     // Empty path is for connection between lines that the user might add
                     if (pathData.Count > 0 && pathNodes.Count > 0)
                     {
-                        // i counts stored blocks, but the tag lists hold the header counter. These
-                        // match only while every header is followed by a non-empty block; a header
-                        // with no data rows shifts every later lookup.
+                        // The tags are recorded under the index of the block they precede.
                         Boolean isEmpty = emptyPathLines.Contains(i);
                         Int32 orientation = 0;
                         if (goingPathLines.Contains(i))              { orientation = (Int32)PathOrientation.Go; }
@@ -584,11 +574,9 @@ namespace LanvoLor.Import
                         Int32 numberOfColumns = pathData[0].Count();
 
                         Path path = CreatePathByColumn(glDocument, pathNodes, pathData, numberOfColumns, isEmpty);
-                        // This indexer throws KeyNotFoundException when block i has no line-name
-                        // header recorded under i, which happens for the first block of an
-                        // untagged file. Trips below guard with ContainsKey, but this call does
-                        // not.
-                        if (!isEmpty)
+                        // A block with no line-name header, such as rows before the first header,
+                        // gets no line path, as its trips below get no line.
+                        if (!isEmpty && lineDictionary.ContainsKey(i))
                             lineDictionary[i].CreateLinePath(path, orientation);
 
                         for (int j = 1; j < numberOfColumns; j++)

@@ -107,14 +107,14 @@ namespace Dradetro.TorveLin.Shapes.IO
 
         /// <summary>
         /// Has a side effect: when the type is still Automatic, SetRecordType fixes it from this
-        /// item before the check. MultiPoint-family files accept both polygons and lines.
+        /// item before the check. MultiPoint-family files accept markers, polygons and lines.
         /// </summary>
         bool CanAdd(ShapefileRecordType pointType, ShapefileRecordType lineType, ShapefileRecordType polygonType,
             ShapefileRecordType multiType, GeographicObject item)
         {
             SetRecordType(item);
 
-            if (((_recordType == pointType) && (item is Marker)) ||
+            if ((((_recordType == pointType) || (_recordType == multiType)) && (item is Marker)) ||
                 (((_recordType == polygonType) || (_recordType == multiType)) && (item is Polygon)) ||
                 (((_recordType == lineType) || (_recordType == multiType)) && (item is Line)) ||
                 ((_recordType == ShapefileRecordType.NullShape) && (item is GeographicNull)))
@@ -179,26 +179,28 @@ namespace Dradetro.TorveLin.Shapes.IO
             RectangleD box = GetBoundingBox(layer);
             EsriShape shape = new EsriShape(_shapeRecords.Count + 1, _recordType, box);
 
-            // Appends each polygon's holes to the layer being written, which is the caller's layer
-            // when a Layer was passed. The count is captured first, so holes added here are not
-            // rescanned by this loop. The next loop reads Count again and therefore writes the
-            // holes as extra parts.
-            for (int count = layer.Count, index = 0; index < count; index++)
+            // Appends each polygon's holes to a copy of the layer's items, so the caller's layer is
+            // left as it was. The count is captured first, so holes added here are not rescanned by
+            // this loop. The next loop reads Count again and therefore writes the holes as extra
+            // parts.
+            List<GeographicObject> items = new List<GeographicObject>(layer);
+
+            for (int count = items.Count, index = 0; index < count; index++)
             {
-                Polygon p = layer[index] as Polygon;
+                Polygon p = items[index] as Polygon;
 
                 if ((p != null) && (p.Holes != null))
                 {
                     foreach (Polygon logicalHole in p.Holes)
                     {
-                        layer.Add(logicalHole);
+                        items.Add(logicalHole);
                     }
                 }
             }
 
-            for (int count = layer.Count, index = 0; index < count; index++)
+            for (int count = items.Count, index = 0; index < count; index++)
             {
-                GeographicObject innerItem = layer[index];
+                GeographicObject innerItem = items[index];
 
                 if (!CanAdd(pointType, lineType, polygonType, multiType, innerItem))
                 {
@@ -349,9 +351,9 @@ namespace Dradetro.TorveLin.Shapes.IO
         }
 
         /// <summary>
-        /// Sums the byte lengths of the records, halves them into 16-bit words and adds 100. For
-        /// example, records totalling 200 bytes give a length of 200. The sum indexes _shapeRecords
-        /// by the layer index, so it assumes each Add leaves exactly one record.
+        /// Sums the byte lengths of all the records, halves them into 16-bit words and adds the 50
+        /// words of the 100-byte header. For example, records totalling 200 bytes give a length of
+        /// 150.
         /// </summary>
         public void Write(Layer layer)
         {
@@ -363,10 +365,14 @@ namespace Dradetro.TorveLin.Shapes.IO
                 for (int index = 0; index < count; index++)
                 {
                     Add(layer[index]);
-                    length += _shapeRecords[index].RecordLength;
                 }
 
-                length = (int)((length * 0.5) + 100);
+                foreach (ShapeRecord record in _shapeRecords)
+                {
+                    length += record.RecordLength;
+                }
+
+                length = (int)((length * 0.5) + 50);
 
                 AddHeader(length, GetBoundingBox(layer), 0, 0, 0, 0);
                 Flush();
