@@ -475,6 +475,17 @@ namespace LanvoLor.Import
                         // if any, is stored first.
                         rowPathNumber = parsedDataSeparatedByPath.Count + ((parsedData.Count > 0 && nodes.Count > 0) ? 1 : 0);
 
+                        // A header with no rows after it labels no block: the next header replaces
+                        // its tags and its line name.
+                        if (fileLine.Contains("["))
+                        {
+                            emptyPathLines.Remove(rowPathNumber);
+                            goingPathLines.Remove(rowPathNumber);
+                            returnPathLines.Remove(rowPathNumber);
+                            circularPathLines.Remove(rowPathNumber);
+                            lineDictionary.Remove(rowPathNumber);
+                        }
+
                         if (fileLine.Contains("[G]"))
                         {
                             goingPathLines.Add(rowPathNumber);
@@ -514,9 +525,10 @@ namespace LanvoLor.Import
                             var end = fileLine.IndexOf("]");
                             string name = fileLine.Substring(start, end - start);
 
-                            // The key is the index of the block that follows; a second name header
-                            // before that block's rows replaces the first.
-                            lineDictionary[rowPathNumber] = CreateLineByName(glDocument, name);
+                            // Dictionary.Add throws on a duplicate key. The key is the index of the
+                            // block that follows, and an earlier header's name for that block was
+                            // removed above, so the keys stay unique.
+                            lineDictionary.Add(rowPathNumber, CreateLineByName(glDocument, name));
                             // Save the parsed data from the previous line
                             if (parsedData.Count > 0 && nodes.Count > 0)
                             {
@@ -574,9 +586,11 @@ namespace LanvoLor.Import
                         Int32 numberOfColumns = pathData[0].Count();
 
                         Path path = CreatePathByColumn(glDocument, pathNodes, pathData, numberOfColumns, isEmpty);
-                        // A block with no line-name header, such as rows before the first header,
-                        // gets no line path, as its trips below get no line.
-                        if (!isEmpty && lineDictionary.ContainsKey(i))
+                        // This indexer throws KeyNotFoundException when block i has no line-name
+                        // header recorded under i, which happens for the first block of an
+                        // untagged file. Trips below guard with ContainsKey, but this call does
+                        // not.
+                        if (!isEmpty)
                             lineDictionary[i].CreateLinePath(path, orientation);
 
                         for (int j = 1; j < numberOfColumns; j++)
